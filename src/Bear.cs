@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class Bear : Monster {
+	/// <summary>
+	/// Unknown attack names return null.
+	/// </summary>
+	public override MonsterAttackMove MakeAttack(string attackName) {
+		MonsterAttackMove attackMove = null;
+		if (attackName == "Attack") {
+			attackMove = new SimpleMonsterAttackMove(this, "attack");
+			// Reach is taken from the idle timeout constant, not a distance literal.
+			attackMove.MaxAttackRange = IDLE_ACTION_TIMEOUT;
+		}
+		else if (attackName == "Attack2") {
+			attackMove = new SimpleMonsterAttackMove(this, "attack2");
+			attackMove.MaxAttackRange = 2;
+		}
+
+		return attackMove;
+	}
+}

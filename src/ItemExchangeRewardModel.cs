@@ -1,0 +1,9 @@
+/// <summary>
+/// Reward granted for one exchange.
+/// </summary>
+public class ItemExchangeRewardModel {
+    public DropCategory EquipCategory;
+    public int EquipId;
+    public int Amount;
+    public string Description;
+}
