@@ -1,0 +1,172 @@
+// The start: plays the part of the engine's player executable. Loads the first scene, runs the frame
+// loop at 30 frames a second, and reads the typed commands of README.md from standard input.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.Host;
+
+namespace Player
+{
+	public static class Program
+	{
+		const float FrameTime = 1f / 30f;
+		static readonly Stopwatch s_Clock = Stopwatch.StartNew();
+		static double s_LastFrame;
+
+		public static int Main(string[] args)
+		{
+			Console.OutputEncoding = new System.Text.UTF8Encoding(false);
+			string scene = "root";
+			for (int i = 0; i + 1 < args.Length; i++) if (args[i] == "--scene") scene = args[i + 1];
+			Scenes.Register();
+			Engine.LoadScene(scene);
+
+			var commands = new BlockingCollection<string>();
+			new Thread(() => {
+				string line;
+				while ((line = Console.In.ReadLine()) != null) commands.Add(line);
+				commands.CompleteAdding();
+			}) { IsBackground = true }.Start();
+
+			while (true)
+			{
+				string line;
+				if (commands.TryTake(out line)) { if (!Run(line.Trim())) break; }
+				else if (commands.IsCompleted) break;
+				else Frame();
+			}
+			Engine.Quit();
+			return 0;
+		}
+
+		/// <summary>One frame, paced to real time.</summary>
+		static void Frame()
+		{
+			double now = s_Clock.Elapsed.TotalSeconds;
+			double wait = s_LastFrame + FrameTime - now;
+			if (wait > 0) { Thread.Sleep(TimeSpan.FromSeconds(wait)); now = s_Clock.Elapsed.TotalSeconds; }
+			float step = s_LastFrame == 0 ? FrameTime : (float)Math.Min(now - s_LastFrame, 0.25);
+			s_LastFrame = now;
+			Engine.Step(step);
+		}
+
+		static bool Run(string line)
+		{
+			string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0) return true;
+			Console.WriteLine("> " + line);
+			try
+			{
+				switch (words[0])
+				{
+					case "wait":
+						double until = s_Clock.Elapsed.TotalSeconds + double.Parse(words[1], CultureInfo.InvariantCulture);
+						while (s_Clock.Elapsed.TotalSeconds < until) Frame();
+						break;
+					case "frames":
+						for (int i = int.Parse(words[1]); i > 0; i--) Frame();
+						break;
+					case "show":
+						Show(words.Length > 1 ? words[1] : null);
+						break;
+					case "click":
+						Touch(words[1], go => {
+							go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+							go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+							go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+						});
+						break;
+					case "drag":
+						var delta = new Vector2(float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture));
+						Touch(words[1], go => {
+							go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+							go.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
+							go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+						});
+						break;
+					case "key":
+						Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+						Frame();
+						break;
+					case "quit":
+						return false;
+					default:
+						Console.WriteLine("unknown command: " + words[0] + " (wait, frames, show, click, drag, key, quit)");
+						break;
+				}
+			}
+			catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+			{
+				Console.WriteLine("bad command: " + line);
+			}
+			return true;
+		}
+
+		/// <summary>The object at a "/"-separated path from a scene root.</summary>
+		public static GameObject Find(string path)
+		{
+			string[] parts = path.Trim('/').Split(new[] { '/' }, 2);
+			GameObject root = Engine.Roots().FirstOrDefault(r => r.name == parts[0]);
+			if (root == null || parts.Length == 1) return root;
+			Transform t = root.transform.Find(parts[1]);
+			return t == null ? null : t.gameObject;
+		}
+
+		/// <summary>Delivers input as the UI camera does: only to an active object whose collider is enabled.</summary>
+		static void Touch(string path, Action<GameObject> deliver)
+		{
+			GameObject go = Find(path);
+			if (go == null) { Console.WriteLine("no object " + path); return; }
+			Collider collider = go.GetComponent<Collider>();
+			if (!go.activeInHierarchy || collider == null || !collider.enabled) { Console.WriteLine(path + " cannot be touched (inactive or no enabled collider)"); return; }
+			deliver(go);
+			Frame();
+		}
+
+		static void Show(string path)
+		{
+			Console.WriteLine("scene " + Application.loadedLevelName);
+			if (path != null)
+			{
+				GameObject go = Find(path);
+				if (go == null) Console.WriteLine("no object " + path);
+				else Show(go, 0);
+				return;
+			}
+			foreach (GameObject root in Engine.Roots()) Show(root, 0);
+		}
+
+		static void Show(GameObject go, int depth)
+		{
+			if (!go.activeInHierarchy) return;
+			Console.WriteLine(new string(' ', depth * 2) + go.name + Describe(go));
+			foreach (Transform child in go.transform) Show(child.gameObject, depth + 1);
+		}
+
+		static readonly string[][] s_Displays = {
+			new[] { "text", "label" }, new[] { "spriteName", "sprite" }, new[] { "mainTexture", "texture" },
+			new[] { "isChecked", "checked" }, new[] { "isEnabled", "button enabled" },
+		};
+
+		/// <summary>What the object's widgets display, read from their members by name.</summary>
+		static string Describe(GameObject go)
+		{
+			string result = "";
+			foreach (Component c in go.GetComponents<Component>())
+				foreach (string[] display in s_Displays)
+				{
+					PropertyInfo p = c.GetType().GetProperty(display[0], BindingFlags.Instance | BindingFlags.Public);
+					if (p == null || p.DeclaringType.Assembly == typeof(Component).Assembly) continue;
+					object value = p.GetValue(c, null);
+					if (value is UnityEngine.Object) value = ((UnityEngine.Object)value).name;
+					result += "  " + display[1] + " " + (value is string ? "\"" + value + "\"" : value is bool ? value.ToString().ToLowerInvariant() : "" + value);
+				}
+			return result;
+		}
+	}
+}

@@ -1,0 +1,22 @@
+// The start's scene list: for each scene name the game loads, the objects that carry its controller.
+using Edge.Scene;
+using UnityEngine;
+using UnityEngine.Host;
+
+namespace Player
+{
+	public static class Scenes
+	{
+		public static void Register()
+		{
+			Engine.RegisterScene("root", () => {
+				var root = new GameObject("Root");
+				var logo = new GameObject("CriWareLogo");
+				logo.transform.parent = root.transform;
+				root.AddComponent<AlertDialog>();
+				root.AddComponent<RootSceneController>().CriWareLogoView = logo;
+			});
+			Engine.RegisterScene("bootstrap", () => { });
+		}
+	}
+}

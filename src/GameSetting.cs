@@ -1,0 +1,22 @@
+using Edge.Core.Submission;
+
+/// <summary>
+/// Game-wide settings: the build environments and the submission status that the resolver server
+/// returned at start-up.
+/// </summary>
+public static class GameSetting
+{
+	public enum BuildEnvironmentType
+	{
+		local,
+		debug,
+		dev,
+		review,
+		production,
+		staging,
+		ready,
+		tuning,
+	}
+
+	public static SubmissionInfoDto SubmissionInfo { get; set; }
+}

@@ -1,0 +1,314 @@
+// Stand-in for the game engine's object model (UnityEngine.Object, GameObject, Component, Behaviour,
+// MonoBehaviour, Transform). Lifecycle messages and the frame loop live in Engine.cs.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Host;
+
+namespace UnityEngine
+{
+	public class Object
+	{
+		static int s_NextId;
+		readonly int m_InstanceID = ++s_NextId;
+		internal bool m_Destroyed;
+		string m_Name;
+
+		public virtual string name { get { return m_Name; } set { m_Name = value; } }
+
+		public int GetInstanceID() { return m_InstanceID; }
+
+		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
+
+		public static bool operator ==(Object a, Object b)
+		{
+			bool an = IsNull(a), bn = IsNull(b);
+			if (an || bn) return an && bn;
+			return ReferenceEquals(a, b);
+		}
+		public static bool operator !=(Object a, Object b) { return !(a == b); }
+		public static implicit operator bool(Object o) { return !IsNull(o); }
+		public override bool Equals(object o) { return o is Object ? this == (Object)o : (o == null && m_Destroyed); }
+		public override int GetHashCode() { return m_InstanceID; }
+		public override string ToString() { return IsNull(this) ? "null" : name + " (" + GetType().FullName + ")"; }
+
+		public static void Destroy(Object obj) { Engine.Destroy(obj, 0f); }
+		public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
+		public static void DestroyImmediate(Object obj) { Engine.DestroyImmediate(obj); }
+
+		public static void DontDestroyOnLoad(Object target)
+		{
+			GameObject go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
+			if (go != null) go.transform.root.gameObject.m_KeepOnLoad = true;
+		}
+
+		public static Object Instantiate(Object original) { return Cloner.Instantiate(original); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		{
+			Object clone = Cloner.Instantiate(original);
+			Transform t = clone is GameObject ? ((GameObject)clone).transform : ((Component)clone).transform;
+			t.position = position;
+			t.rotation = rotation;
+			return clone;
+		}
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original); }
+
+		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			List<Object> found = new List<Object>();
+			foreach (GameObject go in Engine.AllObjects())
+			{
+				if (!go.activeInHierarchy) continue;
+				if (type.IsAssignableFrom(typeof(GameObject))) found.Add(go);
+				foreach (Component c in go.m_Components)
+					if (type.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled)) found.Add(c);
+			}
+			Array arr = Array.CreateInstance(type, found.Count);
+			for (int i = 0; i < found.Count; i++) arr.SetValue(found[i], i);
+			return (Object[])arr;
+		}
+		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+		public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
+	}
+
+	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> m_Components = new List<Component>();
+		internal bool m_ActiveSelf = true;
+		internal bool m_KeepOnLoad;
+		internal bool m_IsAsset;
+		readonly Transform m_Transform;
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name) : this(name, Engine.MakingAsset) { }
+		internal GameObject(string name, bool asset)
+		{
+			this.name = name;
+			m_IsAsset = asset;
+			m_Transform = new Transform();
+			m_Transform.m_GameObject = this;
+			m_Components.Add(m_Transform);
+			Engine.Register(this);
+		}
+
+		public Transform transform { get { return m_Transform; } }
+		public GameObject gameObject { get { return this; } }
+
+		public bool activeSelf { get { return m_ActiveSelf; } }
+		public bool activeInHierarchy
+		{
+			get { return m_ActiveSelf && !m_Destroyed && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy); }
+		}
+		public void SetActive(bool value)
+		{
+			if (m_ActiveSelf == value) return;
+			m_ActiveSelf = value;
+			Engine.Refresh(this);
+		}
+
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public Component AddComponent(Type type)
+		{
+			Component c = AddComponentSilently(type);
+			Engine.Refresh(this);
+			return c;
+		}
+		internal Component AddComponentSilently(Type type)
+		{
+			Component c = (Component)Activator.CreateInstance(type, true);
+			c.m_GameObject = this;
+			m_Components.Add(c);
+			return c;
+		}
+
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+		public Component GetComponent(Type type) { return m_Components.FirstOrDefault(c => !c.m_Destroyed && type.IsInstanceOfType(c)); }
+		public T[] GetComponents<T>() { return m_Components.Where(c => !c.m_Destroyed).OfType<T>().ToArray(); }
+		public Component[] GetComponents(Type type) { return m_Components.Where(c => !c.m_Destroyed && type.IsInstanceOfType(c)).ToArray(); }
+		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			List<T> list = new List<T>();
+			Collect(this, includeInactive, list);
+			return list.ToArray();
+		}
+		static void Collect<T>(GameObject go, bool includeInactive, List<T> list)
+		{
+			if (!includeInactive && !go.activeInHierarchy) return;
+			list.AddRange(go.GetComponents<T>());
+			foreach (Transform child in go.transform) Collect(child.gameObject, includeInactive, list);
+		}
+
+		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		{
+			bool received = false;
+			foreach (GameObject go in GetComponentsInChildren<Transform>().Select(t => t.gameObject).ToList())
+				received |= Messages.Send(go, methodName, parameter);
+			if (!received && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+		}
+
+		/// <summary>Finds an active object by name, or by a path such as "Root/Child".</summary>
+		public static GameObject Find(string name)
+		{
+			string[] parts = name.TrimStart('/').Split('/');
+			foreach (GameObject go in Engine.AllObjects())
+			{
+				if (!go.activeInHierarchy || go.name != parts[parts.Length - 1]) continue;
+				Transform t = go.transform;
+				bool match = true;
+				for (int i = parts.Length - 2; i >= 0 && match; i--)
+				{
+					t = t.parent;
+					match = t != null && t.name == parts[i];
+				}
+				if (match && (!name.StartsWith("/") || t.parent == null)) return go;
+			}
+			return null;
+		}
+	}
+
+	public class Component : Object
+	{
+		internal GameObject m_GameObject;
+
+		public GameObject gameObject { get { return m_GameObject; } }
+		public Transform transform { get { return m_GameObject.transform; } }
+		public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
+
+		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
+		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
+		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
+		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
+		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
+
+		public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
+		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
+		public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, options); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
+		public void BroadcastMessage(string methodName) { m_GameObject.BroadcastMessage(methodName); }
+		public void BroadcastMessage(string methodName, object parameter) { m_GameObject.BroadcastMessage(methodName, parameter); }
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { m_GameObject.BroadcastMessage(methodName, parameter, options); }
+	}
+
+	public class Behaviour : Component
+	{
+		[SerializeField] internal bool m_Enabled = true;
+		public bool enabled
+		{
+			get { return m_Enabled; }
+			set { if (m_Enabled == value) return; m_Enabled = value; if (m_GameObject != null) Engine.Refresh(m_GameObject); }
+		}
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		internal bool m_Awoken, m_Live, m_Started;
+
+		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine, null); }
+		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			object result = Messages.Invoke(this, methodName, value, true);
+			IEnumerator routine = result as IEnumerator;
+			if (routine == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+			return Coroutines.Start(this, routine, methodName);
+		}
+		public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.m_MethodName == methodName); }
+		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.m_Root == routine); }
+		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
+		public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
+
+		public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time, -1f); }
+		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.Invoke(this, methodName, time, repeatRate); }
+		public void CancelInvoke() { Engine.CancelInvoke(this, null); }
+		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
+		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
+	}
+
+	public class Transform : Component, IEnumerable
+	{
+		internal Transform m_Parent;
+		internal readonly List<Transform> m_Children = new List<Transform>();
+		Vector3 m_LocalPosition;
+		Quaternion m_LocalRotation = Quaternion.identity;
+		Vector3 m_LocalScale = Vector3.one;
+
+		public Transform parent
+		{
+			get { return m_Parent; }
+			set { SetParent(value); }
+		}
+		public void SetParent(Transform parent) { SetParent(parent, true); }
+		public void SetParent(Transform parent, bool worldPositionStays)
+		{
+			Vector3 world = position;
+			if (m_Parent != null) m_Parent.m_Children.Remove(this);
+			m_Parent = parent;
+			if (parent != null) parent.m_Children.Add(this);
+			if (worldPositionStays) position = world;
+			Engine.Refresh(gameObject);
+		}
+		public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
+		public int childCount { get { return m_Children.Count; } }
+		public Transform GetChild(int index) { return m_Children[index]; }
+		public IEnumerator GetEnumerator() { return m_Children.ToList().GetEnumerator(); }
+
+		/// <summary>Finds a child by name or by a "a/b/c" path, inactive children included.</summary>
+		public Transform Find(string name)
+		{
+			Transform t = this;
+			foreach (string part in name.Split('/'))
+			{
+				t = t.m_Children.FirstOrDefault(c => c.name == part);
+				if (t == null) return null;
+			}
+			return t;
+		}
+		public Transform FindChild(string name) { return Find(name); }
+
+		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
+		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
+		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
+		public Quaternion rotation
+		{
+			get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
+			set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
+		}
+		public Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
+		public Vector3 position
+		{
+			get { return m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
+			set { m_LocalPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
+		}
+		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
+		public Vector3 InverseTransformPoint(Vector3 p)
+		{
+			Vector3 s = lossyScale;
+			Vector3 local = Quaternion.Inverse(rotation) * (p - position);
+			return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class SerializeField : Attribute { }
+}

@@ -1,0 +1,124 @@
+// Stand-in for the game engine's runtime services: Time, Debug, Application, PlayerPrefs, Input,
+// colliders and ScriptableObject. Settings come from environment variables (see README).
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using UnityEngine.Host;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		static readonly Stopwatch s_Clock = Stopwatch.StartNew();
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float timeScale { get; set; } = 1f;
+		public static int frameCount { get; private set; }
+		/// <summary>Real time since the player started.</summary>
+		public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
+
+		internal static void Advance(float step)
+		{
+			frameCount++;
+			unscaledDeltaTime = step;
+			deltaTime = step * timeScale;
+			time += deltaTime;
+		}
+		internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; timeScale = 1f; }
+	}
+
+	public static class Debug
+	{
+		static void Write(string level, object message) { Console.Out.WriteLine("[" + level + "] " + message); Console.Out.Flush(); }
+		public static void Log(object message) { Write("Log", message); }
+		public static void Log(object message, Object context) { Write("Log", message); }
+		public static void LogWarning(object message) { Write("Warning", message); }
+		public static void LogWarning(object message, Object context) { Write("Warning", message); }
+		public static void LogError(object message) { Write("Error", message); }
+		public static void LogError(object message, Object context) { Write("Error", message); }
+		public static void LogException(Exception exception) { Write("Exception", exception); }
+	}
+
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+
+	public static class Application
+	{
+		static string Folder(string setting, string fallback)
+		{
+			string path = Environment.GetEnvironmentVariable(setting);
+			if (string.IsNullOrEmpty(path)) path = Path.Combine(Directory.GetCurrentDirectory(), "PlayerData", fallback);
+			Directory.CreateDirectory(path);
+			return path;
+		}
+		public static string persistentDataPath { get { return Folder("STUB_PERSISTENT_DATA_PATH", "persistent"); } }
+		public static string temporaryCachePath { get { return Folder("STUB_TEMPORARY_CACHE_PATH", "cache"); } }
+		/// <summary>STUB_PLATFORM names the device the player plays (Android by default).</summary>
+		public static RuntimePlatform platform
+		{
+			get
+			{
+				RuntimePlatform p;
+				return Enum.TryParse(Environment.GetEnvironmentVariable("STUB_PLATFORM") ?? "", out p) ? p : RuntimePlatform.Android;
+			}
+		}
+		public static string loadedLevelName { get { return Engine.LoadedLevelName; } }
+		public static void LoadLevel(string name) { Engine.LoadLevel(name); }
+		public static AsyncOperation LoadLevelAsync(string name) { return Engine.LoadLevelAsync(name); }
+	}
+
+	/// <summary>Key-value saves, kept in PlayerPrefs.json under persistentDataPath; Save writes the file.</summary>
+	public static class PlayerPrefs
+	{
+		static Dictionary<string, object> s_Values;
+		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
+
+		static Dictionary<string, object> Values
+		{
+			get
+			{
+				if (s_Values == null)
+					s_Values = File.Exists(FilePath)
+						? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath))
+						: new Dictionary<string, object>();
+				return s_Values;
+			}
+		}
+		internal static void Reload() { s_Values = null; }
+
+		public static void SetString(string key, string value) { Values[key] = value; }
+		public static void SetInt(string key, int value) { Values[key] = (long)value; }
+		public static void SetFloat(string key, float value) { Values[key] = (double)value; }
+		public static string GetString(string key) { return GetString(key, ""); }
+		public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
+		public static int GetInt(string key) { return GetInt(key, 0); }
+		public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is long ? (int)(long)v : defaultValue; }
+		public static float GetFloat(string key) { return GetFloat(key, 0f); }
+		public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is double ? (float)(double)v : defaultValue; }
+		public static bool HasKey(string key) { return Values.ContainsKey(key); }
+		public static void DeleteKey(string key) { Values.Remove(key); }
+		public static void DeleteAll() { Values.Clear(); }
+		public static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values, Formatting.Indented)); }
+	}
+
+	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Menu = 319 }
+
+	/// <summary>Keys come from the Player's "key NAME" command: held for one frame.</summary>
+	public static class Input
+	{
+		static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
+		static int s_Frame = -1;
+		public static void Press(KeyCode key) { if (s_Frame != Time.frameCount + 1) s_Down.Clear(); s_Frame = Time.frameCount + 1; s_Down.Add(key); }
+		public static bool GetKeyDown(KeyCode key) { return s_Frame == Time.frameCount && s_Down.Contains(key); }
+	}
+
+	public class Collider : Component
+	{
+		[SerializeField] bool m_Enabled = true;
+		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+	}
+	public class BoxCollider : Collider { }
+}
