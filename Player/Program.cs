@@ -117,13 +117,22 @@ namespace Player
 			return t == null ? null : t.gameObject;
 		}
 
-		/// <summary>Delivers input as the UI camera does: only to an active object whose collider is enabled.</summary>
+		/// <summary>
+		/// Delivers input as the UI toolkit's camera does: only to an active object whose collider is
+		/// enabled, on a layer that an active UICamera's camera draws and its eventReceiverMask admits.
+		/// </summary>
 		static void Touch(string path, Action<GameObject> deliver)
 		{
 			GameObject go = Find(path);
 			if (go == null) { Console.WriteLine("no object " + path); return; }
 			Collider collider = go.GetComponent<Collider>();
 			if (!go.activeInHierarchy || collider == null || !collider.enabled) { Console.WriteLine(path + " cannot be touched (inactive or no enabled collider)"); return; }
+			int bit = 1 << go.layer;
+			if (!UnityEngine.Object.FindObjectsOfType<UICamera>().Any(c => (c.eventReceiverMask & bit) != 0 && (c.GetComponent<Camera>() == null || (c.GetComponent<Camera>().cullingMask & bit) != 0)))
+			{
+				Console.WriteLine(path + " cannot be touched (no UI camera takes its layer's input)");
+				return;
+			}
 			deliver(go);
 			Frame();
 		}

@@ -10,13 +10,22 @@ namespace Player
 		public static void Register()
 		{
 			Engine.RegisterScene("root", () => {
+				var camera = new GameObject("UICamera");
+				camera.AddComponent<Camera>();
+				camera.AddComponent<UICamera>();
 				var root = new GameObject("Root");
 				var logo = new GameObject("CriWareLogo");
 				logo.transform.parent = root.transform;
 				root.AddComponent<AlertDialog>();
 				root.AddComponent<RootSceneController>().CriWareLogoView = logo;
 			});
-			Engine.RegisterScene("bootstrap", () => { });
+			Engine.RegisterScene("bootstrap", () => {
+				var bootstrap = new GameObject("BootstrapSceneController");
+				bootstrap.AddComponent<Sydaza.SceneNode>();
+				bootstrap.AddComponent<BootstrapSceneController>();
+				new GameObject("GameFlowManager").AddComponent<GameFlowManager>().bootOnStart = true;
+			});
+			Engine.RegisterScene("home", () => new GameObject("HomeSceneController").AddComponent<HomeSceneController>());
 		}
 	}
 }

@@ -410,7 +410,7 @@ public class ChangeMainGearPanel : ChangeGearController {
     private void confirmWhenChangeSubGear(System.Action onClosePopupAction) {
         MessageBoxUI messageBox = MessageBoxUI.ShowMessage(Localization.instance.Get(CHANGE_SUB_GEAR_WARNING), MessageBoxUI.Style.OkCancel);
         messageBox.onClose = () => {
-            if (messageBox.DialogResult == DialogResult.OK) {
+            if (messageBox.dialogResult == MessageBoxUI.DialogResult.Ok) {
                 onClosePopupAction();
             }
         };

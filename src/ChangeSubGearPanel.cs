@@ -532,7 +532,7 @@ public class ChangeSubGearPanel : ChangeGearController
 			MessageBoxUI.Style.OkCancel);
         messageBox.onClose = () =>
         {
-            if (messageBox.DialogResult == MessageBoxUI.Result.YES)
+            if (messageBox.dialogResult == MessageBoxUI.DialogResult.Ok)
             {
                 onClosePopupAction();
             }

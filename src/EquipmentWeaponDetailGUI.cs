@@ -872,7 +872,7 @@ public class EquipmentWeaponDetailGUI : StackControllerGenerics
             MessageBoxUI messageBox = MessageBoxUI.ShowMessage(Localization.instance.Get ("GEAR_EQUIP_POPUP_SAVE_LEAVE_TXT"), MessageBoxUI.Style.OkCancel);
             messageBox.onClose = () =>
             {
-                if (messageBox.DialogResult == MessageBoxUI.DialogResult.Ok)
+                if (messageBox.dialogResult == MessageBoxUI.DialogResult.Ok)
                 {
                     //Revert temporary change to UserData for avatar deck object
                     revertChange();

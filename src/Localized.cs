@@ -1,4 +1,5 @@
 using UnityEngine;
+using Sydaza;
 
 /// <summary>
 /// Chooses one target in this order: NGUI label or sprite, then GUIText, then TextMesh.

@@ -156,6 +156,8 @@ namespace UnityEngine.Host
 			}
 			if (s_PendingAsync != null && s_PendingAsync.m_Progress < 0.9f) s_PendingAsync.m_Progress = 0.9f;
 			foreach (MonoBehaviour mb in LiveBehaviours().Where(b => b.m_Started)) if (mb.m_Live) Messages.Call(mb, "LateUpdate");
+			foreach (GameObject go in AllObjects().Where(o => o.activeInHierarchy && o.GetComponents<Camera>().Any(c => c.enabled)))
+				Messages.Send(go, "OnPreRender", null);
 			foreach (var entry in s_DestroyQueue.Where(e => e.Value <= Time.time).ToList())
 			{
 				s_DestroyQueue.Remove(entry);
@@ -331,6 +333,7 @@ namespace UnityEngine.Host
 		{
 			GameObject go = new GameObject(source.name, false);
 			go.m_ActiveSelf = source.m_ActiveSelf;
+			go.layer = source.layer;
 			map[source] = go;
 			map[source.transform] = go.transform;
 			go.transform.localPosition = source.transform.localPosition;

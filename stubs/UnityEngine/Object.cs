@@ -97,6 +97,7 @@ namespace UnityEngine
 
 		public Transform transform { get { return m_Transform; } }
 		public GameObject gameObject { get { return this; } }
+		public int layer { get; set; }
 
 		public bool activeSelf { get { return m_ActiveSelf; } }
 		public bool activeInHierarchy
@@ -117,6 +118,8 @@ namespace UnityEngine
 			Engine.Refresh(this);
 			return c;
 		}
+		/// <summary>Adds a component by class name, as the engine's older API does.</summary>
+		public Component AddComponent(string className) { return AddComponent(Prefab.FindType(className)); }
 		internal Component AddComponentSilently(Type type)
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);
@@ -127,6 +130,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(Type type) { return m_Components.FirstOrDefault(c => !c.m_Destroyed && type.IsInstanceOfType(c)); }
+		public Component GetComponent(string type) { return m_Components.FirstOrDefault(c => !c.m_Destroyed && c.GetType().Name == type); }
 		public T[] GetComponents<T>() { return m_Components.Where(c => !c.m_Destroyed).OfType<T>().ToArray(); }
 		public Component[] GetComponents(Type type) { return m_Components.Where(c => !c.m_Destroyed && type.IsInstanceOfType(c)).ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
@@ -195,6 +199,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
+		public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }

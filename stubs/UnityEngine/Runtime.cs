@@ -56,6 +56,13 @@ namespace UnityEngine
 		}
 		public static string persistentDataPath { get { return Folder("STUB_PERSISTENT_DATA_PATH", "persistent"); } }
 		public static string temporaryCachePath { get { return Folder("STUB_TEMPORARY_CACHE_PATH", "cache"); } }
+		/// <summary>The game's data folder: the folder that holds Assets/ (next to the binaries).</summary>
+		public static string dataPath { get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets"); } }
+		/// <summary>STUB_OFFLINE=1 plays a device with no network.</summary>
+		public static NetworkReachability internetReachability
+		{
+			get { return Environment.GetEnvironmentVariable("STUB_OFFLINE") == "1" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; }
+		}
 		/// <summary>STUB_PLATFORM names the device the player plays (Android by default).</summary>
 		public static RuntimePlatform platform
 		{
@@ -65,6 +72,8 @@ namespace UnityEngine
 				return Enum.TryParse(Environment.GetEnvironmentVariable("STUB_PLATFORM") ?? "", out p) ? p : RuntimePlatform.Android;
 			}
 		}
+		public static bool isPlaying { get { return true; } }
+		public static bool isEditor { get { return false; } }
 		public static string loadedLevelName { get { return Engine.LoadedLevelName; } }
 		public static void LoadLevel(string name) { Engine.LoadLevel(name); }
 		public static AsyncOperation LoadLevelAsync(string name) { return Engine.LoadLevelAsync(name); }

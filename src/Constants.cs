@@ -1,0 +1,10 @@
+/// <summary>
+/// Game-wide constants.
+/// </summary>
+public static class Constants
+{
+	public enum GAME_STATE
+	{
+		HOME,
+	}
+}

@@ -1,0 +1,11 @@
+// Stand-in for the NGUI 2.x button: enabled while its collider is.
+using UnityEngine;
+
+public class UIButton : MonoBehaviour
+{
+	public bool isEnabled
+	{
+		get { Collider c = GetComponent<Collider>(); return c != null && c.enabled; }
+		set { Collider c = GetComponent<Collider>(); if (c != null) c.enabled = value; }
+	}
+}
