@@ -350,6 +350,18 @@ namespace UnityEngine.Host
 			return go;
 		}
 
+		/// <summary>As the engine's serializer does, a new component's serialized lists and arrays start empty.</summary>
+		internal static void InitSerializedFields(Component c)
+		{
+			for (Type t = c.GetType(); t != null && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!IsSerialized(f) || f.GetValue(c) != null) continue;
+					if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+					else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
+				}
+		}
+
 		internal static bool IsSerialized(FieldInfo f)
 		{
 			if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;

@@ -124,6 +124,7 @@ namespace UnityEngine
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_GameObject = this;
+			Cloner.InitSerializedFields(c);
 			m_Components.Add(c);
 			return c;
 		}

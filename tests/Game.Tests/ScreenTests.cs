@@ -142,5 +142,48 @@ namespace Game.Tests
 			Assert.True(RunUntil(() => RecordingNode.calls.Contains("cleanup")));
 			Assert.Equal(new[] { "enter A", "out A", "load", "exit A", "enter B", "in B", "cleanup" }, RecordingNode.calls);
 		}
+
+		[Fact]
+		public void SceneLoaderShowsItsNodesInEditorDepthOrder()
+		{
+			Engine.RegisterScene("placed", () => {
+				var loader = new GameObject("GUISceneLoader");
+				loader.AddComponent<UICamera>();
+				loader.AddComponent<GUISceneLoader>();
+				foreach (int depth in new[] { 2, 1 })
+				{
+					var node = (GameObject)Object.Instantiate(Resources.Load("UI/Home/HomeGUI"));
+					node.name = "Placed" + depth;
+					node.GetComponent<HomeGUI>().editorDepth = depth;
+					node.transform.parent = loader.transform;
+				}
+			});
+			Assert.NotNull(GameManagers.Instance);
+			Engine.LoadScene("placed");
+			Engine.Step(1f / 30f);
+			Engine.Step(1f / 30f);
+			Assert.Null(GameObject.Find("GUISceneLoader"));
+			Assert.True(Gui.GetDepth(Gui.GetVisible("Placed2")) > Gui.GetDepth(Gui.GetVisible("Placed1")));
+		}
+
+		[Fact]
+		public void CamerasGoOnTopAndInteractionAndHideAllWork()
+		{
+			BootToHome();
+			new GameObject("SceneCamera").AddComponent<Camera>().depth = 3;
+			Gui.MakeGUICameraOnTop();
+			Assert.Equal(4f, Gui.cameraGUI.GetComponent<Camera>().depth);
+			Assert.Equal(5f, Gui.cameraPopup.GetComponent<Camera>().depth);
+
+			Gui.SetActiveUIInteraction(false);
+			Assert.Equal(0, (int)Gui.cameraGUI.GetComponent<UICamera>().eventReceiverMask);
+			Gui.SetActiveUIInteraction(true);
+			Assert.Equal(1 << GUIManager.layerGUI, (int)Gui.cameraGUI.GetComponent<UICamera>().eventReceiverMask);
+
+			Gui.HideAll(false);
+			Assert.Equal(0, Gui.NumberOfVisibleGUIs);
+			Assert.False(Gui.cameraGUI.gameObject.activeSelf);
+			Assert.NotNull(Gui.GetCached(HomeGUI.GUI_NAME));
+		}
 	}
 }
