@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using MagiaUtility;
 
 /// <summary>
 /// AI tables for one base AI monster: one action group per action type value plus one extra group,

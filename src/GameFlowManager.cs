@@ -5,7 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// The game's flow between its states, a persistent manager. The one placed in the bootstrap scene
-/// (bootOnStart) runs the boot flow: the texts, then the home screen.
+/// (bootOnStart) runs the boot flow: master data and texts, the resource download (its progress on
+/// the loading view, an error asks to retry), then the home screen.
 /// </summary>
 public class GameFlowManager : MonoBehaviour
 {
@@ -57,8 +58,37 @@ public class GameFlowManager : MonoBehaviour
 	{
 		// One frame for the bootstrap scene to show the loading view.
 		yield return null;
-		GameManagers.Instance.AddPersistentObject<Localizer>();
+		Localizer localizer = GameManagers.Instance.AddPersistentObject<Localizer>();
+		ExtraResourcesLoader.Init();
+		ExtraResourcesLoader.SetVersionTag(Edge.Core.Application.ClientResourceConfig.GetInstance().BuildVersion);
+		yield return StartCoroutine(ExtraResourcesLoader.DownloadMasterDataFile());
+		yield return StartCoroutine(ExtraResourcesLoader.DownloadLocalizationFiles());
+		Database.Reload();
+		// The downloaded texts replace the built-in ones.
+		localizer.Language = localizer.Language;
+		yield return StartCoroutine(DownloadResources());
 		ChangeGameState(Constants.GAME_STATE.HOME);
+	}
+
+	/// <summary>Downloads the first resource group until it succeeds; an error asks to retry.</summary>
+	private IEnumerator DownloadResources()
+	{
+		while (true) {
+			int error = -1;
+			ExtraResourcesLoader.DownloadResources(1, result => error = result);
+			while (error < 0) {
+				int required = ExtraResourcesLoader.CurrentRequiredDownloadSize();
+				if (required > 0) {
+					int percent = 100 * ExtraResourcesLoader.CurrentProgressiveDownloadedSize() / required;
+					LoadingViewController.Show(Localizer.Instance.Get("DOWNLOADING", percent));
+				}
+				yield return null;
+			}
+			if (error == ExtraResourcesLoader.ERROR_NONE) { yield break; }
+			bool closed = false;
+			MessageBoxUI.ShowMessage(Localizer.Instance.Get("DOWNLOAD_ERROR", error), MessageBoxUI.Style.OkOnly).onClose = () => closed = true;
+			while (!closed) { yield return null; }
+		}
 	}
 
 	public void ChangeGameState(Constants.GAME_STATE state)

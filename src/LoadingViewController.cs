@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Sydaza;
 using UnityEngine;
 
@@ -53,14 +54,23 @@ public class LoadingViewController : EdgeGUINode
 }
 
 /// <summary>
-/// The tip on the loading view: Show shows it when isEnabled, and hides it when not.
+/// The tip on the loading view: Show shows one of the master data's loading tips, chosen at random,
+/// when isEnabled and there is one; otherwise nothing.
 /// </summary>
 public class LoadingTipController : MonoBehaviour
 {
 	public bool isEnabled = true;
+	public UILabel titleLabel;
+	public UILabel tipLabel;
 
 	public void Show()
 	{
-		gameObject.SetActive(isEnabled);
+		List<TipData> tips = isEnabled ? Database.Instance.GetLoadingTips() : new List<TipData>();
+		if (tips.Count > 0) {
+			TipData tip = tips[Random.Range(0, tips.Count)];
+			titleLabel.text = tip.title;
+			tipLabel.text = tip.tip;
+		}
+		gameObject.SetActive(tips.Count > 0);
 	}
 }

@@ -435,7 +435,7 @@ public class TableBlob : Dictionary<uint, VariantValue> {
 		TableBlob sub = null;
 		for (int i=0; i<keys.Length; ++i) {
 			bool cond = i < keys.Length - 1;
-			if (cond) sub = (TableBlob)this[keys[i]];
+			if (cond) sub = (TableBlob)(sub ?? this)[keys[i]];
 			else return (sub ?? this)[keys[i]];
 			if (sub == null) break;
 		}

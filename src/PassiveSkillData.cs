@@ -1,5 +1,4 @@
 using UnityEngine;
-using MagiaUtility;
 
 /// <summary>
 /// One master row per passive skill id and level.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MagiaUtility;
 
 /// <summary>
 /// Places a tip by its main screen (category) and the position within that screen (subcategory).

@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 namespace Sydaza {
     /// <summary>
-    /// The game's texts in the current language, read from the localisation text file of that
-    /// language ("KEY = text" lines), which NGUI's Localization answers from too.
+    /// The game's texts in the current language, read from the downloaded localisation file of that
+    /// language, else from the one in Resources ("KEY = text" lines, "\n" for a new line). NGUI's
+    /// Localization answers from the same texts.
     /// </summary>
     public class Localizer : MonoBehaviour {
         public static Localizer Instance { get; private set; }
@@ -29,10 +32,26 @@ namespace Sydaza {
         }
 
         private void Load() {
-            TextAsset asset = Resources.Load<TextAsset>(m_language.ToString());
-            if (asset != null) { Localization.instance.Load(asset); }
-            else { Debug.LogError("Localizer: no texts for " + m_language); }
-            if (OnReady != null) { OnReady(asset != null); }
+            string text = null;
+            string path = ExtraResourcesLoader.GetLocalizationFilePath(m_language);
+            if (File.Exists(path)) { text = File.ReadAllText(path); }
+            else {
+                TextAsset asset = Resources.Load<TextAsset>(m_language.ToString());
+                if (asset != null) { text = asset.text; }
+            }
+            if (text == null) { Debug.LogError("Localizer: no texts for " + m_language); }
+            Localization.instance.Set(m_language.ToString(), Parse(text ?? string.Empty));
+            if (OnReady != null) { OnReady(text != null); }
+        }
+
+        private static Dictionary<string, string> Parse(string text) {
+            var texts = new Dictionary<string, string>();
+            foreach (string line in text.Split('\n')) {
+                int eq = line.IndexOf('=');
+                if (eq <= 0 || line.StartsWith("//")) { continue; }
+                texts[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Trim().Replace("\\n", "\n");
+            }
+            return texts;
         }
 
         /// <summary>The text of a key (the key itself when it has none), formatted with args if any.</summary>

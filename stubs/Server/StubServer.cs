@@ -1,10 +1,17 @@
 // Stand-in for the game's servers (resolver, API server, asset/media server): one HTTP server on
 // 127.0.0.1 with plain in-memory state seeded from a data file (data.json beside it).
+// It speaks plain HTTP/1.1 over a socket and also takes requests in the absolute form that a client
+// sends to a proxy, since the game's downloader (WebClient) reaches it as the http_proxy.
+// The asset/media server serves what the game's own format code packs at start-up from the files the
+// data names: the resource index (files.bin), the bundles and archives, the master data
+// (ClientMaster.bin) and the localisation texts.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -13,8 +20,10 @@ namespace StubServer
 {
 	public class Server
 	{
-		readonly HttpListener m_Listener = new HttpListener();
+		TcpListener m_Listener;
 		readonly Dictionary<string, Func<JObject, JToken>> m_Routes = new Dictionary<string, Func<JObject, JToken>>();
+		/// <summary>The asset server's replies, by the end of the path ("Android/files.bin"), packed once.</summary>
+		readonly Dictionary<string, byte[]> m_Files = new Dictionary<string, byte[]>();
 		readonly JObject m_State;
 		public int Port { get; private set; }
 		/// <summary>The requests answered so far, as "METHOD /path".</summary>
@@ -24,62 +33,202 @@ namespace StubServer
 		{
 			m_State = JObject.Parse(File.ReadAllText(dataFile));
 			m_Routes["api/SubmissionStatus/GetStatus"] = request => Resolve(m_State["SubmissionStatus"]);
+			string folder = Path.GetDirectoryName(Path.GetFullPath(dataFile));
+			if (m_State["Resources"] != null) PackResources((JArray)m_State["Resources"], folder);
+			if (m_State["MasterData"] != null)
+			{
+				var master = (TableBlob)ToValue(JToken.Parse(File.ReadAllText(Path.Combine(folder, (string)m_State["MasterData"]))));
+				m_Files["ClientMaster.bin"] = master.Pack(ExtraResourcesLoader.CRYPTO_KEY);
+			}
+			if (m_State["Localization"] != null)
+				foreach (string name in new[] { "English.txt", "Japanese.txt" })
+					m_Files[name] = File.ReadAllBytes(Path.Combine(folder, (string)m_State["Localization"], name));
 		}
 
 		/// <summary>Strings in the data may name "{host}": this server's own address.</summary>
 		JToken Resolve(JToken data) { return JToken.Parse(data.ToString().Replace("{host}", "127.0.0.1:" + Port)); }
 
+		/// <summary>
+		/// Each resource's content is its file, CLZF2-compressed for the CLZF2 types; without an archive it is
+		/// served as GUID.bin, with one it is a slice of the archive (the contents of its entries in data order).
+		/// The index is a TableBlob of the entries' rows by name.
+		/// </summary>
+		void PackResources(JArray resources, string folder)
+		{
+			var index = new TableBlob();
+			var archives = new Dictionary<string, MemoryStream>();
+			foreach (JObject resource in resources)
+			{
+				string name = (string)resource["Name"];
+				var type = (ResourceFileType)Enum.Parse(typeof(ResourceFileType), (string)resource["Type"]);
+				byte[] content = File.ReadAllBytes(Path.Combine(folder, (string)resource["File"]));
+				if (type == ResourceFileType.CLZF2_COMPRESSED_BUNDLE || type == ResourceFileType.CLZF2_NON_COMPRESSED_BUNDLE)
+					content = CLZF2.Compress(content);
+				var entry = new ExtraResourcesLoader.Entry { Name = name, GUID = Md5(name), Crc = Crc32(content),
+					Group = (int?)resource["Group"] ?? 1, FileSize = (uint)content.Length, ResourceFileType = type };
+				string archive = (string)resource["Archive"];
+				if (string.IsNullOrEmpty(archive)) m_Files["Android/" + entry.GUID + ".bin"] = content;
+				else
+				{
+					MemoryStream pack;
+					if (!archives.TryGetValue(archive, out pack)) archives[archive] = pack = new MemoryStream();
+					entry.ZipArchive = archive;
+					entry.ZipOffset = (uint)pack.Length;
+					entry.ZipLength = (uint)content.Length;
+					pack.Write(content, 0, content.Length);
+				}
+				index.Add(name, entry.Pack());
+			}
+			foreach (var archive in archives) m_Files["Android/" + archive.Key] = archive.Value.ToArray();
+			m_Files["Android/files.bin"] = index.Pack(ExtraResourcesLoader.CRYPTO_KEY);
+		}
+
+		static string Md5(string text)
+		{
+			using (var md5 = MD5.Create())
+				return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("x2")));
+		}
+
+		/// <summary>CRC-32 (IEEE 802.3, reflected polynomial 0xEDB88320), as zip and zlib compute it.</summary>
+		static uint Crc32(byte[] data)
+		{
+			uint crc = 0xFFFFFFFF;
+			foreach (byte b in data)
+			{
+				crc ^= b;
+				for (int i = 0; i < 8; i++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+			}
+			return ~crc;
+		}
+
+		/// <summary>Master data JSON as TableBlobs: objects are tables; integers int, other numbers float,
+		/// arrays int[] or float[].</summary>
+		static VariantValue ToValue(JToken token)
+		{
+			switch (token.Type)
+			{
+				case JTokenType.Object:
+					var table = new TableBlob();
+					foreach (var pair in (JObject)token) table.Add(pair.Key, ToValue(pair.Value));
+					return table;
+				case JTokenType.Integer: return (int)token;
+				case JTokenType.Float: return (float)token;
+				case JTokenType.String: return (string)token;
+				case JTokenType.Boolean: return (bool)token;
+				case JTokenType.Array:
+					if (token.All(t => t.Type == JTokenType.Integer)) return token.Select(t => (int)t).ToArray();
+					return token.Select(t => (float)t).ToArray();
+				default: return null;
+			}
+		}
+
 		/// <summary>Starts listening on the port given, or on a free one for 0; returns the port.</summary>
 		public int Start(int port)
 		{
-			if (port == 0)
-			{
-				var probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				port = ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-			}
-			Port = port;
-			m_Listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			m_Listener = new TcpListener(IPAddress.Loopback, port);
 			m_Listener.Start();
+			Port = ((IPEndPoint)m_Listener.LocalEndpoint).Port;
 			new Thread(Serve) { IsBackground = true }.Start();
-			return port;
+			return Port;
 		}
 
-		public void Stop() { m_Listener.Close(); }
+		public void Stop() { m_Listener.Stop(); }
 
 		void Serve()
 		{
-			while (m_Listener.IsListening)
+			while (true)
 			{
-				HttpListenerContext context;
-				try { context = m_Listener.GetContext(); }
+				TcpClient client;
+				try { client = m_Listener.AcceptTcpClient(); }
 				catch (Exception) { return; }
-				ThreadPool.QueueUserWorkItem(_ => Answer(context));
+				ThreadPool.QueueUserWorkItem(_ =>
+				{
+					try { using (client) Answer(client.GetStream()); }
+					catch (Exception e) { Console.Error.WriteLine("[server] " + e.Message); }
+				});
 			}
 		}
 
-		void Answer(HttpListenerContext context)
+		/// <summary>One request per connection: request line, headers, a body of Content-Length bytes.</summary>
+		void Answer(NetworkStream stream)
 		{
-			string path = context.Request.Url.AbsolutePath.TrimStart('/');
-			string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-			lock (Requests) Requests.Add(context.Request.HttpMethod + " /" + path);
-			Console.Error.WriteLine("[server] " + context.Request.HttpMethod + " /" + path + " " + body);
+			string[] request = ReadLine(stream).Split(' ');
+			if (request.Length < 3) return;
+			var headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+			for (string line = ReadLine(stream); line != ""; line = ReadLine(stream))
+			{
+				int colon = line.IndexOf(':');
+				if (colon > 0) headers[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
+			}
+			string value;
+			if (headers.TryGetValue("Expect", out value) && value.Equals("100-continue", StringComparison.OrdinalIgnoreCase))
+				Write(stream, Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n"));
+			byte[] body = new byte[headers.TryGetValue("Content-Length", out value) ? int.Parse(value) : 0];
+			for (int read = 0, n; read < body.Length; read += n)
+				if ((n = stream.Read(body, read, body.Length - read)) == 0) return;
+
+			string method = request[0];
+			string path = PathOf(request[1]);
+			string text = Encoding.UTF8.GetString(body);
+			lock (Requests) Requests.Add(method + " /" + path);
+			Console.Error.WriteLine("[server] " + method + " /" + path + " " + text);
 			int status = 200;
-			string answer;
-			Func<JObject, JToken> route;
+			string type = "application/json";
+			byte[] answer = null;
 			try
 			{
-				if (!m_Routes.TryGetValue(path, out route)) { status = 404; answer = "not found"; }
-				else lock (m_State) answer = route(string.IsNullOrEmpty(body) ? new JObject() : JObject.Parse(body)).ToString();
+				Func<JObject, JToken> route = Find(m_Routes, path);
+				byte[] file = method == "GET" ? Find(m_Files, path) : null;
+				if (route != null)
+					lock (m_State) answer = Encoding.UTF8.GetBytes(route(text == "" ? new JObject() : JObject.Parse(text)).ToString());
+				else if (file != null)
+				{
+					answer = file;
+					type = path.EndsWith(".txt") ? "text/plain; charset=utf-8" : "application/octet-stream";
+				}
+				else { status = 404; type = "text/plain"; answer = Encoding.UTF8.GetBytes("not found"); }
 			}
-			catch (Exception e) { status = 500; answer = e.Message; }
-			byte[] bytes = Encoding.UTF8.GetBytes(answer);
-			context.Response.StatusCode = status;
-			context.Response.ContentType = "application/json";
-			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-			context.Response.Close();
+			catch (Exception e) { status = 500; type = "text/plain"; answer = Encoding.UTF8.GetBytes(e.Message); }
+			string head = "HTTP/1.1 " + status + " " + (status == 200 ? "OK" : status == 404 ? "Not Found" : "Internal Server Error") +
+				"\r\nContent-Type: " + type + "\r\nContent-Length: " + answer.Length + "\r\nConnection: close\r\n\r\n";
+			Write(stream, Encoding.ASCII.GetBytes(head));
+			Write(stream, answer);
 		}
+
+		/// <summary>The path of an origin-form ("/api/x?q") or absolute-form ("http://host/api/x?q") target,
+		/// without the leading '/' and the query.</summary>
+		static string PathOf(string target)
+		{
+			int scheme = target.IndexOf("://");
+			if (scheme >= 0)
+			{
+				int slash = target.IndexOf('/', scheme + 3);
+				target = slash >= 0 ? target.Substring(slash) : "/";
+			}
+			int query = target.IndexOfAny(new[] { '?', '#' });
+			if (query >= 0) target = target.Substring(0, query);
+			return target.TrimStart('/');
+		}
+
+		/// <summary>The value whose key the path ends with (at a '/' boundary), the longest key first.</summary>
+		static T Find<T>(Dictionary<string, T> table, string path) where T : class
+		{
+			for (string end = path; ; end = end.Substring(end.IndexOf('/') + 1))
+			{
+				T value;
+				if (table.TryGetValue(end, out value)) return value;
+				if (end.IndexOf('/') < 0) return null;
+			}
+		}
+
+		static string ReadLine(Stream stream)
+		{
+			var line = new List<byte>();
+			for (int b = stream.ReadByte(); b >= 0 && b != '\n'; b = stream.ReadByte()) line.Add((byte)b);
+			return Encoding.UTF8.GetString(line.ToArray()).TrimEnd('\r');
+		}
+
+		static void Write(Stream stream, byte[] bytes) { stream.Write(bytes, 0, bytes.Length); }
 
 		/// <summary>Server.exe [--port N] [--data FILE]: prints "listening PORT" and serves until stopped.</summary>
 		public static void Main(string[] args)

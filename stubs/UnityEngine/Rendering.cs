@@ -108,3 +108,22 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
 }
+
+namespace UnityEngine
+{
+	/// <summary>Art is a blank placeholder: a sprite has a name and a blank texture.</summary>
+	public class Sprite : Object
+	{
+		public Texture2D texture { get { return new Texture2D { name = name }; } }
+	}
+}
+
+namespace UnityEngine
+{
+	public class ScriptableObject : Object { }
+
+	public class SpriteRenderer : Component
+	{
+		public Sprite sprite;
+	}
+}

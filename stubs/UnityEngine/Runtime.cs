@@ -131,3 +131,13 @@ namespace UnityEngine
 	}
 	public class BoxCollider : Collider { }
 }
+
+namespace UnityEngine
+{
+	public static class Random
+	{
+		static readonly System.Random s_Random = new System.Random();
+		/// <summary>An int from min (included) to max (excluded).</summary>
+		public static int Range(int min, int max) { return max <= min ? min : s_Random.Next(min, max); }
+	}
+}

@@ -12,10 +12,12 @@ namespace Game.Tests
 	public abstract class PlayerLoop : IDisposable
 	{
 		protected StubServer.Server Server;
-		readonly string m_Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		// One folder for the whole run, emptied for each test: the game keeps paths it read once.
+		static readonly string m_Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
 		protected PlayerLoop()
 		{
+			if (Directory.Exists(m_Folder)) Directory.Delete(m_Folder, true);
 			Directory.CreateDirectory(m_Folder);
 			Environment.SetEnvironmentVariable("STUB_PERSISTENT_DATA_PATH", Path.Combine(m_Folder, "persistent"));
 			Environment.SetEnvironmentVariable("STUB_TEMPORARY_CACHE_PATH", Path.Combine(m_Folder, "cache"));
@@ -24,13 +26,35 @@ namespace Game.Tests
 			Player.Scenes.Register();
 		}
 
-		/// <summary>Starts the server stand-in on the given data and points the resolver's host at it.</summary>
+		/// <summary>Starts the server stand-in on the given data and points the game's hosts at it.</summary>
 		protected void StartServer(string data)
 		{
 			string file = Path.Combine(m_Folder, "data.json");
 			File.WriteAllText(file, data);
+			StartServerOn(file);
+		}
+
+		/// <summary>The server stand-in on the data it ships.</summary>
+		protected void StartServer()
+		{
+			StartServerOn(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json"));
+		}
+
+		void StartServerOn(string file)
+		{
 			Server = new StubServer.Server(file);
-			Environment.SetEnvironmentVariable("STUB_HOSTS", "dev.build-server.example=127.0.0.1:" + Server.Start(0));
+			int port = Server.Start(0);
+			Environment.SetEnvironmentVariable("STUB_HOSTS", "dev.build-server.example=127.0.0.1:" + port + ",cdn.example=127.0.0.1:" + port);
+			System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:" + port);
+		}
+
+		/// <summary>Boots from the bootstrap scene, with the shipped server data, to the home screen.</summary>
+		protected void BootToHome()
+		{
+			StartServer();
+			Engine.LoadScene("bootstrap");
+			Xunit.Assert.True(RunUntil(() => Application.loadedLevelName == "home" && Sydaza.GUIManager.Instance.GetVisible(HomeGUI.GUI_NAME) != null));
+			for (int i = 0; i < 3; i++) Engine.Step(1f / 30f);
 		}
 
 		/// <summary>Runs frames of a fixed step until the condition holds; false after 10 s of real time.</summary>
@@ -50,7 +74,6 @@ namespace Game.Tests
 			Engine.Reset();
 			if (Server != null) Server.Stop();
 			Environment.SetEnvironmentVariable("STUB_HOSTS", null);
-			Directory.Delete(m_Folder, true);
 		}
 	}
 }

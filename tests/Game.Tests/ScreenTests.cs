@@ -11,18 +11,13 @@ namespace Game.Tests
 	{
 		static GUIManager Gui { get { return GUIManager.Instance; } }
 
-		void BootToHome()
-		{
-			Engine.LoadScene("bootstrap");
-			Assert.True(RunUntil(() => Gui != null && Gui.GetVisible(LoadingViewController.GUI_NAME) != null));
-			Assert.True(RunUntil(() => Application.loadedLevelName == "home" && Gui.GetVisible(HomeGUI.GUI_NAME) != null));
-			Engine.Step(1f / 30f);
-		}
-
 		[Fact]
 		public void BootstrapShowsTheLoadingViewThenTheHomeScreenUnderTheHud()
 		{
-			BootToHome();
+			StartServer();
+			Engine.LoadScene("bootstrap");
+			Assert.True(RunUntil(() => Gui != null && Gui.GetVisible(LoadingViewController.GUI_NAME) != null));
+			Assert.True(RunUntil(() => Application.loadedLevelName == "home" && Gui.GetVisible(HomeGUI.GUI_NAME) != null));
 			Assert.Null(Gui.GetVisible(LoadingViewController.GUI_NAME));
 			Assert.False(LoadingViewController.Instance.tipController.gameObject.activeSelf);
 			LabyrinthHUD hud = (LabyrinthHUD)Gui.GetVisible("LabyrinthHUD");

@@ -7,13 +7,6 @@ namespace Game.Tests
 {
 	public class TextAndMessageTests : PlayerLoop
 	{
-		void BootToHome()
-		{
-			Engine.LoadScene("bootstrap");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "home" && GUIManager.Instance.GetVisible(HomeGUI.GUI_NAME) != null));
-			for (int i = 0; i < 3; i++) Engine.Step(1f / 30f);
-		}
-
 		[Fact]
 		public void LocalisedTextsFollowTheLanguage()
 		{

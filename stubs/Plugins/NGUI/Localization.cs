@@ -1,5 +1,5 @@
-// Stand-in for the NGUI 2.x localization: a key = value dictionary loaded from a text asset; a load
-// tells every UI object (OnLocalize) to take its text again.
+// Stand-in for the NGUI 2.x localization: the key -> text dictionary of the current language; setting
+// it tells every UI object (OnLocalize) to take its text again.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Host;
@@ -29,18 +29,10 @@ public class Localization : MonoBehaviour
 
 	public string currentLanguage { get; private set; }
 
-	/// <summary>Reads "KEY = value" lines ("\n" in a value is a new line); other lines are skipped.</summary>
-	public void Load(TextAsset asset)
+	public void Set(string languageName, Dictionary<string, string> dictionary)
 	{
-		var dictionary = new Dictionary<string, string>();
-		foreach (string line in asset.text.Split('\n'))
-		{
-			int eq = line.IndexOf('=');
-			if (eq <= 0 || line.StartsWith("//")) continue;
-			dictionary[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Trim().Replace("\\n", "\n");
-		}
 		mDictionary = dictionary;
-		currentLanguage = asset.name;
+		currentLanguage = languageName;
 		foreach (GameObject root in Engine.Roots()) root.BroadcastMessage("OnLocalize", this, SendMessageOptions.DontRequireReceiver);
 	}
 

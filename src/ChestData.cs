@@ -1,0 +1,6 @@
+/// <summary>
+/// A treasure chest that a drop holds.
+/// </summary>
+public class ChestData
+{
+}
