@@ -60,6 +60,10 @@ public class Database
 	public GearRarityData getGearRarityData(GearData.GearRarity rarity) { return Get("tbl_gear_rarity", (int)rarity, e => new GearRarityData(e)); }
 	public MonsterAIParamsData getMonsterAIParamsData(int id) { return Get("tbl_monster_ai_params", id, e => new MonsterAIParamsData(e)); }
 	public MonsterClanData getMonsterClanData(int id) { return Get("tbl_monster_clan", id, e => new MonsterClanData(e)); }
+	public AvatarData getAvatarData(int id) { return Get("tbl_avatar", id, e => new AvatarData(e)); }
+	public ItemData getItemProperties(int id) { return Get("tbl_item", id, e => new ItemData(e)); }
+	public EvolutionItemProperties getEvolutionItemProperties(int id) { return Get("tbl_evolution_item", id, e => new EvolutionItemProperties(e)); }
+	public ExchangeItemEquipProperties GetExchangeItemEquipProperties(int id) { return Get("tbl_exchange_item_equip", id, e => new ExchangeItemEquipProperties(e)); }
 
 	public PassiveSkillData getPassiveSkillData(int id, int level)
 	{

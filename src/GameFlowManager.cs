@@ -6,7 +6,8 @@ using UnityEngine;
 /// <summary>
 /// The game's flow between its states, a persistent manager. The one placed in the bootstrap scene
 /// (bootOnStart) runs the boot flow: master data and texts, the resource download (its progress on
-/// the loading view, an error asks to retry), then the home screen.
+/// the loading view), the player's data from the API server, then the home screen. An error is
+/// shown and its OK tries again.
 /// </summary>
 public class GameFlowManager : MonoBehaviour
 {
@@ -67,7 +68,29 @@ public class GameFlowManager : MonoBehaviour
 		// The downloaded texts replace the built-in ones.
 		localizer.Language = localizer.Language;
 		yield return StartCoroutine(DownloadResources());
+		yield return StartCoroutine(LoadPlayer());
 		ChangeGameState(Constants.GAME_STATE.HOME);
+	}
+
+	private IEnumerator LoadPlayer()
+	{
+		while (true) {
+			RemoteFeatureAnswerStatus result = null;
+			RemoteWrapper.PerformRequest(new UserInfoRemote.GetUserInfoRequest(), null, (status, info) => {
+				if (status.success) { UserData.Instance.Load(info); }
+				result = status;
+			});
+			while (result == null) { yield return null; }
+			if (result.success) { yield break; }
+			yield return StartCoroutine(ShowErrorAndWait(Localizer.Instance.Get("CONNECTION_ERROR", (int)result.code)));
+		}
+	}
+
+	private IEnumerator ShowErrorAndWait(string message)
+	{
+		bool closed = false;
+		MessageBoxUI.ShowMessage(message, MessageBoxUI.Style.OkOnly).onClose = () => closed = true;
+		while (!closed) { yield return null; }
 	}
 
 	/// <summary>Downloads the first resource group until it succeeds; an error asks to retry.</summary>
@@ -85,9 +108,7 @@ public class GameFlowManager : MonoBehaviour
 				yield return null;
 			}
 			if (error == ExtraResourcesLoader.ERROR_NONE) { yield break; }
-			bool closed = false;
-			MessageBoxUI.ShowMessage(Localizer.Instance.Get("DOWNLOAD_ERROR", error), MessageBoxUI.Style.OkOnly).onClose = () => closed = true;
-			while (!closed) { yield return null; }
+			yield return StartCoroutine(ShowErrorAndWait(Localizer.Instance.Get("DOWNLOAD_ERROR", error)));
 		}
 	}
 

@@ -1,3 +1,4 @@
+using Edge.Core.Application;
 using Edge.Core.Submission;
 
 /// <summary>
@@ -19,4 +20,14 @@ public static class GameSetting
 	}
 
 	public static SubmissionInfoDto SubmissionInfo { get; set; }
+
+	/// <summary>True in the local and debug builds.</summary>
+	public static bool isDebug
+	{
+		get
+		{
+			BuildEnvironmentType env = ClientResourceConfig.GetInstance().BuildEnvironment;
+			return env == BuildEnvironmentType.local || env == BuildEnvironmentType.debug;
+		}
+	}
 }

@@ -1,6 +1,4 @@
 using JsonFx.Json;
-using MagiaUtility;
-using Database;
 
 public class GearModel : AbstractModel
 {

@@ -1,7 +1,27 @@
 /// <summary>
-/// The home screen, at the bottom of the HUD's stack.
+/// The home screen, at the bottom of the HUD's stack: the current avatar and the player's gold and
+/// gems.
 /// </summary>
 public class HomeGUI : StackControllerGenerics
 {
 	public const string GUI_NAME = "HomeGUI";
+
+	public UILabel avatarLabel;
+	public UILabel goldLabel;
+	public UILabel gemLabel;
+
+	protected override void OnNodeEnable()
+	{
+		base.OnNodeEnable();
+		RefreshUI();
+	}
+
+	public override void RefreshUI()
+	{
+		UserData user = UserData.Instance;
+		AvatarData avatar = user.CurrentAvatar != null ? user.CurrentAvatar.Data : null;
+		avatarLabel.text = avatar != null ? avatar.Name : string.Empty;
+		goldLabel.text = user.Gold.ToString();
+		gemLabel.text = user.Gems.ToString();
+	}
 }

@@ -1,6 +1,4 @@
 using JsonFx.Json;
-using MagiaUtility;
-using Database;
 
 public class ItemModel : AbstractModel
 {
@@ -15,7 +13,7 @@ public class ItemModel : AbstractModel
 	
 	public override bool LoadMaster(){
 
-		m_ItemProperties = Database.Database.Instance.getItemProperties(ItemId);
+		m_ItemProperties = Database.Instance.getItemProperties(ItemId);
 		
 		if(m_ItemProperties == null && GameSetting.isDebug)
 		{

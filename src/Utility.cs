@@ -833,7 +833,7 @@ public partial class Utility
     {
         // A placeholder is a name in braces, with optional spaces inside. "{ User }" matches and
         // is replaced as a whole.
-        Regex r = new Regex(@"\{\s*([.-A-Za-z0-9_@]+)\s*\}");
+        Regex r = new Regex(@"\{\s*([.\-A-Za-z0-9_@]+)\s*\}");
         MatchCollection matches = r.Matches(localizationText);
         PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(args);
 

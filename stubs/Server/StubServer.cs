@@ -22,6 +22,9 @@ namespace StubServer
 	{
 		TcpListener m_Listener;
 		readonly Dictionary<string, Func<JObject, JToken>> m_Routes = new Dictionary<string, Func<JObject, JToken>>();
+		/// <summary>The API server's entry points: each answers {"Code", "Message", "Data"}; data.json's
+		/// "Errors" (entry point → {"Code", "Message"}) makes one answer an error instead.</summary>
+		readonly Dictionary<string, Func<JObject, JToken>> m_Api = new Dictionary<string, Func<JObject, JToken>>();
 		/// <summary>The asset server's replies, by the end of the path ("Android/files.bin"), packed once.</summary>
 		readonly Dictionary<string, byte[]> m_Files = new Dictionary<string, byte[]>();
 		readonly JObject m_State;
@@ -33,6 +36,21 @@ namespace StubServer
 		{
 			m_State = JObject.Parse(File.ReadAllText(dataFile));
 			m_Routes["api/SubmissionStatus/GetStatus"] = request => Resolve(m_State["SubmissionStatus"]);
+			m_Api["api/User/Get"] = request => m_State["Player"];
+			m_Api["api/ItemExchange/Get"] = request => new JObject {
+				{ "UserExchangeItems", Player["ExchangeMaterials"] },
+				{ "ItemExchangeRemain", Remains() },
+				{ "ItemExchangeMaster", m_State["ItemExchange"] },
+				{ "AvailableExchangeEventMaterials", new JArray() },
+			};
+			m_Api["api/ItemExchange/Exchange"] = Exchange;
+			foreach (var api in m_Api.ToList())
+				m_Routes[api.Key] = request => {
+					JToken error = m_State["Errors"] != null ? m_State["Errors"][api.Key] : null;
+					if (error != null) return error;
+					try { return new JObject { { "Code", 0 }, { "Message", "" }, { "Data", api.Value(request) } }; }
+					catch (ApiError e) { return new JObject { { "Code", e.Code }, { "Message", e.Message } }; }
+				};
 			string folder = Path.GetDirectoryName(Path.GetFullPath(dataFile));
 			if (m_State["Resources"] != null) PackResources((JArray)m_State["Resources"], folder);
 			if (m_State["MasterData"] != null)
@@ -43,6 +61,66 @@ namespace StubServer
 			if (m_State["Localization"] != null)
 				foreach (string name in new[] { "English.txt", "Japanese.txt" })
 					m_Files[name] = File.ReadAllBytes(Path.Combine(folder, (string)m_State["Localization"], name));
+		}
+
+		JObject Player { get { return (JObject)m_State["Player"]; } }
+
+		IEnumerable<JObject> Exchanges() { return m_State["ItemExchange"].SelectMany(e => e["EventExchange"]).Cast<JObject>(); }
+
+		/// <summary>The exchanges with what is left of each: RemainCount, else ExchangeNum untouched.</summary>
+		JArray Remains()
+		{
+			return new JArray(Exchanges().Select(x => new JObject { { "ExchangeEventId", x["ExchangeEventId"] }, { "ExchangeId", x["ExchangeId"] },
+				{ "ExchangeNum", x["ExchangeNum"] }, { "RemainCount", x["RemainCount"] ?? x["ExchangeNum"] } }));
+		}
+
+		/// <summary>How many of an item the player holds, as a token to change: currencies, items, materials.</summary>
+		JValue Holding(int category, int id)
+		{
+			string currency = category == 1 ? "Gold" : category == 2 ? "Gems" : category == 3 ? "FriendPoints" : null;
+			if (currency != null) return (JValue)Player[currency];
+			string list = category == 4 ? "Items" : "ExchangeMaterials";
+			string idKey = "ItemId", numKey = category == 4 ? "Num" : "ItemNum";
+			JObject held = ((JArray)Player[list]).Cast<JObject>().FirstOrDefault(o => (int)o[idKey] == id && (category == 4 || (int)o["ItemCategory"] == category));
+			if (held == null)
+			{
+				held = category == 4 ? new JObject { { idKey, id }, { numKey, 0 } } : new JObject { { "ItemCategory", category }, { idKey, id }, { numKey, 0 } };
+				((JArray)Player[list]).Add(held);
+			}
+			return (JValue)held[numKey];
+		}
+
+		/// <summary>Runs an exchange ExchangeNum times if the stock and the player's materials allow it.</summary>
+		JToken Exchange(JObject request)
+		{
+			int times = (int)request["ExchangeNum"];
+			JObject exchange = Exchanges().FirstOrDefault(x => (int)x["ExchangeEventId"] == (int)request["ExchangeEventId"] && (int)x["ExchangeId"] == (int)request["ExchangeId"]);
+			if (exchange == null) throw new ApiError(1, "no such exchange");
+			int remain = (int)(exchange["RemainCount"] ?? exchange["ExchangeNum"]);
+			if (times <= 0 || times > remain) throw new ApiError(1, "out of stock");
+			foreach (JObject need in exchange["ExchangeItems"])
+				if ((int)Holding((int)need["NeedItemEquipCategory"], (int)need["NeedItemEquipId"]) < (int)need["NeedItemNum"] * times) throw new ApiError(1, "not enough materials");
+			foreach (JObject need in exchange["ExchangeItems"])
+			{
+				JValue held = Holding((int)need["NeedItemEquipCategory"], (int)need["NeedItemEquipId"]);
+				held.Value = (long)held - (int)need["NeedItemNum"] * times;
+			}
+			JToken reward = exchange["Reward"];
+			JValue owned = Holding((int)reward["EquipCategory"], (int)reward["EquipId"]);
+			owned.Value = (long)owned + (int)reward["Amount"] * times;
+			exchange["RemainCount"] = remain - times;
+			return new JObject {
+				{ "UserExchangeMaterials", Player["ExchangeMaterials"] },
+				{ "ItemExchangeRemain", new JArray(Remains().Where(r => (int)r["ExchangeId"] == (int)exchange["ExchangeId"])) },
+				{ "Reward", new JObject { { "ItemCategory", reward["EquipCategory"] }, { "ItemId", reward["EquipId"] }, { "ItemNum", (int)reward["Amount"] * times } } },
+			};
+		}
+
+		/// <summary>An API entry point's refusal: answered as {"Code", "Message"}.</summary>
+		class ApiError : Exception
+		{
+			public readonly int Code;
+			public ApiError(int code, string message) : base(message) { Code = code; }
 		}
 
 		/// <summary>Strings in the data may name "{host}": this server's own address.</summary>

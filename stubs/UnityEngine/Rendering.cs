@@ -16,7 +16,11 @@ namespace UnityEngine
 
 	public static class Mathf
 	{
+		public const float PI = (float)Math.PI;
 		public static float Max(float a, float b) { return a > b ? a : b; }
+		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static float Abs(float f) { return Math.Abs(f); }
+		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 	}
 
 	public struct Rect
@@ -51,6 +55,27 @@ namespace UnityEngine
 		public float farClipPlane = 1000f;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public bool useOcclusionCulling = true;
+		public float fieldOfView = 60f;
+
+		/// <summary>Pixels from the bottom-left of the screen; z is the distance in front of the camera.</summary>
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			Vector3 v = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+			float halfHeight = orthographic ? orthographicSize : v.z * HalfFovTan;
+			float halfWidth = halfHeight * Aspect;
+			return new Vector3((v.x / halfWidth + 1f) * 0.5f * Screen.width, (v.y / halfHeight + 1f) * 0.5f * Screen.height, v.z);
+		}
+
+		public Vector3 ScreenToWorldPoint(Vector3 position)
+		{
+			float halfHeight = orthographic ? orthographicSize : position.z * HalfFovTan;
+			float halfWidth = halfHeight * Aspect;
+			Vector3 v = new Vector3((position.x / Screen.width * 2f - 1f) * halfWidth, (position.y / Screen.height * 2f - 1f) * halfHeight, position.z);
+			return transform.position + transform.rotation * v;
+		}
+
+		float Aspect { get { return (float)Screen.width / Screen.height; } }
+		float HalfFovTan { get { return (float)Math.Tan(fieldOfView * Math.PI / 360.0); } }
 	}
 
 	public class GUIText : Behaviour

@@ -70,6 +70,21 @@ namespace UnityEngine
 		public string text { get { return new UTF8Encoding(false).GetString(bytes).TrimStart('\uFEFF'); } }
 		public Dictionary<string, string> responseHeaders { get { return m_ResponseHeaders; } }
 
+		/// <summary>UTF-8 percent-encoding: letters, digits and "-._~" stay, a space becomes "+", hex digits are lower-case.</summary>
+		public static string EscapeURL(string s)
+		{
+			if (s == null) return null;
+			var sb = new StringBuilder();
+			foreach (byte b in Encoding.UTF8.GetBytes(s))
+			{
+				char c = (char)b;
+				if ((c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z') || (c >= '0' && c <= '9') || c == '-' || c == '.' || c == '_' || c == '~') sb.Append(c);
+				else if (c == ' ') sb.Append('+');
+				else sb.Append('%').Append(b.ToString("x2"));
+			}
+			return sb.ToString();
+		}
+
 		/// <summary>Aborts a request still running; it then ends with an error.</summary>
 		public void Dispose()
 		{

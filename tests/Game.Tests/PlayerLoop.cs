@@ -31,16 +31,16 @@ namespace Game.Tests
 		{
 			string file = Path.Combine(m_Folder, "data.json");
 			File.WriteAllText(file, data);
-			StartServerOn(file);
+			StartServerWith(file);
 		}
 
 		/// <summary>The server stand-in on the data it ships.</summary>
 		protected void StartServer()
 		{
-			StartServerOn(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json"));
+			StartServerWith(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json"));
 		}
 
-		void StartServerOn(string file)
+		protected void StartServerWith(string file)
 		{
 			Server = new StubServer.Server(file);
 			int port = Server.Start(0);
@@ -48,11 +48,11 @@ namespace Game.Tests
 			System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:" + port);
 		}
 
-		/// <summary>Boots from the bootstrap scene, with the shipped server data, to the home screen.</summary>
+		/// <summary>Starts the game, with the shipped server data, and runs it to the home screen.</summary>
 		protected void BootToHome()
 		{
 			StartServer();
-			Engine.LoadScene("bootstrap");
+			Engine.LoadScene("root");
 			Xunit.Assert.True(RunUntil(() => Application.loadedLevelName == "home" && Sydaza.GUIManager.Instance.GetVisible(HomeGUI.GUI_NAME) != null));
 			for (int i = 0; i < 3; i++) Engine.Step(1f / 30f);
 		}

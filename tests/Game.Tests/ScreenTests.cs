@@ -15,7 +15,7 @@ namespace Game.Tests
 		public void BootstrapShowsTheLoadingViewThenTheHomeScreenUnderTheHud()
 		{
 			StartServer();
-			Engine.LoadScene("bootstrap");
+			Engine.LoadScene("root");
 			Assert.True(RunUntil(() => Gui != null && Gui.GetVisible(LoadingViewController.GUI_NAME) != null));
 			Assert.True(RunUntil(() => Application.loadedLevelName == "home" && Gui.GetVisible(HomeGUI.GUI_NAME) != null));
 			Assert.Null(Gui.GetVisible(LoadingViewController.GUI_NAME));

@@ -26,7 +26,7 @@ namespace Edge.Core.Asset
 
         private AssetInfoModel() { }
 
-        public AssetInfoModel(string path, bool isNeedLoad, bool hasFrame)
+        public AssetInfoModel(string path, bool isNeedLoad = false, bool hasFrame = false)
         {
             // An empty or null path marks the asset disabled, though Asset still attempts a load
             // with that path.

@@ -65,9 +65,9 @@ namespace Edge.Core.Item
                 case DropCategory.Gold:
                 case DropCategory.Gem:
                 case DropCategory.FriendPoint:
-                    // These categories share one item table and are looked up by an id derived
-                    // from the category, ignoring equipId.
-                    var improveItemId = ItemData.GetEquipId(equipCategory);
+                    // These categories share one item table: a consumable by its own id, a
+                    // currency by an id derived from its category.
+                    var improveItemId = equipCategory == DropCategory.Item ? equipId : ItemData.GetEquipId(equipCategory);
                     return Database.Instance.database.FindEntry("tbl_item", improveItemId);
 
                 case DropCategory.Gear:

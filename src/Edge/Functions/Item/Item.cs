@@ -1,5 +1,4 @@
 using LitJson;
-using Edge.Environment;
 using Edge.Core.Asset;
 using Edge.Core.Item;
 

@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using Sydaza;
+
+namespace UserInfoRemote
+{
+	/// <summary>The player's data as the API server holds it.</summary>
+	public class UserInfo
+	{
+		public int Gold;
+		public int Gems;
+		public int FriendPoints;
+		public int MainAvatarId;
+		public List<AvatarModel> Avatars;
+		public List<Deck> Decks;
+		public List<GearModel> Gears;
+		public List<ItemModel> Items;
+		public List<ItemExchangeRemote.UserExchangeMaterial> ExchangeMaterials;
+	}
+
+	/// <summary>One deck of an avatar: its slot (BackpackItem.EquipSlotType) and the user gears in it.</summary>
+	public class Deck
+	{
+		public int AvatarId;
+		public int Slot;
+		public int MainUserGearId;
+		public int[] SubUserGearIds;
+	}
+
+	public class GetUserInfoRequest : DataRetrieveRemoteFeature<object, UserInfo>
+	{
+		public GetUserInfoRequest() : base()
+		{
+			entryPoint = "api/User/Get";
+			type = FeatureTypes.PreValidated;
+			mode = FeatureModes.SingleAction;
+			orderingPolicy = OrderingPolicies.ProcessUnordered;
+			config.requestType = HttpRequest.RequestTypes.GET;
+		}
+	}
+}
