@@ -18,6 +18,7 @@ namespace Player
 				logo.transform.parent = root.transform;
 				root.AddComponent<AlertDialog>();
 				root.AddComponent<RootSceneController>().CriWareLogoView = logo;
+				Object.Instantiate(Resources.Load("CriWare/CriSoundManager")).name = "CriSoundManager";
 			});
 			Engine.RegisterScene("bootstrap", () => {
 				var bootstrap = new GameObject("BootstrapSceneController");

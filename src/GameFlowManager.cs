@@ -6,7 +6,8 @@ using UnityEngine;
 /// <summary>
 /// The game's flow between its states, a persistent manager. The one placed in the bootstrap scene
 /// (bootOnStart) runs the boot flow: master data and texts, the resource download (its progress on
-/// the loading view), the player's data from the API server, then the home screen. An error is
+/// the loading view) and the full sound list, the player's data from the API server, then the home
+/// screen. An error is
 /// shown and its OK tries again.
 /// </summary>
 public class GameFlowManager : MonoBehaviour
@@ -68,6 +69,7 @@ public class GameFlowManager : MonoBehaviour
 		// The downloaded texts replace the built-in ones.
 		localizer.Language = localizer.Language;
 		yield return StartCoroutine(DownloadResources());
+		MonoSingleton<CriSoundManager>.Instance.Load();
 		yield return StartCoroutine(LoadPlayer());
 		ChangeGameState(Constants.GAME_STATE.HOME);
 	}

@@ -21,6 +21,9 @@ public static class GameSetting
 
 	public static SubmissionInfoDto SubmissionInfo { get; set; }
 
+	/// <summary>Sound goes through the CRI middleware.</summary>
+	public static bool UseCriWare = true;
+
 	/// <summary>True in the local and debug builds.</summary>
 	public static bool isDebug
 	{

@@ -1,8 +1,8 @@
 using Sydaza;
 
 /// <summary>
-/// The home scene: shows the HUD with its buttons and the home screen on it, then hides the
-/// loading view.
+/// The home scene: shows the HUD with its buttons and the home screen on it, plays the home music,
+/// then hides the loading view.
 /// </summary>
 public class HomeSceneController : SceneNode
 {
@@ -12,6 +12,7 @@ public class HomeSceneController : SceneNode
 		hud.Show();
 		hud.ShowAllButtons();
 		hud.Push<HomeGUI, HomeGUILoader>(HomeGUI.GUI_NAME, (int)EdgeGUINode.ScreenId.HOME);
+		MonoSingleton<CriSoundManager>.Instance.PlayBGM(CriSoundManager.BGM.home_01_bgm.ToString());
 		LoadingViewController.Hide(false);
 	}
 

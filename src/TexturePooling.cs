@@ -132,7 +132,7 @@ public class TexturePooling
 		switch (tex.format)
 		{
 			case TextureFormat.Alpha8:          // 8 bits per pixel (no color channel)
-				return size;
+				return size << 3;
 
 			case TextureFormat.ARGB4444:        // 16 bits per pixel
 				return size << 4;

@@ -81,6 +81,8 @@ public class UserAvatar
 		foreach (UserDeck deck in decks) { m_arrayDeck[(int)deck.SlotType] = deck; }
 	}
 
+	public int GetId() { return Model.AvatarId; }
+
 	public AvatarData Data { get { return Database.Instance.getAvatarData(Model.AvatarId); } }
 }
 

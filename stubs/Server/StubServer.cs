@@ -4,7 +4,7 @@
 // sends to a proxy, since the game's downloader (WebClient) reaches it as the http_proxy.
 // The asset/media server serves what the game's own format code packs at start-up from the files the
 // data names: the resource index (files.bin), the bundles and archives, the master data
-// (ClientMaster.bin) and the localisation texts.
+// (ClientMaster.bin) and the localisation texts; and the images under media/images, by name.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,6 +28,7 @@ namespace StubServer
 		/// <summary>The asset server's replies, by the end of the path ("Android/files.bin"), packed once.</summary>
 		readonly Dictionary<string, byte[]> m_Files = new Dictionary<string, byte[]>();
 		readonly JObject m_State;
+		readonly string m_Folder;
 		public int Port { get; private set; }
 		/// <summary>The requests answered so far, as "METHOD /path".</summary>
 		public List<string> Requests { get; } = new List<string>();
@@ -51,7 +52,7 @@ namespace StubServer
 					try { return new JObject { { "Code", 0 }, { "Message", "" }, { "Data", api.Value(request) } }; }
 					catch (ApiError e) { return new JObject { { "Code", e.Code }, { "Message", e.Message } }; }
 				};
-			string folder = Path.GetDirectoryName(Path.GetFullPath(dataFile));
+			string folder = m_Folder = Path.GetDirectoryName(Path.GetFullPath(dataFile));
 			if (m_State["Resources"] != null) PackResources((JArray)m_State["Resources"], folder);
 			if (m_State["MasterData"] != null)
 			{
@@ -256,13 +257,13 @@ namespace StubServer
 			try
 			{
 				Func<JObject, JToken> route = Find(m_Routes, path);
-				byte[] file = method == "GET" ? Find(m_Files, path) : null;
+				byte[] file = method == "GET" ? Find(m_Files, path) ?? Image(path) : null;
 				if (route != null)
 					lock (m_State) answer = Encoding.UTF8.GetBytes(route(text == "" ? new JObject() : JObject.Parse(text)).ToString());
 				else if (file != null)
 				{
 					answer = file;
-					type = path.EndsWith(".txt") ? "text/plain; charset=utf-8" : "application/octet-stream";
+					type = path.EndsWith(".txt") ? "text/plain; charset=utf-8" : path.EndsWith(".png") ? "image/png" : "application/octet-stream";
 				}
 				else { status = 404; type = "text/plain"; answer = Encoding.UTF8.GetBytes("not found"); }
 			}
@@ -271,6 +272,14 @@ namespace StubServer
 				"\r\nContent-Type: " + type + "\r\nContent-Length: " + answer.Length + "\r\nConnection: close\r\n\r\n";
 			Write(stream, Encoding.ASCII.GetBytes(head));
 			Write(stream, answer);
+		}
+
+		/// <summary>The media server's images: "…/images/NAME" is the file media/images/NAME, read when asked.</summary>
+		byte[] Image(string path)
+		{
+			if (!path.StartsWith("images/") && !path.Contains("/images/")) return null;
+			string file = Path.Combine(m_Folder, "media", "images", Path.GetFileName(path));
+			return File.Exists(file) ? File.ReadAllBytes(file) : null;
 		}
 
 		/// <summary>The path of an origin-form ("/api/x?q") or absolute-form ("http://host/api/x?q") target,

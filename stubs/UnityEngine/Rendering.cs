@@ -1,7 +1,9 @@
-// Stand-in for the game engine's cameras, layers, screen, text components and immediate-mode GUI.
-// Nothing is drawn: these hold the values the game sets and reads back.
+// Stand-in for the game engine's cameras, layers, screen, text components, textures, materials, shaders
+// and immediate-mode GUI. Nothing is drawn: these hold the values the game sets and reads back.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text;
 
 namespace UnityEngine
 {
@@ -18,9 +20,12 @@ namespace UnityEngine
 	{
 		public const float PI = (float)Math.PI;
 		public static float Max(float a, float b) { return a > b ? a : b; }
+		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
+		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
+		public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 	}
 
 	public struct Rect
@@ -90,9 +95,83 @@ namespace UnityEngine
 
 	public class Texture : Object { }
 
+	/// <summary>The engine's texture formats (with its values) that the game names.</summary>
+	public enum TextureFormat
+	{
+		Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14,
+		PVRTC_RGB2 = 30, PVRTC_RGBA2 = 31, PVRTC_RGB4 = 32, PVRTC_RGBA4 = 33, ETC_RGB4 = 34, ATC_RGB4 = 35, ATC_RGBA8 = 36,
+		EAC_R = 41, EAC_R_SIGNED = 42, EAC_RG = 43, EAC_RG_SIGNED = 44, ETC2_RGB = 45, ETC2_RGBA1 = 46, ETC2_RGBA8 = 47,
+		ASTC_RGB_4x4 = 48, ASTC_RGB_5x5 = 49, ASTC_RGB_6x6 = 50, ASTC_RGB_8x8 = 51, ASTC_RGB_10x10 = 52, ASTC_RGB_12x12 = 53,
+		ASTC_RGBA_4x4 = 54, ASTC_RGBA_5x5 = 55, ASTC_RGBA_6x6 = 56, ASTC_RGBA_8x8 = 57, ASTC_RGBA_10x10 = 58, ASTC_RGBA_12x12 = 59,
+	}
+
+	/// <summary>Holds its size and format, no pixels; the parameterless form is the blank placeholder of missing art.</summary>
 	public class Texture2D : Texture
 	{
-		public static Texture2D whiteTexture { get { return new Texture2D { name = "white" }; } }
+		int m_Width, m_Height;
+		TextureFormat m_Format = TextureFormat.ARGB32;
+
+		public Texture2D() { }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { m_Width = width; m_Height = height; m_Format = format; }
+
+		public int width { get { return m_Width; } }
+		public int height { get { return m_Height; } }
+		public TextureFormat format { get { return m_Format; } }
+		public static Texture2D whiteTexture { get { return new Texture2D(4, 4, TextureFormat.ARGB32, false) { name = "white" }; } }
+
+		/// <summary>
+		/// Takes the size from a PNG (IHDR) or JPG (start-of-frame) header: PNG gives ARGB32, JPG RGB24.
+		/// Other data gives the engine's 8x8 question-mark image and false.
+		/// </summary>
+		public bool LoadImage(byte[] data)
+		{
+			byte[] png = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A };
+			if (data.Length >= 24 && data.Take(8).SequenceEqual(png) && Encoding.ASCII.GetString(data, 12, 4) == "IHDR")
+				return Load(BigEndian(data, 16, 4), BigEndian(data, 20, 4), TextureFormat.ARGB32);
+			if (data.Length >= 4 && data[0] == 0xFF && data[1] == 0xD8)
+				for (int i = 2; i + 9 <= data.Length && data[i] == 0xFF; i += 2 + BigEndian(data, i + 2, 2))
+				{
+					byte marker = data[i + 1];
+					if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+						return Load(BigEndian(data, i + 7, 2), BigEndian(data, i + 5, 2), TextureFormat.RGB24);
+				}
+			Load(8, 8, TextureFormat.ARGB32);
+			return false;
+		}
+
+		bool Load(int width, int height, TextureFormat format) { m_Width = width; m_Height = height; m_Format = format; return true; }
+
+		static int BigEndian(byte[] data, int offset, int count)
+		{
+			int value = 0;
+			for (int i = 0; i < count; i++) value = (value << 8) | data[offset + i];
+			return value;
+		}
+	}
+
+	public class Shader : Object
+	{
+		static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
+
+		/// <summary>Nothing is drawn, so every shader is found: one placeholder per name.</summary>
+		public static Shader Find(string name)
+		{
+			Shader shader;
+			if (!s_Shaders.TryGetValue(name, out shader)) s_Shaders[name] = shader = new Shader { name = name };
+			return shader;
+		}
+	}
+
+	/// <summary>Holds its shader and its textures by property name.</summary>
+	public class Material : Object
+	{
+		readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
+
+		public Material(Shader shader) { this.shader = shader; }
+
+		public Shader shader { get; private set; }
+		public Texture mainTexture { get { Texture tex; return m_Textures.TryGetValue("_MainTex", out tex) ? tex : null; } }
+		public void SetTexture(string propertyName, Texture texture) { m_Textures[propertyName] = texture; }
 	}
 
 	public static class SleepTimeout

@@ -58,6 +58,7 @@ namespace UnityEngine
 		public static string temporaryCachePath { get { return Folder("STUB_TEMPORARY_CACHE_PATH", "cache"); } }
 		/// <summary>The game's data folder: the folder that holds Assets/ (next to the binaries).</summary>
 		public static string dataPath { get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets"); } }
+		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 		/// <summary>STUB_OFFLINE=1 plays a device with no network.</summary>
 		public static NetworkReachability internetReachability
 		{

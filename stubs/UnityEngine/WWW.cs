@@ -33,7 +33,8 @@ namespace UnityEngine
 		{
 			try
 			{
-				if (url.StartsWith("file://")) { m_Bytes = File.ReadAllBytes(new Uri(url).LocalPath); return; }
+				// The engine also takes a path glued to "file:///" ("file:////tmp/x"): extra slashes are one.
+				if (url.StartsWith("file://")) { m_Bytes = File.ReadAllBytes(new Uri("file:///" + url.Substring(7).TrimStart('/')).LocalPath); return; }
 				m_Request = (HttpWebRequest)WebRequest.Create(url);
 				m_Request.Method = postData == null ? "GET" : "POST";
 				foreach (var h in headers)
@@ -69,6 +70,16 @@ namespace UnityEngine
 		public byte[] bytes { get { return m_IsDone ? m_Bytes : new byte[0]; } }
 		public string text { get { return new UTF8Encoding(false).GetString(bytes).TrimStart('\uFEFF'); } }
 		public Dictionary<string, string> responseHeaders { get { return m_ResponseHeaders; } }
+		/// <summary>A new texture on each call, sized from the downloaded PNG or JPG (Texture2D.LoadImage).</summary>
+		public Texture2D texture
+		{
+			get
+			{
+				var tex = new Texture2D(2, 2, TextureFormat.ARGB32, false);
+				tex.LoadImage(bytes);
+				return tex;
+			}
+		}
 
 		/// <summary>UTF-8 percent-encoding: letters, digits and "-._~" stay, a space becomes "+", hex digits are lower-case.</summary>
 		public static string EscapeURL(string s)

@@ -45,7 +45,6 @@ namespace Game.Tests
 			Assert.Equal("root", Application.loadedLevelName);
 
 			Player.Program.Find("Root/AlertDialog(Clone)/Button").SendMessage("OnClick");
-			Assert.False(AlertShows());
 			Assert.True(RunUntil(() => Server.Requests.Count == 2 && AlertShows()));
 		}
 

@@ -24,7 +24,11 @@ namespace JsonFx.Json
 
 	public static class JsonReader
 	{
-		public static T Deserialize<T>(string value) { return JsonConvert.DeserializeObject<T>(value, IgnoringResolver.Settings); }
+		/// <summary>The value the JSON text holds; no text holds nothing (default).</summary>
+		public static T Deserialize<T>(string value)
+		{
+			return string.IsNullOrEmpty(value) ? default(T) : JsonConvert.DeserializeObject<T>(value, IgnoringResolver.Settings);
+		}
 	}
 
 	public static class JsonWriter
