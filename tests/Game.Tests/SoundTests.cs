@@ -76,6 +76,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void BattleHelpersPlayTheAvatarsVoiceAndEffects()
+		{
+			BootToHome();
+			Assert.Contains("[Log] [CRI] SFX plays 1_03_voice (VOICE)", Log(() => Sound.PlayAttackVoice(2)));
+			Assert.Empty(Log(() => Sound.PlayAttackVoice(7)));
+			uint run = Sound.PlayRunSfx();
+			Assert.NotEqual(0u, run);
+			Sound.StopAllPlayBack();
+			Assert.Equal(run, Sound.StopPlayBack(run));
+		}
+
+		[Fact]
 		public void ButtonSoundAndClickLogAnswerTheClick()
 		{
 			BootToHome();
