@@ -62,6 +62,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void WaitForAvailabilityDownloadsJustTheAssetsAsked()
+		{
+			BootToHome();
+			string terms = ExtraResourcesLoader.GetResourceDirectPath("Texts/Terms");
+			File.Delete(terms);
+			ExtraResourcesLoader.StopDownloadResources();
+			float progress = 0f;
+			Assert.True(ExtraResourcesLoader.WaitForAvailability(new[] { "Texts/Terms" }, (status, p) => progress = p, true));
+			Assert.True(RunUntil(() => !ExtraResourcesLoader.IsDownloading()));
+			Assert.Equal(1f, progress);
+			Assert.True(File.Exists(terms));
+			Assert.Equal(2, Downloads(Server, Path.GetFileName(terms)));
+			Assert.Equal(1, Downloads(Server, "pack1.zip"));
+		}
+
+		[Fact]
 		public void FailedDownloadIsReportedAndOkTriesAgain()
 		{
 			StartServer("{\"SubmissionStatus\": {\"HasError\": false}}");

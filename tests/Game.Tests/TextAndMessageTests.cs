@@ -13,6 +13,11 @@ namespace Game.Tests
 			BootToHome();
 			UILabel title = GUIManager.Instance.GetVisible(HomeGUI.GUI_NAME).rootTransform.Find("Title").GetComponent<UILabel>();
 			Assert.Equal("ホーム", title.text);
+			var sign = new GameObject("Sign");
+			TextMesh mesh = sign.AddComponent<TextMesh>();
+			sign.AddComponent<Localized>().localisationKey = "BACK";
+			Engine.Step(1f / 30f);
+			Assert.Equal("戻る", mesh.text);
 			Assert.Equal("MISSING_KEY", Localizer.Instance.Get("MISSING_KEY"));
 
 			bool changed = false;
@@ -20,6 +25,7 @@ namespace Game.Tests
 			Localizer.Instance.Language = SystemLanguage.English;
 			Assert.True(changed);
 			Assert.Equal("Home", title.text);
+			Assert.Equal("Back", mesh.text);
 			Assert.Equal("Cancel", Localization.instance.Get("CANCEL"));
 			Assert.Equal("3 items", Localizer.Instance.Get("{0} items", 3));
 		}
