@@ -11,7 +11,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -143,7 +142,7 @@ namespace StubServer
 				byte[] content = File.ReadAllBytes(Path.Combine(folder, (string)resource["File"]));
 				if (type == ResourceFileType.CLZF2_COMPRESSED_BUNDLE || type == ResourceFileType.CLZF2_NON_COMPRESSED_BUNDLE)
 					content = CLZF2.Compress(content);
-				var entry = new ExtraResourcesLoader.Entry { Name = name, GUID = Md5(name), Crc = Crc32(content),
+				var entry = new ExtraResourcesLoader.Entry { Name = name, GUID = Utility.GetMd5Hash(name).ToLowerInvariant(), Crc = Crc32(content),
 					Group = (int?)resource["Group"] ?? 1, FileSize = (uint)content.Length, ResourceFileType = type };
 				string archive = (string)resource["Archive"];
 				if (string.IsNullOrEmpty(archive)) m_Files["Android/" + entry.GUID + ".bin"] = content;
@@ -162,22 +161,14 @@ namespace StubServer
 			m_Files["Android/files.bin"] = index.Pack(ExtraResourcesLoader.CRYPTO_KEY);
 		}
 
-		static string Md5(string text)
-		{
-			using (var md5 = MD5.Create())
-				return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("x2")));
-		}
 
-		/// <summary>CRC-32 (IEEE 802.3, reflected polynomial 0xEDB88320), as zip and zlib compute it.</summary>
+
+		/// <summary>CRC-32 of the content (SharpZipLib's, as zip computes it).</summary>
 		static uint Crc32(byte[] data)
 		{
-			uint crc = 0xFFFFFFFF;
-			foreach (byte b in data)
-			{
-				crc ^= b;
-				for (int i = 0; i < 8; i++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
-			}
-			return ~crc;
+			var crc = new ICSharpCode.SharpZipLib.Checksum.Crc32();
+			crc.Update(data);
+			return (uint)crc.Value;
 		}
 
 		/// <summary>Master data JSON as TableBlobs: objects are tables; integers int, other numbers float,

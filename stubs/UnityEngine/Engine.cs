@@ -1,4 +1,4 @@
-// Stand-in for the game engine's player loop: lifecycle messages, the frame loop, coroutines, Invoke,
+// Stand-in for the game engine's player loop: lifecycle messages, the frame loop, coroutines,
 // SendMessage and scene loading. The Player (and the tests) register scenes and drive Step().
 using System;
 using System.Collections;
@@ -12,13 +12,10 @@ namespace UnityEngine.Host
 	{
 		static readonly List<GameObject> s_Objects = new List<GameObject>();
 		static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
-		static readonly List<Invocation> s_Invokes = new List<Invocation>();
 		static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
 		static string s_PendingScene;
 		static AsyncOperation s_PendingAsync;
 		internal static bool MakingAsset;
-
-		class Invocation { public MonoBehaviour target; public string method; public float time, repeat; }
 
 		public static void RegisterScene(string name, Action build) { s_Scenes[name] = build; }
 		public static string LoadedLevelName { get; private set; }
@@ -29,7 +26,6 @@ namespace UnityEngine.Host
 			foreach (GameObject go in s_Objects.Where(o => !o.m_IsAsset && o.transform.parent == null).ToList()) DestroyImmediate(go);
 			s_Objects.RemoveAll(o => !o.m_IsAsset);
 			s_DestroyQueue.Clear();
-			s_Invokes.Clear();
 			s_Scenes.Clear();
 			s_PendingScene = null;
 			s_PendingAsync = null;
@@ -95,23 +91,9 @@ namespace UnityEngine.Host
 		{
 			if (mb.m_Destroyed) return;
 			Coroutines.Stop(mb, r => true);
-			CancelInvoke(mb, null);
 			if (mb.m_Live) { mb.m_Live = false; Messages.Call(mb, "OnDisable"); }
 			if (mb.m_Awoken) Messages.Call(mb, "OnDestroy");
 			mb.m_Destroyed = true;
-		}
-
-		internal static void Invoke(MonoBehaviour target, string method, float delay, float repeat)
-		{
-			s_Invokes.Add(new Invocation { target = target, method = method, time = Time.time + delay, repeat = repeat });
-		}
-		internal static void CancelInvoke(MonoBehaviour target, string method)
-		{
-			s_Invokes.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour target, string method)
-		{
-			return s_Invokes.Any(i => i.target == (object)target && i.method == method);
 		}
 
 		internal static void LoadLevel(string name) { s_PendingScene = name; }
@@ -135,7 +117,7 @@ namespace UnityEngine.Host
 			build();
 		}
 
-		/// <summary>One frame: Start, Update, coroutines, Invoke, LateUpdate, destruction, end of frame, scene loads.</summary>
+		/// <summary>One frame: Start, Update, coroutines, LateUpdate, destruction, end of frame, scene loads.</summary>
 		public static void Step(float deltaTime)
 		{
 			Time.Advance(deltaTime);
@@ -149,11 +131,6 @@ namespace UnityEngine.Host
 			}
 			foreach (MonoBehaviour mb in LiveBehaviours().Where(b => b.m_Started)) if (mb.m_Live) Messages.Call(mb, "Update");
 			Coroutines.Resume(false);
-			foreach (Invocation inv in s_Invokes.Where(i => i.time <= Time.time).ToList())
-			{
-				if (inv.repeat > 0) inv.time += inv.repeat; else s_Invokes.Remove(inv);
-				if (inv.target != null) Messages.Invoke(inv.target, inv.method, null, false);
-			}
 			if (s_PendingAsync != null && s_PendingAsync.m_Progress < 0.9f) s_PendingAsync.m_Progress = 0.9f;
 			foreach (MonoBehaviour mb in LiveBehaviours().Where(b => b.m_Started)) if (mb.m_Live) Messages.Call(mb, "LateUpdate");
 			foreach (GameObject go in AllObjects().Where(o => o.activeInHierarchy && o.GetComponents<Camera>().Any(c => c.enabled)))
@@ -245,7 +222,7 @@ namespace UnityEngine.Host
 
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
-			Coroutine c = new Coroutine { m_Owner = owner, m_Root = routine, m_MethodName = methodName };
+			Coroutine c = new Coroutine { m_Owner = owner };
 			c.m_Stack.Push(routine);
 			if (!owner.gameObject.activeInHierarchy)
 			{
@@ -411,8 +388,6 @@ namespace UnityEngine
 	{
 		internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal MonoBehaviour m_Owner;
-		internal IEnumerator m_Root;
-		internal string m_MethodName;
 		internal object m_Wait;
 		internal float m_ResumeAt;
 		internal int m_StartFrame;

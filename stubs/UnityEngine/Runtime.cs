@@ -15,8 +15,6 @@ namespace UnityEngine
 		static readonly Stopwatch s_Clock = Stopwatch.StartNew();
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
-		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 		/// <summary>Real time since the player started.</summary>
 		public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
@@ -24,22 +22,18 @@ namespace UnityEngine
 		internal static void Advance(float step)
 		{
 			frameCount++;
-			unscaledDeltaTime = step;
-			deltaTime = step * timeScale;
+			deltaTime = step;
 			time += deltaTime;
 		}
-		internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; timeScale = 1f; }
+		internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; }
 	}
 
 	public static class Debug
 	{
 		static void Write(string level, object message) { Console.Out.WriteLine("[" + level + "] " + message); Console.Out.Flush(); }
 		public static void Log(object message) { Write("Log", message); }
-		public static void Log(object message, Object context) { Write("Log", message); }
 		public static void LogWarning(object message) { Write("Warning", message); }
-		public static void LogWarning(object message, Object context) { Write("Warning", message); }
 		public static void LogError(object message) { Write("Error", message); }
-		public static void LogError(object message, Object context) { Write("Error", message); }
 		public static void LogException(Exception exception) { Write("Exception", exception); }
 	}
 
@@ -100,17 +94,9 @@ namespace UnityEngine
 		internal static void Reload() { s_Values = null; }
 
 		public static void SetString(string key, string value) { Values[key] = value; }
-		public static void SetInt(string key, int value) { Values[key] = (long)value; }
-		public static void SetFloat(string key, float value) { Values[key] = (double)value; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
-		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is long ? (int)(long)v : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is double ? (float)(double)v : defaultValue; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 		public static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values, Formatting.Indented)); }
 	}
 

@@ -21,7 +21,6 @@ namespace UnityEngine
 		HttpWebRequest m_Request;
 
 		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			m_Url = url;
@@ -63,13 +62,10 @@ namespace UnityEngine
 			finally { m_IsDone = true; }
 		}
 
-		public string url { get { return m_Url; } }
 		public bool isDone { get { return m_IsDone; } }
-		public float progress { get { return m_IsDone ? 1f : 0f; } }
 		public string error { get { return m_IsDone ? m_Error : null; } }
 		public byte[] bytes { get { return m_IsDone ? m_Bytes : new byte[0]; } }
 		public string text { get { return new UTF8Encoding(false).GetString(bytes).TrimStart('\uFEFF'); } }
-		public Dictionary<string, string> responseHeaders { get { return m_ResponseHeaders; } }
 		/// <summary>A new texture on each call, sized from the downloaded PNG or JPG (Texture2D.LoadImage).</summary>
 		public Texture2D texture
 		{

@@ -41,7 +41,7 @@ namespace Game.Tests
 			string[] texts = new[] { "Title", "Message", "Button/Label" }
 				.Select(p => Player.Program.Find("Root/AlertDialog(Clone)/" + p).GetComponent<UILabel>().text).ToArray();
 			Assert.Equal(new[] { "通信エラー", "インターネットに接続できませんでした。", "リトライ" }, texts);
-			Assert.False(PlayerPrefs.HasKey("ServiceConnectionResolve.CheckedBuildVersionkey"));
+			Assert.Equal("", PlayerPrefs.GetString("ServiceConnectionResolve.CheckedBuildVersionkey"));
 			Assert.Equal("root", Application.loadedLevelName);
 
 			Player.Program.Find("Root/AlertDialog(Clone)/Button").SendMessage("OnClick");

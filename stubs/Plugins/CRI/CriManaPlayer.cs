@@ -1,5 +1,5 @@
 // Stand-in for the CRI Mana movie player component (CriManaPlayer): nothing is decoded or shown; it keeps the
-// movie's state, with a play clock that advances with Time.deltaTime while playing.
+// movie's state, with a play clock that advances with Time.deltaTime while it is enabled with a movie.
 using UnityEngine;
 
 public class CriManaPlayer : MonoBehaviour
@@ -10,42 +10,19 @@ public class CriManaPlayer : MonoBehaviour
 	public uint framerate = 29970;
 	public uint totalFrames;
 
-	bool m_Playing;
 	double m_Time;
 
 	bool HasMovie { get { return !string.IsNullOrEmpty(moviePath) && framerate > 0; } }
 	double Duration { get { return totalFrames * 1000.0 / framerate; } }
 
-	public bool isPlaying { get { return m_Playing; } }
-
-	public void Play()
-	{
-		m_Playing = HasMovie;
-	}
-
-	public void Stop()
-	{
-		m_Playing = false;
-		m_Time = 0;
-	}
-
 	void Update()
 	{
-		if (!m_Playing)
+		double duration = Duration;
+		if (!HasMovie || (m_Time >= duration && !loop))
 			return;
 		m_Time += Time.deltaTime;
-		double duration = Duration;
-		if (m_Time < duration)
-			return;
-		if (loop && duration > 0)
-		{
-			m_Time %= duration;
-		}
-		else
-		{
-			m_Time = duration;
-			m_Playing = false;
-		}
+		if (m_Time >= duration)
+			m_Time = loop && duration > 0 ? m_Time % duration : duration;
 	}
 
 	/// <summary>Play time in microseconds.</summary>
