@@ -92,6 +92,7 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return m_Transform; } }
+		public GameObject gameObject { get { return this; } }
 		public int layer { get; set; }
 
 		public bool activeSelf { get { return m_ActiveSelf; } }
@@ -131,6 +132,13 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		/// <summary>The first active component of the type on this object or up its parents.</summary>
+		public T GetComponentInParent<T>()
+		{
+			for (Transform t = m_Transform; t != null; t = t.parent)
+				if (t.gameObject.activeInHierarchy && t.GetComponent<T>() != null) return t.GetComponent<T>();
+			return default(T);
+		}
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			List<T> list = new List<T>();

@@ -12,6 +12,7 @@ namespace UnityEngine
 	{
 		public float r, g, b, a;
 		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+		public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 		public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
 		public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
 	}
@@ -22,8 +23,11 @@ namespace UnityEngine
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
+		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+		public static float Round(float f) { return (float)Math.Round(f); }
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
 		public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 	}
@@ -170,7 +174,11 @@ namespace UnityEngine
 		public Material(Shader shader) { this.shader = shader; }
 
 		public Shader shader { get; private set; }
-		public Texture mainTexture { get { Texture tex; return m_Textures.TryGetValue("_MainTex", out tex) ? tex : null; } }
+		public Texture mainTexture
+		{
+			get { Texture tex; return m_Textures.TryGetValue("_MainTex", out tex) ? tex : null; }
+			set { m_Textures["_MainTex"] = value; }
+		}
 		public void SetTexture(string propertyName, Texture texture) { m_Textures[propertyName] = texture; }
 	}
 

@@ -4,4 +4,24 @@ using UnityEngine;
 public static class NGUITools
 {
 	public static bool GetActive(GameObject go) { return go && go.activeInHierarchy; }
+
+	/// <summary>A new object under parent: local position zero, no rotation, scale one, the parent's layer.</summary>
+	public static GameObject AddChild(GameObject parent) { return Place(new GameObject(), parent); }
+
+	/// <summary>A copy of prefab under parent, placed as AddChild(parent) places a new object.</summary>
+	public static GameObject AddChild(GameObject parent, GameObject prefab) { return Place(Object.Instantiate(prefab), parent); }
+
+	static GameObject Place(GameObject go, GameObject parent)
+	{
+		if (go != null && parent != null)
+		{
+			Transform t = go.transform;
+			t.parent = parent.transform;
+			t.localPosition = Vector3.zero;
+			t.localRotation = Quaternion.identity;
+			t.localScale = Vector3.one;
+			go.layer = parent.layer;
+		}
+		return go;
+	}
 }

@@ -1,7 +1,7 @@
-// Stand-in for the NGUI 2.x label widget: holds the text it displays.
+// Stand-in for the NGUI 2.x label widget: holds the text it displays (and its colour, as a widget).
 using UnityEngine;
 
-public class UILabel : MonoBehaviour
+public class UILabel : UIWidget
 {
 	[SerializeField] string mText = "";
 

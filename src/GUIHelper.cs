@@ -1,0 +1,22 @@
+using UnityEngine;
+
+/// <summary>
+/// Layout helpers for NGUI widgets, whose size is their local scale.
+/// </summary>
+public static class GUIHelper
+{
+	public static void MakeWidgetFitFrame(UIWidget widget, UIWidget frame)
+	{
+		MakeWidgetFitFrame(widget, frame, 1f);
+	}
+
+	/// <summary>Scales the widget, keeping its aspect, to fit inside the frame's size times scale.</summary>
+	public static void MakeWidgetFitFrame(UIWidget widget, UIWidget frame, float scale)
+	{
+		Vector3 size = widget.cachedTransform.localScale;
+		Vector3 frameSize = frame.cachedTransform.localScale;
+		if (size.x <= 0f || size.y <= 0f) { return; }
+		float fit = Mathf.Min(frameSize.x / size.x, frameSize.y / size.y) * scale;
+		widget.cachedTransform.localScale = new Vector3(size.x * fit, size.y * fit, size.z);
+	}
+}
