@@ -15,6 +15,7 @@ public class EdgeGUINode : GUINode
 		HOME,
 		GIFTBOX,
 		GEAR_EQUIP_AUTO_SET_POPUP,
+		ITEM_EXCHANGE,
 	}
 
 	public enum TweenEffect

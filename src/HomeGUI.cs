@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// The home screen, at the bottom of the HUD's stack: the current avatar and the player's gold and
 /// gems.
@@ -9,6 +11,12 @@ public class HomeGUI : StackControllerGenerics
 	public UILabel avatarLabel;
 	public UILabel goldLabel;
 	public UILabel gemLabel;
+	public GameObject exchangeButton;
+
+	void Start()
+	{
+		UIEventListener.Get(exchangeButton).onClick = OnExchangeClick;
+	}
 
 	protected override void OnNodeEnable()
 	{
@@ -23,5 +31,10 @@ public class HomeGUI : StackControllerGenerics
 		avatarLabel.text = avatar != null ? avatar.Name : string.Empty;
 		goldLabel.text = user.Gold.ToString();
 		gemLabel.text = user.Gems.ToString();
+	}
+
+	private void OnExchangeClick(GameObject button)
+	{
+		navigationController.Push<ItemExchangeGUI, ItemExchangeGUILoader>(ItemExchangeGUI.GUI_NAME, (int)ScreenId.ITEM_EXCHANGE);
 	}
 }

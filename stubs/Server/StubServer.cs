@@ -41,7 +41,9 @@ namespace StubServer
 				{ "UserExchangeItems", Player["ExchangeMaterials"] },
 				{ "ItemExchangeRemain", Remains() },
 				{ "ItemExchangeMaster", m_State["ItemExchange"] },
-				{ "AvailableExchangeEventMaterials", new JArray() },
+				{ "AvailableExchangeEventMaterials", new JArray(m_State["ItemExchange"].Select(e => new JObject { { "ExchangeEventId", e["ExchangeEventId"] },
+					{ "Materials", new JArray(e["EventExchange"].SelectMany(x => x["ExchangeItems"]).Select(n => new { Category = (int)n["NeedItemEquipCategory"], Id = (int)n["NeedItemEquipId"] })
+						.Distinct().Select(n => new JObject { { "EquipCategory", n.Category }, { "EquipId", n.Id } })) } })) },
 			};
 			m_Api["api/ItemExchange/Exchange"] = Exchange;
 			foreach (var api in m_Api.ToList())
@@ -90,14 +92,16 @@ namespace StubServer
 			return (JValue)held[numKey];
 		}
 
-		/// <summary>Runs an exchange ExchangeNum times if the stock and the player's materials allow it.</summary>
+		/// <summary>Runs an exchange ExchangeNum times if the stock (none counted when the exchange's ExchangeNum
+		/// is 0 or less) and the player's materials allow it; a gear reward adds gears.</summary>
 		JToken Exchange(JObject request)
 		{
 			int times = (int)request["ExchangeNum"];
 			JObject exchange = Exchanges().FirstOrDefault(x => (int)x["ExchangeEventId"] == (int)request["ExchangeEventId"] && (int)x["ExchangeId"] == (int)request["ExchangeId"]);
 			if (exchange == null) throw new ApiError(1, "no such exchange");
 			int remain = (int)(exchange["RemainCount"] ?? exchange["ExchangeNum"]);
-			if (times <= 0 || times > remain) throw new ApiError(1, "out of stock");
+			bool limited = (int)exchange["ExchangeNum"] > 0;
+			if (times <= 0 || (limited && times > remain)) throw new ApiError(1, "out of stock");
 			foreach (JObject need in exchange["ExchangeItems"])
 				if ((int)Holding((int)need["NeedItemEquipCategory"], (int)need["NeedItemEquipId"]) < (int)need["NeedItemNum"] * times) throw new ApiError(1, "not enough materials");
 			foreach (JObject need in exchange["ExchangeItems"])
@@ -106,12 +110,21 @@ namespace StubServer
 				held.Value = (long)held - (int)need["NeedItemNum"] * times;
 			}
 			JToken reward = exchange["Reward"];
-			JValue owned = Holding((int)reward["EquipCategory"], (int)reward["EquipId"]);
-			owned.Value = (long)owned + (int)reward["Amount"] * times;
-			exchange["RemainCount"] = remain - times;
+			if ((int)reward["EquipCategory"] == 5)
+			{
+				var gears = (JArray)Player["Gears"];
+				for (int i = (int)reward["Amount"] * times; i > 0; i--)
+					gears.Add(new JObject { { "GearId", reward["EquipId"] }, { "UserGearId", gears.Select(g => (int)g["UserGearId"]).DefaultIfEmpty(0).Max() + 1 }, { "Level", 1 }, { "Exp", 0 } });
+			}
+			else
+			{
+				JValue owned = Holding((int)reward["EquipCategory"], (int)reward["EquipId"]);
+				owned.Value = (long)owned + (int)reward["Amount"] * times;
+			}
+			if (limited) exchange["RemainCount"] = remain - times;
 			return new JObject {
 				{ "UserExchangeMaterials", Player["ExchangeMaterials"] },
-				{ "ItemExchangeRemain", new JArray(Remains().Where(r => (int)r["ExchangeId"] == (int)exchange["ExchangeId"])) },
+				{ "ItemExchangeRemain", new JArray(Remains().Where(r => (int)r["ExchangeId"] == (int)exchange["ExchangeId"] && (int)r["ExchangeEventId"] == (int)exchange["ExchangeEventId"])) },
 				{ "Reward", new JObject { { "ItemCategory", reward["EquipCategory"] }, { "ItemId", reward["EquipId"] }, { "ItemNum", (int)reward["Amount"] * times } } },
 			};
 		}

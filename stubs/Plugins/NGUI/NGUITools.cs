@@ -11,6 +11,13 @@ public static class NGUITools
 	/// <summary>A copy of prefab under parent, placed as AddChild(parent) places a new object.</summary>
 	public static GameObject AddChild(GameObject parent, GameObject prefab) { return Place(Object.Instantiate(prefab), parent); }
 
+	/// <summary>Puts the object and all its children on the layer.</summary>
+	public static void SetLayer(GameObject go, int layer)
+	{
+		go.layer = layer;
+		foreach (Transform child in go.transform) SetLayer(child.gameObject, layer);
+	}
+
 	static GameObject Place(GameObject go, GameObject parent)
 	{
 		if (go != null && parent != null)
