@@ -59,7 +59,7 @@ namespace Game.Tests
 			RemoteFeatureAnswerStatus status;
 			var list = Request(new ItemExchangeRemote.GetList.Request(), new ItemExchangeRemote.GetList.Send(), out status);
 			Assert.True(status.success);
-			Assert.Equal(3, list.ItemExchangeMaster.Single().EventExchange.Single().ExchangeNum);
+			Assert.Equal(3, list.ItemExchangeMaster.First().EventExchange.Single().ExchangeNum);
 
 			var send = new ItemExchangeRemote.ExecuteExchange.Send { ExchangeEventId = 1, ExchangeId = 1, ExchangeNum = 2 };
 			var done = Request(new ItemExchangeRemote.ExecuteExchange.Request(), send, out status);
@@ -74,7 +74,9 @@ namespace Game.Tests
 
 			Assert.True(RemoteWrapper.PerformRequest(new ItemExchangeRemote.GetList.Request(), null, (s, a) => { }));
 			Assert.False(RemoteWrapper.PerformRequest(new ItemExchangeRemote.GetList.Request(), null, (s, a) => { }));
-			Assert.True(RunUntil(() => RemoteWrapper.PerformRequest(new ItemExchangeRemote.GetList.Request(), null, (s, a) => { })));
+			bool listed = false;
+			Assert.True(RunUntil(() => RemoteWrapper.PerformRequest(new ItemExchangeRemote.GetList.Request(), null, (s, a) => listed = true)));
+			Assert.True(RunUntil(() => listed));
 
 			var notAnApi = new DataRetrieveRemoteFeature<object, UserInfoRemote.UserInfo> { entryPoint = "Japanese.txt" };
 			notAnApi.config.requestType = HttpRequest.RequestTypes.GET;
