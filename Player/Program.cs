@@ -10,7 +10,7 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.Host;
 
-namespace Player
+namespace PlayerStart
 {
 	public static class Program
 	{
@@ -175,6 +175,8 @@ namespace Player
 					if (value is UnityEngine.Object) value = ((UnityEngine.Object)value).name;
 					result += "  " + display[1] + " " + (value is string ? "\"" + value + "\"" : value is bool ? value.ToString().ToLowerInvariant() : "" + value);
 				}
+			Animator animator = go.GetComponent<Animator>();
+			if (animator != null) result += "  animation \"" + animator.stateName + "\"  at " + go.transform.position;
 			return result;
 		}
 	}

@@ -3,7 +3,7 @@ using Edge.Scene;
 using UnityEngine;
 using UnityEngine.Host;
 
-namespace Player
+namespace PlayerStart
 {
 	public static class Scenes
 	{

@@ -132,6 +132,8 @@ namespace UnityEngine.Host
 			foreach (MonoBehaviour mb in LiveBehaviours().Where(b => b.m_Started)) if (mb.m_Live) Messages.Call(mb, "Update");
 			Coroutines.Resume(false);
 			if (s_PendingAsync != null && s_PendingAsync.m_Progress < 0.9f) s_PendingAsync.m_Progress = 0.9f;
+			foreach (Animator animator in AllObjects().Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Animator>()).ToList())
+				if (animator.enabled && animator.gameObject.activeInHierarchy) animator.Advance(deltaTime);
 			foreach (MonoBehaviour mb in LiveBehaviours().Where(b => b.m_Started)) if (mb.m_Live) Messages.Call(mb, "LateUpdate");
 			foreach (GameObject go in AllObjects().Where(o => o.activeInHierarchy && o.GetComponents<Camera>().Any(c => c.enabled)))
 				Messages.Send(go, "OnPreRender", null);
@@ -195,7 +197,11 @@ namespace UnityEngine.Host
 		{
 			MethodInfo m = Find(target.GetType(), name);
 			if (m == null) return null;
-			object[] args = m.GetParameters().Length == 0 ? new object[0] : new object[] { value };
+			ParameterInfo[] parameters = m.GetParameters();
+			// An animation event's parameter arrives as text: it is read as the number the method takes.
+			if (parameters.Length == 1 && value is string && parameters[0].ParameterType.IsPrimitive)
+				value = Convert.ChangeType(value, parameters[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+			object[] args = parameters.Length == 0 ? new object[0] : new object[] { value };
 			try { return m.Invoke(target, args); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
 		}

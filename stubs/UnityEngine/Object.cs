@@ -92,6 +92,7 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return m_Transform; } }
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public int layer { get; set; }
 
 		public bool activeSelf { get { return m_ActiveSelf; } }
@@ -188,6 +189,7 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject.transform; } }
+		public Camera camera { get { return m_GameObject.GetComponent<Camera>(); } }
 		public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
 
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }

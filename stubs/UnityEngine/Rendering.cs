@@ -22,6 +22,8 @@ namespace UnityEngine
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static float Min(float a, float b) { return a < b ? a : b; }
+		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
@@ -79,6 +81,7 @@ namespace UnityEngine
 			return transform.position + transform.rotation * v;
 		}
 
+		public float aspect { get { return Aspect; } }
 		float Aspect { get { return (float)Screen.width / Screen.height; } }
 		float HalfFovTan { get { return (float)Math.Tan(fieldOfView * Math.PI / 360.0); } }
 	}
@@ -166,12 +169,22 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
+		readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
 
 		public Material(Shader shader) { this.shader = shader; }
 
 		public Shader shader { get; private set; }
 		public Texture mainTexture { get { Texture tex; return m_Textures.TryGetValue("_MainTex", out tex) ? tex : null; } }
 		public void SetTexture(string propertyName, Texture texture) { m_Textures[propertyName] = texture; }
+		public void SetColor(string propertyName, Color color) { m_Colors[propertyName] = color; }
+		public Color GetColor(string propertyName) { Color c; m_Colors.TryGetValue(propertyName, out c); return c; }
+	}
+
+	/// <summary>Draws nothing: holds its material (a blank one until set).</summary>
+	public class Renderer : Component
+	{
+		Material m_Material;
+		public Material sharedMaterial { get { return m_Material ?? (m_Material = new Material(Shader.Find("Default")) { name = "Default" }); } set { m_Material = value; } }
 	}
 
 	public static class SleepTimeout

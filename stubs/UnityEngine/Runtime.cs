@@ -126,5 +126,7 @@ namespace UnityEngine
 		static readonly System.Random s_Random = new System.Random();
 		/// <summary>An int from min (included) to max (excluded).</summary>
 		public static int Range(int min, int max) { return max <= min ? min : s_Random.Next(min, max); }
+		/// <summary>A float from min to max, both included.</summary>
+		public static float Range(float min, float max) { return min + (float)s_Random.NextDouble() * (max - min); }
 	}
 }

@@ -12,7 +12,7 @@ namespace Game.Tests
 
 		static bool AlertShows()
 		{
-			GameObject title = Player.Program.Find("Root/AlertDialog(Clone)/Title");
+			GameObject title = PlayerStart.Program.Find("Root/AlertDialog(Clone)/Title");
 			return title != null && title.activeInHierarchy;
 		}
 
@@ -39,12 +39,12 @@ namespace Game.Tests
 
 			Assert.True(RunUntil(() => AlertShows()));
 			string[] texts = new[] { "Title", "Message", "Button/Label" }
-				.Select(p => Player.Program.Find("Root/AlertDialog(Clone)/" + p).GetComponent<UILabel>().text).ToArray();
+				.Select(p => PlayerStart.Program.Find("Root/AlertDialog(Clone)/" + p).GetComponent<UILabel>().text).ToArray();
 			Assert.Equal(new[] { "通信エラー", "インターネットに接続できませんでした。", "リトライ" }, texts);
 			Assert.Equal("", PlayerPrefs.GetString("ServiceConnectionResolve.CheckedBuildVersionkey"));
 			Assert.Equal("root", Application.loadedLevelName);
 
-			Player.Program.Find("Root/AlertDialog(Clone)/Button").SendMessage("OnClick");
+			PlayerStart.Program.Find("Root/AlertDialog(Clone)/Button").SendMessage("OnClick");
 			Assert.True(RunUntil(() => Server.Requests.Count == 2 && AlertShows()));
 		}
 

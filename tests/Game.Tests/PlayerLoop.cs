@@ -23,7 +23,7 @@ namespace Game.Tests
 			Environment.SetEnvironmentVariable("STUB_TEMPORARY_CACHE_PATH", Path.Combine(m_Folder, "cache"));
 			Engine.Reset();
 			GameSetting.SubmissionInfo = null;
-			Player.Scenes.Register();
+			PlayerStart.Scenes.Register();
 		}
 
 		/// <summary>Starts the server stand-in on the given data and points the game's hosts at it.</summary>
