@@ -27,6 +27,7 @@ namespace PlayerStart
 				new GameObject("GameFlowManager").AddComponent<GameFlowManager>().bootOnStart = true;
 			});
 			Engine.RegisterScene("home", () => new GameObject("HomeSceneController").AddComponent<HomeSceneController>());
+			Engine.RegisterScene("play", () => Object.Instantiate(Resources.Load("Battle/PlayScene")).name = "PlayScene");
 		}
 	}
 }

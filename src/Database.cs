@@ -65,6 +65,36 @@ public class Database
 	public EvolutionItemProperties getEvolutionItemProperties(int id) { return Get("tbl_evolution_item", id, e => new EvolutionItemProperties(e)); }
 	public ExchangeItemEquipProperties GetExchangeItemEquipProperties(int id) { return Get("tbl_exchange_item_equip", id, e => new ExchangeItemEquipProperties(e)); }
 
+	public MonsterData getMonsterData(int id) { return Get("tbl_monster", id, e => new MonsterData(e)); }
+	public FieldData GetFieldData(int id) { return Get("tbl_field", id, e => new FieldData(e)); }
+
+	/// <summary>The attack row of a base AI monster's action (its multiplier).</summary>
+	public MonsterAttackData getMonsterAttackData(int baseAIMonsterId, string name)
+	{
+		DataEntry entry = database.Entries("tbl_monster_attack")
+			.FirstOrDefault(e => e.getNumber("BaseAIMonsterId") == baseAIMonsterId && e.getText("Name") == name);
+		return entry == null ? null : new MonsterAttackData(entry);
+	}
+
+	/// <summary>The first map row with that MapId.</summary>
+	public MapData GetMapData(int mapId)
+	{
+		DataEntry entry = database.Entries("tbl_map").FirstOrDefault(e => e.getNumber("MapId") == mapId);
+		return entry == null ? null : new MapData(entry);
+	}
+
+	public MapData GetArenaMapData(int mapId, int blockGroupId)
+	{
+		DataEntry entry = database.Entries("tbl_map").FirstOrDefault(e => e.getNumber("MapId") == mapId && e.getNumber("BlockGroupId") == blockGroupId);
+		return entry == null ? null : new MapData(entry);
+	}
+
+	public AvatarGroupLevelData getAvatarGroupLevelData(int group, int level)
+	{
+		DataEntry entry = database.Entries("tbl_avatar_group_level").FirstOrDefault(e => e.getNumber("AvatarGroupId") == group && e.getNumber("Level") == level);
+		return entry == null ? null : new AvatarGroupLevelData(entry);
+	}
+
 	public PassiveSkillData getPassiveSkillData(int id, int level)
 	{
 		DataEntry entry = database.Entries("tbl_passive_skill")

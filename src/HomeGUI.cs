@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// The home screen, at the bottom of the HUD's stack: the current avatar and the player's gold and
 /// gems.
@@ -9,6 +11,19 @@ public class HomeGUI : StackControllerGenerics
 	public UILabel avatarLabel;
 	public UILabel goldLabel;
 	public UILabel gemLabel;
+	public GameObject battleButton;
+	public int fieldId = 1;
+
+	void Start()
+	{
+		UIEventListener.Get(battleButton).onClick = OnBattleClick;
+	}
+
+	private void OnBattleClick(GameObject button)
+	{
+		PlaySceneNode.battle = new BattleData(Database.Instance.GetFieldData(fieldId));
+		GameFlowManager.Instance.ChangeGameState(Constants.GAME_STATE.PLAY);
+	}
 
 	protected override void OnNodeEnable()
 	{

@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// Spawns the battle's characters under sceneRoot: the player (the current avatar with its MAINSLOT
+/// deck) at the level's player cell, and the level's monsters (Monsters/&lt;ResourceId&gt;) at theirs.
+/// </summary>
+public class BattleManager : MonoBehaviour
+{
+	public Transform sceneRoot;
+	public Player player;
+	public List<Monster> monsters = new List<Monster>();
+
+	public void StartBattle(BattleData battle)
+	{
+		CellMap map = CellMap.GetInstance();
+		MapData mapData = battle.GetCurrentMapData();
+		using (Stream stream = mapData.GetStream()) {
+			map.Load(stream);
+		}
+		UserAvatar avatar = UserData.Instance.CurrentAvatar;
+		player = Spawn<Player>(ExtraResourcesLoader.Load("Battle/Player"), map.level.player);
+		player.Init(avatar, avatar.m_arrayDeck[(int)BackpackItem.EquipSlotType.MAINSLOT]);
+		map.player = (PlayerMovement)player.movement;
+		map.playerLogic = player;
+		foreach (CellMap.LevelMonster entry in map.level.monsters) {
+			MonsterModel model = new MonsterModel { MonsterId = entry.MonsterId, Level = entry.Level };
+			Monster monster = Spawn<Monster>(ExtraResourcesLoader.Load("Monsters/" + model.Data.ResourceId), entry.cell);
+			monster.Init(model);
+			monsters.Add(monster);
+		}
+	}
+
+	private T Spawn<T>(Object prefab, int[] cell) where T : Character
+	{
+		GameObject go = (GameObject)Instantiate(prefab, Vector3.zero, Quaternion.identity);
+		go.name = prefab.name;
+		go.transform.parent = sceneRoot;
+		T character = go.GetComponent<T>();
+		CellMap.GetInstance().AddCharacter(character, cell);
+		return character;
+	}
+}

@@ -1,0 +1,82 @@
+using UnityEngine;
+
+/// <summary>
+/// A character on the CellMap: its animator, movement, display root and facing (-1 is the side the
+/// art is drawn facing; +1 mirrors root), HP, and the hit windows of its clips (AnimExtra).
+/// </summary>
+public class Character : MonoBehaviour
+{
+	public Animator m_animator;
+	public ObjectMovement movement;
+	public Transform root;
+	public int m_facing = -1;
+	public float speed = 2f;
+	public string animExtraName;
+	public AnimExtraController animExtraController;
+
+	protected int m_hp;
+	protected int m_maxHp;
+	protected int m_curAnimHash;
+
+	protected virtual void Awake()
+	{
+		m_animator = GetComponent<Animator>();
+		movement = GetComponent<ObjectMovement>();
+		if (root == null) {
+			root = transform;
+		}
+	}
+
+	public virtual void Init()
+	{
+		if (!string.IsNullOrEmpty(animExtraName)) {
+			animExtraController = new AnimExtraController(animExtraName, this);
+		}
+		UpdateDisplayDirection(m_facing);
+	}
+
+	public virtual void update() {}
+
+	/// <summary>Called by the CellMap after physics: the character's hit windows.</summary>
+	public virtual void UpdateHits() {}
+
+	public virtual void SetDamage(int damage, bool isHurt = true, bool resetHitDir = false, bool blownAway = false)
+	{
+		m_hp = Mathf.Max(0, m_hp - damage);
+	}
+
+	public virtual int GetHP() { return m_hp; }
+	public virtual int GetMaxHP() { return m_maxHp; }
+	public virtual bool IsDead() { return m_hp <= 0; }
+
+	public void SetAnimation(string name, bool crossFade = true)
+	{
+		m_curAnimHash = Animator.StringToHash(name);
+		if (crossFade) {
+			m_animator.CrossFade(m_curAnimHash, 0.1f);
+		} else {
+			m_animator.Play(m_curAnimHash);
+		}
+	}
+
+	/// <summary>Whether the state last set has played to its end.</summary>
+	public bool IsAtEndAnimation()
+	{
+		AnimatorStateInfo info = m_animator.GetCurrentAnimatorStateInfo(0);
+		return info.nameHash == m_curAnimHash && info.normalizedTime >= 1f;
+	}
+
+	public void UpdateDisplayDirection(int facing)
+	{
+		m_facing = facing;
+		Vector3 scale = root.localScale;
+		scale.x = Mathf.Abs(scale.x) * -facing;
+		root.localScale = scale;
+	}
+
+	/// <summary>The animator's root motion of this frame along x, in the world.</summary>
+	public virtual float RootMotionX()
+	{
+		return -m_facing * m_animator.deltaPosition.x;
+	}
+}

@@ -1,0 +1,250 @@
+using System.Collections.Generic;
+using Sydaza;
+using UnityEngine;
+
+/// <summary>A monster of a level: its master row and level.</summary>
+public class MonsterModel
+{
+	public int MonsterId;
+	public int Level;
+
+	public MonsterData Data { get { return Database.Instance.getMonsterData(MonsterId); } }
+}
+
+/// <summary>
+/// A monster and its AI (GetAIParams): it notices the player within its front, back and top ranges
+/// and faces it; then it takes the action group of its distance band, draws a pattern by the
+/// group's rates and runs the pattern's actions in turn: a move (MakeAttack) walks into its reach on
+/// the floor run and runs to its end; no move idles for IDLE_ACTION_TIMEOUT seconds.
+/// </summary>
+public class Monster : Character
+{
+	public const float IDLE_ACTION_TIMEOUT = 1.5f;
+
+	public enum MonsterBehavior
+	{
+		UNKNOWN,
+		ATTACK,
+		DOWN,
+		IDLE,
+		MOVE,
+		HURT,
+		DEAD,
+	}
+
+	public MonsterModel m_data;
+	public MonsterAttackMove m_move;
+	public float m_distToPlayer;
+
+	protected MonsterBehavior m_behavior = MonsterBehavior.UNKNOWN;
+	private bool m_noticed;
+	private readonly Queue<string> m_actions = new Queue<string>();
+	private float m_idleTime;
+	private float m_rootMotionXScale = 1f;
+	private bool m_hitOpen;
+	private bool m_hitDone;
+	private readonly List<AnimClipOBB> m_hitBoxes = new List<AnimClipOBB>();
+
+	protected override void Awake()
+	{
+		base.Awake();
+	}
+
+	public void Init(MonsterModel model)
+	{
+		m_data = model;
+		m_maxHp = m_hp = model.Data.HpMax(model.Level);
+		Init();
+	}
+
+	public virtual MonsterAttackMove MakeAttack(string attackName)
+	{
+		return null;
+	}
+
+	public MonsterBehavior GetBehavior() { return m_behavior; }
+	public Vector2 GetPosition() { return movement.GetPosition(); }
+	public void SetPosition(Vector2 pos) { movement.SetPosition(pos); }
+	public void SetImpulse(float x, float y) { movement.SetImpulse(x, y); }
+	public AABB GetAABB() { return movement.GetAABB(); }
+	public AnimatorStateInfo CurrentMotionInfo() { return m_animator.GetCurrentAnimatorStateInfo(0); }
+	public void SetRootMotionXScale(float scale) { m_rootMotionXScale = scale; }
+	public override float RootMotionX() { return base.RootMotionX() * m_rootMotionXScale; }
+
+	/// <summary>x kept inside the floor run.</summary>
+	public float ClampInMoveXRange(float x)
+	{
+		MonsterMovement m = (MonsterMovement)movement;
+		return Mathf.Clamp(x, m.minX, m.maxX);
+	}
+
+	public void FacePlayer()
+	{
+		UpdateDisplayDirection(movement.GetViewSide(CellMap.GetInstance().playerLogic.GetPosition().x));
+	}
+
+	/// <summary>The player is in sight: ahead within the front range or behind within the back range, and within the top range above.</summary>
+	public bool CanSee(Vector2 target)
+	{
+		MonsterAIParamsData ai = m_data.Data.GetAIParams();
+		Vector2 pos = GetPosition();
+		float ahead = (target.x - pos.x) * m_facing;
+		float range = ahead >= 0 ? ai.frontVisibleRange : ai.backVisibleRange;
+		return Mathf.Abs(target.x - pos.x) <= range && target.y - pos.y <= ai.topVisibleRange;
+	}
+
+	/// <summary>The group of the distance band: the first action type value above the distance, else the extra last group.</summary>
+	public int GetActionGroup()
+	{
+		int[] values = m_data.Data.GetAIParams().actionTypeValues;
+		for (int i = 0; i < values.Length; i++) {
+			if (m_distToPlayer < values[i]) { return i; }
+		}
+		return values.Length;
+	}
+
+	/// <summary>The pattern that a roll from 0 to the sum of the rates falls in; -1 when all rates are 0.</summary>
+	public static int DrawPattern(int[] rates, int roll)
+	{
+		for (int i = 0; i < rates.Length; i++) {
+			if (roll < rates[i]) { return i; }
+			roll -= rates[i];
+		}
+		return -1;
+	}
+
+	public override void update()
+	{
+		if (m_behavior == MonsterBehavior.DEAD) {
+			if (IsAtEndAnimation()) {
+				gameObject.SetActive(false);
+				MonoSingleton<CriSoundManager>.Instance.PlayMonsterDownSfx(m_data.Data.MonsterSize);
+			}
+			return;
+		}
+		if (m_behavior == MonsterBehavior.HURT) {
+			if (!IsAtEndAnimation()) { return; }
+			m_behavior = MonsterBehavior.UNKNOWN;
+			SetAnimation("idle");
+		}
+		Player player = CellMap.GetInstance().playerLogic;
+		Vector2 target = player.GetPosition();
+		m_distToPlayer = Mathf.Abs(target.x - GetPosition().x);
+		if (!m_noticed) {
+			if (!CanSee(target)) { return; }
+			m_noticed = true;
+			FacePlayer();
+		}
+		Vector2 impulse = movement.GetImpulse();
+		switch (m_behavior) {
+			case MonsterBehavior.UNKNOWN:
+				NextAction();
+				break;
+			case MonsterBehavior.IDLE:
+				m_idleTime += Time.deltaTime;
+				if (m_idleTime >= IDLE_ACTION_TIMEOUT) { m_behavior = MonsterBehavior.UNKNOWN; }
+				break;
+			case MonsterBehavior.MOVE:
+				FacePlayer();
+				float x = GetPosition().x;
+				float next = ClampInMoveXRange(x + m_facing * speed * Time.deltaTime);
+				if (m_distToPlayer <= m_move.MaxAttackRange || Mathf.Abs(next - x) < 0.0001f) {
+					SetImpulse(0, impulse.y);
+					m_behavior = MonsterBehavior.ATTACK;
+					m_move.Start();
+				} else {
+					SetImpulse((next - x) / Time.deltaTime, impulse.y);
+				}
+				break;
+			case MonsterBehavior.ATTACK:
+				if (movement.GetViewSide(target.x) != m_facing) { m_move.EndRotate(); }
+				if (m_move.Update() == MonsterBehavior.UNKNOWN) {
+					m_move = null;
+					m_behavior = MonsterBehavior.UNKNOWN;
+					SetAnimation("idle");
+				}
+				break;
+		}
+	}
+
+	private void NextAction()
+	{
+		if (m_actions.Count == 0) {
+			MonsterAIParamsData ai = m_data.Data.GetAIParams();
+			int group = GetActionGroup();
+			int[] rates = ai.actionRates[group];
+			int sum = 0;
+			foreach (int rate in rates) { sum += rate; }
+			int pattern = DrawPattern(rates, Random.Range(0, sum));
+			if (pattern < 0) { return; }
+			foreach (string action in ai.actionTable[group][pattern]) { m_actions.Enqueue(action); }
+			if (m_actions.Count == 0) { return; }
+		}
+		string name = m_actions.Dequeue();
+		m_move = MakeAttack(name);
+		if (m_move == null) {
+			m_idleTime = 0;
+			m_behavior = MonsterBehavior.IDLE;
+			SetAnimation("idle");
+		} else {
+			m_move.name = name;
+			m_behavior = MonsterBehavior.MOVE;
+			SetAnimation("walk");
+		}
+	}
+
+	/// <summary>The first overlap of an open window's boxes with the player hits it once.</summary>
+	public override void UpdateHits()
+	{
+		if (animExtraController == null) { return; }
+		List<KeyValuePair<AnimClipHitDef, bool>> events = animExtraController.GetHitEvents();
+		if (events != null) {
+			foreach (KeyValuePair<AnimClipHitDef, bool> e in events) {
+				m_hitOpen = e.Value;
+				if (e.Value) { m_hitDone = false; }
+			}
+		}
+		if (!m_hitOpen || m_hitDone || m_behavior != MonsterBehavior.ATTACK) { return; }
+		Player player = CellMap.GetInstance().playerLogic;
+		if (player.IsDead()) { return; }
+		AABB box = player.GetAABB();
+		animExtraController.GetOBBs(m_hitBoxes, movement.map);
+		foreach (AnimClipOBB obb in m_hitBoxes) {
+			if (box.Intersect(obb.center, obb.extents, obb.i, obb.j)) {
+				m_hitDone = true;
+				HitPlayer(m_move, player, new Vector2(movement.GetViewSide(player.GetPosition().x), 0));
+				return;
+			}
+		}
+	}
+
+	/// <summary>Damage: Attack(level) × the move's multiplier (tbl_monster_attack) less the player's Defense, at least 1.</summary>
+	public void HitPlayer(MonsterAttackMove move, Player player, Vector2 dir)
+	{
+		MonsterData data = m_data.Data;
+		MonsterAttackData attack = move != null ? Database.Instance.getMonsterAttackData(data.BaseAIMonsterId, move.name) : null;
+		float multiplier = attack != null ? attack.attackMultiplier : 1f;
+		int damage = Mathf.Max(1, (int)(data.Attack(m_data.Level) * multiplier) - player.GetDefense());
+		player.ReceiveHit(damage, dir);
+	}
+
+	public override void SetDamage(int damage, bool isHurt = true, bool resetHitDir = false, bool blownAway = false)
+	{
+		base.SetDamage(damage, isHurt, resetHitDir, blownAway);
+		m_noticed = true;
+		if (IsDead()) {
+			m_behavior = MonsterBehavior.DEAD;
+			movement.isAlive = false;
+			SetAnimation("dead");
+		} else if (isHurt) {
+			m_move = null;
+			m_actions.Clear();
+			m_behavior = MonsterBehavior.HURT;
+			SetAnimation("hurt");
+		}
+	}
+}
+
+public class Mascot : Monster {}
+
+public class Slime : Monster {}

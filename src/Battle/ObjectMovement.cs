@@ -1,0 +1,102 @@
+using UnityEngine;
+
+/// <summary>
+/// A body on the CellMap: its box (boxSize, standing on its position), impulse (velocity), gravity
+/// and the solid cells it cannot enter.
+/// </summary>
+public class ObjectMovement : MonoBehaviour
+{
+	public Vector2 boxSize = new Vector2(1f, 1f);
+	public CellMap map;
+	public int layer;
+	public float displayDepthDiff;
+	public bool isAlive = true;
+
+	protected Vector2 position;
+	protected Vector2 impulse;
+	protected bool grounded;
+
+	public Vector2 GetPosition() { return position; }
+	public void SetPosition(Vector2 pos) { position = pos; }
+	public Vector2 GetImpulse() { return impulse; }
+	public void SetImpulse(float x, float y) { impulse = new Vector2(x, y); }
+	public bool IsGrounded() { return grounded; }
+
+	public AABB GetAABB()
+	{
+		return new AABB {
+			min = new Vector2(position.x - boxSize.x / 2, position.y),
+			max = new Vector2(position.x + boxSize.x / 2, position.y + boxSize.y),
+			layer = layer,
+		};
+	}
+
+	/// <summary>1 when x is on the right of the body, else -1.</summary>
+	public int GetViewSide(float x)
+	{
+		return x > position.x ? 1 : -1;
+	}
+
+	/// <summary>Moves the body by its impulse and gravity, and rootMotionX spread over the steps.</summary>
+	public void Simulate(int steps, float rootMotionX)
+	{
+		const float e = 0.0001f;
+		for (int n = 0; n < steps; n++) {
+			float dt = World.timeStep;
+			impulse.y += World.gravity * dt;
+			if (grounded) {
+				// Friction stops a knock-back on the ground.
+				impulse.x = Mathf.Abs(impulse.x) <= 20f * dt ? 0 : impulse.x - Mathf.Abs(impulse.x) / impulse.x * 20f * dt;
+			}
+			float x = position.x + impulse.x * dt + rootMotionX / steps;
+			if (!Blocked(x, position.y)) { position.x = x; } else { impulse.x = 0; }
+			float y = position.y + impulse.y * dt;
+			grounded = false;
+			if (!Blocked(position.x, y)) {
+				position.y = y;
+			} else {
+				if (impulse.y < 0) {
+					position.y = Mathf.FloorToInt(y + 0.5f + e) + 0.5f;
+					grounded = true;
+				}
+				impulse.y = 0;
+			}
+		}
+	}
+
+	private bool Blocked(float x, float y)
+	{
+		const float e = 0.0001f;
+		int i0 = Mathf.FloorToInt(x - boxSize.x / 2 + 0.5f + e), i1 = Mathf.FloorToInt(x + boxSize.x / 2 + 0.5f - e);
+		int j0 = Mathf.FloorToInt(y + 0.5f + e), j1 = Mathf.FloorToInt(y + boxSize.y + 0.5f - e);
+		for (int i = i0; i <= i1; i++) {
+			for (int j = j0; j <= j1; j++) {
+				if (map.IsSolid(i, j, layer)) { return true; }
+			}
+		}
+		return false;
+	}
+
+	/// <summary>Puts the object at its position, on its layer (the cell's z).</summary>
+	public void SyncTransform()
+	{
+		transform.position = new Vector3(position.x, position.y, layer);
+	}
+}
+
+public class MonsterMovement : ObjectMovement
+{
+	public Monster logicObject;
+	/// <summary>The floor run the monster walks on.</summary>
+	public float minX;
+	public float maxX;
+
+	void Awake()
+	{
+		logicObject = GetComponent<Monster>();
+	}
+}
+
+public class PlayerMovement : ObjectMovement
+{
+}
