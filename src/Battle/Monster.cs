@@ -48,6 +48,7 @@ public class Monster : Character
 	protected override void Awake()
 	{
 		base.Awake();
+		((MonsterMovement)movement).logicObject = this;
 	}
 
 	public void Init(MonsterModel model)

@@ -90,11 +90,6 @@ public class MonsterMovement : ObjectMovement
 	/// <summary>The floor run the monster walks on.</summary>
 	public float minX;
 	public float maxX;
-
-	void Awake()
-	{
-		logicObject = GetComponent<Monster>();
-	}
 }
 
 public class PlayerMovement : ObjectMovement
