@@ -1,4 +1,4 @@
-// Stand-in for the game engine's cameras, layers, screen, text components, textures, materials, shaders
+// Stand-in for the game engine's cameras, layers, screen, text components, textures, materials, renderers, shaders
 // and immediate-mode GUI. Nothing is drawn: these hold the values the game sets and reads back.
 using System;
 using System.Collections.Generic;
