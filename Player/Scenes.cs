@@ -3,7 +3,7 @@ using Edge.Scene;
 using UnityEngine;
 using UnityEngine.Host;
 
-namespace Player
+namespace PlayerStart
 {
 	public static class Scenes
 	{
@@ -27,6 +27,7 @@ namespace Player
 				new GameObject("GameFlowManager").AddComponent<GameFlowManager>().bootOnStart = true;
 			});
 			Engine.RegisterScene("home", () => new GameObject("HomeSceneController").AddComponent<HomeSceneController>());
+			Engine.RegisterScene("play", () => Object.Instantiate(Resources.Load("Battle/PlayScene")).name = "PlayScene");
 		}
 	}
 }

@@ -12,10 +12,19 @@ public class HomeGUI : StackControllerGenerics
 	public UILabel goldLabel;
 	public UILabel gemLabel;
 	public GameObject exchangeButton;
+	public GameObject battleButton;
+	public int fieldId = 1;
 
 	void Start()
 	{
 		UIEventListener.Get(exchangeButton).onClick = OnExchangeClick;
+		UIEventListener.Get(battleButton).onClick = OnBattleClick;
+	}
+
+	private void OnBattleClick(GameObject button)
+	{
+		PlaySceneNode.battle = new BattleData(Database.Instance.GetFieldData(fieldId));
+		GameFlowManager.Instance.ChangeGameState(Constants.GAME_STATE.PLAY);
 	}
 
 	protected override void OnNodeEnable()

@@ -1,4 +1,4 @@
-// Stand-in for the game engine's cameras, layers, screen, text components, textures, materials, shaders
+// Stand-in for the game engine's cameras, layers, screen, text components, textures, materials, renderers, shaders
 // and immediate-mode GUI. Nothing is drawn: these hold the values the game sets and reads back.
 using System;
 using System.Collections.Generic;
@@ -28,6 +28,8 @@ namespace UnityEngine
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 		public static float Round(float f) { return (float)Math.Round(f); }
+		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
 		public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 	}
@@ -83,6 +85,7 @@ namespace UnityEngine
 			return transform.position + transform.rotation * v;
 		}
 
+		public float aspect { get { return Aspect; } }
 		float Aspect { get { return (float)Screen.width / Screen.height; } }
 		float HalfFovTan { get { return (float)Math.Tan(fieldOfView * Math.PI / 360.0); } }
 	}
@@ -170,6 +173,7 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
+		readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
 
 		public Material(Shader shader) { this.shader = shader; }
 
@@ -180,6 +184,15 @@ namespace UnityEngine
 			set { m_Textures["_MainTex"] = value; }
 		}
 		public void SetTexture(string propertyName, Texture texture) { m_Textures[propertyName] = texture; }
+		public void SetColor(string propertyName, Color color) { m_Colors[propertyName] = color; }
+		public Color GetColor(string propertyName) { Color c; m_Colors.TryGetValue(propertyName, out c); return c; }
+	}
+
+	/// <summary>Draws nothing: holds its material (a blank one until set).</summary>
+	public class Renderer : Component
+	{
+		Material m_Material;
+		public Material sharedMaterial { get { return m_Material ?? (m_Material = new Material(Shader.Find("Default")) { name = "Default" }); } set { m_Material = value; } }
 	}
 
 	public static class SleepTimeout
