@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// The home screen, at the bottom of the HUD's stack: the current avatar and the player's gold and
 /// gems.
@@ -9,6 +11,19 @@ public class HomeGUI : StackControllerGenerics
 	public UILabel avatarLabel;
 	public UILabel goldLabel;
 	public UILabel gemLabel;
+	public GameObject gamePadButton;
+	public GoogleButton googleButton;
+
+	void Start()
+	{
+		UIEventListener.Get(gamePadButton).onClick = OnGamePadClick;
+		googleButton.Show();
+	}
+
+	private void OnGamePadClick(GameObject button)
+	{
+		navigationController.Push<GamePadSettingController, GamePadSettingController.GamePadSettingControllerPrefabLoader>(GamePadSettingController.GUI_NAME, (int)EdgeGUINode.ScreenId.UNKNOWN);
+	}
 
 	protected override void OnNodeEnable()
 	{

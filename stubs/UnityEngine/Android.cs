@@ -377,4 +377,10 @@ namespace UnityEngine.Host
 			return value is JavaObject ? new AndroidJavaObject((JavaObject)value) : value;
 		}
 	}
+
+	/// <summary>The device settings, for the plug-in stand-ins that read the device (its accounts).</summary>
+	public static class Device
+	{
+		public static JObject Settings { get { return Java.Settings; } }
+	}
 }

@@ -96,6 +96,11 @@ namespace UnityEngine
 		public static void SetString(string key, string value) { Values[key] = value; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
+		// Numbers read back from the file are long or double.
+		public static void SetInt(string key, int value) { Values[key] = value; }
+		public static int GetInt(string key) { object v; return Values.TryGetValue(key, out v) && (v is int || v is long) ? Convert.ToInt32(v) : 0; }
+		public static void SetFloat(string key, float value) { Values[key] = value; }
+		public static float GetFloat(string key) { object v; return Values.TryGetValue(key, out v) && (v is float || v is double) ? Convert.ToSingle(v) : 0f; }
 		public static void DeleteKey(string key) { Values.Remove(key); }
 		public static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values, Formatting.Indented)); }
 	}

@@ -1,0 +1,14 @@
+// Stand-in for the Google Play Games plug-in's cloud-save client interface and its listener.
+namespace GooglePlayGames.BasicApi
+{
+	public interface OnStateLoadedListener
+	{
+	}
+
+	public interface AppStateClient
+	{
+		void LoadState(int slot, OnStateLoadedListener listener);
+
+		void UpdateState(int slot, byte[] data, OnStateLoadedListener listener);
+	}
+}
