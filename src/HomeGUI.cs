@@ -14,11 +14,20 @@ public class HomeGUI : StackControllerGenerics
 	public GameObject exchangeButton;
 	public GameObject battleButton;
 	public int fieldId = 1;
+	public GameObject gamePadButton;
+	public GoogleButton googleButton;
 
 	void Start()
 	{
 		UIEventListener.Get(exchangeButton).onClick = OnExchangeClick;
 		UIEventListener.Get(battleButton).onClick = OnBattleClick;
+		UIEventListener.Get(gamePadButton).onClick = OnGamePadClick;
+		googleButton.Show();
+	}
+
+	private void OnGamePadClick(GameObject button)
+	{
+		navigationController.Push<GamePadSettingController, GamePadSettingController.GamePadSettingControllerPrefabLoader>(GamePadSettingController.GUI_NAME, (int)EdgeGUINode.ScreenId.UNKNOWN);
 	}
 
 	private void OnBattleClick(GameObject button)
