@@ -132,6 +132,8 @@ namespace UnityEngine.Host
 			foreach (MonoBehaviour mb in LiveBehaviours().Where(b => b.m_Started)) if (mb.m_Live) Messages.Call(mb, "Update");
 			Coroutines.Resume(false);
 			if (s_PendingAsync != null && s_PendingAsync.m_Progress < 0.9f) s_PendingAsync.m_Progress = 0.9f;
+			foreach (Animator animator in AllObjects().Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Animator>()).ToList())
+				if (animator.enabled && animator.gameObject.activeInHierarchy) animator.Advance(deltaTime);
 			foreach (MonoBehaviour mb in LiveBehaviours().Where(b => b.m_Started)) if (mb.m_Live) Messages.Call(mb, "LateUpdate");
 			foreach (GameObject go in AllObjects().Where(o => o.activeInHierarchy && o.GetComponents<Camera>().Any(c => c.enabled)))
 				Messages.Send(go, "OnPreRender", null);

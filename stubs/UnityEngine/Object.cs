@@ -188,6 +188,7 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject.transform; } }
+		public Renderer renderer { get { return m_GameObject.GetComponent<Renderer>(); } }
 		public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
 
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
@@ -279,6 +280,8 @@ namespace UnityEngine
 			get { return m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
 			set { m_LocalPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
 		}
+		/// <summary>Moves the object in its own space (its rotation, not its scale).</summary>
+		public void Translate(Vector3 translation) { position = position + rotation * translation; }
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{

@@ -91,6 +91,13 @@ namespace UnityEngine
 	public class TextMesh : Component
 	{
 		public string text;
+		public Font font;
+	}
+
+	/// <summary>A font: its material holds the glyph texture (a blank placeholder).</summary>
+	public class Font : Object
+	{
+		public Material material;
 	}
 
 	public class Texture : Object { }
@@ -168,11 +175,38 @@ namespace UnityEngine
 		readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
 
 		public Material(Shader shader) { this.shader = shader; }
+		/// <summary>A copy of another material: its shader and textures.</summary>
+		public Material(Material source)
+		{
+			shader = source.shader;
+			name = source.name;
+			foreach (var pair in source.m_Textures) m_Textures[pair.Key] = pair.Value;
+		}
 
 		public Shader shader { get; private set; }
-		public Texture mainTexture { get { Texture tex; return m_Textures.TryGetValue("_MainTex", out tex) ? tex : null; } }
+		public Texture mainTexture { get { Texture tex; return m_Textures.TryGetValue("_MainTex", out tex) ? tex : null; } set { SetTexture("_MainTex", value); } }
 		public void SetTexture(string propertyName, Texture texture) { m_Textures[propertyName] = texture; }
 	}
+
+	/// <summary>Draws nothing: holds its material (a blank one until set).</summary>
+	public class Renderer : Component
+	{
+		Material m_Material;
+		bool m_OwnCopy;
+		public Material sharedMaterial { get { return m_Material ?? (m_Material = new Material(Shader.Find("Default")) { name = "Default" }); } set { m_Material = value; m_OwnCopy = false; } }
+		/// <summary>The renderer's own material: a copy of the shared one, made on first read.</summary>
+		public Material material
+		{
+			get
+			{
+				if (!m_OwnCopy) { m_Material = new Material(sharedMaterial) { name = sharedMaterial.name + " (Instance)" }; m_OwnCopy = true; }
+				return m_Material;
+			}
+			set { m_Material = value; m_OwnCopy = true; }
+		}
+	}
+
+	public class MeshRenderer : Renderer { }
 
 	public static class SleepTimeout
 	{
@@ -205,7 +239,6 @@ namespace UnityEngine
 		public static void Label(Rect position, string text) { }
 	}
 
-	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }

@@ -4,4 +4,31 @@ using UnityEngine;
 public static class NGUITools
 {
 	public static bool GetActive(GameObject go) { return go && go.activeInHierarchy; }
+
+	/// <summary>An instance of the prefab under the parent: local position zero, no rotation, scale one, the parent's layer.</summary>
+	public static GameObject AddChild(GameObject parent, GameObject prefab)
+	{
+		GameObject go = Object.Instantiate(prefab);
+		if (go != null && parent != null)
+		{
+			Transform t = go.transform;
+			t.parent = parent.transform;
+			t.localPosition = Vector3.zero;
+			t.localRotation = Quaternion.identity;
+			t.localScale = Vector3.one;
+			go.layer = parent.layer;
+		}
+		return go;
+	}
+
+	/// <summary>The component of type T on the object or the nearest of its parents.</summary>
+	public static T FindInParents<T>(GameObject go) where T : Component
+	{
+		for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
+		{
+			T comp = t.GetComponent<T>();
+			if (comp != null) return comp;
+		}
+		return null;
+	}
 }

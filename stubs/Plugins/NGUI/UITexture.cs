@@ -8,7 +8,16 @@ public class UITexture : MonoBehaviour
 
 	public Material material { get { return mMat; } set { mMat = value; } }
 
-	public Texture mainTexture { get { return mMat != null ? mMat.mainTexture : null; } }
+	/// <summary>Setting it makes the widget's material (with its shader) when it has none.</summary>
+	public Texture mainTexture
+	{
+		get { return mMat != null ? mMat.mainTexture : null; }
+		set
+		{
+			if (mMat == null) mMat = new Material(shader);
+			mMat.mainTexture = value;
+		}
+	}
 
 	/// <summary>The material's shader, else the toolkit's default "Unlit/Texture".</summary>
 	public Shader shader

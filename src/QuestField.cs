@@ -1,0 +1,6 @@
+/// <summary>
+/// A field of a quest area.
+/// </summary>
+public class QuestField
+{
+}
