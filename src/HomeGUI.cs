@@ -1,3 +1,7 @@
+using System.Linq;
+using Sydaza;
+using UnityEngine;
+
 /// <summary>
 /// The home screen, at the bottom of the HUD's stack: the current avatar and the player's gold and
 /// gems.
@@ -9,6 +13,17 @@ public class HomeGUI : StackControllerGenerics
 	public UILabel avatarLabel;
 	public UILabel goldLabel;
 	public UILabel gemLabel;
+	public GameObject eventCompleteButton;
+	public GameObject dropDownButton;
+	public UILabel dropDownLabel;
+	public UIDropDownPanel dropDownPanel;
+
+	protected override void Awake()
+	{
+		base.Awake();
+		UIEventListener.Get(eventCompleteButton).onClick = OnEventCompleteClick;
+		UIEventListener.Get(dropDownButton).onClick = OnDropDownClick;
+	}
 
 	protected override void OnNodeEnable()
 	{
@@ -23,5 +38,24 @@ public class HomeGUI : StackControllerGenerics
 		avatarLabel.text = avatar != null ? avatar.Name : string.Empty;
 		goldLabel.text = user.Gold.ToString();
 		gemLabel.text = user.Gems.ToString();
+	}
+
+	/// <summary>Plays the "COMPLETED" animation of the first event area; it goes when its clip ends.</summary>
+	void OnEventCompleteClick(GameObject button)
+	{
+		DataEntry row = Database.Instance.database.Entries("tbl_quest_event_area").FirstOrDefault();
+		if (row == null) { return; }
+		QuestEventArea area = new QuestEventArea(row);
+		QuestEventCompleteAnim anim = GUIManager.Instance.LoadPopup<QuestEventCompleteAnim, QuestEventCompleteAnimLoader>(QuestEventCompleteAnim.GUIName);
+		anim.Setup(row.getText("Name"), area, row.getNumber("Package"));
+		anim.trigger.endAnimationCallback = () => GUIManager.Instance.Hide(anim);
+	}
+
+	/// <summary>Opens the drop-down picker with five items; the picked key goes on the button.</summary>
+	void OnDropDownClick(GameObject button)
+	{
+		dropDownPanel.gameObject.SetActive(true);
+		dropDownPanel.dropDownPanelConfirmClick = item => dropDownLabel.text = item.Key;
+		dropDownPanel.Setup(5);
 	}
 }
