@@ -36,6 +36,7 @@ namespace Game.Tests
 			Assert.Equal("1", anim.MapBG.mainTexture.name);
 			Assert.Equal("compass_rose", anim.Compass.mainTexture.name);
 			Assert.Equal("character_hand", anim.CharacterLeftHand.mainTexture.name);
+			Assert.Equal("edge_gui_burst", anim.Burst.sprite.name);
 			Frames(70);
 			Assert.False(anim);
 			Assert.Null(GUIManager.Instance.GetVisible(QuestEventCompleteAnim.GUIName));

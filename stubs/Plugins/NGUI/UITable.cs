@@ -7,6 +7,7 @@ public class UITable : MonoBehaviour
 	public Vector2 padding;
 	public bool repositionNow;
 	bool mStarted;
+	int mCount;
 
 	void Start()
 	{
@@ -14,9 +15,10 @@ public class UITable : MonoBehaviour
 		Reposition();
 	}
 
+	/// <summary>Children destroyed with Destroy go at the end of the frame: a changed count lays the rest out again.</summary>
 	void LateUpdate()
 	{
-		if (!repositionNow) return;
+		if (!repositionNow && transform.childCount == mCount) return;
 		repositionNow = false;
 		Reposition();
 	}
@@ -25,6 +27,7 @@ public class UITable : MonoBehaviour
 	public void Reposition()
 	{
 		if (!mStarted) { repositionNow = true; return; }
+		mCount = transform.childCount;
 		float y = 0f;
 		foreach (Transform child in transform)
 		{
