@@ -30,7 +30,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void DropDownButtonListsFiveItemsAndADragOfOneRowPicksTheSecond()
+		public void DropDownButtonListsFiveItemsAndADragCentresAndPicksTheNearest()
 		{
 			BootToHome();
 			Home.dropDownButton.SendMessage("OnClick");
