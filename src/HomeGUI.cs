@@ -1,3 +1,5 @@
+using System.Linq;
+using Sydaza;
 using UnityEngine;
 
 /// <summary>
@@ -36,6 +38,18 @@ public class HomeGUI : StackControllerGenerics
 		GameFlowManager.Instance.ChangeGameState(Constants.GAME_STATE.PLAY);
 	}
 
+	public GameObject eventCompleteButton;
+	public GameObject dropDownButton;
+	public UILabel dropDownLabel;
+	public UIDropDownPanel dropDownPanel;
+
+	protected override void Awake()
+	{
+		base.Awake();
+		UIEventListener.Get(eventCompleteButton).onClick = OnEventCompleteClick;
+		UIEventListener.Get(dropDownButton).onClick = OnDropDownClick;
+	}
+
 	protected override void OnNodeEnable()
 	{
 		base.OnNodeEnable();
@@ -54,5 +68,24 @@ public class HomeGUI : StackControllerGenerics
 	private void OnExchangeClick(GameObject button)
 	{
 		navigationController.Push<ItemExchangeGUI, ItemExchangeGUILoader>(ItemExchangeGUI.GUI_NAME, (int)ScreenId.ITEM_EXCHANGE);
+	}
+
+	/// <summary>Plays the "COMPLETED" animation of the first event area; it goes when its clip ends.</summary>
+	void OnEventCompleteClick(GameObject button)
+	{
+		DataEntry row = Database.Instance.database.Entries("tbl_quest_event_area").FirstOrDefault();
+		if (row == null) { return; }
+		QuestEventArea area = new QuestEventArea(row);
+		QuestEventCompleteAnim anim = GUIManager.Instance.LoadPopup<QuestEventCompleteAnim, QuestEventCompleteAnimLoader>(QuestEventCompleteAnim.GUIName);
+		anim.Setup(row.getText("Name"), area, row.getNumber("Package"));
+		anim.trigger.endAnimationCallback = () => GUIManager.Instance.Hide(anim);
+	}
+
+	/// <summary>Opens the drop-down picker with five items; the picked key goes on the button.</summary>
+	void OnDropDownClick(GameObject button)
+	{
+		dropDownPanel.gameObject.SetActive(true);
+		dropDownPanel.dropDownPanelConfirmClick = item => dropDownLabel.text = item.Key;
+		dropDownPanel.Setup(5);
 	}
 }

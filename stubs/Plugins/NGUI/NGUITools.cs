@@ -31,4 +31,15 @@ public static class NGUITools
 		}
 		return go;
 	}
+
+	/// <summary>The component of type T on the object or the nearest of its parents.</summary>
+	public static T FindInParents<T>(GameObject go) where T : Component
+	{
+		for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
+		{
+			T comp = t.GetComponent<T>();
+			if (comp != null) return comp;
+		}
+		return null;
+	}
 }
