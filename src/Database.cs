@@ -64,6 +64,9 @@ public class Database
 	public ItemData getItemProperties(int id) { return Get("tbl_item", id, e => new ItemData(e)); }
 	public EvolutionItemProperties getEvolutionItemProperties(int id) { return Get("tbl_evolution_item", id, e => new EvolutionItemProperties(e)); }
 	public ExchangeItemEquipProperties GetExchangeItemEquipProperties(int id) { return Get("tbl_exchange_item_equip", id, e => new ExchangeItemEquipProperties(e)); }
+	public TicketData GetTicketData(int id) { return Get("tbl_ticket", id, e => new TicketData(e)); }
+	public MissionData getMissionData(int id) { return Get("tbl_mission", id, e => new MissionData(e)); }
+	public MissionTypeData getMissionTypeData(int type) { return Get("tbl_mission_type", type, e => new MissionTypeData(e)); }
 
 	public PassiveSkillData getPassiveSkillData(int id, int level)
 	{

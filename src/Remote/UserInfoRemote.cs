@@ -10,11 +10,18 @@ namespace UserInfoRemote
 		public int Gems;
 		public int FriendPoints;
 		public int MainAvatarId;
-		public List<AvatarModel> Avatars;
+		public List<AvatarModel> Avatar;
 		public List<Deck> Decks;
 		public List<GearModel> Gears;
 		public List<ItemModel> Items;
 		public List<ItemExchangeRemote.UserExchangeMaterial> ExchangeMaterials;
+		public List<EvolutionItemModel> EvolutionItems;
+		public HomeInfo HomeInfo;
+		public List<MissionRemote.Mission> Missions;
+		public int TutorialStatus;
+		/// <summary>How many gears the gear box holds, and the most of each item id the player may hold.</summary>
+		public int MaxGearBoxNum;
+		public Dictionary<int, int> ItemLimits;
 	}
 
 	/// <summary>One deck of an avatar: its slot (BackpackItem.EquipSlotType) and the user gears in it.</summary>

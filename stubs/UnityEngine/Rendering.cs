@@ -22,6 +22,7 @@ namespace UnityEngine
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
@@ -112,6 +113,7 @@ namespace UnityEngine
 		TextureFormat m_Format = TextureFormat.ARGB32;
 
 		public Texture2D() { }
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { m_Width = width; m_Height = height; m_Format = format; }
 
 		public int width { get { return m_Width; } }

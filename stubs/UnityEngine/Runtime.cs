@@ -116,7 +116,11 @@ namespace UnityEngine
 		[SerializeField] bool m_Enabled = true;
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 	}
-	public class BoxCollider : Collider { }
+	public class BoxCollider : Collider
+	{
+		public bool isTrigger;
+		public Vector3 size = Vector3.one;
+	}
 }
 
 namespace UnityEngine

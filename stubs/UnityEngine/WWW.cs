@@ -65,6 +65,9 @@ namespace UnityEngine
 		public bool isDone { get { return m_IsDone; } }
 		public string error { get { return m_IsDone ? m_Error : null; } }
 		public byte[] bytes { get { return m_IsDone ? m_Bytes : new byte[0]; } }
+		public int bytesDownloaded { get { return bytes.Length; } }
+		/// <summary>Sizes the texture from the downloaded PNG or JPG (Texture2D.LoadImage).</summary>
+		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
 		public string text { get { return new UTF8Encoding(false).GetString(bytes).TrimStart('\uFEFF'); } }
 		/// <summary>A new texture on each call, sized from the downloaded PNG or JPG (Texture2D.LoadImage).</summary>
 		public Texture2D texture

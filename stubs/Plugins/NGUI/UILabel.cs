@@ -1,9 +1,13 @@
-// Stand-in for the NGUI 2.x label widget: holds the text it displays.
+// Stand-in for the NGUI 2.x label widget: holds the text it displays and the font that measures it.
 using UnityEngine;
 
-public class UILabel : MonoBehaviour
+public class UILabel : UIWidget
 {
 	[SerializeField] string mText = "";
 
 	public string text { get { return mText; } set { mText = value ?? ""; } }
+
+	public UIFont font;
+
+	public UIFont.SymbolStyle symbolStyle = UIFont.SymbolStyle.Uncolored;
 }

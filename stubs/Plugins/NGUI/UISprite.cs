@@ -1,7 +1,7 @@
 // Stand-in for the NGUI 2.x sprite widget: holds the name of the sprite it displays.
 using UnityEngine;
 
-public class UISprite : MonoBehaviour
+public class UISprite : UIWidget
 {
 	[SerializeField] string mSpriteName = "";
 

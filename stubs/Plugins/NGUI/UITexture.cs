@@ -1,14 +1,19 @@
 // Stand-in for the NGUI 2.x texture widget: holds the material (and through it the texture) it displays.
 using UnityEngine;
 
-public class UITexture : MonoBehaviour
+public class UITexture : UIWidget
 {
 	Material mMat;
 	Shader mShader;
 
 	public Material material { get { return mMat; } set { mMat = value; } }
 
-	public Texture mainTexture { get { return mMat != null ? mMat.mainTexture : null; } }
+	/// <summary>Setting a texture gives the widget a material of its shader if it has none.</summary>
+	public Texture mainTexture
+	{
+		get { return mMat != null ? mMat.mainTexture : null; }
+		set { if (mMat == null) mMat = new Material(shader); mMat.SetTexture("_MainTex", value); }
+	}
 
 	/// <summary>The material's shader, else the toolkit's default "Unlit/Texture".</summary>
 	public Shader shader
@@ -19,5 +24,12 @@ public class UITexture : MonoBehaviour
 			if (mShader == null) mShader = Shader.Find("Unlit/Texture");
 			return mShader;
 		}
+	}
+
+	/// <summary>Scales the widget to the texture's size in pixels.</summary>
+	public override void MakePixelPerfect()
+	{
+		Texture2D tex = mainTexture as Texture2D;
+		if (tex != null) transform.localScale = new Vector3(tex.width, tex.height, 1f);
 	}
 }

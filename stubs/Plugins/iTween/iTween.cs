@@ -1,0 +1,54 @@
+// Stand-in for the iTween plug-in: MoveTo moves an object's position ("x", "y", "z" or "position";
+// "islocal") over "time" seconds with linear easing, then sends "oncomplete" to "oncompletetarget"
+// (else the object); Stop ends the object's tweens.
+using System.Collections;
+using UnityEngine;
+
+public class iTween : MonoBehaviour
+{
+	Hashtable m_Args;
+	Vector3 m_From, m_To;
+	float m_Time, m_Elapsed;
+	bool m_IsLocal;
+
+	public static Hashtable Hash(params object[] args)
+	{
+		Hashtable table = new Hashtable();
+		for (int i = 0; i + 1 < args.Length; i += 2) table[args[i]] = args[i + 1];
+		return table;
+	}
+
+	public static void MoveTo(GameObject target, Hashtable args)
+	{
+		iTween tween = target.AddComponent<iTween>();
+		tween.m_Args = args;
+		tween.m_IsLocal = args.ContainsKey("islocal") && (bool)args["islocal"];
+		tween.m_From = tween.m_IsLocal ? target.transform.localPosition : target.transform.position;
+		Vector3 to = args.ContainsKey("position") ? (Vector3)args["position"] : tween.m_From;
+		if (args.ContainsKey("x")) to.x = System.Convert.ToSingle(args["x"]);
+		if (args.ContainsKey("y")) to.y = System.Convert.ToSingle(args["y"]);
+		if (args.ContainsKey("z")) to.z = System.Convert.ToSingle(args["z"]);
+		tween.m_To = to;
+		tween.m_Time = args.ContainsKey("time") ? System.Convert.ToSingle(args["time"]) : 1f;
+	}
+
+	public static void Stop(GameObject target)
+	{
+		foreach (iTween tween in target.GetComponents<iTween>()) Destroy(tween);
+	}
+
+	void Update()
+	{
+		m_Elapsed += Time.deltaTime;
+		float t = m_Time > 0f && m_Elapsed < m_Time ? m_Elapsed / m_Time : 1f;
+		Vector3 p = m_From + (m_To - m_From) * t;
+		if (m_IsLocal) transform.localPosition = p; else transform.position = p;
+		if (t < 1f) return;
+		Destroy(this);
+		if (m_Args.ContainsKey("oncomplete"))
+		{
+			GameObject receiver = m_Args.ContainsKey("oncompletetarget") ? (GameObject)m_Args["oncompletetarget"] : gameObject;
+			receiver.SendMessage((string)m_Args["oncomplete"], m_Args["oncompleteparams"], SendMessageOptions.DontRequireReceiver);
+		}
+	}
+}
