@@ -27,6 +27,7 @@ namespace Player
 				new GameObject("GameFlowManager").AddComponent<GameFlowManager>().bootOnStart = true;
 			});
 			Engine.RegisterScene("home", () => new GameObject("HomeSceneController").AddComponent<HomeSceneController>());
+			Engine.RegisterScene("giftbox", () => new GameObject("GiftboxSceneController").AddComponent<GiftboxSceneController>());
 		}
 	}
 }

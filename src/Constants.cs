@@ -6,5 +6,6 @@ public static class Constants
 	public enum GAME_STATE
 	{
 		HOME,
+		GIFTBOX,
 	}
 }

@@ -120,6 +120,9 @@ public class GameFlowManager : MonoBehaviour
 			case Constants.GAME_STATE.HOME:
 				SceneManager.Instance.LoadScene("home");
 				break;
+			case Constants.GAME_STATE.GIFTBOX:
+				SceneManager.Instance.LoadScene("giftbox");
+				break;
 		}
 	}
 

@@ -14,7 +14,7 @@ public class GiftboxBigGiftPopup : PopupGUINode
 
 	public static GiftboxBigGiftPopup ShowPopup(GiftboxRemote.GiftItem item, Action onClosed)
 	{
-		GiftboxBigGiftPopup popup = GUIManager.Instance.LoadPopup<GiftboxBigGiftPopup, Loader>(GUI_NAME);
+		GiftboxBigGiftPopup popup = GUIManager.Instance.LoadPopup<GiftboxBigGiftPopup, GiftboxBigGiftPopupLoader>(GUI_NAME);
 		popup.itemInfoUI.ShowIcon((DropCategory)item.EquipCategory, item.EquipId);
 		popup.amountLabel.text = StringHelper.FormatItem(item.EquipNum, popup.itemInfoUI.GetItemUnit());
 		popup.messageLabel.text = item.Message ?? string.Empty;
@@ -27,7 +27,7 @@ public class GiftboxBigGiftPopup : PopupGUINode
 		UIEventListener.Get(okButton).onClick = go => Close();
 	}
 
-	public class Loader : PrefabLoader
+	public class GiftboxBigGiftPopupLoader : PrefabLoader
 	{
 		override protected UnityEngine.Object Load()
 		{

@@ -44,6 +44,9 @@ namespace StubServer
 				{ "AvailableExchangeEventMaterials", new JArray() },
 			};
 			m_Api["api/ItemExchange/Exchange"] = Exchange;
+			m_Api["api/Gift/Get"] = request => m_State["Gifts"];
+			m_Api["api/Gift/Claim"] = ClaimGifts;
+			m_Api["api/Mission/BulkReward"] = ClaimMissions;
 			foreach (var api in m_Api.ToList())
 				m_Routes[api.Key] = request => {
 					JToken error = m_State["Errors"] != null ? m_State["Errors"][api.Key] : null;
@@ -114,6 +117,113 @@ namespace StubServer
 				{ "ItemExchangeRemain", new JArray(Remains().Where(r => (int)r["ExchangeId"] == (int)exchange["ExchangeId"])) },
 				{ "Reward", new JObject { { "ItemCategory", reward["EquipCategory"] }, { "ItemId", reward["EquipId"] }, { "ItemNum", (int)reward["Amount"] * times } } },
 			};
+		}
+
+		/// <summary>Moves the unclaimed gifts asked for to the claimed list and gives their contents.</summary>
+		JToken ClaimGifts(JObject request)
+		{
+			var rewards = new Rewards(this);
+			var ids = new JArray();
+			JArray unclaimed = (JArray)m_State["Gifts"]["UnclaimedGifts"], claimed = (JArray)m_State["Gifts"]["ClaimedGifts"];
+			foreach (int id in request["GiftIds"])
+			{
+				JToken gift = unclaimed.FirstOrDefault(g => (int)g["GiftId"] == id);
+				if (gift == null) continue;
+				gift.Remove();
+				claimed.Add(gift);
+				ids.Add(id);
+				rewards.Give((int)gift["EquipCategory"], (int)gift["EquipId"], (int)gift["EquipNum"]);
+			}
+			JToken home = Player["HomeInfo"];
+			if (home != null) home["NewGiftNum"] = Math.Max(0, (int)home["NewGiftNum"] - ids.Count);
+			JObject answer = rewards.Answer();
+			answer["ClaimedGiftIds"] = ids;
+			return answer;
+		}
+
+		/// <summary>Claims the cleared, unclaimed missions asked for and gives their rewards.</summary>
+		JToken ClaimMissions(JObject request)
+		{
+			var rewards = new Rewards(this);
+			var ids = new JArray();
+			foreach (int id in request["MissionIds"])
+			{
+				JToken mission = Player["Missions"].FirstOrDefault(m => (int)m["MissionId"] == id && (bool)m["IsClear"] && !(bool)m["IsGetReward"]);
+				if (mission == null) continue;
+				mission["IsGetReward"] = true;
+				ids.Add(id);
+				JToken reward = mission["Reward"];
+				rewards.Give((int)reward["EquipCategory"], (int)reward["EquipId"], (int)reward["EquipNum"]);
+			}
+			JObject answer = rewards.Answer();
+			answer["MissionIds"] = ids;
+			return new JObject { { "MissionReward", answer } };
+		}
+
+		/// <summary>
+		/// Gives rewards to the player and answers what changed: the holdings touched, the new gears
+		/// (new UserGearIds), the currencies' totals; an avatar not yet held is added and reported
+		/// in AvatarPoints only (its points reaching the one needed), one held gains the points.
+		/// </summary>
+		class Rewards
+		{
+			readonly Server m_Server;
+			readonly JArray m_Gears = new JArray(), m_AvatarPoints = new JArray();
+			readonly HashSet<int> m_Items = new HashSet<int>(), m_Evolutions = new HashSet<int>(), m_Avatars = new HashSet<int>();
+			readonly HashSet<Tuple<int, int>> m_Materials = new HashSet<Tuple<int, int>>();
+
+			public Rewards(Server server) { m_Server = server; }
+
+			JObject Player { get { return m_Server.Player; } }
+
+			JArray List(string name) { return (JArray)(Player[name] ?? (Player[name] = new JArray())); }
+
+			public void Give(int category, int id, int num)
+			{
+				if (category == 5)
+					for (int i = 0; i < num; i++)
+					{
+						int userGearId = List("Gears").Select(g => (int)g["UserGearId"]).DefaultIfEmpty(0).Max() + 1;
+						var gear = new JObject { { "GearId", id }, { "UserGearId", userGearId }, { "Level", 1 }, { "Exp", 0 } };
+						List("Gears").Add(gear);
+						m_Gears.Add(gear.DeepClone());
+					}
+				else if (category == 6)
+				{
+					JToken avatar = List("Avatar").FirstOrDefault(a => (int)a["AvatarId"] == id);
+					if (avatar != null) { avatar["AvatarPoint"] = (int)avatar["AvatarPoint"] + num; m_Avatars.Add(id); return; }
+					List("Avatar").Add(new JObject { { "AvatarId", id }, { "Exp", 0 }, { "Level", 1 }, { "AvatarPoint", num }, { "MaxAvatarPoint", num } });
+					m_AvatarPoints.Add(new JObject { { "AvatarId", id }, { "Exp", 0 }, { "Level", 1 }, { "AvatarPoint", num }, { "NeedAvatarPoint", num } });
+				}
+				else if (category == 8)
+				{
+					JToken held = List("EvolutionItems").FirstOrDefault(e => (int)e["EvolutionItemId"] == id);
+					if (held == null) List("EvolutionItems").Add(held = new JObject { { "EvolutionItemId", id }, { "Num", 0 } });
+					held["Num"] = (int)held["Num"] + num;
+					m_Evolutions.Add(id);
+				}
+				else
+				{
+					JValue held = m_Server.Holding(category, id);
+					held.Value = (long)held + num;
+					if (category == 4) m_Items.Add(id);
+					else if (category > 4) m_Materials.Add(Tuple.Create(category, id));
+				}
+			}
+
+			public JObject Answer()
+			{
+				return new JObject {
+					{ "UserItems", new JArray(List("Items").Where(i => m_Items.Contains((int)i["ItemId"]))) },
+					{ "UserAvatars", new JArray(List("Avatar").Where(a => m_Avatars.Contains((int)a["AvatarId"]))) },
+					{ "UserMonsters", new JArray() },
+					{ "UserEvolutionItems", new JArray(List("EvolutionItems").Where(e => m_Evolutions.Contains((int)e["EvolutionItemId"]))) },
+					{ "CollectExchangeItem", new JArray(List("ExchangeMaterials").Where(m => m_Materials.Contains(Tuple.Create((int)m["ItemCategory"], (int)m["ItemId"])))) },
+					{ "UserGears", m_Gears },
+					{ "Gold", Player["Gold"] }, { "Gem", Player["Gems"] }, { "FriendPoint", Player["FriendPoints"] },
+					{ "AvatarPoints", m_AvatarPoints },
+				};
+			}
 		}
 
 		/// <summary>An API entry point's refusal: answered as {"Code", "Message"}.</summary>
