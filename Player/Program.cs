@@ -110,10 +110,17 @@ namespace Player
 		/// <summary>The object at a "/"-separated path from a scene root.</summary>
 		public static GameObject Find(string path)
 		{
-			string[] parts = path.Trim('/').Split(new[] { '/' }, 2);
+			string[] parts = path.Trim('/').Split('/');
 			GameObject root = Engine.Roots().FirstOrDefault(r => r.name == parts[0]);
-			if (root == null || parts.Length == 1) return root;
-			Transform t = root.transform.Find(parts[1]);
+			Transform t = root == null ? null : root.transform;
+			// A part "Name[i]" takes the i-th (from 0) child of that name.
+			foreach (string part in parts.Skip(1))
+			{
+				if (t == null) return null;
+				var m = System.Text.RegularExpressions.Regex.Match(part, @"^(.*)\[(\d+)\]$");
+				string name = m.Success ? m.Groups[1].Value : part;
+				t = t.Cast<Transform>().Where(c => c.name == name).Skip(m.Success ? int.Parse(m.Groups[2].Value) : 0).FirstOrDefault();
+			}
 			return t == null ? null : t.gameObject;
 		}
 

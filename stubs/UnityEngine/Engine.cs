@@ -73,7 +73,8 @@ namespace UnityEngine.Host
 			GameObject go = obj as GameObject;
 			if (go == null)
 			{
-				Component c = (Component)obj;
+				Component c = obj as Component;
+				if (c == null) { obj.m_Destroyed = true; return; }
 				if (c is MonoBehaviour) DestroyBehaviour((MonoBehaviour)c);
 				c.m_Destroyed = true;
 				c.gameObject.m_Components.Remove(c);
