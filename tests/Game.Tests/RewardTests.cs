@@ -204,3 +204,55 @@ namespace Game.Tests
 		}
 	}
 }
+
+namespace Game.Tests
+{
+	public class TableViewTests : PlayerLoop
+	{
+		[Fact]
+		public void TableBuildsRowsForTheClipPoolsThemOnDragAndSnapsToARow()
+		{
+			var go = new GameObject("Table");
+			go.AddComponent<UIPanel>().clipRange = new Vector4(0, 0, 900, 400);
+			var table = go.AddComponent<Sydaza.UITableView>();
+			int built = 0, finished = 0;
+			Sydaza.UITableViewCell snapped = null;
+			table.tableViewNumberOfCells = t => 20;
+			table.tableViewGetCellHeightAtIndex = (t, i) => 100f;
+			table.tableViewCellAtIndex = (t, i) => {
+				GameObject row = t.dequeReusableTableViewCell("Row");
+				if (row != null) return row;
+				built++;
+				row = new GameObject("Row");
+				row.AddComponent<Sydaza.UITableViewCell>().cellType = "Row";
+				return row;
+			};
+			table.tableViewUpdateCellAtIndex = (t, i, row) => row;
+			table.tableViewOnDragFinished = () => finished++;
+			table.tableViewSnapedToCell = (t, cell) => snapped = cell;
+			table.Reload();
+			Assert.Equal(5, built);
+			Assert.NotNull(go.transform.Find("RootTransform/CellRoot4/CellContentRoot/CellContentRow"));
+			Assert.Equal(-100f, go.transform.Find("RootTransform/CellRoot1").localPosition.y - go.transform.Find("RootTransform/CellRoot0").localPosition.y);
+
+			GameObject first = table.GetCellWithIndex(0).gameObject;
+			first.SendMessage("OnPress", true);
+			first.SendMessage("OnDrag", new Vector2(0, 250));
+			Assert.Null(table.GetCellWithIndex(1));
+			Assert.Same(first, table.GetCellWithIndex(6).gameObject);
+			Assert.Equal(6, built);
+			Assert.False(go.transform.Find("CellPool").gameObject.activeSelf);
+			first.SendMessage("OnPress", false);
+			Assert.Equal(1, finished);
+			for (int i = 0; i < 60; i++) Engine.Step(1f / 30f);
+			Assert.Equal(0f, table.contentOffset.y % 100f);
+			Assert.True(table.contentOffset.y > 250f);
+			Assert.Equal((int)(table.contentOffset.y / 100f), snapped.cellIndex);
+			Assert.Equal(table.contentOffset.y, -go.GetComponent<UIPanel>().clipRange.y);
+
+			table.Flush();
+			Assert.Null(table.GetCellWithIndex(snapped.cellIndex));
+			Assert.NotNull(table.dequeReusableTableViewCell("Row"));
+		}
+	}
+}
