@@ -166,7 +166,7 @@ namespace Player
 
 		static readonly string[][] s_Displays = {
 			new[] { "text", "label" }, new[] { "spriteName", "sprite" }, new[] { "mainTexture", "texture" },
-			new[] { "isChecked", "checked" }, new[] { "isEnabled", "button enabled" },
+			new[] { "isChecked", "checked" }, new[] { "isEnabled", "button enabled" }, new[] { "sliderValue", "slider" },
 		};
 
 		/// <summary>What the object's widgets display, read from their members by name.</summary>
