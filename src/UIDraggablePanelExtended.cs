@@ -58,12 +58,13 @@ public class UIDraggablePanelExtended : MonoBehaviour
 		}
 	}
 
-	/// <summary>Moves by the scaled delta; the momentum follows it, as the toolkit's panel keeps it.</summary>
+	/// <summary>Moves by the scaled delta; the momentum follows it in world units, as the toolkit's panel keeps it.</summary>
 	public void Drag(Vector2 delta)
 	{
 		if (!enabled || !gameObject.activeInHierarchy) return;
 		Vector3 offset = Vector3.Scale(delta, scale);
 		MoveRelative(offset);
+		offset = transform.TransformPoint(offset) - transform.TransformPoint(Vector3.zero);
 		Vector3 target = mMomentum + offset * (0.01f * momentumAmount);
 		mMomentum = mMomentum + (target - mMomentum) * 0.67f;
 	}
