@@ -7,5 +7,6 @@ public static class Constants
 	{
 		HOME,
 		PLAY,
+		GIFTBOX,
 	}
 }

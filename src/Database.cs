@@ -95,6 +95,8 @@ public class Database
 		DataEntry entry = database.Entries("tbl_avatar_group_level").FirstOrDefault(e => e.getNumber("AvatarGroupId") == group && e.getNumber("Level") == level);
 		return entry == null ? null : new AvatarGroupLevelData(entry);
 	}
+	public MissionData getMissionData(int id) { return Get("tbl_mission", id, e => new MissionData(e)); }
+	public MissionTypeData getMissionTypeData(int type) { return Get("tbl_mission_type", type, e => new MissionTypeData(e)); }
 
 	public PassiveSkillData getPassiveSkillData(int id, int level)
 	{

@@ -10,13 +10,18 @@ public static class GUIHelper
 		MakeWidgetFitFrame(widget, frame, 1f);
 	}
 
-	/// <summary>Scales the widget, keeping its aspect, to fit inside the frame's size times scale.</summary>
 	public static void MakeWidgetFitFrame(UIWidget widget, UIWidget frame, float scale)
 	{
-		Vector3 size = widget.cachedTransform.localScale;
 		Vector3 frameSize = frame.cachedTransform.localScale;
+		MakeWidgetFitFrame(widget, new Vector2(frameSize.x, frameSize.y), scale);
+	}
+
+	/// <summary>Scales the widget, keeping its aspect, to fit inside the frame's size times scale.</summary>
+	public static void MakeWidgetFitFrame(UIWidget widget, Vector2 frame, float scale)
+	{
+		Vector3 size = widget.cachedTransform.localScale;
 		if (size.x <= 0f || size.y <= 0f) { return; }
-		float fit = Mathf.Min(frameSize.x / size.x, frameSize.y / size.y) * scale;
+		float fit = Mathf.Min(frame.x / size.x, frame.y / size.y) * scale;
 		widget.cachedTransform.localScale = new Vector3(size.x * fit, size.y * fit, size.z);
 	}
 }

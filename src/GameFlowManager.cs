@@ -123,6 +123,9 @@ public class GameFlowManager : MonoBehaviour
 			case Constants.GAME_STATE.PLAY:
 				SceneManager.Instance.LoadScene("play");
 				break;
+			case Constants.GAME_STATE.GIFTBOX:
+				SceneManager.Instance.LoadScene("giftbox");
+				break;
 		}
 	}
 

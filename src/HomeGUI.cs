@@ -1,10 +1,11 @@
+using System.Collections.Generic;
 using System.Linq;
 using Sydaza;
 using UnityEngine;
 
 /// <summary>
 /// The home screen, at the bottom of the HUD's stack: the current avatar and the player's gold and
-/// gems.
+/// gems; buttons to the gift box, the missions panel and the rookie login bonus.
 /// </summary>
 public class HomeGUI : StackControllerGenerics
 {
@@ -18,6 +19,10 @@ public class HomeGUI : StackControllerGenerics
 	public int fieldId = 1;
 	public GameObject gamePadButton;
 	public GoogleButton googleButton;
+	public GameObject giftButton;
+	public GameObject missionButton;
+	public GameObject loginBonusButton;
+	public MissionListUI missionList;
 
 	void Start()
 	{
@@ -25,6 +30,23 @@ public class HomeGUI : StackControllerGenerics
 		UIEventListener.Get(battleButton).onClick = OnBattleClick;
 		UIEventListener.Get(gamePadButton).onClick = OnGamePadClick;
 		googleButton.Show();
+		UIEventListener.Get(giftButton).onClick = go => GameFlowManager.Instance.ChangeGameState(Constants.GAME_STATE.GIFTBOX);
+		UIEventListener.Get(missionButton).onClick = go => OnMissions();
+		UIEventListener.Get(loginBonusButton).onClick = go => OnLoginBonus();
+	}
+
+	/// <summary>Opens the missions panel with the player's missions, or closes it.</summary>
+	void OnMissions()
+	{
+		bool show = !missionList.gameObject.activeSelf;
+		missionList.gameObject.SetActive(show);
+		if (show) { missionList.SetData(UserData.Instance.Model.Missions ?? new List<MissionRemote.Mission>()); }
+	}
+
+	void OnLoginBonus()
+	{
+		RookieLoginBonusGUI gui = GUIManager.Instance.LoadPopup<RookieLoginBonusGUI, RookieLoginBonusGUI.RookieLoginBonusGUILoader>(RookieLoginBonusGUI.GUI_NAME);
+		gui.SetData(UserData.Instance.Model.HomeInfo.RookieLoginBonus);
 	}
 
 	private void OnGamePadClick(GameObject button)

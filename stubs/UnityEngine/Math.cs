@@ -1,4 +1,4 @@
-// Stand-in for the game engine's value types: Vector2, Vector3, Quaternion.
+// Stand-in for the game engine's value types: Vector2, Vector3, Vector4, Quaternion.
 using System;
 
 namespace UnityEngine
@@ -34,6 +34,14 @@ namespace UnityEngine
 		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
 		public static Vector3 operator *(float d, Vector3 a) { return a * d; }
 		public override string ToString() { return "(" + x.ToString("F2") + ", " + y.ToString("F2") + ", " + z.ToString("F2") + ")"; }
+		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
+	}
+
+	[Serializable]
+	public struct Vector4
+	{
+		public float x, y, z, w;
+		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 	}
 
 	[Serializable]

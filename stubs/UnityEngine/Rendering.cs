@@ -126,6 +126,7 @@ namespace UnityEngine
 		TextureFormat m_Format = TextureFormat.ARGB32;
 
 		public Texture2D() { }
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { m_Width = width; m_Height = height; m_Format = format; }
 
 		public int width { get { return m_Width; } }

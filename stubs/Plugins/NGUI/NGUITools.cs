@@ -42,4 +42,11 @@ public static class NGUITools
 		}
 		return null;
 	}
+
+	/// <summary>The object's box collider, added if it has none.</summary>
+	public static BoxCollider AddWidgetCollider(GameObject go)
+	{
+		BoxCollider box = go.GetComponent<BoxCollider>();
+		return box != null ? box : go.AddComponent<BoxCollider>();
+	}
 }

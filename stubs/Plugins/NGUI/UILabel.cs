@@ -6,4 +6,8 @@ public class UILabel : UIWidget
 	[SerializeField] string mText = "";
 
 	public string text { get { return mText; } set { mText = value ?? ""; } }
+
+	public UIFont font;
+
+	public UIFont.SymbolStyle symbolStyle = UIFont.SymbolStyle.Uncolored;
 }
