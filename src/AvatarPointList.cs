@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Sydaza;
-using ValraLix.Net.API;
-using BestHTTP;
 
 /// <summary>
 /// Lists the characters a gear series grants, locked ones first, laid out in slid pages of ten.

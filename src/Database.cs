@@ -69,6 +69,26 @@ public class Database
 	public MonsterData getMonsterData(int id) { return Get("tbl_monster", id, e => new MonsterData(e)); }
 	public FieldData GetFieldData(int id) { return Get("tbl_field", id, e => new FieldData(e)); }
 
+	/// <summary>The avatar a gear series gives points to (0: none).</summary>
+	public int GetGearSeriesAvatarId(int gearSeriesId)
+	{
+		DataEntry row = database.FindEntry("tbl_gear_series", gearSeriesId);
+		return row != null ? row.getNumber("AvatarId") : 0;
+	}
+
+	/// <summary>The points an avatar needs from its gear series (0: no series gives it points).</summary>
+	public int GetGearSeriesAvatarPoint(int avatarId)
+	{
+		DataEntry row = database.Entries("tbl_gear_series").FirstOrDefault(e => e.getNumber("AvatarId") == avatarId);
+		return row != null ? row.getNumber("AvatarPoint") : 0;
+	}
+
+	/// <summary>Every avatar's row, by id.</summary>
+	public List<DataEntry> GetAllAvatarData(string sortType)
+	{
+		return database.Entries("tbl_avatar").OrderBy(e => e.getNumber("AvatarId")).ToList();
+	}
+
 	/// <summary>The attack row of a base AI monster's action (its multiplier).</summary>
 	public MonsterAttackData getMonsterAttackData(int baseAIMonsterId, string name)
 	{

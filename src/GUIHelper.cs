@@ -24,4 +24,16 @@ public static class GUIHelper
 		float fit = Mathf.Min(frame.x / size.x, frame.y / size.y) * scale;
 		widget.cachedTransform.localScale = new Vector3(size.x * fit, size.y * fit, size.z);
 	}
+
+	/// <summary>Places the object at x, y in its parent, keeping its z.</summary>
+	public static void SetXYPosition(GameObject go, float x, float y)
+	{
+		Vector3 pos = go.transform.localPosition;
+		go.transform.localPosition = new Vector3(x, y, pos.z);
+	}
+
+	public static void SetScale(GameObject go, Vector3 scale)
+	{
+		go.transform.localScale = scale;
+	}
 }

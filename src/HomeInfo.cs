@@ -24,10 +24,21 @@ public class HomeInfo
 	}
 }
 
-/// <summary>A reward: a drop category, an id in it and how many.</summary>
+/// <summary>A reward: a drop category, an id in it and how many; on the board, its kind (1 a tile, 2 the goal), text and a gear's avatar points.</summary>
 public class RewardModel
 {
 	public int EquipCategory;
 	public int EquipId;
 	public int EquipNum;
+	public int Type;
+	public string Description;
+	public RewardAvatar Avatar;
+
+	public class RewardAvatar
+	{
+		public int AvatarId;
+		public int AvatarPoint;
+		public int AddAvatarPoint;
+		public int NeedAvatarPoint;
+	}
 }

@@ -29,4 +29,11 @@ public class ItemInfoUI : MonoBehaviour
 	{
 		return m_item != null ? m_item.Name : string.Empty;
 	}
+
+	/// <summary>The name of a currency (a category whose items have no id).</summary>
+	public static string GetItemUnit(DropCategory category)
+	{
+		AbstractItemModel item = ItemFactory.GetItem(category, 0);
+		return item != null ? item.Name : string.Empty;
+	}
 }

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using UserInfoRemote.Sugoroku;
 using Sydaza;
-using Edge.Sound;
 
 /// <summary>
 /// The board popup. A roll runs through a chain of callbacks: dice animation, tile-by-tile

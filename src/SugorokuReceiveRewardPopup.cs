@@ -104,7 +104,7 @@ public class SugorokuReceiveRewardPopup : PopupGUINode
     {
         if (m_resetDate > 0 && !enableKeepFreeNextLabel)
         {
-            long now = Utility.CurrentTimeStamp();
+            long now = (long)Utility.CurrentTimeStamp();
             // Uses the same +2 minute rounding as the home icon. The row is hidden once the result
             // is zero or less.
             long remainMinute = (m_resetDate - now)/60 + 2;

@@ -22,6 +22,8 @@ namespace UserInfoRemote
 		/// <summary>How many gears the gear box holds, and the most of each item id the player may hold.</summary>
 		public int MaxGearBoxNum;
 		public Dictionary<int, int> ItemLimits;
+		/// <summary>The board event's current cycle (none when no event runs).</summary>
+		public Sugoroku.CycleModel SugorokuCycle;
 	}
 
 	/// <summary>One deck of an avatar: its slot (BackpackItem.EquipSlotType) and the user gears in it.</summary>

@@ -130,6 +130,12 @@ namespace UnityEngine
 			if (t != null) Play(t.to);
 		}
 
+		/// <summary>Enabled again, it goes back to its default state.</summary>
+		internal override void OnLive()
+		{
+			if (m_Hash != 0 && states.Count > 0) Play(states[0].name);
+		}
+
 		/// <summary>The first state plays when nothing has been played yet.</summary>
 		void Begin()
 		{

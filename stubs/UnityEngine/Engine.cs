@@ -46,6 +46,13 @@ namespace UnityEngine.Host
 			foreach (Component c in go.m_Components.ToList())
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
+				Behaviour b = c as Behaviour;
+				if (mb == null && b != null)
+				{
+					bool on = active && b.m_Enabled;
+					if (on && !b.m_WasLive) b.OnLive();
+					b.m_WasLive = on;
+				}
 				if (mb == null || mb.m_Destroyed) continue;
 				if (active && !mb.m_Awoken)
 				{
@@ -135,6 +142,8 @@ namespace UnityEngine.Host
 			if (s_PendingAsync != null && s_PendingAsync.m_Progress < 0.9f) s_PendingAsync.m_Progress = 0.9f;
 			foreach (Animator animator in AllObjects().Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Animator>()).ToList())
 				if (animator.enabled && animator.gameObject.activeInHierarchy) animator.Advance(deltaTime);
+			foreach (Animation animation in AllObjects().Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Animation>()).ToList())
+				if (animation.enabled && animation.gameObject.activeInHierarchy) animation.Advance(deltaTime);
 			foreach (MonoBehaviour mb in LiveBehaviours().Where(b => b.m_Started)) if (mb.m_Live) Messages.Call(mb, "LateUpdate");
 			foreach (GameObject go in AllObjects().Where(o => o.activeInHierarchy && o.GetComponents<Camera>().Any(c => c.enabled)))
 				Messages.Send(go, "OnPreRender", null);

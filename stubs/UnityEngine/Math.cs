@@ -35,6 +35,13 @@ namespace UnityEngine
 		public static Vector3 operator *(float d, Vector3 a) { return a * d; }
 		public override string ToString() { return "(" + x.ToString("F2") + ", " + y.ToString("F2") + ", " + z.ToString("F2") + ")"; }
 		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
+		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
+		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
+		{
+			Vector3 d = target - current;
+			float m = d.magnitude;
+			return m <= maxDistanceDelta || m == 0f ? target : current + d * (maxDistanceDelta / m);
+		}
 	}
 
 	[Serializable]

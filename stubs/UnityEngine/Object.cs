@@ -94,6 +94,7 @@ namespace UnityEngine
 		public Transform transform { get { return m_Transform; } }
 		public GameObject gameObject { get { return this; } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public Animation animation { get { return GetComponent<Animation>(); } }
 		public int layer { get; set; }
 
 		public bool activeSelf { get { return m_ActiveSelf; } }
@@ -217,6 +218,9 @@ namespace UnityEngine
 			get { return m_Enabled; }
 			set { if (m_Enabled == value) return; m_Enabled = value; if (m_GameObject != null) Engine.Refresh(m_GameObject); }
 		}
+		internal bool m_WasLive;
+		/// <summary>Called when the behaviour comes to work: enabled on an active object.</summary>
+		internal virtual void OnLive() { }
 	}
 
 	public class MonoBehaviour : Behaviour

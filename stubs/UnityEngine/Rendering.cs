@@ -30,6 +30,8 @@ namespace UnityEngine
 		public static float Round(float f) { return (float)Math.Round(f); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+		public static float Floor(float f) { return (float)Math.Floor(f); }
+		public static int RoundToInt(float f) { return (int)Math.Round(f); }
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
 		public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 	}

@@ -9,5 +9,8 @@ public class UILabel : UIWidget
 
 	public UIFont font;
 
+	/// <summary>The width the text wraps at (0: no wrapping).</summary>
+	public int lineWidth;
+
 	public UIFont.SymbolStyle symbolStyle = UIFont.SymbolStyle.Uncolored;
 }

@@ -1,6 +1,8 @@
 // Stand-in for the iTween plug-in: MoveTo moves an object's position ("x", "y", "z" or "position";
-// "islocal") over "time" seconds with linear easing, then sends "oncomplete" to "oncompletetarget"
-// (else the object); Stop ends the object's tweens.
+// "islocal"; or along the world points of "path") and ScaleTo its local scale ("scale") over "time"
+// seconds after "delay", with linear easing, sending "onupdate" to "onupdatetarget" each frame, then
+// "oncomplete" (with "oncompleteparams") to "oncompletetarget" (else the object); Stop ends the
+// object's tweens.
 using System.Collections;
 using UnityEngine;
 
@@ -10,6 +12,8 @@ public class iTween : MonoBehaviour
 	Vector3 m_From, m_To;
 	float m_Time, m_Elapsed;
 	bool m_IsLocal;
+	Vector3[] m_Path;
+	bool m_Scale;
 
 	public static Hashtable Hash(params object[] args)
 	{
@@ -29,7 +33,20 @@ public class iTween : MonoBehaviour
 		if (args.ContainsKey("y")) to.y = System.Convert.ToSingle(args["y"]);
 		if (args.ContainsKey("z")) to.z = System.Convert.ToSingle(args["z"]);
 		tween.m_To = to;
+		tween.m_Path = args["path"] as Vector3[];
 		tween.m_Time = args.ContainsKey("time") ? System.Convert.ToSingle(args["time"]) : 1f;
+	}
+
+	public static void ScaleTo(GameObject target, Hashtable args)
+	{
+		iTween tween = target.AddComponent<iTween>();
+		tween.m_Args = args;
+		tween.m_Scale = true;
+		tween.m_IsLocal = true;
+		tween.m_From = target.transform.localScale;
+		tween.m_To = (Vector3)args["scale"];
+		tween.m_Time = args.ContainsKey("time") ? System.Convert.ToSingle(args["time"]) : 1f;
+		tween.m_Elapsed = args.ContainsKey("delay") ? -System.Convert.ToSingle(args["delay"]) : 0f;
 	}
 
 	public static void Stop(GameObject target)
@@ -39,10 +56,24 @@ public class iTween : MonoBehaviour
 
 	void Update()
 	{
+		bool waiting = m_Elapsed < 0f;
 		m_Elapsed += Time.deltaTime;
+		if (m_Elapsed < 0f) return;
+		if (waiting && m_Scale) m_From = transform.localScale;
 		float t = m_Time > 0f && m_Elapsed < m_Time ? m_Elapsed / m_Time : 1f;
 		Vector3 p = m_From + (m_To - m_From) * t;
-		if (m_IsLocal) transform.localPosition = p; else transform.position = p;
+		if (m_Path != null && m_Path.Length > 0)
+		{
+			float along = t * (m_Path.Length - 1);
+			int i = Mathf.Min((int)along, m_Path.Length - 2);
+			p = m_Path.Length == 1 ? m_Path[0] : m_Path[i] + (m_Path[i + 1] - m_Path[i]) * (along - i);
+		}
+		if (m_Scale) transform.localScale = p; else if (m_IsLocal) transform.localPosition = p; else transform.position = p;
+		if (m_Args.ContainsKey("onupdate"))
+		{
+			GameObject updated = m_Args.ContainsKey("onupdatetarget") ? (GameObject)m_Args["onupdatetarget"] : gameObject;
+			updated.SendMessage((string)m_Args["onupdate"], null, SendMessageOptions.DontRequireReceiver);
+		}
 		if (t < 1f) return;
 		Destroy(this);
 		if (m_Args.ContainsKey("oncomplete"))
