@@ -184,6 +184,8 @@ namespace PlayerStart
 				}
 			Animator animator = go.GetComponent<Animator>();
 			if (animator != null) result += "  animation \"" + animator.stateName + "\"  at " + go.transform.position;
+			Animation animation = go.GetComponent<Animation>();
+			if (animation != null) result += "  clip \"" + animation.clipName + "\"  at " + go.transform.position;
 			return result;
 		}
 	}

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Edge.Functions.Sugoroku;
 using Sydaza;
 using UnityEngine;
 
@@ -33,6 +34,9 @@ public class HomeGUI : StackControllerGenerics
 		UIEventListener.Get(giftButton).onClick = go => GameFlowManager.Instance.ChangeGameState(Constants.GAME_STATE.GIFTBOX);
 		UIEventListener.Get(missionButton).onClick = go => OnMissions();
 		UIEventListener.Get(loginBonusButton).onClick = go => OnLoginBonus();
+		UIEventListener.Get(sugorokuButton).onClick = go => OnSugoroku();
+		UIEventListener.Get(ticketButton).onClick = go => OnTickets();
+		UIEventListener.Get(avatarPointButton).onClick = go => OnAvatarPoints();
 	}
 
 	/// <summary>Opens the missions panel with the player's missions, or closes it.</summary>
@@ -85,6 +89,11 @@ public class HomeGUI : StackControllerGenerics
 		avatarLabel.text = avatar != null ? avatar.Name : string.Empty;
 		goldLabel.text = user.Gold.ToString();
 		gemLabel.text = user.Gems.ToString();
+		var sugoroku = new SugorokuHomeIconViewModel(user.Model.SugorokuCycle, (long)Utility.CurrentTimeStamp());
+		sugorokuButton.SetActive(sugoroku.IsViewable);
+		sugorokuFreeNumLabel.text = sugoroku.RemainFreeNumText;
+		sugorokuResetTimeLabel.text = sugoroku.NextFreeResetTimeText;
+		sugorokuFreeMark.SetActive(sugoroku.IsFree);
 	}
 
 	private void OnExchangeClick(GameObject button)
@@ -109,5 +118,37 @@ public class HomeGUI : StackControllerGenerics
 		dropDownPanel.gameObject.SetActive(true);
 		dropDownPanel.dropDownPanelConfirmClick = item => dropDownLabel.text = item.Key;
 		dropDownPanel.Setup(5);
+	}
+
+	public GameObject sugorokuButton;
+	public UILabel sugorokuFreeNumLabel;
+	public UILabel sugorokuResetTimeLabel;
+	public GameObject sugorokuFreeMark;
+	public GameObject ticketButton;
+	public GameObject avatarPointButton;
+
+	/// <summary>Opens the board of the event's current cycle; the icon is shown again when it closes.</summary>
+	void OnSugoroku()
+	{
+		UserInfoRemote.Sugoroku.CycleModel cycle = UserData.Instance.Model.SugorokuCycle;
+		GUIManager.Instance.LoadPopup<SugorokuPopup, SugorokuPopupLoader>("SugorokuPopup").Show(cycle, played => RefreshUI());
+	}
+
+	/// <summary>Asks the server for the summon tickets held and lists them.</summary>
+	void OnTickets()
+	{
+		RemoteWrapper.PerformRequest(new GearSummonRemote.TicketListRequest(), null, (status, answer) => {
+			if (status.success)
+				GUIManager.Instance.LoadPopup<GearSummonTicketNumPopup, GearSummonTicketNumPopupLoader>(GearSummonTicketNumPopup.POPUP_NAME).SetData(answer.Tickets);
+		});
+	}
+
+	/// <summary>Asks the server for the player's avatar points and lists the avatars that gear series give points to.</summary>
+	void OnAvatarPoints()
+	{
+		RemoteWrapper.PerformRequest(new OthersRemote.EncyclopediaRequest(), null, (status, answer) => {
+			if (status.success)
+				GUIManager.Instance.LoadPopup<GearSummonAvatarPointListPopup, GearSummonAvatarPointListPopupLoader>(GearSummonAvatarPointListPopup.POPUP_NAME).userStatus = answer;
+		});
 	}
 }

@@ -232,6 +232,7 @@ public class SugorokuPopup : PopupGUINode
                 {
                     m_currentCycle.RemainFreeNum = answer.RemainFreeNum;
                     m_currentCycle.GemNum = answer.GemNum;
+                    m_currentCycle.IsFree = answer.RemainFreeNum > 0;
                     if (answer.IsFree || req.UseGemConfirm)
                     {
                         m_hasPlayed = true;

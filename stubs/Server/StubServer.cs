@@ -49,6 +49,14 @@ namespace StubServer
 			m_Api["api/Gift/Get"] = request => m_State["Gifts"];
 			m_Api["api/Gift/Claim"] = ClaimGifts;
 			m_Api["api/Mission/BulkReward"] = ClaimMissions;
+			m_Api["api/Sugoroku/Execute"] = ExecuteSugoroku;
+			m_Api["api/GearSummon/Tickets"] = request => new JObject { { "Tickets", m_State["Tickets"] ?? new JArray() } };
+			m_Api["api/Others/Encyclopedia"] = request => new JObject { { "Now", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") },
+				{ "Avatars", new JArray(Player["Avatar"].Select(a => new JObject { { "AvatarId", a["AvatarId"] }, { "AvatarPoint", a["AvatarPoint"] } })) } };
+			JToken cycle = Player["SugorokuCycle"];
+			long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			if (cycle != null)
+				foreach (string date in new[] { "FromDate", "ToDate", "NextFreeResetDate" }) cycle[date] = now + (long)cycle[date];
 			foreach (var api in m_Api.ToList())
 				m_Routes[api.Key] = request => {
 					JToken error = m_State["Errors"] != null ? m_State["Errors"][api.Key] : null;
@@ -171,6 +179,55 @@ namespace StubServer
 			JObject answer = rewards.Answer();
 			answer["MissionIds"] = ids;
 			return new JObject { { "MissionReward", answer } };
+		}
+
+		/// <summary>
+		/// A roll on the board: free while free rolls remain, else (UseGemConfirm) paid with the cycle's
+		/// GemNum; without either, no roll (IsFree false). The die comes from data.json's "SugorokuDice" in
+		/// turn (else at random); the goal's reward (type 2) when the piece reaches or passes tile 0, the
+		/// landing tile's (type 1) unless it lands on 0; both are given.
+		/// </summary>
+		JToken ExecuteSugoroku(JObject request)
+		{
+			JToken cycle = Player["SugorokuCycle"];
+			if (cycle == null) throw new ApiError(1, "no board event");
+			bool useGem = (bool)request["UseGemConfirm"], free = !useGem && (int)cycle["RemainFreeNum"] > 0;
+			int gemNum = (int)cycle["GemNum"];
+			var rewards = new JArray();
+			if (useGem && (int)Player["Gems"] < gemNum) throw new ApiError(2, "not enough gems");
+			if (useGem) Player["Gems"] = (int)Player["Gems"] - gemNum;
+			if (free) cycle["RemainFreeNum"] = (int)cycle["RemainFreeNum"] - 1;
+			if (free || useGem)
+			{
+				var tiles = (JArray)cycle["Sequences"];
+				int from = (int)cycle["LastSequence"], step = Die(), to = (from + step) % tiles.Count;
+				if (from + step >= tiles.Count) rewards.Add(Reward(tiles[0], 2));
+				if (to != 0) rewards.Add(Reward(tiles[to], 1));
+				var given = new Rewards(this);
+				foreach (JToken r in rewards) given.Give((int)r["EquipCategory"], (int)r["EquipId"], (int)r["EquipNum"]);
+				cycle["LastSequence"] = to;
+			}
+			cycle["IsFree"] = (int)cycle["RemainFreeNum"] > 0;
+			return new JObject { { "UseGemConfirm", useGem }, { "RemainFreeNum", cycle["RemainFreeNum"] }, { "GemNum", gemNum },
+				{ "LastSequence", cycle["LastSequence"] }, { "IsFree", free }, { "Rewards", rewards } };
+		}
+
+		static JToken Reward(JToken tile, int type)
+		{
+			JToken reward = tile["Reward"].DeepClone();
+			reward["Type"] = type;
+			return reward;
+		}
+
+		readonly Random m_Random = new Random();
+
+		int Die()
+		{
+			var dice = m_State["SugorokuDice"] as JArray;
+			if (dice == null || dice.Count == 0) return m_Random.Next(1, 7);
+			int i = (int)(m_State["SugorokuDiceIndex"] ?? 0);
+			m_State["SugorokuDiceIndex"] = i + 1;
+			return (int)dice[i % dice.Count];
 		}
 
 		/// <summary>
