@@ -53,7 +53,7 @@ namespace StubServer
 			m_Api["api/GearSummon/Tickets"] = request => new JObject { { "Tickets", m_State["Tickets"] ?? new JArray() } };
 			m_Api["api/Others/Encyclopedia"] = request => new JObject { { "Now", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") },
 				{ "Avatars", new JArray(Player["Avatar"].Select(a => new JObject { { "AvatarId", a["AvatarId"] }, { "AvatarPoint", a["AvatarPoint"] } })) } };
-			JToken cycle = Player["SugorokuCycle"];
+			JToken cycle = m_State.SelectToken("Player.SugorokuCycle");
 			long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 			if (cycle != null)
 				foreach (string date in new[] { "FromDate", "ToDate", "NextFreeResetDate" }) cycle[date] = now + (long)cycle[date];
