@@ -1,0 +1,276 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Edge.Functions.Sugoroku;
+using Sydaza;
+using UnityEngine;
+using UnityEngine.Host;
+using UserInfoRemote.Sugoroku;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class SugorokuTests : PlayerLoop
+	{
+		HomeGUI m_Home;
+
+		public SugorokuTests()
+		{
+			typeof(SugorokuCachedData).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		}
+
+		static void Click(GameObject go)
+		{
+			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+			Engine.Step(1f / 30f);
+		}
+
+		static void Wait(float seconds)
+		{
+			for (float t = 0; t < seconds; t += 1f / 30f) Engine.Step(1f / 30f);
+		}
+
+		static T Visible<T>(string name) where T : GUINode { return GUIManager.Instance.GetVisible<T>(name); }
+
+		static T WaitFor<T>(string name) where T : GUINode
+		{
+			Assert.True(RunUntil(() => Visible<T>(name) != null));
+			Engine.Step(1f / 30f);
+			return Visible<T>(name);
+		}
+
+		/// <summary>Boots to home on the shipped data, with what is to be appended to it.</summary>
+		void Boot(string more = null)
+		{
+			string folder = System.AppDomain.CurrentDomain.BaseDirectory;
+			string data = File.ReadAllText(Path.Combine(folder, "data.json"));
+			string file = Path.Combine(folder, "data-sugoroku.json");
+			File.WriteAllText(file, more == null ? data : data.TrimEnd().TrimEnd('}') + ", " + more + "}");
+			StartServerWith(file);
+			Engine.LoadScene("root");
+			Assert.True(RunUntil(() => Application.loadedLevelName == "home" && (m_Home = (HomeGUI)GUIManager.Instance.GetVisible(HomeGUI.GUI_NAME)) != null));
+			Wait(0.1f);
+		}
+
+		SugorokuPopup OpenBoard()
+		{
+			Click(m_Home.sugorokuButton);
+			return WaitFor<SugorokuPopup>("SugorokuPopup");
+		}
+
+		static Vector3 Tile(SugorokuPopup board, int i) { return board.board.Find(i.ToString()).position; }
+
+		static SugorokuReceiveRewardPopup Roll(SugorokuPopup board)
+		{
+			Click(board.playButton);
+			return WaitFor<SugorokuReceiveRewardPopup>("SugorokuReceiveRewardPopup");
+		}
+
+		[Fact]
+		public void HomeIconOpensTheBoardWhoseTitlePlaysOnceADay()
+		{
+			Boot();
+			Assert.True(m_Home.sugorokuButton.activeSelf);
+			Assert.Equal("2", m_Home.sugorokuFreeNumLabel.text);
+			Assert.True(m_Home.sugorokuFreeMark.activeSelf);
+			SugorokuPopup board = OpenBoard();
+			Assert.Equal(Enumerable.Range(0, 8).Select(i => i.ToString()), board.board.Cast<Transform>().Where(t => t.gameObject.activeSelf && t.name != "Piece" && t.name != "Get").Select(t => t.name));
+			Assert.Equal(new Vector3(100, -150, 0), board.board.Find("3").localPosition);
+			Assert.Equal("tile_3", board.board.Find("3").GetComponent<UITexture>().mainTexture.name);
+			Assert.Equal(Tile(board, 0), board.characterObj.transform.position);
+			Assert.Contains(" ~\n ", board.durationLabel.text);
+			Assert.Equal("edge_gui_effect_title_animation", board.titleAnimation.clipName);
+			Assert.True(board.preventTouchCollider.activeSelf);
+			Wait(2f);
+			Assert.False(board.preventTouchCollider.activeSelf);
+
+			Click(board.closeButton);
+			board = OpenBoard();
+			Assert.Equal("edge_gui_effect_title_animation_idle", board.titleAnimation.clipName);
+			Assert.False(board.preventTouchCollider.activeSelf);
+		}
+
+		[Fact]
+		public void FreeRollWalksToTheDiesTileAndShowsItsReward()
+		{
+			Boot();
+			SugorokuPopup board = OpenBoard();
+			SugorokuReceiveRewardPopup reward = Roll(board);
+			Assert.Equal("dice_3", board.diceNumberSprite.spriteName);
+			Assert.Equal(Tile(board, 3), board.characterObj.transform.position);
+			Assert.Equal("炎の剣 x 1を獲得！", reward.titleLabel.text);
+			Assert.Equal("20[ff0000](+10)[-]/100", reward.avatarPointLabel.text);
+			Assert.Equal("ゴールまであと5", reward.nextFreeLabel.text);
+			Assert.Equal("もう一回無料！(残り1回)", reward.gemNeedLabel.text);
+		}
+
+		[Fact]
+		public void PassingTheGoalStopsThereThenWalksOnAndPaidRollsCostTheirGems()
+		{
+			Boot();
+			SugorokuPopup board = OpenBoard();
+			Click(Roll(board).cancelButton);
+			SugorokuReceiveRewardPopup reward = Roll(board);
+			Assert.Equal(Tile(board, 7), board.characterObj.transform.position);
+			Assert.Equal("ジェム10個でもう一回", reward.gemNeedLabel.text);
+			Click(reward.cancelButton);
+
+			Click(board.playButton);
+			var consume = WaitFor<SugorokuConsumeGemPopup>("SugorokuConsumeGemPopup");
+			Assert.Equal("ジェム10個でもう一回遊びますか？", consume.contentLabel.text);
+			Click(consume.onceMoreButton);
+			var confirm = WaitFor<GearSummonPaidConfirmPopup>("GearSummonPaidConfirmPopup");
+			Assert.Equal("10", confirm.gemLabel.text);
+			Click(confirm.yesButton);
+
+			reward = WaitFor<SugorokuReceiveRewardPopup>("SugorokuReceiveRewardPopup");
+			Assert.Equal("dice_2", board.diceNumberSprite.spriteName);
+			Assert.Equal(Tile(board, 0), board.characterObj.transform.position);
+			Assert.Equal("ゴールド x 1000を獲得！", reward.titleLabel.text);
+			Assert.False(reward.onceMoreButton.isEnabled);
+			Assert.StartsWith("無料プレイまで", reward.nextFreeLabel.text);
+			Click(reward.cancelButton);
+			reward = WaitFor<SugorokuReceiveRewardPopup>("SugorokuReceiveRewardPopup");
+			Assert.Equal(Tile(board, 1), board.characterObj.transform.position);
+			Assert.Equal("ゴールド x 500を獲得！", reward.titleLabel.text);
+			Assert.True(reward.onceMoreButton.isEnabled);
+			Click(reward.cancelButton);
+			Click(board.closeButton);
+			Assert.Equal("40", m_Home.gemLabel.text);
+			Assert.False(m_Home.sugorokuFreeMark.activeSelf);
+		}
+
+		[Fact]
+		public void NotFreeErrorClosesTheBoardAndOtherErrorsLeaveIt()
+		{
+			Boot("\"Errors\": {\"api/Sugoroku/Execute\": {\"Code\": 1001, \"Message\": \"not free\"}}");
+			SugorokuPopup board = OpenBoard();
+			Click(board.playButton);
+			Assert.True(RunUntil(() => Visible<SugorokuPopup>("SugorokuPopup") == null));
+			Assert.Null(Visible<SugorokuReceiveRewardPopup>("SugorokuReceiveRewardPopup"));
+		}
+
+		[Fact]
+		public void ServerRollsOnlyWhenFreeOrPaidGivesTheGoalsAndTheLandingsRewardsAndRefusesShortGems()
+		{
+			Boot("\"SugorokuDice\": [6]");
+			CycleExecuteModel answer = null;
+			RemoteFeatureAnswerStatus status = null;
+			System.Func<bool, string> execute = gem => {
+				status = null;
+				answer = null;
+				RemoteWrapper.PerformRequest(new CycleExecuteRequest(), new CycleExecuteModel { UseGemConfirm = gem }, (s, a) => { status = s; answer = a; });
+				Assert.True(RunUntil(() => status != null));
+				return status.success ? string.Join(",", answer.IsFree, answer.RemainFreeNum, answer.LastSequence, string.Join("", answer.Rewards.Select(r => r.Type))) : "error " + (int)status.code;
+			};
+			Assert.Equal("True,1,6,1", execute(false));
+			Assert.Equal("True,0,4,21", execute(false));
+			Assert.Equal("False,0,4,", execute(false));
+			Assert.Equal(new[] { "False,0,2,21", "False,0,0,2", "False,0,6,1", "False,0,4,21", "False,0,2,21" }, Enumerable.Range(0, 5).Select(i => execute(true)).ToArray());
+			Assert.Equal("error 2", execute(true));
+		}
+
+		[Fact]
+		public void IconShowsInsideTheCycleAndCountsWholeMinutesPlusTwoToTheFreeReset()
+		{
+			var cycle = new CycleModel { FromDate = 1000000, ToDate = 2000000, NextFreeResetDate = 1000000 + 3725000 };
+			System.Func<long, SugorokuHomeIconViewModel> at = now => new SugorokuHomeIconViewModel(cycle, now);
+			Assert.Equal(new[] { false, true, true, false }, new long[] { 999, 1000, 2000, 2001 }.Select(now => at(now).IsViewable));
+			Assert.False(new SugorokuHomeIconViewModel(null, 1500).IsViewable);
+			Assert.Equal("0", new SugorokuHomeIconViewModel(null, 1500).RemainFreeNumText);
+			Assert.Equal(new[] { "01:04", "00:02", "00:01", "--" }, new long[] { 1000, 1000 + 3725 - 59, 1000 + 3725 + 60, 1000 + 3725 + 120 }.Select(now => at(now).NextFreeResetTimeText));
+		}
+
+		[Fact]
+		public void TileRewardsShowTheirTileOrTheDeluxeRewardInEachCategory()
+		{
+			Boot();
+			SugorokuPopup board = OpenBoard();
+			Click(board.board.Find("3").gameObject);
+			var content = WaitFor<SugorokuRewardContentPopup>("SugorokuRewardContentPopup");
+			Assert.Equal(new[] { "このマスの報酬", "炎の剣 x 1", "対象アバター", "剣士" }, new[] { content.titleLabel.text, content.contentLabel.text, content.descTitleLabel.text, content.avatarNameLabel.text });
+			Assert.True(content.gearCard.gameObject.activeSelf && content.avatarInfoObj.activeSelf && !content.descLabel.gameObject.activeSelf);
+			Click(content.closeButton);
+			Click(board.deluxeRewardButton);
+			content = WaitFor<SugorokuRewardContentPopup>("SugorokuRewardContentPopup");
+			Assert.Equal(new[] { "豪華報酬", "ゴールド x 1000", "The goal's prize." }, new[] { content.titleLabel.text, content.contentLabel.text, content.deluxeContentObj.GetComponentInChildren<UILabel>().text });
+			Assert.True(content.goldSprite.gameObject.activeSelf && !content.normalContentObj.activeSelf);
+
+			var shown = new Dictionary<DropCategory, GameObject> { { DropCategory.Gem, content.gemSprite.gameObject }, { DropCategory.FriendPoint, content.friendPointSprite.gameObject },
+				{ DropCategory.Avatar, content.avatarTexture.gameObject }, { DropCategory.Evolution, content.evolutionMaterial.gameObject },
+				{ DropCategory.ExchangeMaterial, content.evolutionMaterial.gameObject }, { DropCategory.GachaTicket, content.gachaTicketSprite.gameObject }, { DropCategory.Chest, content.chestSprite.gameObject } };
+			var texts = new List<string>();
+			foreach (var pair in shown)
+			{
+				content.Show(new RewardModel { EquipCategory = (int)pair.Key, EquipId = pair.Key == DropCategory.Avatar ? 2 : 1, EquipNum = 4 }, false);
+				Assert.True(pair.Value.activeSelf && !content.goldSprite.gameObject.activeSelf && content.normalContentObj.activeSelf);
+				texts.Add(content.contentLabel.text);
+			}
+			Assert.Equal(new[] { "ジェム x 4", "フレンドポイント x 4", "アーチャー x 4", "進化の石 x 4", "星のかけら x 4", "召喚チケット x 4", "謎の宝箱" }, texts);
+		}
+
+		[Fact]
+		public void TicketsFillACellEachAndScrollACellAtATimeWithinTheirBounds()
+		{
+			Boot();
+			Click(m_Home.ticketButton);
+			var popup = WaitFor<GearSummonTicketNumPopup>(GearSummonTicketNumPopup.POPUP_NAME);
+			Assert.Equal(new[] { "3枚所持", "1枚所持", "2枚所持", "5枚所持" }, popup.Grid.GetComponentsInChildren<TicketCell>().Select(c => c.NumberOfTicket.text));
+			Assert.Equal(popup.PopupWindowSizeForOverThreeItems, popup.BG.localScale);
+			Assert.Equal(-200f, popup.ScrollView.transform.localPosition.x);
+			Assert.False(popup.LeftButton.activeSelf);
+			Assert.True(popup.RightButton.activeSelf);
+			Click(popup.RightButton);
+			Wait(1f);
+			Assert.Equal(new[] { -400f, 400f }, new[] { popup.ScrollView.transform.localPosition.x, popup.ScrollView.GetComponent<UIPanel>().clipRange.x });
+			Assert.True(popup.LeftButton.activeSelf);
+			Assert.False(popup.RightButton.activeSelf);
+			popup.ScrollRight();
+			Wait(1f);
+			Assert.Equal(-400f, popup.ScrollView.transform.localPosition.x);
+			Click(popup.LeftButton);
+			Wait(1f);
+			Assert.Equal(-200f, popup.ScrollView.transform.localPosition.x);
+
+			Click(popup.CloseButton.gameObject);
+			popup = GUIManager.Instance.LoadPopup<GearSummonTicketNumPopup, GearSummonTicketNumPopupLoader>(GearSummonTicketNumPopup.POPUP_NAME);
+			popup.SetData(new List<GearSummonRemote.Ticket> { new GearSummonRemote.Ticket { TicketName = "A", FromTo = "" }, new GearSummonRemote.Ticket { TicketName = "B", FromTo = "" } });
+			Assert.Equal(new[] { -100f, 100f }, new[] { popup.ScrollView.transform.localPosition.x, popup.ScrollView.GetComponent<UIPanel>().clipRange.x });
+			Assert.Equal(popup.PopupWindowSizeForTwoItems, popup.BG.localScale);
+		}
+
+		[Fact]
+		public void AvatarPointListPutsLockedFirstDropsAvatarsWithoutPointsAndPagesByTen()
+		{
+			Boot();
+			Click(m_Home.avatarPointButton);
+			var popup = WaitFor<GearSummonAvatarPointListPopup>(GearSummonAvatarPointListPopup.POPUP_NAME);
+			AvatarPointList list = popup.avatarPointList;
+			AvatarItems[] items = list.Page.GetComponentsInChildren<AvatarItems>();
+			Assert.Equal(Enumerable.Range(2, 10).Concat(new[] { 1 }), items.Select(i => i.entry.getNumber("AvatarId")));
+			Assert.Equal(Enumerable.Repeat(true, 10).Concat(new[] { false }), items.Select(i => i.isLock));
+			Assert.Equal(new Vector3(220f, 250f, -10f), items[10].transform.localPosition);
+			Assert.Equal(2, list.pageCount);
+			Assert.False(list.leftArrow.activeSelf);
+			Click(list.rightArrow);
+			Click(list.rightArrow);
+			Wait(2f);
+			Assert.Equal(1, list.pagingPoint.currentPage);
+			Assert.True(list.leftArrow.activeSelf && !list.rightArrow.activeSelf);
+			Assert.InRange(list.Page.transform.localPosition.x, -930.2f, -929.8f);
+			Click(list.leftArrow);
+			Assert.Equal(0, list.pagingPoint.currentPage);
+
+			Click(items[0].gameObject);
+			var details = WaitFor<OtherAvatarDetailsPopup>("OtherAvatarDetailsPopup");
+			Assert.Equal(new[] { "アーチャー", "0/20" }, new[] { details.nameLabel.text, details.pointLabel.text });
+			Assert.True(details.lockObj.activeSelf);
+			Click(details.closeButton);
+			popup.OnClose();
+			Assert.Null(Visible<GearSummonAvatarPointListPopup>(GearSummonAvatarPointListPopup.POPUP_NAME));
+		}
+	}
+}
