@@ -31,6 +31,7 @@ namespace UnityEngine.Host
 			s_PendingAsync = null;
 			LoadedLevelName = null;
 			Time.Reset();
+			Input.Reset();
 			PlayerPrefs.Reload();
 		}
 

@@ -114,6 +114,7 @@ namespace UnityEngine
 		static int s_Frame = -1;
 		public static void Press(KeyCode key) { if (s_Frame != Time.frameCount + 1) s_Down.Clear(); s_Frame = Time.frameCount + 1; s_Down.Add(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_Frame == Time.frameCount && s_Down.Contains(key); }
+		internal static void Reset() { s_Down.Clear(); s_Frame = -1; }
 	}
 
 	public class Collider : Component

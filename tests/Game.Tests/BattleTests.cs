@@ -123,16 +123,15 @@ namespace Game.Tests
 			Assert.Equal(-1, m_rat.m_facing);
 			Assert.Equal("walk", State(m_rat));
 			Assert.True(RunUntil(() => m_rat.GetBehavior() == Monster.MonsterBehavior.ATTACK));
-			// The draw picks "Attack" (reach 1.25, × 1.0) or "Attack2" (reach 5, × 1.5); Attack(1) 50, Defense(level 3) 11.
-			bool first = m_rat.m_move.name == "Attack";
-			Assert.True(m_rat.m_distToPlayer <= (first ? 1.25f : 5f));
+			Assert.Equal("Attack", m_rat.m_move.name);
+			Assert.True(m_rat.m_distToPlayer <= 1.25f);
 			Assert.True(RunUntil(() => m_rat.GetBehavior() != Monster.MonsterBehavior.ATTACK));
-			Assert.Equal(400 - (first ? 39 : 64), m_player.GetHP());
+			// Attack(1) 50 × 1.0 less Defense(level 3) 11.
+			Assert.Equal(400 - 39, m_player.GetHP());
 			Assert.True(m_player.GetPosition().x < 3f);
 
-			int hp = m_player.GetHP();
 			m_rat.HitPlayer(new MonsterAttackMove { name = "Attack2" }, m_player, new Vector2(-1, 0));
-			Assert.Equal(hp - 64, m_player.GetHP());
+			Assert.Equal(361 - 64, m_player.GetHP());
 		}
 
 		[Fact]
@@ -211,7 +210,8 @@ namespace Game.Tests
 			dig.Start();
 			Run(0.5f);
 			Assert.Equal(Monster.MonsterBehavior.ATTACK, dig.Update());
-			while (State(monster) != "up") { Engine.Step(Step); dig.Update(); }
+			float x = monster.GetPosition().x;
+			while (State(monster) != "up") { Engine.Step(Step); Assert.True(monster.GetPosition().x <= x); x = monster.GetPosition().x; dig.Update(); }
 			Assert.Equal(m_player.GetPosition().x, monster.GetPosition().x, 3);
 			Assert.True(RunMove(dig) > 0.4f);
 
