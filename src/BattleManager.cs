@@ -26,8 +26,11 @@ public class BattleManager : MonoBehaviour
 		map.playerLogic = player;
 		foreach (CellMap.LevelMonster entry in map.level.monsters) {
 			MonsterModel model = new MonsterModel { MonsterId = entry.MonsterId, Level = entry.Level };
-			Monster monster = Spawn<Monster>(ExtraResourcesLoader.Load("Monsters/" + model.Data.ResourceId), entry.cell);
+			// Set up at the origin, where the prefab's world and local transforms agree, then placed.
+			Monster monster = Spawn<Monster>(ExtraResourcesLoader.Load("Monsters/" + model.Data.ResourceId), null);
 			monster.Init(model);
+			monster.InitExtraVariables(entry.Extra);
+			map.AddCharacter(monster, entry.cell);
 			monsters.Add(monster);
 		}
 	}
@@ -38,7 +41,9 @@ public class BattleManager : MonoBehaviour
 		go.name = prefab.name;
 		go.transform.parent = sceneRoot;
 		T character = go.GetComponent<T>();
-		CellMap.GetInstance().AddCharacter(character, cell);
+		if (cell != null) {
+			CellMap.GetInstance().AddCharacter(character, cell);
+		}
 		return character;
 	}
 }

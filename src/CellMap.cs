@@ -67,6 +67,7 @@ public class CellMap : MonoBehaviour
 	public Level level;
 
 	private readonly List<Character> m_characters = new List<Character>();
+	private readonly List<ProjectileMovement> m_projectiles = new List<ProjectileMovement>();
 	private float m_stepTime;
 
 	public static CellMap GetInstance() { return instance; }
@@ -117,6 +118,62 @@ public class CellMap : MonoBehaviour
 		m_characters.Add(character);
 	}
 
+	/// <summary>The direction towards the camera, which looks along +z.</summary>
+	public Vector3 GetCamDir()
+	{
+		return new Vector3(0, 0, -1);
+	}
+
+	/// <summary>Puts an effect's projectile on the map at the effect's position, on the layer of its z.</summary>
+	public ProjectileMovement AddProjectile(GameObject effect)
+	{
+		ProjectileMovement movement = effect.GetComponent<ProjectileMovement>();
+		Projectile projectile = effect.GetComponent<Projectile>();
+		movement.logicObject = projectile;
+		projectile.movement = movement;
+		projectile.life = 0;
+		projectile.hasHit = projectile.hasTouch = false;
+		movement.map = this;
+		movement.isAlive = true;
+		Vector3 pos = effect.transform.position;
+		movement.layer = Mathf.RoundToInt(pos.z);
+		movement.SetPosition(new Vector2(pos.x, pos.y));
+		m_projectiles.Add(movement);
+		return movement;
+	}
+
+	/// <summary>
+	/// A projectile's frame: it flies; a solid cell or a target touches it; the targets of its category
+	/// (2 the player, 4 monsters) met before its first hit are hit; then its update(). Dead, it leaves
+	/// the map and its effect goes back to the pool.
+	/// </summary>
+	private void UpdateProjectile(ProjectileMovement movement, int steps)
+	{
+		Projectile projectile = movement.logicObject;
+		if (!movement.Fly(steps)) { projectile.hasTouch = true; }
+		bool hit = projectile.hasHit;
+		AABB box = movement.GetAABB();
+		Vector2 center = (box.min + box.max) * 0.5f, extents = (box.max - box.min) * 0.5f;
+		foreach (Character character in m_characters.ToArray()) {
+			int category = character is Player ? 2 : character is Monster ? 4 : 0;
+			if ((projectile.targetCategory & category) == 0 || character.IsDead() || !character.gameObject.activeSelf) { continue; }
+			if (!character.movement.GetAABB().Intersect(center, extents, box.layer, box.layer)) { continue; }
+			projectile.hasTouch = true;
+			if (!hit) {
+				projectile.HitTarget(character);
+				projectile.hasHit = true;
+			}
+		}
+		projectile.update();
+		if (!movement.isAlive) {
+			m_projectiles.Remove(movement);
+			EffectPool.GetInstance().DestroyEffect(movement.gameObject.name, movement.gameObject);
+			return;
+		}
+		Vector2 p = movement.GetPosition();
+		movement.transform.position = new Vector3(p.x, p.y, movement.transform.position.z);
+	}
+
 	/// <summary>Calls back for each live monster whose box overlaps min-max.</summary>
 	public void QueryMonster(Vector2 min, Vector2 max, IAABBTreeQueryCallback callback)
 	{
@@ -147,6 +204,9 @@ public class CellMap : MonoBehaviour
 		}
 		foreach (Character character in live) {
 			character.movement.SyncTransform();
+		}
+		foreach (ProjectileMovement projectile in m_projectiles.ToArray()) {
+			UpdateProjectile(projectile, steps);
 		}
 		if (player != null && GameCamera != null) {
 			Vector2 p = player.GetPosition();

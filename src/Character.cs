@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -6,6 +7,8 @@ using UnityEngine;
 /// </summary>
 public class Character : MonoBehaviour
 {
+	public delegate void SpawnEffectDelegate(string[] parameters);
+
 	public Animator m_animator;
 	public ObjectMovement movement;
 	public Transform root;
@@ -17,9 +20,12 @@ public class Character : MonoBehaviour
 	protected int m_hp;
 	protected int m_maxHp;
 	protected int m_curAnimHash;
+	/// <summary>The clip event SpawnEffect("key;...") calls the function of its first part.</summary>
+	protected Dictionary<string, SpawnEffectDelegate> spawnEffectFunctions;
 
 	protected virtual void Awake()
 	{
+		spawnEffectFunctions = new Dictionary<string, SpawnEffectDelegate>();
 		m_animator = GetComponent<Animator>();
 		movement = GetComponent<ObjectMovement>();
 		if (root == null) {
@@ -36,6 +42,28 @@ public class Character : MonoBehaviour
 	}
 
 	public virtual void update() {}
+
+	/// <summary>A clip event: its parameter's parts, split by ';' (an offset keeps its ','s), go to the function of the first.</summary>
+	public void SpawnEffect(string parameter)
+	{
+		string[] parameters = parameter.Split(';');
+		spawnEffectFunctions[parameters[0]](parameters);
+	}
+
+	/// <summary>The first descendant of that name, depth first.</summary>
+	public Transform FindTransform(string name)
+	{
+		return FindTransform(transform, name);
+	}
+
+	private static Transform FindTransform(Transform parent, string name)
+	{
+		foreach (Transform child in parent) {
+			Transform found = child.name == name ? child : FindTransform(child, name);
+			if (found != null) { return found; }
+		}
+		return null;
+	}
 
 	/// <summary>Called by the CellMap after physics: the character's hit windows.</summary>
 	public virtual void UpdateHits() {}

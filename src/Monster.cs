@@ -35,6 +35,7 @@ public class Monster : Character
 	public MonsterModel m_data;
 	public MonsterAttackMove m_move;
 	public float m_distToPlayer;
+	public SpriteRenderer weaponSprite;
 
 	protected MonsterBehavior m_behavior = MonsterBehavior.UNKNOWN;
 	private bool m_noticed;
@@ -44,6 +45,8 @@ public class Monster : Character
 	private bool m_hitOpen;
 	private bool m_hitDone;
 	private readonly List<AnimClipOBB> m_hitBoxes = new List<AnimClipOBB>();
+	private int m_dashHash;
+	private float m_dashSpeed;
 
 	protected override void Awake()
 	{
@@ -58,9 +61,19 @@ public class Monster : Character
 		Init();
 	}
 
+	/// <summary>The level's extra numbers of this monster, after Init.</summary>
+	public virtual void InitExtraVariables(float[] extraVariables) {}
+
 	public virtual MonsterAttackMove MakeAttack(string attackName)
 	{
 		return null;
+	}
+
+	/// <summary>A clip event: runs along the facing at parameters[1] units a second until the state ends.</summary>
+	public void StartDash(string[] parameters)
+	{
+		m_dashHash = m_curAnimHash;
+		m_dashSpeed = float.Parse(parameters[1]);
 	}
 
 	public MonsterBehavior GetBehavior() { return m_behavior; }
@@ -127,6 +140,11 @@ public class Monster : Character
 			if (!IsAtEndAnimation()) { return; }
 			m_behavior = MonsterBehavior.UNKNOWN;
 			SetAnimation("idle");
+		}
+		if (m_dashHash != 0) {
+			bool dashing = m_curAnimHash == m_dashHash && !IsAtEndAnimation();
+			if (m_curAnimHash == m_dashHash) { SetImpulse(dashing ? m_facing * m_dashSpeed : 0, movement.GetImpulse().y); }
+			if (!dashing) { m_dashHash = 0; }
 		}
 		Player player = CellMap.GetInstance().playerLogic;
 		Vector2 target = player.GetPosition();
@@ -249,3 +267,5 @@ public class Monster : Character
 public class Mascot : Monster {}
 
 public class Slime : Monster {}
+
+public class BabyDragon : Monster {}

@@ -64,7 +64,7 @@ public class ObjectMovement : MonoBehaviour
 		}
 	}
 
-	private bool Blocked(float x, float y)
+	protected bool Blocked(float x, float y)
 	{
 		const float e = 0.0001f;
 		int i0 = Mathf.FloorToInt(x - boxSize.x / 2 + 0.5f + e), i1 = Mathf.FloorToInt(x + boxSize.x / 2 + 0.5f - e);
@@ -94,4 +94,23 @@ public class MonsterMovement : ObjectMovement
 
 public class PlayerMovement : ObjectMovement
 {
+}
+
+/// <summary>A projectile's body: it flies at its move, without gravity, until a solid cell stops it.</summary>
+public class ProjectileMovement : ObjectMovement
+{
+	public Projectile logicObject;
+
+	public void SetMove(float x, float y) { impulse = new Vector2(x, y); }
+
+	/// <summary>Flies the steps; false when a solid cell is in the way.</summary>
+	public bool Fly(int steps)
+	{
+		for (int n = 0; n < steps; n++) {
+			Vector2 next = position + impulse * World.timeStep;
+			if (Blocked(next.x, next.y)) { return false; }
+			position = next;
+		}
+		return true;
+	}
 }

@@ -130,6 +130,9 @@ namespace UnityEngine
 			if (t != null) Play(t.to);
 		}
 
+		/// <summary>Deactivated, it forgets its state: enabled again, it starts from the default one.</summary>
+		internal void Rewind() { m_Hash = 0; m_State = null; m_StateName = null; m_Time = 0f; }
+
 		/// <summary>The first state plays when nothing has been played yet.</summary>
 		void Begin()
 		{

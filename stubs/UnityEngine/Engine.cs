@@ -45,6 +45,7 @@ namespace UnityEngine.Host
 			bool active = go.activeInHierarchy;
 			foreach (Component c in go.m_Components.ToList())
 			{
+				if (!active && c is Animator) ((Animator)c).Rewind();
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null || mb.m_Destroyed) continue;
 				if (active && !mb.m_Awoken)

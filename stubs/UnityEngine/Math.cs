@@ -65,5 +65,15 @@ namespace UnityEngine
 			return new Vector3(r.x, r.y, r.z);
 		}
 		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
+		/// <summary>Degrees about z, then x, then y, as the engine turns them.</summary>
+		public static Quaternion Euler(float x, float y, float z)
+		{
+			return Axis(0, 1, 0, y) * Axis(1, 0, 0, x) * Axis(0, 0, 1, z);
+		}
+		static Quaternion Axis(float ax, float ay, float az, float degrees)
+		{
+			float half = degrees * Mathf.Deg2Rad / 2, s = Mathf.Sin(half);
+			return new Quaternion(ax * s, ay * s, az * s, Mathf.Cos(half));
+		}
 	}
 }
