@@ -20,8 +20,8 @@ public class StagedMonsterAttackMove : SimpleMonsterAttackMove
 
 	public override Monster.MonsterBehavior Update()
 	{
-		UpdateStage();
 		if (!monster.IsAtEndAnimation()) {
+			UpdateStage();
 			return Monster.MonsterBehavior.ATTACK;
 		}
 		EndStage();
@@ -105,13 +105,14 @@ public class HarpySpecialMove : StagedMonsterAttackMove
 	protected override void UpdateStage()
 	{
 		if (stage > 0) {
-			monster.SetImpulse(monster.m_facing * dists[stage] / times[stage], monster.movement.GetImpulse().y);
+			Vector2 pos = monster.GetPosition();
+			pos.x = monster.ClampInMoveXRange(pos.x + monster.m_facing * dists[stage] / times[stage] * Time.deltaTime);
+			monster.SetPosition(pos);
 		}
 	}
 
 	protected override void EndStage()
 	{
 		monster.m_animator.speed = 1;
-		monster.SetImpulse(0, monster.movement.GetImpulse().y);
 	}
 }
