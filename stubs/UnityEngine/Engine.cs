@@ -31,6 +31,7 @@ namespace UnityEngine.Host
 			s_PendingAsync = null;
 			LoadedLevelName = null;
 			Time.Reset();
+			Input.Reset();
 			PlayerPrefs.Reload();
 		}
 
@@ -45,6 +46,7 @@ namespace UnityEngine.Host
 			bool active = go.activeInHierarchy;
 			foreach (Component c in go.m_Components.ToList())
 			{
+				if (!active && c is Animator) ((Animator)c).Rewind();
 				MonoBehaviour mb = c as MonoBehaviour;
 				Behaviour b = c as Behaviour;
 				if (mb == null && b != null)
