@@ -182,6 +182,8 @@ namespace PlayerStart
 					if (value is UnityEngine.Object) value = ((UnityEngine.Object)value).name;
 					result += "  " + display[1] + " " + (value is string ? "\"" + value + "\"" : value is bool ? value.ToString().ToLowerInvariant() : "" + value);
 				}
+			SpriteRenderer sprite = go.GetComponent<SpriteRenderer>();
+			if (sprite != null) result += "  sprite \"" + (sprite.sprite != null ? sprite.sprite.name : "") + "\"";
 			Animator animator = go.GetComponent<Animator>();
 			if (animator != null) result += "  animation \"" + animator.stateName + "\"  at " + go.transform.position;
 			Animation animation = go.GetComponent<Animation>();

@@ -25,6 +25,7 @@ public class Player : Character, IAABBTreeQueryCallback
 		m_maxHp = m_hp = m_stats.MaxHp;
 		Init();
 		SetAnimation("idle");
+		WearGears(gameObject, avatar, deck);
 	}
 
 	public Vector2 GetPosition() { return movement.GetPosition(); }
@@ -101,6 +102,38 @@ public class Player : Character, IAABBTreeQueryCallback
 		// A hit does not cut an attack short.
 		if (IsDead() || m_curAnimHash != Animator.StringToHash("attack")) {
 			SetAnimation(IsDead() ? "dead" : "hurt");
+		}
+	}
+
+	/// <summary>
+	/// The avatar's body sprites (the sheet Sprites/Avatars/&lt;AvatarId&gt;) on each SpriteMapper, and on each hand's
+	/// Gear the skin of a main gear: the deck's for the weapon, the shield deck's for the shield. A hand with
+	/// no skin holds nothing and its Empty child's renderer stands in.
+	/// </summary>
+	public static void WearGears(GameObject character, UserAvatar avatar, UserDeck deck)
+	{
+		Sprite[] body = Resources.LoadAll<Sprite>("Sprites/Avatars/" + avatar.GetId());
+		foreach (SpriteMapper mapper in character.GetComponentsInChildren<SpriteMapper>(true)) {
+			mapper.SetSpriteList(body);
+			mapper.Recheck();
+		}
+		foreach (Gear gear in character.GetComponentsInChildren<Gear>(true)) {
+			UserDeck handDeck = gear.type == Gear.GearType.WEAPON ? deck : avatar.m_arrayDeck[(int)BackpackItem.EquipSlotType.WEAPON_END];
+			GearItem item = null;
+			if (handDeck != null && handDeck.MainGear != null) {
+				handDeck.MainGear.Data.GetGearItem(loaded => item = loaded);
+			}
+			gear.ClearItems();
+			SpriteRenderer renderer = gear.GetComponent<SpriteRenderer>();
+			gear.SetRenderer(renderer);
+			if (item != null) {
+				gear.AddItem(item);
+				gear.UpdateSprites(0);
+			} else {
+				renderer.sprite = null;
+				Transform empty = gear.transform.Find("Empty");
+				gear.ChangeSpriteWhenEmpty(empty != null ? empty.GetComponent<SpriteRenderer>() : null);
+			}
 		}
 	}
 }

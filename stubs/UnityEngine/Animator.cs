@@ -1,5 +1,5 @@
 // Stand-in for the engine's Animator. Clips are art and are not here: a prefab lists the states
-// ("states": name, length in seconds, loop, events, active keys, root motion, cycle offset parameter)
+// ("states": name, length in seconds, loop, events, active keys, sprite keys, root motion, cycle offset parameter)
 // and the transitions that parameters start. The frame loop advances it after Update.
 using System;
 using System.Collections.Generic;
@@ -24,6 +24,15 @@ namespace UnityEngine
 		public bool active;
 	}
 
+	/// <summary>A sprite curve's key: at its time the child's SpriteRenderer shows the sprite.</summary>
+	[Serializable]
+	public class AnimatorSpriteKey
+	{
+		public float time;
+		public string path;
+		public Sprite sprite;
+	}
+
 	[Serializable]
 	public class AnimatorState
 	{
@@ -32,6 +41,7 @@ namespace UnityEngine
 		public bool loop;
 		public List<AnimatorEvent> events = new List<AnimatorEvent>();
 		public List<AnimatorActiveKey> active = new List<AnimatorActiveKey>();
+		public List<AnimatorSpriteKey> sprites = new List<AnimatorSpriteKey>();
 		/// <summary>The displacement over the whole state.</summary>
 		public Vector3 rootMotion;
 		/// <summary>A float parameter: the state starts at that fraction of its cycle.</summary>
@@ -167,6 +177,14 @@ namespace UnityEngine
 					if (t < from || t >= to) continue;
 					Transform child = transform.Find(key.path);
 					if (child != null) child.gameObject.SetActive(key.active);
+				}
+				foreach (AnimatorSpriteKey key in state.sprites)
+				{
+					float t = cycle * length + key.time;
+					if (t < from || t >= to) continue;
+					Transform child = transform.Find(key.path);
+					SpriteRenderer renderer = child != null ? child.GetComponent<SpriteRenderer>() : null;
+					if (renderer != null) renderer.sprite = key.sprite;
 				}
 				foreach (AnimatorEvent e in state.events.ToList())
 				{
