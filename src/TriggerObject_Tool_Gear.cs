@@ -87,6 +87,7 @@ public class Gear : MonoBehaviour {
 
     public void ClearItems() {
         items.Clear();
+        Array.Clear(overrideSprites, 0, overrideSprites.Length);
         if (spriteRenderer != null) {
             spriteRenderer.sprite = defaultSprite;
         }
