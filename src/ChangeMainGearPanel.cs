@@ -326,7 +326,7 @@ public class ChangeMainGearPanel : ChangeGearController {
                 if (currentCell != null) {
                     // temp is not null here, because a null temp made the entry leave the list
                     // above.
-                    currentCell.Setup(temp, m_selectedDeckType, DictGearPool[temp.GetId()]);
+                    currentCell.Setup(temp, m_selectedDeckType, DictGearPool[temp.GetId()], false, false);
                 }
             } else {
                 // Gear not in the list, such as one from a deck, needs a full table rebuild.

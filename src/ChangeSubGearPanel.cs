@@ -583,7 +583,7 @@ public class ChangeSubGearPanel : ChangeGearController
 		else if (m_alternateDeck != null && m_alternateDeck.SubGears.Contains(newGear))
 		{
 			// switch to sub of alternative deck
-            confirmWhenChangeSubGear(m_selectedSlotIdx+1, m_alternateDeck.AllGears.IndexOf(newGear), (int)m_selectedDeckType == 0 ? 1 : 2, 
+            confirmWhenChangeSubGear(m_selectedSlotIdx+1, m_alternateDeck.AllGears.IndexOf(newGear), (int)m_selectedDeckType == 0 ? 2 : 1, 
                             ()=>{doSwitchSubGear(newGear, m_alternateDeck, selectedCell, true);});
 		}
 		else

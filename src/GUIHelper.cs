@@ -24,4 +24,10 @@ public static class GUIHelper
 		float fit = Mathf.Min(frame.x / size.x, frame.y / size.y) * scale;
 		widget.cachedTransform.localScale = new Vector3(size.x * fit, size.y * fit, size.z);
 	}
+
+	/// <summary>The text naming a gear sort order ("GEAR_SORT_COST_TXT", ...).</summary>
+	public static string GetTextForSortType(SortGearType type)
+	{
+		return Localization.instance.Get("GEAR_" + type + "_TXT");
+	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using Sydaza;
 using UnityEngine;
 
@@ -127,6 +128,23 @@ public class GameFlowManager : MonoBehaviour
 				SceneManager.Instance.LoadScene("giftbox");
 				break;
 		}
+	}
+
+	/// <summary>Sends the current avatar's decks to the server; success or failure is called back (either may be null).</summary>
+	public void SyncUpdateDecks(Action success, Action fail)
+	{
+		UserAvatar avatar = UserData.Instance.CurrentAvatar;
+		var send = new UserInfoRemote.UpdateDecksSendType { AvatarId = avatar.GetId(), Decks = new System.Collections.Generic.List<UserInfoRemote.Deck>() };
+		foreach (UserDeck deck in avatar.m_arrayDeck) {
+			if (deck == null) continue;
+			send.Decks.Add(new UserInfoRemote.Deck { AvatarId = avatar.GetId(), Slot = (int)deck.SlotType,
+				MainUserGearId = deck.MainGear != null ? deck.MainGear.UserGearId : 0,
+				SubUserGearIds = deck.AllGears.Skip(1).Select(g => g != null ? g.UserGearId : 0).ToArray() });
+		}
+		RemoteWrapper.PerformRequest(new UserInfoRemote.UpdateDecksRequest(), send, (status, answer) => {
+			Action done = status.success ? success : fail;
+			if (done != null) { done(); }
+		});
 	}
 
 	public static void WaitSomeTimeThenCallback(MonoBehaviour owner, Action callback, float seconds)

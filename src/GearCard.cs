@@ -11,4 +11,16 @@ public class GearCard : MonoBehaviour
 	{
 		gearData.GetGearCard(texture => cardTexture.mainTexture = texture);
 	}
+
+	UserGear m_userGear;
+
+	/// <summary>Shows the gear's card; grayOut dims it.</summary>
+	public void SetUserGear(UserGear gear, bool grayOut)
+	{
+		m_userGear = gear;
+		SetGearData(gear.Data);
+		cardTexture.color = grayOut ? Color.gray : Color.white;
+	}
+
+	public UserGear GetUserGear() { return m_userGear; }
 }

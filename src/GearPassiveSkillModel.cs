@@ -6,4 +6,6 @@ using UnityEngine;
 public class GearPassiveSkillModel {
 	public int PassiveId;
 	public int PassiveSkillLevel;
+
+	public PassiveSkillData Data { get { return Database.Instance.getPassiveSkillData(PassiveId, PassiveSkillLevel); } }
 }

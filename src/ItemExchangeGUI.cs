@@ -114,7 +114,7 @@ public class ItemExchangeGUI : StackControllerGenerics
 				switch (answer.Reward.ItemCategory) {
 				case DropCategory.Gold: user.Gold += answer.Reward.ItemNum; break;
 				case DropCategory.Gem: user.Gems += answer.Reward.ItemNum; break;
-				case DropCategory.FriendPoint: user.FriendPoints += answer.Reward.ItemNum; break;
+				case DropCategory.FriendPoint: user.FriendPoint += answer.Reward.ItemNum; break;
 				}
 			}
 			ItemExchangeEventModel ev = m_events[m_eventId];

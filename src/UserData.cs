@@ -51,6 +51,19 @@ public class UserData
 	public List<EvolutionItemModel> EvolutionItems = new List<EvolutionItemModel>();
 	public List<object> Monsters = new List<object>();
 	public object AvatarMasterBonus;
+	public UserBackPack BackPack = new UserBackPack();
+
+	/// <summary>Raised with the user gear ids of gears that leave the player.</summary>
+	public event System.Action<List<int>> GearsRemoved;
+
+	/// <summary>The decks the current avatar carries, and which weapon deck is in hand.</summary>
+	public class UserBackPack
+	{
+		public UserDeck[] m_equippedItems = new UserDeck[(int)BackpackItem.EquipSlotType.ACCESSORY + 1];
+		public int ActiveWeaponIndex;
+
+		public void SetActiveWeaponIndex(int index) { ActiveWeaponIndex = index; }
+	}
 
 	public void Load(UserInfoRemote.UserInfo info)
 	{
@@ -68,6 +81,29 @@ public class UserData
 		Avatars = info.Avatar
 			.Select(a => new UserAvatar(a, decks.Where(d => d.AvatarId == a.AvatarId).Select(d => new UserDeck(d, FindGear)))).ToList();
 		CurrentAvatar = Avatars.FirstOrDefault(a => a.Model.AvatarId == info.MainAvatarId) ?? Avatars.FirstOrDefault();
+		if (CurrentAvatar != null) { BackPack.m_equippedItems = CurrentAvatar.m_arrayDeck.ToArray(); }
+	}
+
+	public List<UserAvatar> GetAvatars() { return new List<UserAvatar>(Avatars); }
+
+	public UserAvatar GetAvatar() { return CurrentAvatar; }
+
+	public void SetAvatar(UserAvatar avatar)
+	{
+		CurrentAvatar = avatar;
+		Model.MainAvatarId = avatar.GetId();
+		SyncCurrentHPSP();
+	}
+
+	/// <summary>The current avatar's HP and SP at its level (its group's level row).</summary>
+	public int MaxHP { get; private set; }
+	public int MaxSP { get; private set; }
+
+	public void SyncCurrentHPSP()
+	{
+		AvatarGroupLevelData row = CurrentAvatar == null ? null : Database.Instance.getAvatarGroupLevelData(CurrentAvatar.Data.GroupData.AvatarGroupId, CurrentAvatar.Level);
+		MaxHP = row != null ? row.MaxHp : 0;
+		MaxSP = row != null ? row.MaxSp : 0;
 	}
 
 	private UserGear FindGear(int userGearId)
@@ -187,8 +223,16 @@ public class UserData
 /// <summary>An avatar the player has, with its decks by slot.</summary>
 public class UserAvatar
 {
+	/// <summary>The avatar bar's orders, in the order of the sort popup's buttons.</summary>
+	public enum EAvatarOrderSort
+	{
+		LEVEL = 0,
+		RANK,
+		AVATAR_ID,
+	}
+
 	public readonly AvatarModel Model;
-	public readonly UserDeck[] m_arrayDeck = new UserDeck[(int)BackpackItem.EquipSlotType.ACCESSORY + 1];
+	public readonly List<UserDeck> m_arrayDeck = new List<UserDeck>(new UserDeck[(int)BackpackItem.EquipSlotType.ACCESSORY + 1]);
 
 	public UserAvatar(AvatarModel model, IEnumerable<UserDeck> decks)
 	{
@@ -199,20 +243,121 @@ public class UserAvatar
 	public int GetId() { return Model.AvatarId; }
 
 	public AvatarData Data { get { return Database.Instance.getAvatarData(Model.AvatarId); } }
+
+	public List<UserDeck> AvatarDecks { get { return m_arrayDeck; } }
+
+	public int Level { get { return Model.Level; } }
+
+	public int MaxLevel { get { return Data.GroupData.MaxLevel; } }
+
+	public AvatarData.AvatarType AvatarType { get { return Data.GroupData.Type; } }
+
+	public void GetIconTexture(System.Action<UnityEngine.Texture> cb) { Data.GetIcon(cb); }
 }
 
-/// <summary>A deck: the main gear and the sub gears in one slot of an avatar.</summary>
+/// <summary>
+/// A deck: AllGears holds the main gear at 0 and the sub gears at 1 to 4 (null where empty).
+/// </summary>
 public class UserDeck
 {
-	public readonly BackpackItem.EquipSlotType SlotType;
-	public UserGear MainGear;
-	public List<UserGear> SubGears;
+	public const int GEAR_NUM = 5;
+
+	public BackpackItem.EquipSlotType SlotType;
+	public int DeckId;
+	public List<UserGear> AllGears = new List<UserGear>(new UserGear[GEAR_NUM]);
+
+	public UserDeck() {}
 
 	public UserDeck(UserInfoRemote.Deck deck, System.Func<int, UserGear> findGear)
 	{
 		SlotType = (BackpackItem.EquipSlotType)deck.Slot;
-		MainGear = findGear(deck.MainUserGearId);
-		SubGears = (deck.SubUserGearIds ?? new int[0]).Select(findGear).Where(g => g != null).ToList();
+		DeckId = GetDeckIdFromSlotType(SlotType);
+		AllGears[0] = findGear(deck.MainUserGearId);
+		int[] subs = deck.SubUserGearIds ?? new int[0];
+		for (int i = 0; i < subs.Length && i + 1 < GEAR_NUM; i++) { AllGears[i + 1] = findGear(subs[i]); }
+	}
+
+	/// <summary>A copy holding the same gears; findGear, when given, looks each gear up again by its user gear id.</summary>
+	public UserDeck(UserDeck deck, System.Func<int, UserGear> findGear = null)
+	{
+		SlotType = deck.SlotType;
+		DeckId = deck.DeckId;
+		AllGears = deck.AllGears.Select(g => g == null || findGear == null ? g : findGear(g.UserGearId)).ToList();
+		UpdateProperties();
+	}
+
+	public static int GetDeckIdFromSlotType(BackpackItem.EquipSlotType slotType) { return (int)slotType + 1; }
+
+	public UserGear MainGear { get { return AllGears.Count > 0 ? AllGears[0] : null; } }
+
+	public List<UserGear> SubGears { get { return AllGears.Skip(1).Where(g => g != null).ToList(); } }
+
+	public List<UserGear> Gears { get { return AllGears.Where(g => g != null).ToList(); } }
+
+	public void SetGear(int index, UserGear gear, bool updateProperties)
+	{
+		UpdateProperties();
+		AllGears[index] = gear;
+		if (updateProperties) { UpdateProperties(); }
+	}
+
+	/// <summary>Keeps the five places after AllGears was edited in place.</summary>
+	public void UpdateProperties()
+	{
+		while (AllGears.Count < GEAR_NUM) { AllGears.Add(null); }
+	}
+
+	public int Cost { get { return Gears.Sum(g => g.Data.Cost); } }
+
+	public int CostLimit { get { return UserData.Instance.Model.CostLimit; } }
+
+	public int GetProperty(GearData.PropertyType type) { return Gears.Sum(g => g.GetProperty(type)); }
+
+	public float GetScoreAddRate() { return Gears.Sum(g => g.GetScoreAddRate()); }
+
+	public float GetAttributeAddRate() { return MainGear != null ? MainGear.Data.GetAttributeAddRate() : 0f; }
+
+	/// <summary>The gear type this deck's gears have: weapons in the weapon decks, shields in the shield deck.</summary>
+	public int GearType
+	{
+		get {
+			if (SlotType == BackpackItem.EquipSlotType.ACCESSORY) return (int)GearData.Type.ACCESSORY;
+			return SlotType < BackpackItem.EquipSlotType.WEAPON_END ? (int)GearData.Type.WEAPON : (int)GearData.Type.SHIELD;
+		}
+	}
+
+	/// <summary>
+	/// Fills the sub places with this deck's subs and the gears of its type that no deck of the current
+	/// avatar holds, best first (the default sort order), each while the deck's cost stays within the limit.
+	/// </summary>
+	public void AutoFormation()
+	{
+		UpdateProperties();
+		List<UserGear> held = UserData.Instance.CurrentAvatar.m_arrayDeck.Where(d => d != null).SelectMany(d => d.Gears).ToList();
+		List<UserGear> candidates = SubGears.Concat(UserData.Instance.Gears.Where(g => !held.Contains(g) && !AllGears.Contains(g)
+			&& g.GetProperty(GearData.PropertyType.TYPE) == GearType)).ToList();
+		candidates.Sort(CompareByDefaultOrder);
+		for (int i = 1; i < GEAR_NUM; i++) { AllGears[i] = null; }
+		int index = 1;
+		foreach (UserGear gear in candidates)
+		{
+			if (index >= GEAR_NUM) break;
+			if (Cost + gear.Data.Cost > CostLimit) continue;
+			AllGears[index++] = gear;
+		}
+	}
+
+	static readonly SortGearType[] DEFAULT_ORDER = { SortGearType.SORT_RARITY, SortGearType.SORT_GEAR_ID, SortGearType.SORT_COST, SortGearType.SORT_ATTACK,
+		SortGearType.SORT_DEFENSE, SortGearType.SORT_SCORE, SortGearType.SORT_NEWEST, SortGearType.SORT_USER_GEAR_ID };
+
+	static int CompareByDefaultOrder(UserGear g1, UserGear g2)
+	{
+		foreach (SortGearType type in DEFAULT_ORDER)
+		{
+			int compare = g2.GetGearProperty(type).CompareTo(g1.GetGearProperty(type));
+			if (compare != 0) return compare;
+		}
+		return 0;
 	}
 }
 
@@ -227,6 +372,43 @@ public class UserGear
 	}
 
 	public GearData Data { get { return Database.Instance.getGearData(Model.GearId); } }
+
+	public int UserGearId { get { return Model.UserGearId; } }
+
+	public int GetId() { return Model.GearId; }
+
+	public int Level { get { return Model.Level; } }
+
+	public int GetMaxLevel() { return Data.MaxLevel; }
+
+	public List<GearPassiveSkillModel> PassiveSkills { get { return new List<GearPassiveSkillModel>(Model.PassiveSkills ?? new GearPassiveSkillModel[0]); } }
+
+	public int GetProperty(GearData.PropertyType type) { return Data.GetProperty(type); }
+
+	public float GetScoreAddRate() { return Data.ScoreAddRate; }
+
+	/// <summary>The value a gear list sorts by (score in thousandths).</summary>
+	public int GetGearProperty(SortGearType type)
+	{
+		switch (type) {
+			case SortGearType.SORT_RARITY: return GetProperty(GearData.PropertyType.RARITY);
+			case SortGearType.SORT_GEAR_ID: return GetId();
+			case SortGearType.SORT_COST: return GetProperty(GearData.PropertyType.COST);
+			case SortGearType.SORT_ATTACK: return GetProperty(GearData.PropertyType.ATTACK);
+			case SortGearType.SORT_DEFENSE: return GetProperty(GearData.PropertyType.DEFENSE);
+			case SortGearType.SORT_SCORE: return (int)System.Math.Round(GetScoreAddRate() * 1000f);
+			case SortGearType.SORT_NEWEST: return (int)(Model.AddTime / 1000);
+			default: return UserGearId;
+		}
+	}
+
+	/// <summary>An evolution row starts from this gear.</summary>
+	public bool IsPossibleEvolve()
+	{
+		return Database.Instance.database.Entries("tbl_gear_evolution").Any(e => e.getNumber("baseGearId") == Model.GearId);
+	}
+
+	public bool IsPossibleEnhance() { return Level < GetMaxLevel(); }
 }
 
 public class BackpackItem

@@ -21,6 +21,8 @@ namespace UserInfoRemote
 		public int TutorialStatus;
 		/// <summary>How many gears the gear box holds, and the most of each item id the player may hold.</summary>
 		public int MaxGearBoxNum;
+		/// <summary>The most that the gears of one deck may cost together.</summary>
+		public int CostLimit;
 		public Dictionary<int, int> ItemLimits;
 	}
 
@@ -42,6 +44,37 @@ namespace UserInfoRemote
 			mode = FeatureModes.SingleAction;
 			orderingPolicy = OrderingPolicies.ProcessUnordered;
 			config.requestType = HttpRequest.RequestTypes.GET;
+		}
+	}
+
+	public class UpdateMainAvatarRequest : DataRetrieveRemoteFeature<AvatarModel, object>
+	{
+		public UpdateMainAvatarRequest() : base()
+		{
+			entryPoint = "api/User/UpdateMainAvatar";
+			type = FeatureTypes.PreValidated;
+			mode = FeatureModes.SingleAction;
+			orderingPolicy = OrderingPolicies.ProcessUnordered;
+			config.requestType = HttpRequest.RequestTypes.POST;
+		}
+	}
+
+	/// <summary>An avatar's decks, which replace those the server holds.</summary>
+	public class UpdateDecksSendType
+	{
+		public int AvatarId;
+		public List<Deck> Decks;
+	}
+
+	public class UpdateDecksRequest : DataRetrieveRemoteFeature<UpdateDecksSendType, object>
+	{
+		public UpdateDecksRequest() : base()
+		{
+			entryPoint = "api/User/UpdateDecks";
+			type = FeatureTypes.PreValidated;
+			mode = FeatureModes.SingleAction;
+			orderingPolicy = OrderingPolicies.ProcessUnordered;
+			config.requestType = HttpRequest.RequestTypes.POST;
 		}
 	}
 }

@@ -49,6 +49,8 @@ namespace StubServer
 			m_Api["api/Gift/Get"] = request => m_State["Gifts"];
 			m_Api["api/Gift/Claim"] = ClaimGifts;
 			m_Api["api/Mission/BulkReward"] = ClaimMissions;
+			m_Api["api/User/UpdateMainAvatar"] = UpdateMainAvatar;
+			m_Api["api/User/UpdateDecks"] = UpdateDecks;
 			foreach (var api in m_Api.ToList())
 				m_Routes[api.Key] = request => {
 					JToken error = m_State["Errors"] != null ? m_State["Errors"][api.Key] : null;
@@ -133,6 +135,29 @@ namespace StubServer
 		}
 
 		/// <summary>Moves the unclaimed gifts asked for to the claimed list and gives their contents.</summary>
+		JToken UpdateMainAvatar(JObject request)
+		{
+			int id = (int)request["AvatarId"];
+			if (!Player["Avatar"].Any(a => (int)a["AvatarId"] == id)) throw new ApiError(1, "no such avatar");
+			Player["MainAvatarId"] = id;
+			foreach (JObject a in Player["Avatar"]) a["IsMain"] = (int)a["AvatarId"] == id;
+			return null;
+		}
+
+		/// <summary>The avatar's decks are replaced by those sent; a gear id the player does not hold refuses them all.</summary>
+		JToken UpdateDecks(JObject request)
+		{
+			int avatarId = (int)request["AvatarId"];
+			var held = new HashSet<int>(Player["Gears"].Select(g => (int)g["UserGearId"]));
+			var decks = (JArray)request["Decks"];
+			foreach (JToken deck in decks)
+				foreach (int id in new[] { (int)deck["MainUserGearId"] }.Concat(deck["SubUserGearIds"].Select(x => (int)x)))
+					if (id != 0 && !held.Contains(id)) throw new ApiError(1, "no such gear " + id);
+			var kept = Player["Decks"].Where(d => (int)d["AvatarId"] != avatarId).ToList();
+			Player["Decks"] = new JArray(kept.Concat(decks));
+			return null;
+		}
+
 		JToken ClaimGifts(JObject request)
 		{
 			var rewards = new Rewards(this);

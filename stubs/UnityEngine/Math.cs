@@ -35,6 +35,8 @@ namespace UnityEngine
 		public static Vector3 operator *(float d, Vector3 a) { return a * d; }
 		public override string ToString() { return "(" + x.ToString("F2") + ", " + y.ToString("F2") + ", " + z.ToString("F2") + ")"; }
 		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
+		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
+		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
 	}
 
 	[Serializable]
@@ -65,5 +67,23 @@ namespace UnityEngine
 			return new Vector3(r.x, r.y, r.z);
 		}
 		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
+	}
+
+	/// <summary>An axis-aligned box: its centre and extents.</summary>
+	public struct Bounds
+	{
+		public Vector3 center;
+		public Vector3 extents;
+		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
+		public Vector3 size { get { return extents * 2f; } }
+		public Vector3 min { get { return center - extents; } }
+		public Vector3 max { get { return center + extents; } }
+
+		public void Encapsulate(Vector3 point)
+		{
+			Vector3 lo = Vector3.Min(min, point), hi = Vector3.Max(max, point);
+			center = (lo + hi) * 0.5f;
+			extents = (hi - lo) * 0.5f;
+		}
 	}
 }

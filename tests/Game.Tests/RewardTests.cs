@@ -18,7 +18,7 @@ namespace Game.Tests
 		const string Rookie = Roots + "RookieLoginBonus/DepthTransform/RootTransform/";
 		static GUIManager Gui { get { return GUIManager.Instance; } }
 
-		static GameObject Find(string path) { return Player.Program.Find(path); }
+		static GameObject Find(string path) { return PlayerStart.Program.Find(path); }
 
 		static void Click(string path) { Click(Find(path)); }
 

@@ -8,6 +8,8 @@ public class UIGrid : MonoBehaviour
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 	public bool repositionNow;
+	/// <summary>Added to each cell's position.</summary>
+	public Vector3 childOffset = Vector3.zero;
 
 	void Start() { Reposition(); }
 
@@ -24,7 +26,7 @@ public class UIGrid : MonoBehaviour
 		foreach (Transform t in transform)
 		{
 			if (!t.gameObject.activeSelf) continue;
-			t.localPosition = new Vector3(cellWidth * x, -cellHeight * y, t.localPosition.z);
+			t.localPosition = new Vector3(cellWidth * x + childOffset.x, -cellHeight * y + childOffset.y, t.localPosition.z);
 			if (++x >= maxPerLine && maxPerLine > 0) { x = 0; ++y; }
 		}
 	}

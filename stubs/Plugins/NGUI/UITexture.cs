@@ -37,11 +37,4 @@ public class UITexture : UIWidget
 			return mShader;
 		}
 	}
-
-	/// <summary>Scales the widget to the texture's size in pixels.</summary>
-	public override void MakePixelPerfect()
-	{
-		Texture2D tex = mainTexture as Texture2D;
-		if (tex != null) transform.localScale = new Vector3(tex.width, tex.height, 1f);
-	}
 }
