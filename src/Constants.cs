@@ -8,5 +8,6 @@ public static class Constants
 		HOME,
 		PLAY,
 		GIFTBOX,
+		EQUIPMENT,
 	}
 }

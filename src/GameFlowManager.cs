@@ -127,6 +127,9 @@ public class GameFlowManager : MonoBehaviour
 			case Constants.GAME_STATE.GIFTBOX:
 				SceneManager.Instance.LoadScene("giftbox");
 				break;
+			case Constants.GAME_STATE.EQUIPMENT:
+				SceneManager.Instance.LoadScene("equipment");
+				break;
 		}
 	}
 

@@ -23,6 +23,7 @@ public class HomeGUI : StackControllerGenerics
 	public GameObject missionButton;
 	public GameObject loginBonusButton;
 	public MissionListUI missionList;
+	public GameObject equipmentButton;
 
 	void Start()
 	{
@@ -33,6 +34,7 @@ public class HomeGUI : StackControllerGenerics
 		UIEventListener.Get(giftButton).onClick = go => GameFlowManager.Instance.ChangeGameState(Constants.GAME_STATE.GIFTBOX);
 		UIEventListener.Get(missionButton).onClick = go => OnMissions();
 		UIEventListener.Get(loginBonusButton).onClick = go => OnLoginBonus();
+		UIEventListener.Get(equipmentButton).onClick = go => GameFlowManager.Instance.ChangeGameState(Constants.GAME_STATE.EQUIPMENT);
 	}
 
 	/// <summary>Opens the missions panel with the player's missions, or closes it.</summary>

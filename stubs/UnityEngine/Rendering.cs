@@ -48,7 +48,7 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, int> s_Layers = new Dictionary<string, int> {
 			{ "Default", 0 }, { "TransparentFX", 1 }, { "Ignore Raycast", 2 }, { "Water", 4 }, { "UI", 5 },
-			{ "GUI", 8 }, { "GUIPopup", 9 },
+			{ "GUI", 8 }, { "GUIPopup", 9 }, { "Touch", 10 },
 		};
 		public int value;
 		public static int NameToLayer(string layerName) { int layer; return s_Layers.TryGetValue(layerName, out layer) ? layer : -1; }

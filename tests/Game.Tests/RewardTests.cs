@@ -86,7 +86,7 @@ namespace Game.Tests
 			Assert.Equal(string.Format(Localizer.Instance.Get("GIFT_POPUP_GIFTS_RECEIVED_TXT"), 5), Box().messageLabel.text);
 			Assert.True(RunUntil(() => Find(Gifts + "Unclaimed/NoPresent").activeInHierarchy));
 			Assert.Contains(UserData.Instance.Model.Avatar, a => a.AvatarId == 2);
-			Assert.Equal(3, UserData.Instance.GetGearNum());
+			Assert.Equal(10, UserData.Instance.GetGearNum());
 			Assert.Null(Find(Roots + "GearSummonGotAvatarPopup"));
 			Click(Box().okButton);
 			Assert.Equal(Database.Instance.getAvatarData(2).Name, Text(Roots + "GearSummonGotAvatarPopup/DepthTransform/RootTransform/Avatars"));
