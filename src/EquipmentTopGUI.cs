@@ -138,7 +138,7 @@ public class EquipmentTopGUI : StackControllerGenerics
 			return;
 		}
 		UserDeck deck = UserData.Instance.CurrentAvatar.m_arrayDeck[(int)slotType];
-		button.GetComponentInChildren<UILabel>().text = deck != null && deck.MainGear != null
+		button.GetComponentInChildren<UILabel>(true).text = deck != null && deck.MainGear != null
 			? deck.MainGear.Data.Name : Localization.instance.Get("GEAR_EQUIP_NOT_SET_TXT");
 	}
 
