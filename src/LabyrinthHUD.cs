@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// The HUD above the game's screens: a navigation stack of screens (Push, Pop) with back and home
 /// buttons. The back button (and the back key) calls eventBackButtonOnClick when set, else pops;
-/// the home button calls eventOnHomeButtonClick when set, else goes home.
+/// the home button calls eventOnHomeButtonClick when set, else goes home. EnableBackKey and
+/// EnableHomeKey off keep a button from its own action (it shows disabled), not from the callback.
 /// </summary>
 public class LabyrinthHUD : EdgeGUINode
 {
@@ -71,8 +72,8 @@ public class LabyrinthHUD : EdgeGUINode
 
 	public void RefreshUI()
 	{
-		backButton.GetComponent<Collider>().enabled = m_enableBackKey;
-		homeButton.GetComponent<Collider>().enabled = m_enableHomeKey;
+		backButton.GetComponent<UIButton>().UpdateColor(m_enableBackKey, true);
+		homeButton.GetComponent<UIButton>().UpdateColor(m_enableHomeKey, true);
 	}
 
 	/// <summary>Shows the screen on top of the stack, under the HUD; the one below it is hidden.</summary>
@@ -107,16 +108,14 @@ public class LabyrinthHUD : EdgeGUINode
 
 	public void BackClick(GameObject button)
 	{
-		if (!m_enableBackKey) { return; }
 		if (eventBackButtonOnClick != null) { eventBackButtonOnClick(); }
-		else { Pop(true); }
+		else if (m_enableBackKey) { Pop(true); }
 	}
 
 	private void HomeClick(GameObject button)
 	{
-		if (!m_enableHomeKey) { return; }
 		if (eventOnHomeButtonClick != null) { eventOnHomeButtonClick(); }
-		else { GameFlowManager.Instance.ChangeGameState(Constants.GAME_STATE.HOME); }
+		else if (m_enableHomeKey) { GameFlowManager.Instance.ChangeGameState(Constants.GAME_STATE.HOME); }
 	}
 }
 
