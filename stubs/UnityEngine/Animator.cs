@@ -143,25 +143,28 @@ namespace UnityEngine
 			m_DeltaPosition = Vector3.zero;
 			AnimatorState state = m_State;
 			if (state == null) return;
-			float from = m_Time, to = m_Time + deltaTime * m_Speed;
-			m_Time = to;
+			// Read back from the field, so that one step's end is exactly the next one's start.
+			float from = m_Time;
+			m_Time = m_Time + deltaTime * m_Speed;
+			float to = m_Time;
 			float length = state.length;
 			if (length <= 0f) return;
 			float moved = state.loop ? to - from : Mathf.Min(to, length) - Mathf.Min(from, length);
 			m_DeltaPosition = state.rootMotion * (moved / length);
 			int last = state.loop ? (int)Math.Floor(to / length) : 0;
-			for (int cycle = (int)Math.Floor(from / length); cycle <= last && state == m_State; cycle++)
+			int first = state.loop ? (int)Math.Floor(from / length) : 0;
+			for (int cycle = first; cycle <= last && state == m_State; cycle++)
 			{
 				foreach (AnimatorActiveKey key in state.active)
 				{
-					float t = cycle * length + key.time;
+					float t = (float)(cycle * length + key.time);
 					if (t < from || t >= to) continue;
 					Transform child = transform.Find(key.path);
 					if (child != null) child.gameObject.SetActive(key.active);
 				}
 				foreach (AnimatorEvent e in state.events.ToList())
 				{
-					float t = cycle * length + e.time;
+					float t = (float)(cycle * length + e.time);
 					if (t < from || t >= to || state != m_State) continue;
 					Messages.Send(gameObject, e.function, e.parameter);
 				}
