@@ -160,12 +160,12 @@ namespace Game.Tests
 			Assert.Equal(Localization.instance.Get("GEAR_EQUIP_CONFIRM_CANNOT_CHANGE_MAIN_GEAR_TXT"), Box().messageLabel.text);
 			Answer(true);
 			Click(Cell(panel, 3));
-			Assert.Equal(8, Deck(0).MainGear.UserGearId);
+			Assert.Equal(8, DeckOf(Detail)[0].UserGearId);
 			Assert.Equal("12/24", Text(W + "DeckInfo/Cost"));
 			Assert.Equal(1, CellGear(panel, 3));
 			Click(Cell(panel, 1));
 			Answer(false);
-			Assert.Equal(8, Deck(0).MainGear.UserGearId);
+			Assert.Equal(8, DeckOf(Detail)[0].UserGearId);
 			Click(Cell(panel, 1));
 			Answer(true);
 			Click(panel + "SaveButton");
@@ -190,7 +190,7 @@ namespace Game.Tests
 			Click(Cell(panel, 6));
 			Assert.Equal("25/24", Text(W + "DeckInfo/Cost"));
 			Assert.True(Find(panel + "CostWarning").activeSelf);
-			Assert.False(Find(panel + "SaveButton").activeSelf);
+			Assert.Null(Find(panel + "SaveButton"));
 			Click(panel + "CancelButton");
 			Assert.True(RunUntil(() => Find(W + "ChangeSubGear") == null));
 			Assert.Equal(new[] { 1, 3, 0, 0, 0 }, Ids(DeckOf(Detail)));
@@ -221,7 +221,7 @@ namespace Game.Tests
 			Click(popup + "ConfirmButton");
 			Assert.Equal("Attack", Text(panel + "SortButton/Label"));
 			Assert.Equal(new[] { 5, 3, 4, 9 }, Enumerable.Range(0, 4).Select(i => CellGear(panel, i)).ToArray());
-			Assert.False(Cell(panel, 4).activeSelf);
+			Assert.Null(Cell(panel, 4));
 			Click(panel + "SortButton");
 			Click(popup + "Slash");
 			Click(popup + "Bash");
@@ -245,7 +245,8 @@ namespace Game.Tests
 			Assert.Equal(new[] { 1, 8, 3, 0, 0 }, Ids(DeckOf(Detail)));
 			Assert.True(Find(W + "SaveAll").activeSelf);
 			Click(W + "SaveAll");
-			Assert.True(RunUntil(() => Find(W + "SaveAllDisable") != null));
+			Assert.True(Find(W + "SaveAllDisable").activeSelf);
+			Assert.True(RunUntil(() => !(bool)typeof(EquipmentWeaponDetailGUI).GetField("isMainEdit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Detail)));
 			Assert.Equal(new[] { 8, 3, 0, 0 }, ServerPlayer()["Decks"].First(d => (int)d["AvatarId"] == 1 && (int)d["Slot"] == 0)["SubUserGearIds"].Select(x => (int)x).ToArray());
 			Click(W + "AutoButton");
 			Answer(true);
