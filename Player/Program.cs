@@ -126,7 +126,8 @@ namespace PlayerStart
 
 		/// <summary>
 		/// Delivers input as the UI toolkit's camera does: only to an active object whose collider is
-		/// enabled, on a layer that an active UICamera's camera draws and its eventReceiverMask admits.
+		/// enabled, on a layer that an active UICamera's camera draws and its eventReceiverMask admits
+		/// (a TouchScript gesture's object on any layer).
 		/// </summary>
 		static void Touch(string path, Action<GameObject> deliver)
 		{
@@ -135,7 +136,9 @@ namespace PlayerStart
 			Collider collider = go.GetComponent<Collider>();
 			if (!go.activeInHierarchy || collider == null || !collider.enabled) { Console.WriteLine(path + " cannot be touched (inactive or no enabled collider)"); return; }
 			int bit = 1 << go.layer;
-			if (!UnityEngine.Object.FindObjectsOfType<UICamera>().Any(c => (c.eventReceiverMask & bit) != 0 && (c.GetComponent<Camera>() == null || (c.GetComponent<Camera>().cullingMask & bit) != 0)))
+			// A TouchScript gesture takes its touches itself, whatever the UI camera's layers.
+			if (go.GetComponent<TouchScript.Gestures.Gesture>() == null
+				&& !UnityEngine.Object.FindObjectsOfType<UICamera>().Any(c => (c.eventReceiverMask & bit) != 0 && (c.GetComponent<Camera>() == null || (c.GetComponent<Camera>().cullingMask & bit) != 0)))
 			{
 				Console.WriteLine(path + " cannot be touched (no UI camera takes its layer's input)");
 				return;
