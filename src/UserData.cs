@@ -92,18 +92,23 @@ public class UserData
 	{
 		CurrentAvatar = avatar;
 		Model.MainAvatarId = avatar.GetId();
-		SyncCurrentHPSP();
 	}
 
-	/// <summary>The current avatar's HP and SP at its level (its group's level row).</summary>
-	public int MaxHP { get; private set; }
-	public int MaxSP { get; private set; }
+	/// <summary>The current avatar's HP and SP at its level (its group's level row), and what it has now.</summary>
+	public int MaxHP { get { AvatarGroupLevelData row = CurrentLevelRow(); return row != null ? row.MaxHp : 0; } }
+	public int MaxSP { get { AvatarGroupLevelData row = CurrentLevelRow(); return row != null ? row.MaxSp : 0; } }
+	public int CurrentHP;
+	public int CurrentSP;
 
-	public void SyncCurrentHPSP()
+	AvatarGroupLevelData CurrentLevelRow()
 	{
-		AvatarGroupLevelData row = CurrentAvatar == null ? null : Database.Instance.getAvatarGroupLevelData(CurrentAvatar.Data.GroupData.AvatarGroupId, CurrentAvatar.Level);
-		MaxHP = row != null ? row.MaxHp : 0;
-		MaxSP = row != null ? row.MaxSp : 0;
+		return CurrentAvatar == null ? null : Database.Instance.getAvatarGroupLevelData(CurrentAvatar.Data.GroupData.AvatarGroupId, CurrentAvatar.Level);
+	}
+
+	public void SyncCurrentHPSP(int hp, int sp)
+	{
+		CurrentHP = hp;
+		CurrentSP = sp;
 	}
 
 	private UserGear FindGear(int userGearId)

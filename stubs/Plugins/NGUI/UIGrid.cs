@@ -1,5 +1,5 @@
 // Stand-in for the NGUI 2.x grid: places its active children in cells, maxPerLine to a row (0: one
-// row), at its start and on the update after repositionNow is set.
+// row), offset by childOffset, at its start and on the update after repositionNow is set.
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour

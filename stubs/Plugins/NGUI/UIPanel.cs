@@ -1,5 +1,5 @@
 // Stand-in for the NGUI 2.x panel: nothing is drawn, so a refresh has nothing to rebuild; the clip
-// range (centre x, y, width, height) and softness are kept for the code that reads them.
+// range (centre x, y, width, height), softness and alpha are kept for the code that reads them.
 using UnityEngine;
 
 public class UIPanel : MonoBehaviour
