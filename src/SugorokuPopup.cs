@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using UserInfoRemote.Sugoroku;
 using Sydaza;
-using Edge.Sound;
 
 /// <summary>
 /// The board popup. A roll runs through a chain of callbacks: dice animation, tile-by-tile
@@ -233,6 +232,7 @@ public class SugorokuPopup : PopupGUINode
                 {
                     m_currentCycle.RemainFreeNum = answer.RemainFreeNum;
                     m_currentCycle.GemNum = answer.GemNum;
+                    m_currentCycle.IsFree = answer.RemainFreeNum > 0;
                     if (answer.IsFree || req.UseGemConfirm)
                     {
                         m_hasPlayed = true;

@@ -24,6 +24,8 @@ namespace UserInfoRemote
 		/// <summary>The most that the gears of one deck may cost together.</summary>
 		public int CostLimit;
 		public Dictionary<int, int> ItemLimits;
+		/// <summary>The board event's current cycle (none when no event runs).</summary>
+		public Sugoroku.CycleModel SugorokuCycle;
 	}
 
 	/// <summary>One deck of an avatar: its slot (BackpackItem.EquipSlotType) and the user gears in it.</summary>

@@ -35,6 +35,13 @@ namespace UnityEngine
 		public static Vector3 operator *(float d, Vector3 a) { return a * d; }
 		public override string ToString() { return "(" + x.ToString("F2") + ", " + y.ToString("F2") + ", " + z.ToString("F2") + ")"; }
 		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
+		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
+		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
+		{
+			Vector3 d = target - current;
+			float m = d.magnitude;
+			return m <= maxDistanceDelta || m == 0f ? target : current + d * (maxDistanceDelta / m);
+		}
 		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
 		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
 	}
@@ -67,6 +74,16 @@ namespace UnityEngine
 			return new Vector3(r.x, r.y, r.z);
 		}
 		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
+		/// <summary>Degrees about z, then x, then y, as the engine turns them.</summary>
+		public static Quaternion Euler(float x, float y, float z)
+		{
+			return Axis(0, 1, 0, y) * Axis(1, 0, 0, x) * Axis(0, 0, 1, z);
+		}
+		static Quaternion Axis(float ax, float ay, float az, float degrees)
+		{
+			float half = degrees * Mathf.Deg2Rad / 2, s = Mathf.Sin(half);
+			return new Quaternion(ax * s, ay * s, az * s, Mathf.Cos(half));
+		}
 	}
 
 	/// <summary>An axis-aligned box: its centre and extents.</summary>

@@ -89,16 +89,16 @@ namespace Game.Tests
 		{
 			Open();
 			AvatarBarCell[] cells = Find(Top + "AvatarPanel/Bar/Grid").GetComponentsInChildren<AvatarBarCell>();
-			Assert.Equal(new[] { 1, 3 }, cells.Select(c => c.Avatar.GetId()).ToArray());
+			Assert.Equal(new[] { 1, 13 }, cells.Select(c => c.Avatar.GetId()).ToArray());
 			Assert.True(cells[0].GOSelectedSticker.activeSelf);
 			Assert.Equal(new[] { "炎の剣", "Knight's Blade", "木の盾", "Silver Ring" }, new[] { 0, 1, 3, 4 }.Select(i => Text(Top + "Slots/Slot" + i + "/Label")).ToArray());
 			Click(cells[1].gameObject);
-			Assert.Equal(3, UserData.Instance.CurrentAvatar.GetId());
+			Assert.Equal(13, UserData.Instance.CurrentAvatar.GetId());
 			Assert.False(cells[0].GOSelectedSticker.activeSelf);
 			Assert.Same(Deck(3), UserData.Instance.BackPack.m_equippedItems[3]);
 			Assert.Equal("Bronze Buckler", Text(Top + "Slots/Slot3/Label"));
 			Assert.True(RunUntil(() => { lock (Server.Requests) return Server.Requests.Contains("POST /api/User/UpdateDecks"); }));
-			Assert.Equal(3, (int)ServerPlayer()["MainAvatarId"]);
+			Assert.Equal(13, (int)ServerPlayer()["MainAvatarId"]);
 		}
 
 		[Fact]
@@ -120,7 +120,7 @@ namespace Game.Tests
 			Click(popup + "Slash");
 			Click(popup + "Orders/Id");
 			Click(popup + "ConfirmButton");
-			Assert.Equal(new[] { 3 }, Find(Top + "AvatarPanel/Bar/Grid").GetComponentsInChildren<AvatarBarCell>().Select(c => c.Avatar.GetId()).ToArray());
+			Assert.Equal(new[] { 13 }, Find(Top + "AvatarPanel/Bar/Grid").GetComponentsInChildren<AvatarBarCell>().Select(c => c.Avatar.GetId()).ToArray());
 		}
 
 		[Fact]
