@@ -24,6 +24,7 @@ public class HomeGUI : StackControllerGenerics
 	public GameObject missionButton;
 	public GameObject loginBonusButton;
 	public MissionListUI missionList;
+	public GameObject equipmentButton;
 
 	void Start()
 	{
@@ -37,6 +38,7 @@ public class HomeGUI : StackControllerGenerics
 		UIEventListener.Get(sugorokuButton).onClick = go => OnSugoroku();
 		UIEventListener.Get(ticketButton).onClick = go => OnTickets();
 		UIEventListener.Get(avatarPointButton).onClick = go => OnAvatarPoints();
+		UIEventListener.Get(equipmentButton).onClick = go => GameFlowManager.Instance.ChangeGameState(Constants.GAME_STATE.EQUIPMENT);
 	}
 
 	/// <summary>Opens the missions panel with the player's missions, or closes it.</summary>

@@ -15,6 +15,8 @@ namespace UnityEngine
 		public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 		public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
 		public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
+		public static Color gray { get { return grey; } }
+		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
 	}
 
 	public static class Mathf
@@ -50,7 +52,7 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, int> s_Layers = new Dictionary<string, int> {
 			{ "Default", 0 }, { "TransparentFX", 1 }, { "Ignore Raycast", 2 }, { "Water", 4 }, { "UI", 5 },
-			{ "GUI", 8 }, { "GUIPopup", 9 },
+			{ "GUI", 8 }, { "GUIPopup", 9 }, { "Touch", 10 },
 		};
 		public int value;
 		public static int NameToLayer(string layerName) { int layer; return s_Layers.TryGetValue(layerName, out layer) ? layer : -1; }
