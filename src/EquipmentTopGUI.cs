@@ -18,12 +18,14 @@ public class EquipmentTopGUILoader : Sydaza.PrefabLoader
 public class EquipmentTopGUI : StackControllerGenerics
 {
 	public const string GUI_NAME = "EquipmentTopGUI";
+	public const string MENU_INFO_PATH = "Prefabs/PlayerMenuSpecificInfo/";
 
 	public AvatarBarContainer AvatarBar;
 	public UIDraggablePanelExtend2 AvatarPanel;
 	public GameObject GOSortButton;
 	public GameObject[] SlotButtons;
 	public UILabel UILabelAvatarName;
+	public GameObject GOCharacter;
 
 	[HideInInspector] public EquipmentSceneController scene;
 
@@ -144,16 +146,30 @@ public class EquipmentTopGUI : StackControllerGenerics
 
 	public void RefreshUIStatus()
 	{
-		ReloadCharacterDisplay();
+		ReloadCharacterDisplay(UserData.Instance.GetAvatar());
 		foreach (GameObject button in SlotButtons)
 		{
 			UpdateGearSlot((BackpackItem.EquipSlotType)slotOf(button));
 		}
 	}
 
-	public void ReloadCharacterDisplay()
+	/// <summary>Shown again (back from the details), the character stands anew: hiding it cleared its gears and pose.</summary>
+	protected override void OnNodeReady()
 	{
-		UserAvatar avatar = UserData.Instance.GetAvatar();
+		base.OnNodeReady();
+		ReloadCharacterDisplay(UserData.Instance.GetAvatar());
+	}
+
+	/// <summary>The avatar's name, and its character in its menu idle pose (the avatar's PlayerMenuSpecificInfo) wearing its gears.</summary>
+	public void ReloadCharacterDisplay(UserAvatar avatar)
+	{
 		UILabelAvatarName.text = avatar != null ? avatar.Data.Name : string.Empty;
+		if (avatar == null)
+		{
+			return;
+		}
+		PlayerMenuSpecificInfo info = (PlayerMenuSpecificInfo)ExtraResourcesLoader.Load(MENU_INFO_PATH + avatar.GetId(), typeof(PlayerMenuSpecificInfo));
+		GOCharacter.GetComponent<Animator>().Play(info.idleAnimName);
+		Player.WearGears(GOCharacter, avatar, avatar.m_arrayDeck[(int)BackpackItem.EquipSlotType.MAINSLOT]);
 	}
 }

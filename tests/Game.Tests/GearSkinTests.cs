@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Host;
@@ -72,6 +73,25 @@ namespace Game.Tests
 			Assert.Equal("1002_1", icon);
 			shield.GetIconTexture((int)GearData.Type.WEAPON, t => icon = t.name);
 			Assert.Equal("1002_0", icon);
+		}
+
+		[Fact]
+		public void EquipmentTopShowsTheAvatarsMenuIdleWithItsGears()
+		{
+			BootToHome();
+			const string Top = "GameManagers/Sydaza.GUIManager/GUIRoots/EquipmentTopGUI/DepthTransform/RootTransform/";
+			PlayerStart.Program.Find("GameManagers/Sydaza.GUIManager/GUIRoots/HomeGUI/DepthTransform/RootTransform/EquipmentButton").SendMessage("OnClick");
+			Assert.True(RunUntil(() => PlayerStart.Program.Find(Top + "Character") != null));
+			Engine.Step(Step);
+			GameObject character = PlayerStart.Program.Find(Top + "Character");
+			Func<string, string> shown = path => character.transform.Find(path).GetComponent<SpriteRenderer>().sprite.name;
+			Assert.Equal("idle_slash", character.GetComponent<Animator>().stateName);
+			Assert.Equal(new[] { "1_0", "1001_0", "1002_0" }, new[] { shown("Body"), shown("Weapon"), shown("Shield") });
+			Engine.Step(Step);
+			PlayerStart.Program.Find(Top + "AvatarPanel/Bar/Grid/AvatarBarCell(Clone)[1]").SendMessage("OnClick");
+			Engine.Step(Step);
+			Assert.Equal("idle_stab", character.GetComponent<Animator>().stateName);
+			Assert.Equal(new[] { "13_1", "1004_1", "1006_0" }, new[] { shown("Body"), shown("Weapon"), shown("Shield") });
 		}
 	}
 }
