@@ -19,7 +19,20 @@ public class Character : MonoBehaviour
 
 	protected int m_hp;
 	protected int m_maxHp;
+	protected int m_sp;
+	protected int m_maxSp;
 	protected int m_curAnimHash;
+	/// <summary>A hit window is open; something was hit in it.</summary>
+	public bool canHit;
+	public bool hasHit;
+	public List<AnimClipOBB> hitBoxList = new List<AnimClipOBB>();
+	public float animDuration;
+	public float animTime;
+	public bool isInTransition;
+	public int nextCrossFadeId;
+	public float nextCrossFadeDuration;
+	public float nextCrossFadeNormalizedTime;
+	public bool useRootMotion = true;
 	/// <summary>The clip event SpawnEffect("key;...") calls the function of its first part.</summary>
 	protected Dictionary<string, SpawnEffectDelegate> spawnEffectFunctions;
 
@@ -42,6 +55,9 @@ public class Character : MonoBehaviour
 	}
 
 	public virtual void update() {}
+
+	/// <summary>The character turned round.</summary>
+	public virtual void EndRotate() {}
 
 	/// <summary>A clip event: its parameter's parts, split by ';' (an offset keeps its ','s), go to the function of the first.</summary>
 	public void SpawnEffect(string parameter)
@@ -76,6 +92,24 @@ public class Character : MonoBehaviour
 	public virtual int GetHP() { return m_hp; }
 	public virtual int GetMaxHP() { return m_maxHp; }
 	public virtual bool IsDead() { return m_hp <= 0; }
+	public virtual int GetSP() { return m_sp; }
+	public virtual int GetMaxSP() { return m_maxSp; }
+	public virtual void AddHP(int val) { SetHP(m_hp + val); }
+	public virtual void AddSP(int val) { SetSP(m_sp + val); }
+	public virtual void SetHP(int val) { m_hp = Mathf.Clamp(val, 0, m_maxHp); }
+	public virtual void SetSP(int val) { m_sp = Mathf.Clamp(val, 0, m_maxSp); }
+	public virtual bool IsDown() { return false; }
+	public virtual bool IsStunned() { return false; }
+
+	/// <summary>A clip event SpawnEffect("generic;name[;x,y,z]"): the effect at the character, offset along its facing.</summary>
+	public void SpawnGenericEffect(string[] parameters)
+	{
+		Vector3 offset = parameters.Length > 2 ? Utility.ParseVector3(parameters[2]) : Vector3.zero;
+		offset.x *= -m_facing;
+		EffectPool.GetInstance().CreateEffect(parameters[1], transform.position + offset, Quaternion.identity);
+	}
+
+	public AABB GetAABB() { return movement.GetAABB(); }
 
 	public void SetAnimation(string name, bool crossFade = true)
 	{
@@ -105,6 +139,7 @@ public class Character : MonoBehaviour
 	/// <summary>The animator's root motion of this frame along x, in the world.</summary>
 	public virtual float RootMotionX()
 	{
+		if (!useRootMotion) { return 0; }
 		return -m_facing * m_animator.deltaPosition.x;
 	}
 }

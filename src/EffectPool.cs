@@ -71,6 +71,22 @@ public class EffectPool : MonoBehaviour
 		return effect;
 	}
 
+	/// <summary>An effect of a prefab that a skill holds, pooled under the prefab's name.</summary>
+	public GameObject CreateEffect(GameObject prefab, Vector3 position, Quaternion rotation, Vector3 scale)
+	{
+		if (!m_prefabs.ContainsKey(prefab.name)) {
+			m_prefabs[prefab.name] = prefab;
+		}
+		return CreateEffect(prefab.name, position, rotation, scale, false);
+	}
+
+	/// <summary>Whether an instance of the effect waits in the pool.</summary>
+	public bool HasFree(string name)
+	{
+		Stack<GameObject> free;
+		return m_free.TryGetValue(name, out free) && free.Count > 0;
+	}
+
 	/// <summary>Child 0's local position goes back to the prefab's when the effect returns.</summary>
 	public void AddToResetChildPositionList(GameObject effect)
 	{

@@ -47,6 +47,12 @@ public class Monster : Character
 	private readonly List<AnimClipOBB> m_hitBoxes = new List<AnimClipOBB>();
 	private int m_dashHash;
 	private float m_dashSpeed;
+	private string m_hitEffectName;
+	private Quaternion m_hitEffectRotation = Quaternion.identity;
+	private Vector2 m_hitEffectScatter;
+	private Transform m_damageTextNode;
+	private bool m_disabled;
+	private float m_freezeTime;
 
 	protected override void Awake()
 	{
@@ -77,10 +83,44 @@ public class Monster : Character
 	}
 
 	public MonsterBehavior GetBehavior() { return m_behavior; }
+	public int GetMinCut() { return movement.minCut; }
+	public MonsterMovement GetMonsterMovement() { return (MonsterMovement)movement; }
+	public ObjectMovement GetMovement() { return movement; }
+	public void SetHitEffectName(string name) { m_hitEffectName = name; }
+	public void ClearHitEffectName() { m_hitEffectName = null; m_hitEffectRotation = Quaternion.identity; m_hitEffectScatter = Vector2.zero; }
+	public void SetHitEffectRotation(Quaternion rotation) { m_hitEffectRotation = rotation; }
+	public void SetHitEffectScatterOffset(Vector2 offset) { m_hitEffectScatter = offset; }
+	/// <summary>Where the damage text shows; null: the monster's own place.</summary>
+	public void SetDamageTextNode(Transform node) { m_damageTextNode = node; }
+	public bool CanBeDisabled() { return !IsDead() && gameObject.activeSelf && !m_disabled; }
+	/// <summary>A disabled monster neither acts nor falls: something else holds it.</summary>
+	public void SetDisabled(bool disabled) { m_disabled = disabled; movement.isActive = !disabled; }
+	public void Freeze(float time) { m_freezeTime = time; m_animator.speed = 0; }
+	public bool IsFreezing { get { return m_freezeTime > 0; } }
+
+	public void SetBehavior(MonsterBehavior behavior)
+	{
+		m_behavior = behavior;
+		m_move = null;
+		m_actions.Clear();
+		if (behavior == MonsterBehavior.DOWN) { SetAnimation("down"); }
+	}
+
+	/// <summary>A hit's effect (the name set for it, scattered, turned) and its damage text (Effects/damage_text).</summary>
+	public void ShowHit(int damage)
+	{
+		EffectPool pool = EffectPool.GetInstance();
+		Vector3 pos = transform.position + new Vector3(0, movement.boxSize.y / 2, 0);
+		if (!string.IsNullOrEmpty(m_hitEffectName)) {
+			Vector3 scatter = new Vector3(Random.Range(-m_hitEffectScatter.x, m_hitEffectScatter.x), Random.Range(-m_hitEffectScatter.y, m_hitEffectScatter.y), 0);
+			pool.CreateEffect(m_hitEffectName, pos + scatter, root.rotation * m_hitEffectRotation, Vector3.one, true);
+		}
+		GameObject text = pool.CreateEffect("damage_text", m_damageTextNode != null ? m_damageTextNode.position : pos, Quaternion.identity, Vector3.one, true);
+		text.GetComponent<TextMesh>().text = damage.ToString();
+	}
 	public Vector2 GetPosition() { return movement.GetPosition(); }
 	public void SetPosition(Vector2 pos) { movement.SetPosition(pos); }
 	public void SetImpulse(float x, float y) { movement.SetImpulse(x, y); }
-	public AABB GetAABB() { return movement.GetAABB(); }
 	public AnimatorStateInfo CurrentMotionInfo() { return m_animator.GetCurrentAnimatorStateInfo(0); }
 	public void SetRootMotionXScale(float scale) { m_rootMotionXScale = scale; }
 	public override float RootMotionX() { return base.RootMotionX() * m_rootMotionXScale; }
@@ -129,6 +169,17 @@ public class Monster : Character
 
 	public override void update()
 	{
+		if (m_disabled) { return; }
+		if (m_freezeTime > 0) {
+			m_freezeTime -= Time.deltaTime;
+			if (m_freezeTime > 0) { return; }
+			m_animator.speed = 1;
+		}
+		if (m_behavior == MonsterBehavior.DOWN) {
+			if (!IsAtEndAnimation()) { return; }
+			m_behavior = MonsterBehavior.UNKNOWN;
+			SetAnimation("idle");
+		}
 		if (m_behavior == MonsterBehavior.DEAD) {
 			if (IsAtEndAnimation()) {
 				gameObject.SetActive(false);

@@ -11,6 +11,23 @@ public class ObjectMovement : MonoBehaviour
 	public int layer;
 	public float displayDepthDiff;
 	public bool isAlive = true;
+	/// <summary>Inactive, the body neither moves nor falls.</summary>
+	public bool isActive = true;
+	public bool isFlippedX;
+	/// <summary>The map's depth of the body: its layer (cuts and stand depths are the layer too).</summary>
+	public int depth;
+	public int cutDepth;
+	public int minCut;
+	public int maxCut;
+	public int minStandDepth;
+	public float minDepth;
+	public float maxDepth;
+	public int charId;
+	public Vector3 nextPosition;
+	public Vector3 prevPosition;
+	public CharacterBody body;
+	protected bool monsterCollision = true;
+	protected bool blockCollision = true;
 
 	protected Vector2 position;
 	protected Vector2 impulse;
@@ -21,6 +38,37 @@ public class ObjectMovement : MonoBehaviour
 	public Vector2 GetImpulse() { return impulse; }
 	public void SetImpulse(float x, float y) { impulse = new Vector2(x, y); }
 	public bool IsGrounded() { return grounded; }
+	public float GetWidth() { return boxSize.x; }
+	public float GetHeight() { return boxSize.y; }
+	public void SetMonsterCollision(bool enable) { monsterCollision = enable; }
+	public void SetBlockCollision(bool enable) { blockCollision = enable; }
+
+	/// <summary>On the map's layer: the cuts and depths are the layer.</summary>
+	public virtual void Init()
+	{
+		charId = map.GetCharId();
+		depth = cutDepth = minCut = maxCut = minStandDepth = layer;
+		minDepth = layer - 0.5f;
+		maxDepth = layer + 0.5f;
+	}
+
+	public virtual void UpdateStartPos() {}
+	public virtual void BeginRotate() {}
+	/// <summary>Before the physics steps.</summary>
+	public virtual void BeginPhysics() {}
+	/// <summary>After the physics steps.</summary>
+	public virtual void EndPhysics(bool force = false) {}
+	public void UpdateDisplayDepthDiff() { displayDepthDiff = 0; }
+
+	/// <summary>Down onto the floor under the body's position.</summary>
+	public void SnapToGround()
+	{
+		position = map.GetPosition2D(nextPosition);
+		int i = Mathf.FloorToInt(position.x + 0.5f), j = Mathf.FloorToInt(position.y + 0.5f + 0.0001f);
+		while (j > 0 && !map.IsSolid(i, j - 1, layer)) { j--; }
+		position.y = j - 0.5f;
+		nextPosition = new Vector3(position.x, position.y, layer);
+	}
 
 	public AABB GetAABB()
 	{
@@ -40,6 +88,7 @@ public class ObjectMovement : MonoBehaviour
 	/// <summary>Moves the body by its impulse and gravity, and rootMotionX spread over the steps.</summary>
 	public void Simulate(int steps, float rootMotionX)
 	{
+		if (!isActive) { return; }
 		const float e = 0.0001f;
 		for (int n = 0; n < steps; n++) {
 			float dt = World.timeStep;
@@ -66,6 +115,7 @@ public class ObjectMovement : MonoBehaviour
 
 	protected bool Blocked(float x, float y)
 	{
+		if (!blockCollision) { return false; }
 		const float e = 0.0001f;
 		int i0 = Mathf.FloorToInt(x - boxSize.x / 2 + 0.5f + e), i1 = Mathf.FloorToInt(x + boxSize.x / 2 + 0.5f - e);
 		int j0 = Mathf.FloorToInt(y + 0.5f + e), j1 = Mathf.FloorToInt(y + boxSize.y + 0.5f - e);
@@ -90,6 +140,20 @@ public class MonsterMovement : ObjectMovement
 	/// <summary>The floor run the monster walks on.</summary>
 	public float minX;
 	public float maxX;
+	/// <summary>The floor row the monster stands on.</summary>
+	public int yBase;
+
+	public Vector2 GetCenterPosition() { return position + new Vector2(0, boxSize.y / 2); }
+	public bool IsInDepthRange(float min, float max) { return layer >= min && layer <= max; }
+
+	/// <summary>x kept inside the floor run; false when it had to move.</summary>
+	public bool ClampInMoveXRange(ref float x)
+	{
+		float clamped = Mathf.Clamp(x, minX, maxX);
+		bool inRange = clamped == x;
+		x = clamped;
+		return inRange;
+	}
 }
 
 public class PlayerMovement : ObjectMovement
@@ -106,6 +170,7 @@ public class ProjectileMovement : ObjectMovement
 	/// <summary>Flies the steps; false when a solid cell is in the way.</summary>
 	public bool Fly(int steps)
 	{
+		if (!isActive) { return true; }
 		for (int n = 0; n < steps; n++) {
 			Vector2 next = position + impulse * World.timeStep;
 			if (Blocked(next.x, next.y)) { return false; }

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The battle scene: shows the HUD, has the BattleManager load the map of the battle set before
-/// the scene loads and spawn its characters, then shows the player's HP each frame.
+/// the scene loads and spawn its characters, then shows the player's HP and SP each frame.
 /// </summary>
 public class PlaySceneNode : SceneNode
 {
@@ -35,7 +35,7 @@ public class PlaySceneNode : SceneNode
 	{
 		Player player = BattleManager != null ? BattleManager.player : null;
 		if (player != null && playerHP != null) {
-			playerHP.text = player.GetHP() + "/" + player.GetMaxHP();
+			playerHP.text = player.GetHP() + "/" + player.GetMaxHP() + " SP " + player.GetSP() + "/" + player.GetMaxSP();
 		}
 	}
 }

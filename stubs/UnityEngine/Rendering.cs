@@ -31,11 +31,14 @@ namespace UnityEngine
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
+		public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
 		public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 		public const float Deg2Rad = PI / 180f;
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
+		public const float Rad2Deg = 180f / PI;
+		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 	}
 
 	public struct Rect
