@@ -100,7 +100,7 @@ public class Player : Character, IAABBTreeQueryCallback
 	}
 
 	/// <summary>
-	/// The skill's effect (Effects/&lt;motion&gt;) at the player, mirrored by facing, told the player,
+	/// The skill's effect (Effects/&lt;motion&gt;) at the player's middle (IceCage: at the monster ahead), mirrored by facing, told the player,
 	/// the deck, the skill and the facing; RabbitToy is summoned instead.
 	/// </summary>
 	public void StartEffect()
@@ -111,7 +111,7 @@ public class Player : Character, IAABBTreeQueryCallback
 		EffectPool pool = EffectPool.GetInstance();
 		bool reused = pool.HasFree(name);
 		Monster prey = name == "IceCage" ? FindMonsterAhead() : null;
-		Vector3 pos = prey != null ? prey.transform.position : transform.position;
+		Vector3 pos = prey != null ? prey.transform.position : transform.position + new Vector3(0, movement.boxSize.y / 2, 0);
 		GameObject effect = pool.CreateEffect(name, pos, Quaternion.identity);
 		effect.transform.localScale = (m_facing == -1) ? Vector3.one : new Vector3(-1, 1, 1);
 		foreach (MonoBehaviour c in effect.GetComponents<MonoBehaviour>()) {
