@@ -57,15 +57,16 @@ public class AnimExtraController
 		return info.loop && info.length > 0 ? time % info.length : time;
 	}
 
-	/// <summary>The windows that opened (true) or closed (false) since the last call; null when none.</summary>
+	/// <summary>The windows that opened (true) or closed (false) since the last call (empty when none, while the state has windows); else null.</summary>
 	public List<KeyValuePair<AnimClipHitDef, bool>> GetHitEvents()
 	{
 		int hash;
 		float time = CurrentTime(out hash);
 		List<KeyValuePair<AnimClipHitDef, bool>> events = null;
 		List<AnimClipHitDef> hits;
-		if (hash != m_lastHash) {
-			// Another state: the windows still open close, and this state's start from its beginning.
+		// A looping state that wrapped starts its windows again.
+		if (hash != m_lastHash || time < m_lastTime) {
+			// Another state (or a new loop): the windows still open close, and this state's start from its beginning.
 			if (m_clips.TryGetValue(m_lastHash, out hits)) {
 				foreach (AnimClipHitDef hit in hits) {
 					if (m_lastTime >= hit.start && m_lastTime < hit.end) { Add(ref events, hit, false); }
@@ -81,7 +82,7 @@ public class AnimExtraController
 			}
 		}
 		m_lastTime = time;
-		return events;
+		return events == null && hits != null ? new List<KeyValuePair<AnimClipHitDef, bool>>() : events;
 	}
 
 	private static void Add(ref List<KeyValuePair<AnimClipHitDef, bool>> events, AnimClipHitDef hit, bool open)

@@ -35,6 +35,20 @@ public class BattleManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>A summon (Summons/&lt;prefabName&gt;) at pos on the map, with its clips' hit windows and speed, set up.</summary>
+	public SummonMonster SpawnSummonMonster(string prefabName, string animExtraName, Vector3 pos, float speed)
+	{
+		GameObject go = (GameObject)Instantiate(ExtraResourcesLoader.Load("Summons/" + prefabName), pos, Quaternion.identity);
+		go.name = prefabName;
+		go.transform.parent = sceneRoot;
+		SummonMonster summon = go.GetComponent<SummonMonster>();
+		summon.animExtraName = animExtraName;
+		summon.speed = speed;
+		CellMap.GetInstance().AddSummon(summon, pos);
+		summon.Init();
+		return summon;
+	}
+
 	private T Spawn<T>(Object prefab, int[] cell) where T : Character
 	{
 		GameObject go = (GameObject)Instantiate(prefab, Vector3.zero, Quaternion.identity);

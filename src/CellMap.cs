@@ -276,6 +276,17 @@ public class CellMap : MonoBehaviour
 		return new Vector3(pos.x, y - 0.5f, pos.z);
 	}
 
+	/// <summary>Puts a summon on the map at pos, on the layer of its z.</summary>
+	public void AddSummon(SummonMonster summon, Vector3 pos)
+	{
+		ObjectMovement movement = summon.movement;
+		movement.map = this;
+		movement.layer = Mathf.RoundToInt(pos.z);
+		movement.SetPosition(pos);
+		movement.Init();
+		m_characters.Add(summon);
+	}
+
 	/// <summary>The direction towards the camera, which looks along +z.</summary>
 	public Vector3 GetCamDir()
 	{
@@ -357,6 +368,8 @@ public class CellMap : MonoBehaviour
 		if (level == null || m_paused) { return; }
 		List<Character> live = m_characters.FindAll(c => c != null && c.gameObject.activeInHierarchy);
 		foreach (Character character in live) {
+			SummonMonster summon = character as SummonMonster;
+			if (summon != null) { summon.UpdateMonsterHitList(); }
 			character.update();
 		}
 		m_stepTime += Time.deltaTime;
@@ -372,6 +385,11 @@ public class CellMap : MonoBehaviour
 		}
 		foreach (Character character in live) {
 			character.movement.SyncTransform();
+			// A summon that ended leaves.
+			if (character is SummonMonster && !character.movement.isAlive) {
+				m_characters.Remove(character);
+				Destroy(character.gameObject);
+			}
 		}
 		foreach (ProjectileMovement projectile in m_projectiles.ToArray()) {
 			UpdateProjectile(projectile, steps);

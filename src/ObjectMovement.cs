@@ -47,6 +47,7 @@ public class ObjectMovement : MonoBehaviour
 	public virtual void Init()
 	{
 		charId = map.GetCharId();
+		if (body != null) { body.size = boxSize; }
 		depth = cutDepth = minCut = maxCut = minStandDepth = layer;
 		minDepth = layer - 0.5f;
 		maxDepth = layer + 0.5f;
@@ -97,8 +98,9 @@ public class ObjectMovement : MonoBehaviour
 				// Friction stops a knock-back on the ground.
 				impulse.x = Mathf.Abs(impulse.x) <= 20f * dt ? 0 : impulse.x - Mathf.Abs(impulse.x) / impulse.x * 20f * dt;
 			}
+			if (body != null && body.hasTargetImpulse) { impulse.x = body.targetImpulse.x; }
 			float x = position.x + impulse.x * dt + rootMotionX / steps;
-			if (!Blocked(x, position.y)) { position.x = x; } else { impulse.x = 0; }
+			if (!Blocked(x, position.y)) { position.x = x; } else { HitWall(x); impulse.x = 0; }
 			float y = position.y + impulse.y * dt;
 			grounded = false;
 			if (!Blocked(position.x, y)) {
@@ -111,6 +113,24 @@ public class ObjectMovement : MonoBehaviour
 				impulse.y = 0;
 			}
 		}
+		// A body of its own follows, its asked impulse used.
+		if (body != null) {
+			body.hasTargetImpulse = false;
+			body.position = position;
+			body.UpdateBox();
+		}
+	}
+
+	/// <summary>A summon's side trigger on the side of the wall it ran into at x, with the wall cell's body.</summary>
+	private void HitWall(float x)
+	{
+		SummonMonsterMovement summon = this as SummonMonsterMovement;
+		if (summon == null) { return; }
+		AutoMoveTrigger trigger = x < position.x ? summon.leftTrigger : summon.rightTrigger;
+		int i = Mathf.FloorToInt(x + (x < position.x ? -1 : 1) * boxSize.x / 2 + 0.5f);
+		trigger.hasTrigger = true;
+		trigger.body = new CharacterBody { position = new Vector2(i, position.y) };
+		trigger.body.UpdateBox();
 	}
 
 	protected bool Blocked(float x, float y)

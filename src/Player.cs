@@ -108,6 +108,13 @@ public class Player : Character, IAABBTreeQueryCallback
 		if (m_activeSkill == null || m_effectStarted) { return; }
 		m_effectStarted = true;
 		string name = m_activeSkill.data.motion;
+		if (name == "RabbitToy") {
+			// Falls in from above, ahead of the player.
+			SummonMonster toy = PlaySceneNode.BattleManager.SpawnSummonMonster(name, "rabbittoy", transform.position + new Vector3(m_facing, 3, 0), 3f);
+			toy.activeSkill = m_activeSkill;
+			toy.weaponData = deck;
+			return;
+		}
 		EffectPool pool = EffectPool.GetInstance();
 		bool reused = pool.HasFree(name);
 		Monster prey = name == "IceCage" ? FindMonsterAhead() : null;

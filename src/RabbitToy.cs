@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Anima2D;
 
 /// <summary>
 /// Summoned ally that falls to a spot near the player, chases and strikes enemies in its lane until

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Anima2D;
 
 /// <summary>
 /// Player-owned summon: it never takes damage, reports zero HP/SP and never counts as dead, down or

@@ -30,6 +30,10 @@ public class SwordRain : MonoBehaviour {
 	
 	private Quaternion rotation;
 	
+	private bool hasLocalPos;
+	private Vector3 localMinPos;
+	private Vector3 localMaxPos;
+	
 	private void Start() {
 		map = CellMap.GetInstance();
 		
@@ -37,8 +41,14 @@ public class SwordRain : MonoBehaviour {
 		
 		// The spawn box is given in local space and converted to world space once, then each axis
 		// is sorted so Random.Range always gets min before max.
-		minPos = gameObject.transform.TransformPoint(minPos);
-		maxPos = gameObject.transform.TransformPoint(maxPos);
+		// A pooled rain starts again from its local box.
+		if (!hasLocalPos) {
+			hasLocalPos = true;
+			localMinPos = minPos;
+			localMaxPos = maxPos;
+		}
+		minPos = gameObject.transform.TransformPoint(localMinPos);
+		maxPos = gameObject.transform.TransformPoint(localMaxPos);
 		
 		if (minPos.x > maxPos.x) {
 			float tmp = minPos.x;
