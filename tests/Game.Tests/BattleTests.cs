@@ -58,7 +58,7 @@ namespace Game.Tests
 		public void BattleButtonPlaysTheLevelAndTheHomeButtonLeaves()
 		{
 			StartBattle();
-			Assert.Equal("400/400", PlayerStart.Program.Find("PlayScene/PlayerHP").GetComponent<UILabel>().text);
+			Assert.Equal("400/400 SP 100/100", PlayerStart.Program.Find("PlayScene/PlayerHP").GetComponent<UILabel>().text);
 			Assert.Same(m_player.transform.parent, PlayerStart.Program.Find("PlayScene/SceneRoot").transform);
 			Assert.Equal(new[] { "Rat", "Golem" }, PlaySceneNode.BattleManager.monsters.Select(m => m.name));
 			Assert.Equal(3f, m_player.GetPosition().x);
@@ -185,7 +185,7 @@ namespace Game.Tests
 			Run(1f);
 			Assert.Equal("dead", State(m_player));
 			Assert.Equal("play", Application.loadedLevelName);
-			Assert.Equal("0/400", PlayerStart.Program.Find("PlayScene/PlayerHP").GetComponent<UILabel>().text);
+			Assert.Equal("0/400 SP 100/100", PlayerStart.Program.Find("PlayScene/PlayerHP").GetComponent<UILabel>().text);
 		}
 
 		[Fact]

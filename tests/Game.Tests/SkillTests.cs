@@ -32,9 +32,25 @@ namespace Game.Tests
 			m_player = PlaySceneNode.BattleManager.player;
 			PlaySceneNode.BattleManager.monsters[0].gameObject.SetActive(false);
 			m_target = PlaySceneNode.BattleManager.monsters[1];
+			// A Golem that outlives three skill hits.
+			m_target.Init(new MonsterModel { MonsterId = 2, Level = 9 });
 			m_target.SetPosition(new Vector2(x, m_target.GetPosition().y));
+			m_target.movement.SyncTransform();
 			m_target.Freeze(1000);
 			Engine.Step(Step);
+			m_perHit = (int)(NormalHit() * 1.5f);
+		}
+
+		int m_perHit;
+
+		/// <summary>Casts the deck's skill and runs the seconds; the skill hits on the target.</summary>
+		int Cast(float seconds)
+		{
+			int hp = m_target.GetHP();
+			Input.Press(KeyCode.S);
+			Run(seconds);
+			Assert.Equal(0, (hp - m_target.GetHP()) % m_perHit);
+			return (hp - m_target.GetHP()) / m_perHit;
 		}
 
 		static void Run(float seconds)
@@ -76,6 +92,105 @@ namespace Game.Tests
 			Run(0.5f);
 			Assert.Null(Effect("SlashSpecial"));
 			Assert.Equal(29, m_player.GetSP());
+		}
+
+		[Theory]
+		[InlineData(1102, 5f, 2, 2)]
+		[InlineData(1103, 4.5f, 1, 0)]
+		[InlineData(1104, 5f, 2, 2)]
+		[InlineData(1105, 5f, 1, 0)]
+		[InlineData(1107, 5f, 1, 1)]
+		[InlineData(1109, 5f, 3, 3)]
+		[InlineData(1110, 5f, 2, 2)]
+		[InlineData(1111, 5f, 1, 1)]
+		[InlineData(1112, 5f, 3, 3)]
+		[InlineData(1113, 4.5f, 2, 2)]
+		public void EachKindOfSkillHitsTheMonsterAheadForItsSkillDamage(int gearId, float x, int hits, int combo)
+		{
+			Battle(gearId, x);
+			Assert.Equal(hits, Cast(3f));
+			Assert.Equal(combo, m_player.GetHitCombo());
+			Assert.False(m_player.IsRotateLocked());
+			Assert.True(m_player.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void TheLaserStopsAtTheMonsterAndHitsItMaxHitTimes()
+		{
+			Battle(1106, 6);
+			int hp = m_target.GetHP();
+			Input.Press(KeyCode.S);
+			Assert.True(RunUntil(() => Effect("LightLaser") != null));
+			Run(0.3f);
+			float length = Effect("LightLaser").transform.Find("root/beam").GetComponent<ParticleSystemRenderer>().lengthScale;
+			Assert.Equal(m_target.movement.GetAABB().min.x - 3f, length, 3);
+			Run(2f);
+			Assert.Equal(hp - 3 * m_perHit, m_target.GetHP());
+		}
+
+		[Fact]
+		public void TheSurgeBulletHitsAgainAfterItsIntervalOnlyWithMultipleHits()
+		{
+			Battle(1108, 3.6f);
+			m_target.SetDisabled(true);
+			Assert.Equal(2, Cast(1.5f));
+			m_player.SetSP(100);
+			Input.Press(KeyCode.S);
+			Assert.True(RunUntil(() => Effect("SurgeBullet") != null));
+			Effect("SurgeBullet").GetComponent<SurgeBullet>().hasMultipleHits = false;
+			int hp = m_target.GetHP();
+			Run(1.5f);
+			Assert.Equal(hp - m_perHit, m_target.GetHP());
+		}
+
+		[Fact]
+		public void AHomingFireballTurnsAtMostItsRotationSpeedAFrame()
+		{
+			Battle(1104, 1);
+			Input.Press(KeyCode.S);
+			Assert.True(RunUntil(() => Effect("homing_fireball") != null));
+			HomingFireballProjectile ball = Effect("homing_fireball").GetComponent<HomingFireballProjectile>();
+			float turned = 0;
+			for (int i = 0; i < 5; i++) {
+				float before = Mathf.Atan2(ball.velocity.y, ball.velocity.x);
+				Engine.Step(Step);
+				float step = Math.Abs(Mathf.Atan2(ball.velocity.y, ball.velocity.x) - before) * Mathf.Rad2Deg;
+				Assert.True(step <= ball.rotationSpeed + 0.01f);
+				turned += step;
+			}
+			Assert.True(turned > 0);
+		}
+
+		[Fact]
+		public void HoundsWithNoTargetRunOutTheirLifeThenGoAndGiveRotationBack()
+		{
+			Battle(1111, 5);
+			m_target.gameObject.SetActive(false);
+			Input.Press(KeyCode.S);
+			Assert.True(RunUntil(() => Effect("EtherealDog") != null));
+			Assert.True(m_player.IsRotateLocked());
+			Run(0.8f);
+			Assert.Equal("Run", Effect("EtherealDog").GetComponent<EtherealDog>().m_animator.stateName);
+			Assert.True(RunUntil(() => Effect("EtherealDog") == null));
+			Assert.False(m_player.IsRotateLocked());
+		}
+
+		[Fact]
+		public void TheRabbitFallsToTheFloorTurnsAtAWallAndTakesNoDamage()
+		{
+			Battle(1112, 5);
+			m_target.gameObject.SetActive(false);
+			m_player.UpdateDisplayDirection(-1);
+			Input.Press(KeyCode.S);
+			Assert.True(RunUntil(() => Effect("RabbitToy") != null));
+			RabbitToy rabbit = Effect("RabbitToy").GetComponent<RabbitToy>();
+			Assert.Equal(-1, rabbit.m_facing);
+			Assert.True(RunUntil(() => rabbit.m_animator.stateName == "Loop"));
+			Assert.Equal(0.5f, rabbit.movement.GetPosition().y, 3);
+			Assert.True(RunUntil(() => rabbit.m_facing == 1));
+			rabbit.SetDamage(100);
+			Assert.False(rabbit.IsDead());
+			Assert.True(RunUntil(() => Effect("RabbitToy") == null));
 		}
 
 		[Fact]
