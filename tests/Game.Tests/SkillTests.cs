@@ -105,6 +105,7 @@ namespace Game.Tests
 		[InlineData(1111, 5f, 1, 1)]
 		[InlineData(1112, 5f, 3, 3)]
 		[InlineData(1113, 4.5f, 2, 2)]
+		[InlineData(1114, 5f, 1, 1)]
 		public void EachKindOfSkillHitsTheMonsterAheadForItsSkillDamage(int gearId, float x, int hits, int combo)
 		{
 			Battle(gearId, x);
@@ -112,6 +113,14 @@ namespace Game.Tests
 			Assert.Equal(combo, m_player.GetHitCombo());
 			Assert.False(m_player.IsRotateLocked());
 			Assert.True(m_player.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void APooledSkillSetsItselfUpAgainOnTheNextCast()
+		{
+			Battle(1105, 5);
+			Assert.Equal(1, Cast(3f));
+			Assert.Equal(1, Cast(3f));
 		}
 
 		[Fact]
