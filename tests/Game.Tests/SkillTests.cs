@@ -185,6 +185,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AHoundThatRunsIntoAWallAttacksThere()
+		{
+			Battle(1111, 5);
+			m_target.gameObject.SetActive(false);
+			m_player.UpdateDisplayDirection(-1);
+			Input.Press(KeyCode.S);
+			Assert.True(RunUntil(() => Effect("EtherealDog") != null));
+			EtherealDog dog = Effect("EtherealDog").GetComponent<EtherealDog>();
+			// Before its start (0.3 s) and life (1 s) are out.
+			float t = 0;
+			for (; dog.m_animator.stateName != "Attack"; t += Step) Engine.Step(Step);
+			Assert.True(t < 1f);
+			Assert.True(dog.movement.GetPosition().x < 1.1f);
+			Assert.True(RunUntil(() => Effect("EtherealDog") == null));
+		}
+
+		[Fact]
 		public void TheRabbitFallsToTheFloorTurnsAtAWallAndTakesNoDamage()
 		{
 			Battle(1112, 5);
