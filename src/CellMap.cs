@@ -384,7 +384,10 @@ public class CellMap : MonoBehaviour
 			character.UpdateHits();
 		}
 		foreach (Character character in live) {
-			character.movement.SyncTransform();
+			// A summon not yet on the map (a rabbit falling in) moves its object itself.
+			if (!(character is SummonMonster) || character.movement.isActive) {
+				character.movement.SyncTransform();
+			}
 			// A summon that ended leaves.
 			if (character is SummonMonster && !character.movement.isAlive) {
 				m_characters.Remove(character);

@@ -211,6 +211,9 @@ namespace Game.Tests
 			Assert.True(RunUntil(() => Effect("RabbitToy") != null));
 			RabbitToy rabbit = Effect("RabbitToy").GetComponent<RabbitToy>();
 			Assert.Equal(-1, rabbit.m_facing);
+			float y = rabbit.transform.position.y;
+			Run(0.2f);
+			Assert.True(rabbit.transform.position.y < y);
 			Assert.True(RunUntil(() => rabbit.m_animator.stateName == "Loop"));
 			Assert.Equal(0.5f, rabbit.movement.GetPosition().y, 3);
 			Assert.True(RunUntil(() => rabbit.m_facing == 1));
