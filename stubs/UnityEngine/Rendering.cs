@@ -15,6 +15,8 @@ namespace UnityEngine
 		public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 		public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
 		public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
+		public static Color gray { get { return grey; } }
+		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
 	}
 
 	public static class Mathf
@@ -30,6 +32,7 @@ namespace UnityEngine
 		public static float Round(float f) { return (float)Math.Round(f); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+		public static float Floor(float f) { return (float)Math.Floor(f); }
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
 		public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
 		public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
@@ -52,7 +55,7 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, int> s_Layers = new Dictionary<string, int> {
 			{ "Default", 0 }, { "TransparentFX", 1 }, { "Ignore Raycast", 2 }, { "Water", 4 }, { "UI", 5 },
-			{ "GUI", 8 }, { "GUIPopup", 9 },
+			{ "GUI", 8 }, { "GUIPopup", 9 }, { "Touch", 10 },
 		};
 		public int value;
 		public static int NameToLayer(string layerName) { int layer; return s_Layers.TryGetValue(layerName, out layer) ? layer : -1; }
