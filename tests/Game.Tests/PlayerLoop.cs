@@ -57,13 +57,13 @@ namespace Game.Tests
 			for (int i = 0; i < 3; i++) Engine.Step(1f / 30f);
 		}
 
-		/// <summary>Runs frames of a fixed step until the condition holds; false after 10 s of real time.</summary>
+		/// <summary>Runs frames of a fixed step until the condition holds; false after 30 s of real time (a loaded machine boots slowly).</summary>
 		protected static bool RunUntil(Func<bool> condition)
 		{
 			var clock = Stopwatch.StartNew();
 			while (!condition())
 			{
-				if (clock.Elapsed.TotalSeconds > 10) return false;
+				if (clock.Elapsed.TotalSeconds > 30) return false;
 				Engine.Step(1f / 30f);
 			}
 			return true;
