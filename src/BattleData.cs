@@ -10,6 +10,14 @@ public class BattleData
 		public int BlockGroupId;
 	}
 
+	/// <summary>A drop master row: the chest a monster (by index, -1 any) drops for a defeat time type.</summary>
+	public class MonsterDropModel : DropData
+	{
+		public int ChestId;
+		public int MonsterIndex;
+		public int MonsterTableDropId;
+	}
+
 	public readonly FieldData field;
 	public int currentCell;
 

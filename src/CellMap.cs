@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>The physics constants: gravity (units/s²) and the fixed step.</summary>
 public static class World
 {
-	public static float gravity = -30f;
+	public static Vector2 gravity = new Vector2(0f, -30f);
 	public static float timeStep = 1f / 60f;
 }
 

@@ -68,6 +68,7 @@ public class Database
 
 	public MonsterData getMonsterData(int id) { return Get("tbl_monster", id, e => new MonsterData(e)); }
 	public FieldData GetFieldData(int id) { return Get("tbl_field", id, e => new FieldData(e)); }
+	public ChestData GetChestItem(int id) { return Get("tbl_chest", id, e => new ChestData(e)); }
 
 	/// <summary>The avatar a gear series gives points to (0: none).</summary>
 	public int GetGearSeriesAvatarId(int gearSeriesId)

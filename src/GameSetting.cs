@@ -24,6 +24,9 @@ public static class GameSetting
 	/// <summary>Sound goes through the CRI middleware.</summary>
 	public static bool UseCriWare = true;
 
+	/// <summary>Monster chests from a drop master (off: from the map's drop columns).</summary>
+	public static bool FTR_CUSTOM_MONSTER_DROP = false;
+
 	/// <summary>True in the local and debug builds.</summary>
 	public static bool isDebug
 	{

@@ -303,6 +303,9 @@ public class Monster : Character
 		base.SetDamage(damage, isHurt, resetHitDir, blownAway);
 		m_noticed = true;
 		if (IsDead()) {
+			if (m_behavior != MonsterBehavior.DEAD && PlaySceneNode.BattleManager != null) {
+				PlaySceneNode.BattleManager.OnMonsterDead(this);
+			}
 			m_behavior = MonsterBehavior.DEAD;
 			movement.isAlive = false;
 			SetAnimation("dead");

@@ -93,7 +93,7 @@ public class ObjectMovement : MonoBehaviour
 		const float e = 0.0001f;
 		for (int n = 0; n < steps; n++) {
 			float dt = World.timeStep;
-			impulse.y += World.gravity * dt;
+			impulse.y += World.gravity.y * dt;
 			if (grounded) {
 				// Friction stops a knock-back on the ground.
 				impulse.x = Mathf.Abs(impulse.x) <= 20f * dt ? 0 : impulse.x - Mathf.Abs(impulse.x) / impulse.x * 20f * dt;

@@ -9,6 +9,8 @@ public class PlaySceneNode : SceneNode
 {
 	public static BattleData battle;
 	public static BattleManager BattleManager;
+	/// <summary>The map editor's preview runs the battle (monster drops from the map's columns).</summary>
+	public static bool isEditorPreview;
 
 	public UILabel playerHP;
 

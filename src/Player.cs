@@ -23,7 +23,10 @@ public class Player : Character, IAABBTreeQueryCallback
 	private int m_rotateLock;
 	private bool m_invincible;
 
-	public void Init(UserAvatar avatar, UserDeck deck)
+	/// <summary>The battle camera.</summary>
+	public new Camera camera;
+
+		public void Init(UserAvatar avatar, UserDeck deck)
 	{
 		this.avatar = avatar;
 		this.deck = deck;
@@ -54,6 +57,7 @@ public class Player : Character, IAABBTreeQueryCallback
 	public void Show() { gameObject.SetActive(true); }
 	public void StartInvincible() { m_invincible = true; }
 	public void EndInvincible() { m_invincible = false; }
+	public PlayerEffect GetActorEffect() { return GetComponent<PlayerEffect>(); }
 
 	private GearData.GearCategory WeaponCategory {
 		get { return deck != null && deck.MainGear != null ? deck.MainGear.Data.Category : GearData.GearCategory.WEAPON_START; }

@@ -52,6 +52,8 @@ public class UserData
 	public List<object> Monsters = new List<object>();
 	public object AvatarMasterBonus;
 	public UserBackPack BackPack = new UserBackPack();
+	public int ChestProbabilityPctBonus { get { return Model.ChestProbabilityPctBonus; } }
+	public int ChestProbabilityPctPctBonus { get { return Model.ChestProbabilityPctPctBonus; } }
 
 	/// <summary>Raised with the user gear ids of gears that leave the player.</summary>
 	public event System.Action<List<int>> GearsRemoved;

@@ -26,6 +26,9 @@ namespace UserInfoRemote
 		public Dictionary<int, int> ItemLimits;
 		/// <summary>The board event's current cycle (none when no event runs).</summary>
 		public Sugoroku.CycleModel SugorokuCycle;
+		/// <summary>Points added to, then percent scaling, a monster's chance to drop a chest.</summary>
+		public int ChestProbabilityPctBonus;
+		public int ChestProbabilityPctPctBonus;
 	}
 
 	/// <summary>One deck of an avatar: its slot (BackpackItem.EquipSlotType) and the user gears in it.</summary>

@@ -240,7 +240,7 @@ namespace UnityEngine.Host
 
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
-			Coroutine c = new Coroutine { m_Owner = owner };
+			Coroutine c = new Coroutine { m_Owner = owner, m_Name = methodName };
 			c.m_Stack.Push(routine);
 			if (!owner.gameObject.activeInHierarchy)
 			{
@@ -406,6 +406,7 @@ namespace UnityEngine
 	{
 		internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal MonoBehaviour m_Owner;
+		internal string m_Name;
 		internal object m_Wait;
 		internal float m_ResumeAt;
 		internal int m_StartFrame;

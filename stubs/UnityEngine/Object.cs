@@ -238,6 +238,8 @@ namespace UnityEngine
 			return Coroutines.Start(this, routine, methodName);
 		}
 		public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
+		/// <summary>Stops the coroutines started by that method's name (none: nothing).</summary>
+		public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.m_Name == methodName); }
 
 	}
 
@@ -298,6 +300,8 @@ namespace UnityEngine
 		}
 		/// <summary>Moves the object in its own space (its rotation, not its scale).</summary>
 		public void Translate(Vector3 translation) { position = position + rotation * translation; }
+		/// <summary>Turns the object about its own axes (degrees).</summary>
+		public void Rotate(float x, float y, float z) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(x, y, z); }
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{

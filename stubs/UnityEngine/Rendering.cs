@@ -42,6 +42,7 @@ namespace UnityEngine
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
 		public const float Rad2Deg = 180f / PI;
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
+		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 	}
 
 	public struct Rect
@@ -211,6 +212,8 @@ namespace UnityEngine
 		public void SetTexture(string propertyName, Texture texture) { m_Textures[propertyName] = texture; }
 		public void SetColor(string propertyName, Color color) { m_Colors[propertyName] = color; }
 		public Color GetColor(string propertyName) { Color c; m_Colors.TryGetValue(propertyName, out c); return c; }
+		/// <summary>The main colour ("_Color"), white until set.</summary>
+		public Color color { get { Color c; return m_Colors.TryGetValue("_Color", out c) ? c : Color.white; } set { m_Colors["_Color"] = value; } }
 	}
 
 	/// <summary>Draws nothing: holds its material (a blank one until set).</summary>

@@ -139,5 +139,7 @@ namespace UnityEngine
 		public static int Range(int min, int max) { return max <= min ? min : s_Random.Next(min, max); }
 		/// <summary>A float from min to max, both included.</summary>
 		public static float Range(float min, float max) { return min + (float)s_Random.NextDouble() * (max - min); }
+		/// <summary>A float from 0 to 1.</summary>
+		public static float value { get { return (float)s_Random.NextDouble(); } }
 	}
 }

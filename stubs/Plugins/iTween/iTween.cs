@@ -1,4 +1,4 @@
-// Stand-in for the iTween plug-in: MoveTo moves an object's position ("x", "y", "z" or "position";
+// Stand-in for the iTween plug-in: FadeTo fades its renderers' colour alpha; MoveTo moves an object's position ("x", "y", "z" or "position";
 // "islocal"; or along the world points of "path"), ScaleTo its local scale ("scale") and ValueTo a
 // float ("from", "to") over "time" seconds after "delay", with linear easing, sending "onupdate" to
 // "onupdatetarget" each frame (with the value, for ValueTo), then "oncomplete" (with
@@ -16,6 +16,7 @@ public class iTween : MonoBehaviour
 	Vector3[] m_Path;
 	bool m_Scale;
 	bool m_Value;
+	bool m_Fade;
 
 	public static Hashtable Hash(params object[] args)
 	{
@@ -63,6 +64,16 @@ public class iTween : MonoBehaviour
 		tween.m_To = new Vector3(System.Convert.ToSingle(args["to"]), 0f, 0f);
 	}
 
+	/// <summary>Fades the alpha of the object's renderers' colour to alpha over time.</summary>
+	public static void FadeTo(GameObject target, float alpha, float time)
+	{
+		iTween tween = Add(target, Hash("time", time));
+		Renderer renderer = target.GetComponent<Renderer>();
+		tween.m_Fade = true;
+		tween.m_From = new Vector3(renderer != null ? renderer.material.color.a : 1f, 0f, 0f);
+		tween.m_To = new Vector3(alpha, 0f, 0f);
+	}
+
 	public static void Stop(GameObject target)
 	{
 		foreach (iTween tween in target.GetComponents<iTween>()) Destroy(tween);
@@ -82,7 +93,8 @@ public class iTween : MonoBehaviour
 			int i = Mathf.Min((int)along, m_Path.Length - 2);
 			p = m_Path.Length == 1 ? m_Path[0] : m_Path[i] + (m_Path[i + 1] - m_Path[i]) * (along - i);
 		}
-		if (m_Scale) transform.localScale = p;
+		if (m_Fade) { foreach (Renderer r in GetComponentsInChildren<Renderer>()) { Color c = r.material.color; c.a = p.x; r.material.color = c; } }
+		else if (m_Scale) transform.localScale = p;
 		else if (!m_Value) { if (m_IsLocal) transform.localPosition = p; else transform.position = p; }
 		Send("onupdate", m_Value ? (object)p.x : null);
 		if (t < 1f) return;
