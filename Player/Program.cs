@@ -187,6 +187,8 @@ namespace PlayerStart
 				}
 			SpriteRenderer sprite = go.GetComponent<SpriteRenderer>();
 			if (sprite != null) result += "  sprite \"" + (sprite.sprite != null ? sprite.sprite.name : "") + "\"";
+			UnityEngine.UI.Text text = go.GetComponent<UnityEngine.UI.Text>();
+			if (text != null) result += "  text \"" + text.text + "\"";
 			Animator animator = go.GetComponent<Animator>();
 			if (animator != null) result += "  animation \"" + animator.stateName + "\"  at " + go.transform.position;
 			Animation animation = go.GetComponent<Animation>();

@@ -329,6 +329,7 @@ namespace UnityEngine.Host
 			GameObject go = new GameObject(source.name, false);
 			go.m_ActiveSelf = source.m_ActiveSelf;
 			go.layer = source.layer;
+			go.tag = source.tag;
 			map[source] = go;
 			map[source.transform] = go.transform;
 			go.transform.localPosition = source.transform.localPosition;

@@ -32,6 +32,8 @@ namespace UnityEngine
 		public override int GetHashCode() { return m_InstanceID; }
 
 		public static void Destroy(Object obj) { Engine.Destroy(obj, 0f); }
+		/// <summary>Destroyed t seconds later (an object already gone: nothing).</summary>
+		public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { Engine.DestroyImmediate(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
@@ -96,6 +98,7 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public int layer { get; set; }
+		public string tag = "Untagged";
 
 		public bool activeSelf { get { return m_ActiveSelf; } }
 		public bool activeInHierarchy
@@ -301,6 +304,20 @@ namespace UnityEngine
 		/// <summary>Moves the object in its own space (its rotation, not its scale).</summary>
 		public void Translate(Vector3 translation) { position = position + rotation * translation; }
 		/// <summary>Turns the object about its own axes (degrees).</summary>
+		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
+		/// <summary>The world rotation as angles in degrees (turned about z, then x, then y).</summary>
+		public Vector3 eulerAngles
+		{
+			get
+			{
+				Quaternion q = rotation;
+				float x = (float)Math.Asin(Math.Max(-1.0, Math.Min(1.0, 2.0 * (q.w * q.x - q.y * q.z))));
+				float y = Mathf.Atan2(2 * (q.w * q.y + q.x * q.z), 1 - 2 * (q.x * q.x + q.y * q.y));
+				float z = Mathf.Atan2(2 * (q.w * q.z + q.x * q.y), 1 - 2 * (q.x * q.x + q.z * q.z));
+				return new Vector3((x * Mathf.Rad2Deg + 360f) % 360f, (y * Mathf.Rad2Deg + 360f) % 360f, (z * Mathf.Rad2Deg + 360f) % 360f);
+			}
+			set { rotation = Quaternion.Euler(value); }
+		}
 		public void Rotate(float x, float y, float z) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(x, y, z); }
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
 		public Vector3 InverseTransformPoint(Vector3 p)

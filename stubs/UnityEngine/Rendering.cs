@@ -43,6 +43,14 @@ namespace UnityEngine
 		public const float Rad2Deg = 180f / PI;
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
+		/// <summary>The shortest turn from current to target, in degrees (-180 to 180).</summary>
+		public static float DeltaAngle(float current, float target)
+		{
+			float d = (target - current) % 360f;
+			if (d > 180f) d -= 360f;
+			if (d <= -180f) d += 360f;
+			return d;
+		}
 	}
 
 	public struct Rect
@@ -78,6 +86,9 @@ namespace UnityEngine
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public bool useOcclusionCulling = true;
 		public float fieldOfView = 60f;
+
+		/// <summary>The first enabled camera whose object is tagged "MainCamera".</summary>
+		public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.gameObject.tag == "MainCamera"); } }
 
 		/// <summary>Pixels from the bottom-left of the screen; z is the distance in front of the camera.</summary>
 		public Vector3 WorldToScreenPoint(Vector3 position)
@@ -195,6 +206,8 @@ namespace UnityEngine
 		readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
 
 		public Material(Shader shader) { this.shader = shader; }
+		/// <summary>A material from shader source: named after it, on the default shader.</summary>
+		public Material(string contents) { shader = Shader.Find("Default"); name = contents; }
 		/// <summary>A copy of another material: its shader and textures.</summary>
 		public Material(Material source)
 		{
@@ -203,7 +216,10 @@ namespace UnityEngine
 			foreach (var pair in source.m_Textures) m_Textures[pair.Key] = pair.Value;
 		}
 
-		public Shader shader { get; private set; }
+		public Shader shader { get; set; }
+		readonly Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
+		public void SetTextureOffset(string propertyName, Vector2 offset) { m_Offsets[propertyName] = offset; }
+		public Vector2 mainTextureScale { get; set; }
 		public Texture mainTexture
 		{
 			get { Texture tex; return m_Textures.TryGetValue("_MainTex", out tex) ? tex : null; }

@@ -41,6 +41,8 @@ namespace UnityEngine
 
 	public static class Application
 	{
+		/// <summary>Kept only: the player paces frames at 30 per second.</summary>
+		public static int targetFrameRate = -1;
 		static string Folder(string setting, string fallback)
 		{
 			string path = Environment.GetEnvironmentVariable(setting);
@@ -105,17 +107,25 @@ namespace UnityEngine
 		public static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values, Formatting.Indented)); }
 	}
 
-	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, S = 115, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Menu = 319 }
+	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, P = 112, S = 115, Z = 122, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, RightShift = 303, LeftShift = 304, Menu = 319 }
 
-	/// <summary>Keys come from the Player's "key NAME" command: held for one frame.</summary>
+	/// <summary>Keys come from the Player's "key NAME" command: held for one frame, up the next.</summary>
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
 		static int s_Frame = -1;
-		public static void Press(KeyCode key) { if (s_Frame != Time.frameCount + 1) s_Down.Clear(); s_Frame = Time.frameCount + 1; s_Down.Add(key); }
+		static int s_UpFrame = -1;
+		public static void Press(KeyCode key)
+		{
+			if (s_Frame != Time.frameCount + 1) { s_Up.Clear(); s_Up.UnionWith(s_Down); s_UpFrame = s_Frame + 1; s_Down.Clear(); }
+			s_Frame = Time.frameCount + 1;
+			s_Down.Add(key);
+		}
 		public static bool GetKeyDown(KeyCode key) { return s_Frame == Time.frameCount && s_Down.Contains(key); }
 		public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
-		internal static void Reset() { s_Down.Clear(); s_Frame = -1; }
+		public static bool GetKeyUp(KeyCode key) { return s_Frame + 1 == Time.frameCount && s_Down.Contains(key) || s_UpFrame == Time.frameCount && s_Up.Contains(key); }
+		internal static void Reset() { s_Down.Clear(); s_Up.Clear(); s_Frame = -1; s_UpFrame = -1; }
 	}
 
 	public class Collider : Component
