@@ -29,6 +29,7 @@ namespace PlayerStart
 			Engine.RegisterScene("home", () => new GameObject("HomeSceneController").AddComponent<HomeSceneController>());
 			Engine.RegisterScene("play", () => Object.Instantiate(Resources.Load("Battle/PlayScene")).name = "PlayScene");
 			Engine.RegisterScene("giftbox", () => new GameObject("GiftboxSceneController").AddComponent<GiftboxSceneController>());
+			Engine.RegisterScene("effect_preview", () => Object.Instantiate(Resources.Load("Preview/EffectPreview")).name = "EffectPreview");
 			Engine.RegisterScene("equipment", () => new GameObject("EquipmentSceneController").AddComponent<EquipmentSceneController>());
 		}
 	}
