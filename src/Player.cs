@@ -25,6 +25,8 @@ public class Player : Character, IAABBTreeQueryCallback
 
 	/// <summary>The battle camera.</summary>
 	public new Camera camera;
+	/// <summary>The avatar's state names (Prefabs/PlayerSpecificInfo/&lt;AvatarId&gt;).</summary>
+	public PlayerSpecificInfo specificInfo;
 
 		public void Init(UserAvatar avatar, UserDeck deck)
 	{
@@ -33,8 +35,10 @@ public class Player : Character, IAABBTreeQueryCallback
 		m_stats = Database.Instance.getAvatarGroupLevelData(avatar.Data.GroupData.AvatarGroupId, avatar.Model.Level);
 		m_maxHp = m_hp = m_stats.MaxHp;
 		m_maxSp = m_sp = m_stats.MaxSp;
+		specificInfo = (PlayerSpecificInfo)ExtraResourcesLoader.Load("Prefabs/PlayerSpecificInfo/" + avatar.GetId(), typeof(PlayerSpecificInfo));
+		specificInfo.Init();
 		Init();
-		SetAnimation("idle");
+		SetAnimation(AnimName("idle"));
 		WearGears(gameObject, avatar, deck);
 	}
 
@@ -58,6 +62,8 @@ public class Player : Character, IAABBTreeQueryCallback
 	public void StartInvincible() { m_invincible = true; }
 	public void EndInvincible() { m_invincible = false; }
 	public PlayerEffect GetActorEffect() { return GetComponent<PlayerEffect>(); }
+	/// <summary>The avatar's state for a base state name.</summary>
+	public string AnimName(string baseName) { return specificInfo.GetAnimationName(baseName); }
 
 	private GearData.GearCategory WeaponCategory {
 		get { return deck != null && deck.MainGear != null ? deck.MainGear.Data.Category : GearData.GearCategory.WEAPON_START; }
@@ -66,12 +72,12 @@ public class Player : Character, IAABBTreeQueryCallback
 	public override void update()
 	{
 		if (IsDead()) { return; }
-		bool attacking = m_curAnimHash == Animator.StringToHash("attack");
-		if (m_curAnimHash != Animator.StringToHash("idle") && IsAtEndAnimation()) {
-			SetAnimation("idle");
+		bool attacking = m_curAnimHash == Animator.StringToHash(AnimName("attack"));
+		if (m_curAnimHash != Animator.StringToHash(AnimName("idle")) && IsAtEndAnimation()) {
+			SetAnimation(AnimName("idle"));
 			attacking = false;
 		}
-		if (m_activeSkill != null && !m_effectStarted && m_curAnimHash == Animator.StringToHash(m_activeSkill.data.motion) && IsAtEndAnimation()) {
+		if (m_activeSkill != null && !m_effectStarted && m_curAnimHash == Animator.StringToHash(AnimName(m_activeSkill.data.motion)) && IsAtEndAnimation()) {
 			StartEffect();
 		}
 		if (Input.GetKeyDown(KeyCode.S)) {
@@ -79,7 +85,7 @@ public class Player : Character, IAABBTreeQueryCallback
 		}
 		// An attack cuts a hurt short.
 		if (!attacking && Input.GetKeyDown(KeyCode.Space)) {
-			SetAnimation("attack");
+			SetAnimation(AnimName("attack"));
 			CriSoundManager sound = MonoSingleton<CriSoundManager>.Instance;
 			sound.PlayAttackVoice(0);
 			sound.PlayAttackSfx(WeaponCategory);
@@ -97,7 +103,7 @@ public class Player : Character, IAABBTreeQueryCallback
 		m_sp -= data.spCost;
 		m_activeSkill = ActiveSkillData.CreateSkill(data);
 		m_effectStarted = false;
-		SetAnimation(data.motion, false);
+		SetAnimation(AnimName(data.motion), false);
 		MonoSingleton<CriSoundManager>.Instance.Play(data.sound);
 		if (m_animator.GetCurrentAnimatorStateInfo(0).length <= 0) {
 			StartEffect();
@@ -214,8 +220,8 @@ public class Player : Character, IAABBTreeQueryCallback
 		movement.SetImpulse(dir.x * 4f, 3f);
 		MonoSingleton<CriSoundManager>.Instance.PlayDamageSfx(damage * 100 / m_maxHp);
 		// A hit does not cut an attack short.
-		if (IsDead() || m_curAnimHash != Animator.StringToHash("attack")) {
-			SetAnimation(IsDead() ? "dead" : "hurt");
+		if (IsDead() || m_curAnimHash != Animator.StringToHash(AnimName("attack"))) {
+			SetAnimation(AnimName(IsDead() ? "dead" : "hurt"));
 		}
 	}
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Host;
@@ -121,17 +122,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SpecificInfoOverridesAnimationNames()
+		public void PlayerStatesGoThroughItsAvatarsSpecificInfo()
 		{
-			PlayerSpecificInfo info = new PlayerSpecificInfo();
-			info.overwriteAnimList = new System.Collections.Generic.List<SerializablePairStringString> {
+			BootToHome();
+			PlayerStart.Program.Find("GameManagers/Sydaza.GUIManager/GUIRoots/HomeGUI/DepthTransform/RootTransform/BattleButton").SendMessage("OnClick");
+			Assert.True(RunUntil(() => Application.loadedLevelName == "play" && PlaySceneNode.BattleManager != null));
+			Player player = PlaySceneNode.BattleManager.player;
+			PlayerSpecificInfo info = new PlayerSpecificInfo { overwriteAnimList = new List<SerializablePairStringString> {
 				new SerializablePairStringString { key = "attack", value = "attack_spear" },
 				new SerializablePairStringString { key = "attack", value = "attack_axe" },
-			};
+			} };
 			info.Init();
+			// Built once: a later list is not read.
 			info.overwriteAnimList.Clear();
 			info.Init();
-			Assert.Equal(new[] { "attack_axe", "idle" }, new[] { info.GetAnimationName("attack"), info.GetAnimationName("idle") });
+			player.specificInfo = info;
+			Engine.Step(Step);
+			Key(KeyCode.Space);
+			Assert.Equal(Animator.StringToHash("attack_axe"), player.m_animator.GetCurrentAnimatorStateInfo(0).nameHash);
+			Frames(2);
+			Assert.Equal("idle", player.m_animator.stateName);
 		}
 	}
 }
