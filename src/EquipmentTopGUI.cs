@@ -24,6 +24,9 @@ public class EquipmentTopGUI : StackControllerGenerics
 	public GameObject GOSortButton;
 	public GameObject[] SlotButtons;
 	public UILabel UILabelAvatarName;
+	public GameObject GOPanelArrow;
+	public Deprecated.ChangeAvatarPanel ChangeAvatarPanel;
+	public Deprecated.ChangeGearPanel ChangeGearPanel;
 
 	[HideInInspector] public EquipmentSceneController scene;
 
@@ -38,6 +41,9 @@ public class EquipmentTopGUI : StackControllerGenerics
 	void Start()
 	{
 		UIEventListener.Get(GOSortButton).onClick = onSortClick;
+		UIEventListener.Get(GOPanelArrow).onClick = button => ToggleDisplayPanel();
+		ChangeAvatarPanel.topGUI = ChangeGearPanel.topGUI = this;
+		ChangeAvatarPanel.hudGUI = ChangeGearPanel.hudGUI = navigationController;
 		foreach (GameObject button in SlotButtons)
 		{
 			UIEventListener.Get(button).onClick = onSlotClick;
@@ -153,7 +159,27 @@ public class EquipmentTopGUI : StackControllerGenerics
 
 	public void ReloadCharacterDisplay()
 	{
-		UserAvatar avatar = UserData.Instance.GetAvatar();
+		ReloadCharacterDisplay(UserData.Instance.GetAvatar());
+	}
+
+	public void ReloadCharacterDisplay(UserAvatar avatar)
+	{
 		UILabelAvatarName.text = avatar != null ? avatar.Data.Name : string.Empty;
+	}
+
+	/// <summary>Shows the avatar panel, or when it is shown, hides it and shows the deck panel.</summary>
+	public void ToggleDisplayPanel()
+	{
+		bool showAvatars = !ChangeAvatarPanel.gameObject.activeSelf;
+		ChangeAvatarPanel.Show(false);
+		ChangeGearPanel.Show(false);
+		if (showAvatars)
+		{
+			ChangeAvatarPanel.Show(true);
+		}
+		else
+		{
+			ChangeGearPanel.Show(true);
+		}
 	}
 }

@@ -273,26 +273,34 @@ public class EquipmentWeaponDetailGUI : StackControllerGenerics
         // deck is null. With a length of 5 and a current slot of 4, an offset of 1 gives slot 0
         // and an offset of -1 from slot 0 gives slot 4. Slot 4 stops the loop even when its deck
         // is null, so the loop ends after at most one full wrap as long as slot 4 is in range.
-        do
+        // A deck panel that opened this screen walks the decks itself.
+        if (eventDeckChanged != null)
         {
-            newSlot += offset;
-            if (newSlot >= length)
+            eventDeckChanged(this, newSlot, offset);
+        }
+        else
+        {
+            do
             {
-                newSlot = 0;
-            }
-            else if (newSlot < 0)
-            {
-                newSlot = length - 1;
-            }
-            newDeck = UserData.Instance.CurrentAvatar.m_arrayDeck[newSlot];
-            // Slot 4 is accepted even without a deck. A null deck is then replaced by an empty
-            // UserDeck in SetDeckInfo, so that slot can still be shown and edited.
-            if (newSlot == 4)
-            {
-                break;
-            }
-        } while (newDeck == null);
-        SetDeckInfo(newDeck, (BackpackItem.EquipSlotType)newSlot, true);
+                newSlot += offset;
+                if (newSlot >= length)
+                {
+                    newSlot = 0;
+                }
+                else if (newSlot < 0)
+                {
+                    newSlot = length - 1;
+                }
+                newDeck = UserData.Instance.CurrentAvatar.m_arrayDeck[newSlot];
+                // Slot 4 is accepted even without a deck. A null deck is then replaced by an empty
+                // UserDeck in SetDeckInfo, so that slot can still be shown and edited.
+                if (newSlot == 4)
+                {
+                    break;
+                }
+            } while (newDeck == null);
+            SetDeckInfo(newDeck, (BackpackItem.EquipSlotType)newSlot, true);
+        }
 
         // create tweens
         TweenHelper.Play(GORootTitle.transform, true, EdgeGUINode.TweenEffect.FallDown, null);

@@ -160,7 +160,7 @@ namespace Deprecated
 				currentAvatar = avatars[index];
 				// An empty deck gets a copy of the current character's gear before it is equipped,
 				// so the backpack is never loaded from an empty deck.
-				if(currentAvatar.m_arrayDeck.Count <= 0) {
+				if(currentAvatar.m_arrayDeck.TrueForAll(deck => deck == null)) {
 					// old data: need to clone deck from default avatar
 					CloneDeckFromDefaultAvatar(avatars[index].GetId());
 				}

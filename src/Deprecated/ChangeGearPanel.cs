@@ -102,16 +102,16 @@ namespace Deprecated
 		private void EquippedGearClick(GameObject go)
 		{
 			DeckInfoUI deckInfoUI = go.GetComponent<DeckInfoUI>();
-			EquipmentWeaponPanel slotPanel = hudGUI.Push<EquipmentWeaponPanel, EquipmentWeaponPanelLoader>("EquipmentWeaponGUI", 1);
+			EquipmentWeaponDetailGUI slotPanel = hudGUI.Push<EquipmentWeaponDetailGUI, EquipmentWeaponDetailGUILoader>(EquipmentWeaponDetailGUI.GUI_NAME, 1);
 			slotPanel.eventDeckChanged = OnDeckChanged;
-			slotPanel.eventButtonConfirmOnClick = delegate(UserDeck newUserDeck) {
-				GameFlowManager.Instance.SyncUpdateDecks(null, null);
-			};
-			slotPanel.pageController.CurrentPageIndex = deckInfoUI.customTag;
+			slotPanel.scene = topGUI.scene;
+			slotPanel.topGUI = topGUI;
+			slotPanel.hudGUI = hudGUI;
+			slotPanel.PageController.CurrentPageIndex = deckInfoUI.customTag;
 			slotPanel.SetDeckInfo(deckInfoUI.Deck, deckInfoUI.slotType);
 		}
 		
-		private void OnDeckChanged(EquipmentWeaponPanel sender, int currentIndex, int direction)
+		private void OnDeckChanged(EquipmentWeaponDetailGUI sender, int currentIndex, int direction)
 		{
 			UserDeck newUserDeck = null;
 
