@@ -89,7 +89,7 @@ namespace Game.Tests
 		{
 			Open();
 			AvatarBarCell[] cells = Find(Top + "AvatarPanel/Bar/Grid").GetComponentsInChildren<AvatarBarCell>();
-			Assert.Equal(new[] { 1, 13 }, cells.Select(c => c.Avatar.GetId()).ToArray());
+			Assert.Equal(new[] { 1, 13, 14 }, cells.Select(c => c.Avatar.GetId()).ToArray());
 			Assert.True(cells[0].GOSelectedSticker.activeSelf);
 			Assert.Equal(new[] { "炎の剣", "Knight's Blade", "木の盾", "Silver Ring" }, new[] { 0, 1, 3, 4 }.Select(i => Text(Top + "Slots/Slot" + i + "/Label")).ToArray());
 			Click(cells[1].gameObject);
