@@ -26,6 +26,9 @@ public class EquipmentTopGUI : StackControllerGenerics
 	public GameObject[] SlotButtons;
 	public UILabel UILabelAvatarName;
 	public GameObject GOCharacter;
+	public GameObject GOPanelArrow;
+	public Deprecated.ChangeAvatarPanel ChangeAvatarPanel;
+	public Deprecated.ChangeGearPanel ChangeGearPanel;
 
 	[HideInInspector] public EquipmentSceneController scene;
 
@@ -40,6 +43,9 @@ public class EquipmentTopGUI : StackControllerGenerics
 	void Start()
 	{
 		UIEventListener.Get(GOSortButton).onClick = onSortClick;
+		UIEventListener.Get(GOPanelArrow).onClick = button => ToggleDisplayPanel();
+		ChangeAvatarPanel.topGUI = ChangeGearPanel.topGUI = this;
+		ChangeAvatarPanel.hudGUI = ChangeGearPanel.hudGUI = navigationController;
 		foreach (GameObject button in SlotButtons)
 		{
 			UIEventListener.Get(button).onClick = onSlotClick;
@@ -171,5 +177,21 @@ public class EquipmentTopGUI : StackControllerGenerics
 		PlayerMenuSpecificInfo info = (PlayerMenuSpecificInfo)ExtraResourcesLoader.Load(MENU_INFO_PATH + avatar.GetId(), typeof(PlayerMenuSpecificInfo));
 		GOCharacter.GetComponent<Animator>().Play(info.idleAnimName);
 		Player.WearGears(GOCharacter, avatar, avatar.m_arrayDeck[(int)BackpackItem.EquipSlotType.MAINSLOT]);
+	}
+
+	/// <summary>Shows the avatar panel, or when it is shown, hides it and shows the deck panel.</summary>
+	public void ToggleDisplayPanel()
+	{
+		bool showAvatars = !ChangeAvatarPanel.gameObject.activeSelf;
+		ChangeAvatarPanel.Show(false);
+		ChangeGearPanel.Show(false);
+		if (showAvatars)
+		{
+			ChangeAvatarPanel.Show(true);
+		}
+		else
+		{
+			ChangeGearPanel.Show(true);
+		}
 	}
 }

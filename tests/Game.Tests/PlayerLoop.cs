@@ -23,6 +23,8 @@ namespace Game.Tests
 			Environment.SetEnvironmentVariable("STUB_TEMPORARY_CACHE_PATH", Path.Combine(m_Folder, "cache"));
 			Engine.Reset();
 			GameSetting.SubmissionInfo = null;
+			// A request the last test left waiting would keep its class "running" in a fresh player.
+			((System.Collections.Generic.HashSet<Type>)typeof(RemoteWrapper).GetField("s_running", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
 			PlayerStart.Scenes.Register();
 		}
 
