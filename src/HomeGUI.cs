@@ -24,6 +24,7 @@ public class HomeGUI : StackControllerGenerics
 	public GameObject missionButton;
 	public GameObject loginBonusButton;
 	public MissionListUI missionList;
+	public GameObject creditsButton;
 
 	void Start()
 	{
@@ -37,6 +38,7 @@ public class HomeGUI : StackControllerGenerics
 		UIEventListener.Get(sugorokuButton).onClick = go => OnSugoroku();
 		UIEventListener.Get(ticketButton).onClick = go => OnTickets();
 		UIEventListener.Get(avatarPointButton).onClick = go => OnAvatarPoints();
+		UIEventListener.Get(creditsButton).onClick = go => OnCredits();
 	}
 
 	/// <summary>Opens the missions panel with the player's missions, or closes it.</summary>
@@ -150,5 +152,43 @@ public class HomeGUI : StackControllerGenerics
 			if (status.success)
 				GUIManager.Instance.LoadPopup<GearSummonAvatarPointListPopup, GearSummonAvatarPointListPopupLoader>(GearSummonAvatarPointListPopup.POPUP_NAME).userStatus = answer;
 		});
+	}
+
+	GameObject m_widgetPanel;
+
+	/// <summary>Opens a widget's panel prefab over the home screen, in place of the one open; its own button closes it.</summary>
+	GameObject OpenWidgetPanel(string path)
+	{
+		string name = path.Substring(path.LastIndexOf('/') + 1);
+		bool same = m_widgetPanel != null && m_widgetPanel.name == name;
+		if (m_widgetPanel != null) { Destroy(m_widgetPanel); }
+		m_widgetPanel = same ? null : NGUITools.AddChild(transform.Find("DepthTransform/RootTransform").gameObject, ExtraResourcesLoader.Load(path) as GameObject);
+		if (m_widgetPanel != null) { m_widgetPanel.name = name; }
+		return m_widgetPanel;
+	}
+
+	/// <summary>The staff list: a row a section of the downloaded credits (a title line, then its names).</summary>
+	void OnCredits()
+	{
+		GameObject panel = OpenWidgetPanel("UI/Others/StaffPanel");
+		if (panel == null) { return; }
+		Transform rows = panel.transform.Find("Rows");
+		GameObject template = panel.transform.Find("Row").gameObject;
+		StaffDetail row = null;
+		using (var reader = new System.IO.StreamReader(ExtraResourcesLoader.GetResourceStream("Texts/Credits")))
+		{
+			for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
+			{
+				if (line.Trim().Length == 0) { row = null; }
+				else if (row != null) { row.AddLabelName(line); }
+				else
+				{
+					row = NGUITools.AddChild(rows.gameObject, template).GetComponent<StaffDetail>();
+					row.gameObject.SetActive(true);
+					row.SetLabelTitle(line);
+				}
+			}
+		}
+		rows.GetComponent<UITable>().repositionNow = true;
 	}
 }
