@@ -184,6 +184,9 @@ namespace PlayerStart
 				}
 			Animator animator = go.GetComponent<Animator>();
 			if (animator != null) result += "  animation \"" + animator.stateName + "\"  at " + go.transform.position;
+			if (go.GetComponent<UIDraggablePanel>() != null) result += "  offset " + go.transform.localPosition;
+			if (go.transform.parent != null && go.transform.parent.GetComponent<UIDraggablePanel>() != null)
+				result += "  at " + go.transform.localPosition + "  scale " + go.transform.localScale.x.ToString("F2", CultureInfo.InvariantCulture);
 			Animation animation = go.GetComponent<Animation>();
 			if (animation != null) result += "  clip \"" + animation.clipName + "\"  at " + go.transform.position;
 			return result;

@@ -25,6 +25,8 @@ public class HomeGUI : StackControllerGenerics
 	public GameObject loginBonusButton;
 	public MissionListUI missionList;
 	public GameObject creditsButton;
+	public GameObject pageTableButton;
+	public GameObject carouselButton;
 
 	void Start()
 	{
@@ -39,6 +41,8 @@ public class HomeGUI : StackControllerGenerics
 		UIEventListener.Get(ticketButton).onClick = go => OnTickets();
 		UIEventListener.Get(avatarPointButton).onClick = go => OnAvatarPoints();
 		UIEventListener.Get(creditsButton).onClick = go => OnCredits();
+		UIEventListener.Get(pageTableButton).onClick = go => OnPageTable();
+		UIEventListener.Get(carouselButton).onClick = go => OnCarousel();
 	}
 
 	/// <summary>Opens the missions panel with the player's missions, or closes it.</summary>
@@ -163,7 +167,7 @@ public class HomeGUI : StackControllerGenerics
 		bool same = m_widgetPanel != null && m_widgetPanel.name == name;
 		if (m_widgetPanel != null) { Destroy(m_widgetPanel); }
 		m_widgetPanel = same ? null : NGUITools.AddChild(transform.Find("DepthTransform/RootTransform").gameObject, ExtraResourcesLoader.Load(path) as GameObject);
-		if (m_widgetPanel != null) { m_widgetPanel.name = name; }
+		if (m_widgetPanel != null) { m_widgetPanel.name = name; NGUITools.SetLayer(m_widgetPanel, gameObject.layer); }
 		return m_widgetPanel;
 	}
 
@@ -190,5 +194,42 @@ public class HomeGUI : StackControllerGenerics
 			}
 		}
 		rows.GetComponent<UITable>().repositionNow = true;
+	}
+
+	/// <summary>The player's gears, a cell each (icon and name), from the panel's template under parent.</summary>
+	static void AddGearCells(GameObject panel, Transform parent)
+	{
+		GameObject template = panel.transform.Find("Cell").gameObject;
+		List<UserGear> gears = UserData.Instance.Gears;
+		for (int i = 0; i < gears.Count; i++)
+		{
+			GameObject cell = NGUITools.AddChild(parent.gameObject, template);
+			cell.name = i.ToString("D2");
+			cell.SetActive(true);
+			cell.transform.Find("Icon").GetComponent<UISprite>().spriteName = gears[i].Data.IconSpriteName;
+			cell.transform.Find("Name").GetComponent<UILabel>().text = gears[i].Data.Name;
+		}
+	}
+
+	/// <summary>The paged grid of the player's gears.</summary>
+	void OnPageTable()
+	{
+		GameObject panel = OpenWidgetPanel("UI/Others/PageTablePanel");
+		if (panel == null) { return; }
+		UIPageTable table = panel.GetComponent<UIPageTable>();
+		AddGearCells(panel, table.itemContainer.transform);
+		table.repositionNow = true;
+	}
+
+	/// <summary>The carousel of the player's gears; the centred gear's name goes on the panel's label.</summary>
+	void OnCarousel()
+	{
+		GameObject panel = OpenWidgetPanel("UI/Others/CarouselPanel");
+		if (panel == null) { return; }
+		UIGachaDraggablePanel carousel = panel.GetComponentInChildren<UIGachaDraggablePanel>();
+		UILabel centred = panel.transform.Find("Centred").GetComponent<UILabel>();
+		carousel.onFinishedSnaping = item => centred.text = item.transform.Find("Name").GetComponent<UILabel>().text;
+		AddGearCells(panel, carousel.transform);
+		carousel.Init();
 	}
 }

@@ -23,6 +23,7 @@ namespace UnityEngine
 	{
 		public float x, y, z;
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+		public Vector3(float x, float y) : this(x, y, 0f) { }
 		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
 		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
 		public static Vector3 up { get { return new Vector3(0, 1, 0); } }
@@ -42,6 +43,8 @@ namespace UnityEngine
 			float m = d.magnitude;
 			return m <= maxDistanceDelta || m == 0f ? target : current + d * (maxDistanceDelta / m);
 		}
+		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
+		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
 	}
 
 	[Serializable]
@@ -81,6 +84,24 @@ namespace UnityEngine
 		{
 			float half = degrees * Mathf.Deg2Rad / 2, s = Mathf.Sin(half);
 			return new Quaternion(ax * s, ay * s, az * s, Mathf.Cos(half));
+		}
+	}
+
+	/// <summary>An axis-aligned box: its centre and extents.</summary>
+	public struct Bounds
+	{
+		public Vector3 center;
+		public Vector3 extents;
+		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
+		public Vector3 size { get { return extents * 2f; } }
+		public Vector3 min { get { return center - extents; } }
+		public Vector3 max { get { return center + extents; } }
+
+		public void Encapsulate(Vector3 point)
+		{
+			Vector3 lo = Vector3.Min(min, point), hi = Vector3.Max(max, point);
+			center = (lo + hi) * 0.5f;
+			extents = (hi - lo) * 0.5f;
 		}
 	}
 }

@@ -265,6 +265,7 @@ namespace UnityEngine
 		public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
 		public int childCount { get { return m_Children.Count; } }
 		public Transform GetChild(int index) { return m_Children[index]; }
+		public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
 		public IEnumerator GetEnumerator() { return m_Children.ToList().GetEnumerator(); }
 
 		/// <summary>Finds a child by name or by a "a/b/c" path, inactive children included.</summary>

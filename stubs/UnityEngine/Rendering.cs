@@ -20,11 +20,13 @@ namespace UnityEngine
 	public static class Mathf
 	{
 		public const float PI = (float)Math.PI;
+		public const float Infinity = float.PositiveInfinity;
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static float Abs(float f) { return Math.Abs(f); }
+		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 		public static float Round(float f) { return (float)Math.Round(f); }

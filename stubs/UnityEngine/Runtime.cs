@@ -115,6 +115,8 @@ namespace UnityEngine
 		public static void Press(KeyCode key) { if (s_Frame != Time.frameCount + 1) s_Down.Clear(); s_Frame = Time.frameCount + 1; s_Down.Add(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_Frame == Time.frameCount && s_Down.Contains(key); }
 		public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
+		/// <summary>Where the pointer is: no device moves it (the Player delivers drags as deltas).</summary>
+		public static Vector3 mousePosition;
 		internal static void Reset() { s_Down.Clear(); s_Frame = -1; }
 	}
 
