@@ -221,7 +221,7 @@ public class HomeGUI : StackControllerGenerics
 		table.repositionNow = true;
 	}
 
-	/// <summary>The carousel of the player's gears; the centred gear's name goes on the panel's label.</summary>
+	/// <summary>The carousel of the player's gears, laid in a row; the centred gear's name goes on the panel's label.</summary>
 	void OnCarousel()
 	{
 		GameObject panel = OpenWidgetPanel("UI/Others/CarouselPanel");
@@ -230,6 +230,10 @@ public class HomeGUI : StackControllerGenerics
 		UILabel centred = panel.transform.Find("Centred").GetComponent<UILabel>();
 		carousel.onFinishedSnaping = item => centred.text = item.transform.Find("Name").GetComponent<UILabel>().text;
 		AddGearCells(panel, carousel.transform);
+		foreach (Transform cell in carousel.transform)
+		{
+			cell.localPosition = new Vector3(cell.GetSiblingIndex() * (carousel.itemWidth + carousel.itemAlign), 0f, 0f);
+		}
 		carousel.Init();
 	}
 }
