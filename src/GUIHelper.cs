@@ -36,4 +36,10 @@ public static class GUIHelper
 	{
 		go.transform.localScale = scale;
 	}
+
+	/// <summary>The text naming a gear sort order ("GEAR_SORT_COST_TXT", ...).</summary>
+	public static string GetTextForSortType(SortGearType type)
+	{
+		return Localization.instance.Get("GEAR_" + type + "_TXT");
+	}
 }

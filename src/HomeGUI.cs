@@ -24,6 +24,7 @@ public class HomeGUI : StackControllerGenerics
 	public GameObject missionButton;
 	public GameObject loginBonusButton;
 	public MissionListUI missionList;
+	public GameObject equipmentButton;
 	public GameObject creditsButton;
 	public GameObject pageTableButton;
 	public GameObject carouselButton;
@@ -40,6 +41,7 @@ public class HomeGUI : StackControllerGenerics
 		UIEventListener.Get(sugorokuButton).onClick = go => OnSugoroku();
 		UIEventListener.Get(ticketButton).onClick = go => OnTickets();
 		UIEventListener.Get(avatarPointButton).onClick = go => OnAvatarPoints();
+		UIEventListener.Get(equipmentButton).onClick = go => GameFlowManager.Instance.ChangeGameState(Constants.GAME_STATE.EQUIPMENT);
 		UIEventListener.Get(creditsButton).onClick = go => OnCredits();
 		UIEventListener.Get(pageTableButton).onClick = go => OnPageTable();
 		UIEventListener.Get(carouselButton).onClick = go => OnCarousel();
