@@ -25,6 +25,9 @@ public class HomeGUI : StackControllerGenerics
 	public GameObject loginBonusButton;
 	public MissionListUI missionList;
 	public GameObject equipmentButton;
+	public GameObject creditsButton;
+	public GameObject pageTableButton;
+	public GameObject carouselButton;
 
 	void Start()
 	{
@@ -39,6 +42,9 @@ public class HomeGUI : StackControllerGenerics
 		UIEventListener.Get(ticketButton).onClick = go => OnTickets();
 		UIEventListener.Get(avatarPointButton).onClick = go => OnAvatarPoints();
 		UIEventListener.Get(equipmentButton).onClick = go => GameFlowManager.Instance.ChangeGameState(Constants.GAME_STATE.EQUIPMENT);
+		UIEventListener.Get(creditsButton).onClick = go => OnCredits();
+		UIEventListener.Get(pageTableButton).onClick = go => OnPageTable();
+		UIEventListener.Get(carouselButton).onClick = go => OnCarousel();
 	}
 
 	/// <summary>Opens the missions panel with the player's missions, or closes it.</summary>
@@ -152,5 +158,84 @@ public class HomeGUI : StackControllerGenerics
 			if (status.success)
 				GUIManager.Instance.LoadPopup<GearSummonAvatarPointListPopup, GearSummonAvatarPointListPopupLoader>(GearSummonAvatarPointListPopup.POPUP_NAME).userStatus = answer;
 		});
+	}
+
+	GameObject m_widgetPanel;
+
+	/// <summary>Opens a widget's panel prefab over the home screen, in place of the one open; its own button closes it.</summary>
+	GameObject OpenWidgetPanel(string path)
+	{
+		string name = path.Substring(path.LastIndexOf('/') + 1);
+		bool same = m_widgetPanel != null && m_widgetPanel.name == name;
+		if (m_widgetPanel != null) { Destroy(m_widgetPanel); }
+		m_widgetPanel = same ? null : NGUITools.AddChild(transform.Find("DepthTransform/RootTransform").gameObject, ExtraResourcesLoader.Load(path) as GameObject);
+		if (m_widgetPanel != null) { m_widgetPanel.name = name; NGUITools.SetLayer(m_widgetPanel, gameObject.layer); }
+		return m_widgetPanel;
+	}
+
+	/// <summary>The staff list: a row a section of the downloaded credits (a title line, then its names).</summary>
+	void OnCredits()
+	{
+		GameObject panel = OpenWidgetPanel("UI/Others/StaffPanel");
+		if (panel == null) { return; }
+		Transform rows = panel.transform.Find("Rows");
+		GameObject template = panel.transform.Find("Row").gameObject;
+		StaffDetail row = null;
+		using (var reader = new System.IO.StreamReader(ExtraResourcesLoader.GetResourceStream("Texts/Credits")))
+		{
+			for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
+			{
+				if (line.Trim().Length == 0) { row = null; }
+				else if (row != null) { row.AddLabelName(line); }
+				else
+				{
+					row = NGUITools.AddChild(rows.gameObject, template).GetComponent<StaffDetail>();
+					row.gameObject.SetActive(true);
+					row.SetLabelTitle(line);
+				}
+			}
+		}
+		rows.GetComponent<UITable>().repositionNow = true;
+	}
+
+	/// <summary>The player's gears, a cell each (icon and name), from the panel's template under parent.</summary>
+	static void AddGearCells(GameObject panel, Transform parent)
+	{
+		GameObject template = panel.transform.Find("Cell").gameObject;
+		List<UserGear> gears = UserData.Instance.Gears;
+		for (int i = 0; i < gears.Count; i++)
+		{
+			GameObject cell = NGUITools.AddChild(parent.gameObject, template);
+			cell.name = i.ToString("D2");
+			cell.SetActive(true);
+			cell.transform.Find("Icon").GetComponent<UISprite>().spriteName = gears[i].Data.IconSpriteName;
+			cell.transform.Find("Name").GetComponent<UILabel>().text = gears[i].Data.Name;
+		}
+	}
+
+	/// <summary>The paged grid of the player's gears.</summary>
+	void OnPageTable()
+	{
+		GameObject panel = OpenWidgetPanel("UI/Others/PageTablePanel");
+		if (panel == null) { return; }
+		UIPageTable table = panel.GetComponent<UIPageTable>();
+		AddGearCells(panel, table.itemContainer.transform);
+		table.repositionNow = true;
+	}
+
+	/// <summary>The carousel of the player's gears, laid in a row; the centred gear's name goes on the panel's label.</summary>
+	void OnCarousel()
+	{
+		GameObject panel = OpenWidgetPanel("UI/Others/CarouselPanel");
+		if (panel == null) { return; }
+		UIGachaDraggablePanel carousel = panel.GetComponentInChildren<UIGachaDraggablePanel>();
+		UILabel centred = panel.transform.Find("Centred").GetComponent<UILabel>();
+		carousel.onFinishedSnaping = item => centred.text = item.transform.Find("Name").GetComponent<UILabel>().text;
+		AddGearCells(panel, carousel.transform);
+		foreach (Transform cell in carousel.transform)
+		{
+			cell.localPosition = new Vector3(cell.GetSiblingIndex() * (carousel.itemWidth + carousel.itemAlign), 0f, 0f);
+		}
+		carousel.Init();
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for the NGUI 2.x spring that moves a draggable panel to a local position, a step each frame
-// (through the panel's MoveRelative, so its clip range follows), then calls onFinished.
+// (through the panel's MoveRelative, so its clip range follows), calling onUpdated, then calls onFinished.
 using UnityEngine;
 
 public class SpringPanel : MonoBehaviour
@@ -9,6 +9,7 @@ public class SpringPanel : MonoBehaviour
 	public Vector3 target;
 	public float strength = 10f;
 	public OnFinished onFinished;
+	public OnFinished onUpdated;
 
 	public static SpringPanel Begin(GameObject go, Vector3 pos, float strength)
 	{
@@ -16,6 +17,7 @@ public class SpringPanel : MonoBehaviour
 		sp.target = pos;
 		sp.strength = strength;
 		sp.onFinished = null;
+		sp.onUpdated = null;
 		sp.enabled = true;
 		return sp;
 	}
@@ -29,6 +31,7 @@ public class SpringPanel : MonoBehaviour
 		if (finished) { after = target; enabled = false; }
 		UIDraggablePanel panel = GetComponent<UIDraggablePanel>();
 		if (panel != null) panel.MoveRelative(after - before); else transform.localPosition = after;
+		if (onUpdated != null) onUpdated();
 		if (finished && onFinished != null) onFinished();
 	}
 }

@@ -6,6 +6,7 @@ public class UIPanel : MonoBehaviour
 {
 	public Vector4 clipRange;
 	public Vector2 clipSoftness;
+	public UIDrawCall.Clipping clipping = UIDrawCall.Clipping.None;
 
 	public void Refresh() { }
 
