@@ -125,6 +125,8 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return s_Frame == Time.frameCount && s_Down.Contains(key); }
 		public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
 		public static bool GetKeyUp(KeyCode key) { return s_Frame + 1 == Time.frameCount && s_Down.Contains(key) || s_UpFrame == Time.frameCount && s_Up.Contains(key); }
+		/// <summary>Where the pointer is: no device moves it (the Player delivers drags as deltas).</summary>
+		public static Vector3 mousePosition;
 		internal static void Reset() { s_Down.Clear(); s_Up.Clear(); s_Frame = -1; s_UpFrame = -1; }
 	}
 
