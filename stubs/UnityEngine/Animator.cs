@@ -62,7 +62,6 @@ namespace UnityEngine
 		public float length;
 		public int nameHash;
 		public bool loop;
-		public bool IsName(string name) { return nameHash != 0 && nameHash == Animator.StringToHash(name); }
 	}
 
 	public class Animator : Behaviour
