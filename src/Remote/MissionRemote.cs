@@ -19,21 +19,10 @@ namespace MissionRemote
 		public List<int> MissionIds;
 	}
 
-	/// <summary>What claiming missions changed, as a gift claim answers it, and the missions claimed.</summary>
-	public class MissionRewards
+	/// <summary>What claiming missions changed, as a gift claim answers it (no gift ids), and the missions claimed.</summary>
+	public class MissionRewards : GiftboxRemote.GiftboxClaimReceiveType
 	{
 		public List<int> MissionIds;
-		public List<ItemModel> UserItems;
-		public List<AvatarModel> UserAvatars;
-		public List<object> UserMonsters;
-		public List<EvolutionItemModel> UserEvolutionItems;
-		public List<ItemExchangeRemote.UserExchangeMaterial> CollectExchangeItem;
-		public object AvatarMasterBonus;
-		public List<GearModel> UserGears;
-		public int Gold;
-		public int Gem;
-		public int FriendPoint;
-		public List<GearSummonRemote.ResultAvatar> AvatarPoints;
 	}
 
 	public class MissionBulkRewardResponse
