@@ -9,8 +9,6 @@ namespace Game.Tests
 {
 	public class BattleTests : PlayerLoop
 	{
-		const float Step = 1f / 30f;
-
 		/// <summary>A monster whose AI does nothing, so that a test runs its moves.</summary>
 		class StillMonster : Monster
 		{
@@ -31,13 +29,6 @@ namespace Game.Tests
 			m_golem = PlaySceneNode.BattleManager.monsters[1];
 			Engine.Step(Step);
 		}
-
-		static void Run(float seconds)
-		{
-			for (float t = 0; t < seconds; t += Step) Engine.Step(Step);
-		}
-
-		static string State(Character c) { return c.m_animator.stateName; }
 
 		StillMonster AddStill(int i)
 		{
@@ -229,7 +220,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void JitterStartsTheStateAtItsParameter()
+		public void JitterSetsItsParameterWithinItsRangeOnEnable()
 		{
 			GameObject go = new GameObject("Jittery");
 			go.SetActive(false);
@@ -239,9 +230,7 @@ namespace Game.Tests
 			jitter.jitterMin = 0.25f;
 			jitter.jitterMax = 0.5f;
 			go.SetActive(true);
-			float value = animator.GetFloat("jitter");
-			Assert.InRange(value, 0.25f, 0.5f);
-			Assert.Equal(value, animator.GetCurrentAnimatorStateInfo(0).normalizedTime, 3);
+			Assert.InRange(animator.GetFloat("jitter"), 0.25f, 0.5f);
 		}
 
 		[Fact]

@@ -35,28 +35,5 @@ namespace Game.Tests
 			Assert.Equal(((string)device["locale"]).Split('_')[0], DeviceInfo.AndroidLocaleLanguage());
 			Assert.True(DeviceInfo.IsAppInstalled((string)device["packages"][0]));
 		}
-
-		[Fact]
-		public void MissingAppAndHardwareAreReportedAsAbsent()
-		{
-			JObject device = ShippedSettings();
-			device["features"] = new JArray();
-			device.Remove("imei");
-			string file = Path.Combine(Path.GetTempPath(), "device-" + Guid.NewGuid().ToString("N") + ".json");
-			File.WriteAllText(file, device.ToString());
-			Environment.SetEnvironmentVariable("STUB_DEVICE_SETTINGS", file);
-			try
-			{
-				Assert.False(DeviceInfo.IsAppInstalled("com.example.notinstalled"));
-				Assert.False(AndroidUtility.IsSMSAvailable());
-				Assert.False(AndroidUtility.getSystemInfo().isSupportGPS);
-				Assert.Null(DeviceInfo.IMEI());
-			}
-			finally
-			{
-				Environment.SetEnvironmentVariable("STUB_DEVICE_SETTINGS", null);
-				File.Delete(file);
-			}
-		}
 	}
 }

@@ -9,10 +9,6 @@ namespace Game.Tests
 {
 	public class DropDownTests : PlayerLoop
 	{
-		static HomeGUI Home { get { return (HomeGUI)GUIManager.Instance.GetVisible(HomeGUI.GUI_NAME); } }
-
-		static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Step(1f / 30f); }
-
 		static string[] Labels(UIDropDownPanel panel)
 		{
 			return panel.DataHolder.GetComponentsInChildren<UILabel>().Select(l => l.text).ToArray();

@@ -8,8 +8,6 @@ namespace Game.Tests
 {
 	public class DropTests : PlayerLoop
 	{
-		const float Step = 1f / 30f;
-
 		BattleManager m_battle;
 
 		void StartBattle()
@@ -19,11 +17,6 @@ namespace Game.Tests
 			Assert.True(RunUntil(() => Application.loadedLevelName == "play" && PlaySceneNode.BattleManager != null));
 			m_battle = PlaySceneNode.BattleManager;
 			Engine.Step(Step);
-		}
-
-		static void Run(float seconds)
-		{
-			for (float t = 0; t < seconds; t += Step) Engine.Step(Step);
 		}
 
 		TreasureTriggerObject Chest() { return m_battle.sceneRoot.gameObject.GetComponentInChildren<TreasureTriggerObject>(true); }

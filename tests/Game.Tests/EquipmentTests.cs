@@ -13,29 +13,8 @@ namespace Game.Tests
 	/// <summary>The equipment screens, from the home screen's Equipment button, on the shipped player (CostLimit 24).</summary>
 	public class EquipmentTests : PlayerLoop
 	{
-		const string Roots = "GameManagers/Sydaza.GUIManager/GUIRoots/";
 		const string Top = Roots + "EquipmentTopGUI/DepthTransform/RootTransform/";
 		const string W = Roots + "EquipmentWeaponDetailGUI/DepthTransform/RootTransform/Window/";
-
-		/// <summary>The active object at the path, else null.</summary>
-		static GameObject Find(string path) { GameObject go = PlayerStart.Program.Find(path); return go != null && go.activeInHierarchy ? go : null; }
-
-		static string Text(string path) { return Find(path).GetComponent<UILabel>().text; }
-
-		static void Click(string path) { Click(Find(path)); }
-
-		static void Click(GameObject go)
-		{
-			Engine.Step(1f / 30f);
-			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-			Engine.Step(1f / 30f);
-		}
-
-		static MessageBoxUI Box() { return UnityEngine.Object.FindObjectsOfType<MessageBoxUI>().LastOrDefault(b => b.gameObject.activeInHierarchy); }
-
-		static void Answer(bool ok) { Click(ok ? Box().okButton : Box().cancelButton); Engine.Step(1f / 30f); }
 
 		static EquipmentWeaponDetailGUI Detail { get { return GUIManager.Instance.GetVisible<EquipmentWeaponDetailGUI>(EquipmentWeaponDetailGUI.GUI_NAME); } }
 
@@ -45,22 +24,16 @@ namespace Game.Tests
 
 		void Open(Action<JObject> change = null)
 		{
-			string dir = AppDomain.CurrentDomain.BaseDirectory;
-			JObject data = JObject.Parse(File.ReadAllText(Path.Combine(dir, "data.json")));
-			if (change != null) change(data);
-			File.WriteAllText(Path.Combine(dir, "data-equipment.json"), data.ToString());
-			StartServerWith(Path.Combine(dir, "data-equipment.json"));
-			Engine.LoadScene("root");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "home" && GUIManager.Instance.GetVisible(HomeGUI.GUI_NAME) != null));
+			BootToHome(change);
 			Click(Roots + "HomeGUI/DepthTransform/RootTransform/EquipmentButton");
-			Assert.True(RunUntil(() => Find(Top + "Slots/Slot0") != null));
+			Assert.True(RunUntil(() => Shown(Top + "Slots/Slot0") != null));
 			Engine.Step(1f / 30f);
 		}
 
 		void OpenSlot(int slot)
 		{
 			Click(Top + "Slots/Slot" + slot);
-			Assert.True(RunUntil(() => Find(W + "MainGear") != null));
+			Assert.True(RunUntil(() => Shown(W + "MainGear") != null));
 		}
 
 		/// <summary>Opens a change panel (main gear, or a sub slot) and waits until it takes taps.</summary>
@@ -68,13 +41,13 @@ namespace Game.Tests
 		{
 			Click(W + tap);
 			string panel = tap == "MainGear" ? "ChangeMainGear" : "ChangeSubGear";
-			Assert.True(RunUntil(() => Find(W + panel + "/GearList") != null && !Detail.GetComponent<Animator>().enabled));
+			Assert.True(RunUntil(() => Shown(W + panel + "/GearList") != null && !Detail.GetComponent<Animator>().enabled));
 			return W + panel + "/";
 		}
 
 		static GameObject Cell(string panel, int i)
 		{
-			return Find(panel + "GearList/RootTransform/CellRoot" + i / 5 + "/CellContentRoot/CellContentCELL_FOR_GEAR/EquipmentIconGearCell(Clone)[" + i % 5 + "]");
+			return Shown(panel + "GearList/RootTransform/CellRoot" + i / 5 + "/CellContentRoot/CellContentCELL_FOR_GEAR/EquipmentIconGearCell(Clone)[" + i % 5 + "]");
 		}
 
 		static int CellGear(string panel, int i) { UserGear g = Cell(panel, i).GetComponent<EquipmentIconGearCell>().GearData; return g == null ? 0 : g.UserGearId; }
@@ -88,7 +61,7 @@ namespace Game.Tests
 		public void TopScreenListsAvatarsAndDecksAndAPickMakesTheAvatarCurrent()
 		{
 			Open();
-			AvatarBarCell[] cells = Find(Top + "AvatarPanel/Bar/Grid").GetComponentsInChildren<AvatarBarCell>();
+			AvatarBarCell[] cells = Shown(Top + "AvatarPanel/Bar/Grid").GetComponentsInChildren<AvatarBarCell>();
 			Assert.Equal(new[] { 1, 13, 14 }, cells.Select(c => c.Avatar.GetId()).ToArray());
 			Assert.True(cells[0].GOSelectedSticker.activeSelf);
 			Assert.Equal(new[] { "炎の剣", "Knight's Blade", "木の盾", "Silver Ring" }, new[] { 0, 1, 3, 4 }.Select(i => Text(Top + "Slots/Slot" + i + "/Label")).ToArray());
@@ -111,16 +84,16 @@ namespace Game.Tests
 			Click(popup + "Male");
 			Assert.Equal(Localization.instance.Get("GEAR_EQUIP_CONFIRM_CHECKED_AT_LEAST_1_BOX_TXT"), Box().messageLabel.text);
 			Answer(true);
-			Assert.True(Find(popup + "Male").GetComponent<UICheckbox>().isChecked);
-			Assert.False(Find(popup + "Female").GetComponent<UICheckbox>().isChecked);
+			Assert.True(Shown(popup + "Male").GetComponent<UICheckbox>().isChecked);
+			Assert.False(Shown(popup + "Female").GetComponent<UICheckbox>().isChecked);
 			Click(popup + "ConfirmButton");
-			Assert.Equal(new[] { 1 }, Find(Top + "AvatarPanel/Bar/Grid").GetComponentsInChildren<AvatarBarCell>().Select(c => c.Avatar.GetId()).ToArray());
+			Assert.Equal(new[] { 1 }, Shown(Top + "AvatarPanel/Bar/Grid").GetComponentsInChildren<AvatarBarCell>().Select(c => c.Avatar.GetId()).ToArray());
 			Click(Top + "SortButton");
 			Click(popup + "Female");
 			Click(popup + "Slash");
 			Click(popup + "Orders/Id");
 			Click(popup + "ConfirmButton");
-			Assert.Equal(new[] { 13 }, Find(Top + "AvatarPanel/Bar/Grid").GetComponentsInChildren<AvatarBarCell>().Select(c => c.Avatar.GetId()).ToArray());
+			Assert.Equal(new[] { 13 }, Shown(Top + "AvatarPanel/Bar/Grid").GetComponentsInChildren<AvatarBarCell>().Select(c => c.Avatar.GetId()).ToArray());
 		}
 
 		[Fact]
@@ -137,7 +110,7 @@ namespace Game.Tests
 			Click(W + "Left");
 			Assert.Equal("Silver Ring", Text(W + "MainGear/GearInfo/Content/Name"));
 			Assert.False(Detail.UIButtonAutoFormation.isEnabled);
-			GameObject flick = Find(W + "Flick");
+			GameObject flick = Shown(W + "Flick");
 			flick.SendMessage("OnPress", true);
 			flick.SendMessage("OnDrag", new Vector2(20f, 0f));
 			flick.SendMessage("OnPress", false);
@@ -169,10 +142,10 @@ namespace Game.Tests
 			Click(Cell(panel, 1));
 			Answer(true);
 			Click(panel + "SaveButton");
-			Assert.True(RunUntil(() => Find(W + "ChangeMainGear") == null));
+			Assert.True(RunUntil(() => Shown(W + "ChangeMainGear") == null));
 			Assert.Equal("Iron Spear", Text(W + "MainGear/GearInfo/Content/Name"));
 			Assert.Null(Detail.SubGearInfoUIs[0].UserGear);
-			Assert.True(Find(W + "SaveAll").activeSelf);
+			Assert.True(Shown(W + "SaveAll").activeSelf);
 		}
 
 		[Fact]
@@ -186,13 +159,13 @@ namespace Game.Tests
 			Assert.Equal(new[] { 1, 3, 8, 0, 0 }, Ids(DeckOf(Detail)));
 			Assert.Equal("20/24", Text(W + "DeckInfo/Cost"));
 			Click(W + "SubGears/Sub2");
-			Assert.True(RunUntil(() => Mathf.Abs(Find(W + "ChangeSubGear/SelectFrame").transform.localPosition.y + 70f) < 0.01f));
+			Assert.True(RunUntil(() => Mathf.Abs(Shown(W + "ChangeSubGear/SelectFrame").transform.localPosition.y + 70f) < 0.01f));
 			Click(Cell(panel, 6));
 			Assert.Equal("25/24", Text(W + "DeckInfo/Cost"));
-			Assert.True(Find(panel + "CostWarning").activeSelf);
-			Assert.Null(Find(panel + "SaveButton"));
+			Assert.True(Shown(panel + "CostWarning").activeSelf);
+			Assert.Null(Shown(panel + "SaveButton"));
 			Click(panel + "CancelButton");
-			Assert.True(RunUntil(() => Find(W + "ChangeSubGear") == null));
+			Assert.True(RunUntil(() => Shown(W + "ChangeSubGear") == null));
 			Assert.Equal(new[] { 1, 3, 0, 0, 0 }, Ids(DeckOf(Detail)));
 			Assert.Equal("14/24", Text(W + "DeckInfo/Cost"));
 		}
@@ -211,12 +184,12 @@ namespace Game.Tests
 			string panel = OpenPanel("MainGear");
 			Click(panel + "SortButton");
 			string popup = Roots + "EquipmentSortGearPopup/DepthTransform/RootTransform/";
-			Assert.False(Find(popup + "Shield").GetComponent<UICheckbox>().isEnabled);
+			Assert.False(Shown(popup + "Shield").GetComponent<UICheckbox>().isEnabled);
 			foreach (string box in new[] { "Slash", "Bash" }) Click(popup + box);
 			Click(popup + "Stab");
 			Assert.Equal(Localization.instance.Get("GEAR_EQUIP_CONFIRM_CHECKED_AT_LEAST_1_BOX_TXT"), Box().messageLabel.text);
 			Answer(true);
-			Assert.True(Find(popup + "Stab").GetComponent<UICheckbox>().isChecked);
+			Assert.True(Shown(popup + "Stab").GetComponent<UICheckbox>().isChecked);
 			Click(popup + "Orders/SORT_ATTACK");
 			Click(popup + "ConfirmButton");
 			Assert.Equal("Attack", Text(panel + "SortButton/Label"));
@@ -243,14 +216,14 @@ namespace Game.Tests
 			Click(W + "AutoButton");
 			Answer(true);
 			Assert.Equal(new[] { 1, 8, 3, 0, 0 }, Ids(DeckOf(Detail)));
-			Assert.True(Find(W + "SaveAll").activeSelf);
+			Assert.True(Shown(W + "SaveAll").activeSelf);
 			Click(W + "SaveAll");
-			Assert.True(Find(W + "SaveAllDisable").activeSelf);
+			Assert.True(Shown(W + "SaveAllDisable").activeSelf);
 			Assert.True(RunUntil(() => !(bool)typeof(EquipmentWeaponDetailGUI).GetField("isMainEdit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Detail)));
 			Assert.Equal(new[] { 8, 3, 0, 0 }, ServerPlayer()["Decks"].First(d => (int)d["AvatarId"] == 1 && (int)d["Slot"] == 0)["SubUserGearIds"].Select(x => (int)x).ToArray());
 			Click(W + "AutoButton");
 			Answer(true);
-			Assert.True(Find(W + "SaveAllDisable").activeSelf);
+			Assert.True(Shown(W + "SaveAllDisable").activeSelf);
 		}
 
 		[Fact]
@@ -262,14 +235,14 @@ namespace Game.Tests
 			Answer(true);
 			Click(W + "SaveAll");
 			Assert.True(RunUntil(() => { lock (Server.Requests) return Server.Requests.Contains("POST /api/User/UpdateDecks"); }));
-			Assert.True(RunUntil(() => Find(W + "SaveAll") != null));
+			Assert.True(RunUntil(() => Shown(W + "SaveAll") != null));
 			Click(W + "Right");
 			Answer(false);
 			Assert.Equal("炎の剣", Text(W + "MainGear/GearInfo/Content/Name"));
 			Click(W + "CancelAll");
 			Answer(true);
 			Assert.Equal(new[] { 1, 3, 0, 0, 0 }, Ids(Deck(0).AllGears));
-			Assert.True(Find(W + "SaveAllDisable").activeSelf);
+			Assert.True(Shown(W + "SaveAllDisable").activeSelf);
 		}
 
 		[Fact]
@@ -278,13 +251,13 @@ namespace Game.Tests
 			Open();
 			OpenSlot(0);
 			Click(W + "DescriptionButton");
-			Assert.True(RunUntil(() => Find(W + "Explanation").GetComponent<UIPanel>().alpha == 1f));
+			Assert.True(RunUntil(() => Shown(W + "Explanation").GetComponent<UIPanel>().alpha == 1f));
 			Assert.Equal(Database.Instance.getGearData(1001).Description, Text(W + "Explanation/Description"));
-			Assert.True(RunUntil(() => Find(W + "Explanation") == null));
+			Assert.True(RunUntil(() => Shown(W + "Explanation") == null));
 			string panel = OpenPanel("MainGear");
 			UserData.Instance.Model.TutorialStatus = 7999;
 			Click(W + "MainGear");
-			Assert.Null(Find(Roots + "GearDetailsPopup"));
+			Assert.Null(Shown(Roots + "GearDetailsPopup"));
 			UserData.Instance.Model.TutorialStatus = 9000;
 			Click(W + "MainGear");
 			GearDetailsPopup popup = GUIManager.Instance.GetVisible<GearDetailsPopup>("GearDetailsPopup");

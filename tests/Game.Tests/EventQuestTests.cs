@@ -11,26 +11,12 @@ namespace Game.Tests
 {
 	public class EventQuestTests : PlayerLoop
 	{
-		static HomeGUI Home { get { return (HomeGUI)GUIManager.Instance.GetVisible(HomeGUI.GUI_NAME); } }
-
-		static string Log(Action action)
-		{
-			TextWriter console = Console.Out;
-			var log = new StringWriter();
-			Console.SetOut(log);
-			try { action(); }
-			finally { Console.SetOut(console); }
-			return log.ToString();
-		}
-
-		static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Step(1f / 30f); }
-
 		[Fact]
 		public void CompleteButtonShowsTheLettersAndTheAreaThenGoesWhenTheClipEnds()
 		{
 			BootToHome();
-			string log = Log(() => { Home.eventCompleteButton.SendMessage("OnClick"); Frames(1); });
-			Assert.Contains("[CRI] SFX plays home_04_jingle (SE_COMMON)", log);
+			string[] log = Log(() => { Home.eventCompleteButton.SendMessage("OnClick"); Frames(1); });
+			Assert.Contains("[Log] [CRI] SFX plays home_04_jingle (SE_COMMON)", log);
 			var anim = (QuestEventCompleteAnim)GUIManager.Instance.GetVisible(QuestEventCompleteAnim.GUIName);
 			Assert.Equal("COMPLETED", string.Concat(anim.TextList.Select(t => t.mainTexture.name)));
 			Assert.Equal("1", anim.MapBG.mainTexture.name);
@@ -48,7 +34,7 @@ namespace Game.Tests
 			BootToHome();
 			var anim = GUIManager.Instance.LoadPopup<QuestEventCompleteAnim, QuestEventCompleteAnimLoader>(QuestEventCompleteAnim.GUIName);
 			anim.MapBG = null;
-			Assert.DoesNotContain("home_04_jingle", Log(() => Frames(2)));
+			Assert.DoesNotContain(Log(() => Frames(2)), l => l.Contains("home_04_jingle"));
 		}
 
 		[Fact]

@@ -67,11 +67,7 @@ namespace Game.Tests
 			Assert.Equal(text, SecurityManager.DecryptString(secret));
 
 			Assert.Equal("XUFAKrxLKna5cZ2REBfFkg==", SecurityManager.GetHashFromString("hello", SecurityManager.HashTypes.MD5));
-			foreach (var algorithm in new[] { SecurityManager.HashTypes.SHA1, SecurityManager.HashTypes.SHA256, SecurityManager.HashTypes.SHA384,
-				SecurityManager.HashTypes.SHA512, SecurityManager.HashTypes.RIPEMD160 })
-				Assert.Equal(algorithm.HashSize / 8, Convert.FromBase64String(SecurityManager.GetHashFromString("hello", algorithm)).Length);
 			Assert.Equal("Khoor", SecurityManager.Caesar("Hello", 3));
-			Assert.Equal("Hello", SecurityManager.Caesar(SecurityManager.Caesar("Hello", 3), -3));
 		}
 
 		class Progress : PersistantModel

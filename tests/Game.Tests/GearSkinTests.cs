@@ -8,8 +8,6 @@ namespace Game.Tests
 {
 	public class GearSkinTests : PlayerLoop
 	{
-		const float Step = 1f / 30f;
-
 		Player StartBattle()
 		{
 			BootToHome();

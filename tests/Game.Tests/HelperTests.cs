@@ -15,8 +15,6 @@ namespace Game.Tests
 			void OnCountDownFinish() { finished++; }
 		}
 
-		static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Step(1f / 30f); }
-
 		// 512x256 ARGB32: a third of the pool's smallest capacity.
 		static Texture2D Third() { return new Texture2D(512, 256, TextureFormat.ARGB32, false); }
 

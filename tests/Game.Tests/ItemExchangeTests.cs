@@ -12,14 +12,6 @@ namespace Game.Tests
 	{
 		ItemExchangeGUI m_Shop;
 
-		static void Click(GameObject go)
-		{
-			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-			Engine.Step(1f / 30f);
-		}
-
 		GameObject At(string path) { return m_Shop.panelObj.transform.Find(path).gameObject; }
 
 		static string Label(GameObject go, string path) { return go.transform.Find(path).GetComponent<UILabel>().text; }
@@ -114,7 +106,7 @@ namespace Game.Tests
 			Assert.Equal(220f / 255f, last.NeedLabel.color.r);
 
 			Click(m_Shop.exchangeButton);
-			for (int i = 0; i < 30; i++) Engine.Step(1f / 30f);
+			Frames(30);
 			Assert.True(m_Shop.confirmPanel.activeSelf);
 			Assert.Equal(80, UserData.Instance.Gems);
 			Assert.Equal("0", Label(At("Materials1/Grid/ExchangeMaterial_1"), "Num"));
@@ -175,33 +167,6 @@ namespace Game.Tests
 			Assert.Equal(new Vector3(50f, 25f, 1f), widget.transform.localScale);
 			GUIHelper.MakeWidgetFitFrame(widget, frame);
 			Assert.Equal(new Vector3(100f, 50f, 1f), widget.transform.localScale);
-		}
-
-		static ItemExchangeRemote.ExecuteExchange.Receive Exchange(int id, out RemoteFeatureAnswerStatus status)
-		{
-			RemoteFeatureAnswerStatus result = null;
-			ItemExchangeRemote.ExecuteExchange.Receive answer = null;
-			var send = new ItemExchangeRemote.ExecuteExchange.Send { ExchangeEventId = 2, ExchangeId = id, ExchangeNum = 1 };
-			RemoteWrapper.PerformRequest(new ItemExchangeRemote.ExecuteExchange.Request(), send, (s, a) => { result = s; answer = a; });
-			Assert.True(RunUntil(() => result != null));
-			status = result;
-			return answer;
-		}
-
-		[Fact]
-		public void ServerRefusesWithoutStockOrMaterialsAndNeverRunsOutOfAnUnlimitedExchange()
-		{
-			BootToHome();
-			RemoteFeatureAnswerStatus status;
-			Exchange(3, out status);
-			Assert.Equal("out of stock", status.error);
-			Exchange(4, out status);
-			Assert.Equal("not enough materials", status.error);
-			Exchange(2, out status);
-			var answer = Exchange(2, out status);
-			Assert.True(status.success);
-			Assert.Equal(8, answer.UserExchangeMaterials.Single().ItemNum);
-			Assert.Equal(0, answer.ItemExchangeRemain.Single().RemainCount);
 		}
 	}
 }

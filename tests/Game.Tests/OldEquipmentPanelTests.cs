@@ -13,19 +13,7 @@ namespace Game.Tests
 	/// <summary>The old avatar and deck panels on the equipment top screen (src/Deprecated), on the shipped player (avatars 1, 13, 14).</summary>
 	public class OldEquipmentPanelTests : PlayerLoop
 	{
-		const string Roots = "GameManagers/Sydaza.GUIManager/GUIRoots/";
 		const string Top = Roots + "EquipmentTopGUI/DepthTransform/RootTransform/";
-
-		static GameObject Find(string path) { GameObject go = PlayerStart.Program.Find(path); return go != null && go.activeInHierarchy ? go : null; }
-
-		static void Click(string path) { Click(Find(path)); }
-
-		static void Click(GameObject go)
-		{
-			Engine.Step(1f / 30f);
-			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-			Engine.Step(1f / 30f);
-		}
 
 		static EquipmentTopGUI TopGUI { get { return GUIManager.Instance.GetVisible<EquipmentTopGUI>(EquipmentTopGUI.GUI_NAME); } }
 
@@ -43,15 +31,9 @@ namespace Game.Tests
 		/// <summary>Boots with the shipped data (changed), opens the equipment screen and clicks the top's arrow.</summary>
 		Deprecated.ChangeAvatarPanel Open(Action<JObject> change = null)
 		{
-			string dir = AppDomain.CurrentDomain.BaseDirectory;
-			JObject data = JObject.Parse(File.ReadAllText(Path.Combine(dir, "data.json")));
-			if (change != null) change(data);
-			File.WriteAllText(Path.Combine(dir, "data-old-panels.json"), data.ToString());
-			StartServerWith(Path.Combine(dir, "data-old-panels.json"));
-			Engine.LoadScene("root");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "home" && GUIManager.Instance.GetVisible(HomeGUI.GUI_NAME) != null));
+			BootToHome(change);
 			Click(Roots + "HomeGUI/DepthTransform/RootTransform/EquipmentButton");
-			Assert.True(RunUntil(() => Find(Top + "PanelArrow") != null));
+			Assert.True(RunUntil(() => Shown(Top + "PanelArrow") != null));
 			Click(Top + "PanelArrow");
 			return TopGUI.ChangeAvatarPanel;
 		}
@@ -71,7 +53,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { true, false }, Rows(panel).Select(r => r.separatorObj.activeSelf).ToArray());
 			Click(Rows(panel)[1].gameObject);
 			Assert.Equal(13, UserData.Instance.CurrentAvatar.GetId());
-			Assert.Equal("Huntress", Find(Top + "AvatarName").GetComponent<UILabel>().text);
+			Assert.Equal("Huntress", Shown(Top + "AvatarName").GetComponent<UILabel>().text);
 			Assert.Equal(new[] { 14, 1 }, Rows(panel).Select(r => r.Avatar.GetId()).ToArray());
 			Assert.True(RunUntil(Synced));
 			Assert.True(Requested("UpdateMainAvatar"));
@@ -119,11 +101,11 @@ namespace Game.Tests
 			Click(Top + "PanelArrow");
 			string gears = Top + "ChangeGearPanel/";
 			Assert.Equal(new[] { "炎の剣", Localization.instance.Get("GEAR_EQUIP_NOT_SET_TXT"), "木の盾", "Silver Ring" },
-				new[] { 0, 1, 3, 4 }.Select(i => Find(gears + "Deck" + i + "/Name").GetComponent<UILabel>().text).ToArray());
+				new[] { 0, 1, 3, 4 }.Select(i => Shown(gears + "Deck" + i + "/Name").GetComponent<UILabel>().text).ToArray());
 			Click(gears + "Deck0");
 			EquipmentWeaponDetailGUI detail = GUIManager.Instance.GetVisible<EquipmentWeaponDetailGUI>(EquipmentWeaponDetailGUI.GUI_NAME);
 			string w = Roots + "EquipmentWeaponDetailGUI/DepthTransform/RootTransform/Window/";
-			Assert.True(RunUntil(() => Find(w + "MainGear") != null));
+			Assert.True(RunUntil(() => Shown(w + "MainGear") != null));
 			Assert.NotNull(detail.eventDeckChanged);
 			var seen = new System.Collections.Generic.List<string>();
 			foreach (string arrow in new[] { "Right", "Right", "Right", "Left", "Left" })

@@ -48,7 +48,7 @@ namespace Game.Tests
 
 			Assert.True(RunUntil(() => Object.FindObjectOfType<MessageBoxUI>() != null));
 			Assert.Contains("1", Object.FindObjectOfType<MessageBoxUI>().messageLabel.text);
-			for (int i = 0; i < 30; i++) Engine.Step(1f / 30f);
+			Frames(30);
 			Assert.Equal("bootstrap", Application.loadedLevelName);
 		}
 

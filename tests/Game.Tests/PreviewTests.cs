@@ -8,18 +8,11 @@ namespace Game.Tests
 {
 	public class PreviewTests : PlayerLoop
 	{
-		const float Step = 1f / 30f;
-
-		static void Frames(int n)
-		{
-			for (int i = 0; i < n; i++) Engine.Step(Step);
-		}
-
 		static int Count(string name) { return Engine.Roots().Count(o => o.name == name && o.activeInHierarchy); }
 
-		static GameObject Find(string path) { return PlayerStart.Program.Find("EffectPreview/" + path); }
+		static GameObject Part(string path) { return Find("EffectPreview/" + path); }
 
-		static string State(string path) { return Find(path).GetComponent<Animator>().stateName; }
+		static string State(string path) { return Part(path).GetComponent<Animator>().stateName; }
 
 		void Open()
 		{
@@ -66,14 +59,14 @@ namespace Game.Tests
 			// Only the spark (no end frame) outlives the take; the camera is back.
 			Assert.Equal(new[] { 0, 0, 0, 0, 1 }, new[] { "Aura", "Slash", "Bullet", "Hit", "Spark" }.Select(n => Count(n + "(Clone)")));
 			Assert.Equal(5f, Camera.main.orthographicSize, 3);
-			Assert.StartsWith("Frame: ", Find("Text1").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.StartsWith("Frame: ", Part("Text1").GetComponent<UnityEngine.UI.Text>().text);
 		}
 
 		[Fact]
 		public void ArrowsMirrorWhenIdleAndZStepsTheTextures()
 		{
 			Open();
-			Transform attacker = Find("Attacker").transform, dummy = Find("Dummy").transform;
+			Transform attacker = Part("Attacker").transform, dummy = Part("Dummy").transform;
 			TestEffectAttacher_TypeE typeE = attacker.GetComponent<TestEffectAttacher_TypeE>();
 			Key(KeyCode.LeftArrow);
 			Assert.Equal(new[] { 1f, -1f, -3f }, new[] { attacker.localScale.x, dummy.localScale.x, dummy.localPosition.x });
@@ -85,8 +78,8 @@ namespace Game.Tests
 			Key(KeyCode.LeftArrow);
 			Assert.Equal(-1f, attacker.localScale.x);
 
-			Renderer top = Find("Navi/Blocks/Top/Block1").GetComponent<Renderer>();
-			Renderer backdrop = Find("Navi/Backdrop").GetComponent<Renderer>();
+			Renderer top = Part("Navi/Blocks/Top/Block1").GetComponent<Renderer>();
+			Renderer backdrop = Part("Navi/Backdrop").GetComponent<Renderer>();
 			Assert.Equal("block_none", top.material.mainTexture.name);
 			Key(KeyCode.Z);
 			Assert.Equal("block_none", top.material.mainTexture.name);
@@ -125,7 +118,7 @@ namespace Game.Tests
 		public void PlayerStatesGoThroughItsAvatarsSpecificInfo()
 		{
 			BootToHome();
-			PlayerStart.Program.Find("GameManagers/Sydaza.GUIManager/GUIRoots/HomeGUI/DepthTransform/RootTransform/BattleButton").SendMessage("OnClick");
+			Find("GameManagers/Sydaza.GUIManager/GUIRoots/HomeGUI/DepthTransform/RootTransform/BattleButton").SendMessage("OnClick");
 			Assert.True(RunUntil(() => Application.loadedLevelName == "play" && PlaySceneNode.BattleManager != null));
 			Player player = PlaySceneNode.BattleManager.player;
 			PlayerSpecificInfo info = new PlayerSpecificInfo { overwriteAnimList = new List<SerializablePairStringString> {

@@ -12,50 +12,18 @@ namespace Game.Tests
 {
 	public class RewardTests : PlayerLoop
 	{
-		const string Roots = "GameManagers/Sydaza.GUIManager/GUIRoots/";
-		const string Home = Roots + "HomeGUI/DepthTransform/RootTransform/";
+		const string HomeUI = Roots + "HomeGUI/DepthTransform/RootTransform/";
 		const string Gifts = Roots + "GiftboxUI/DepthTransform/RootTransform/";
 		const string Rookie = Roots + "RookieLoginBonus/DepthTransform/RootTransform/";
 		static GUIManager Gui { get { return GUIManager.Instance; } }
 
-		static GameObject Find(string path) { return PlayerStart.Program.Find(path); }
-
-		static void Click(string path) { Click(Find(path)); }
-
-		/// <summary>A tap, a frame after the object's behaviours started.</summary>
-		static void Click(GameObject go)
-		{
-			Engine.Step(1f / 30f);
-			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-			Engine.Step(1f / 30f);
-		}
-
-		static string Text(string path) { return Find(path).GetComponent<UILabel>().text; }
-
-		/// <summary>The message box on top, if one is shown.</summary>
-		static MessageBoxUI Box() { return UnityEngine.Object.FindObjectsOfType<MessageBoxUI>().LastOrDefault(b => b.gameObject.activeInHierarchy); }
-
 		static string GiftRow(int i) { return Gifts + "Unclaimed/Present/Table/RootTransform/CellRoot" + i + "/CellContentRoot/CellContentDefault"; }
-
-		/// <summary>The shipped server data, changed, beside the shipped one (so master data and media resolve).</summary>
-		void StartServer(Action<JObject> change)
-		{
-			string dir = AppDomain.CurrentDomain.BaseDirectory;
-			JObject data = JObject.Parse(File.ReadAllText(Path.Combine(dir, "data.json")));
-			change(data);
-			File.WriteAllText(Path.Combine(dir, "data-rewards.json"), data.ToString());
-			StartServerWith(Path.Combine(dir, "data-rewards.json"));
-			Engine.LoadScene("root");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "home" && Gui.GetVisible(HomeGUI.GUI_NAME) != null));
-		}
 
 		[Fact]
 		public void GiftBoxListsGiftsAndAClaimPaysIntoTheHomeScreen()
 		{
 			BootToHome();
-			Click(Home + "GiftButton");
+			Click(HomeUI + "GiftButton");
 			Assert.True(RunUntil(() => Find(GiftRow(0)) != null));
 			Assert.Equal("5", Text(Gifts + "Tabs/UnclaimedTab/Badge"));
 			Assert.Equal("2026/12/01", Text(GiftRow(0) + "/Date"));
@@ -72,14 +40,14 @@ namespace Game.Tests
 			Assert.Equal("2026/12/01", Text(Gifts + "Claimed/Present/Table/RootTransform/CellRoot0/CellContentRoot/CellContentDefault/Date"));
 
 			Click(Roots + "LabyrinthHUD/DepthTransform/RootTransform/HomeButton");
-			Assert.True(RunUntil(() => Find(Home + "Gold") != null && Text(Home + "Gold") == "1700"));
+			Assert.True(RunUntil(() => Find(HomeUI + "Gold") != null && Text(HomeUI + "Gold") == "1700"));
 		}
 
 		[Fact]
 		public void ClaimAllSaysHowManyAndShowsTheNewAvatarAfterTheDialog()
 		{
 			BootToHome();
-			Click(Home + "GiftButton");
+			Click(HomeUI + "GiftButton");
 			Assert.True(RunUntil(() => Find(GiftRow(0)) != null));
 			Click(Gifts + "Unclaimed/Present/ClaimAllButton");
 			Assert.True(RunUntil(() => Box() != null));
@@ -95,8 +63,8 @@ namespace Game.Tests
 		[Fact]
 		public void AClaimOverTheGearOrItemLimitFailsWithoutARequest()
 		{
-			StartServer(data => { data["Player"]["MaxGearBoxNum"] = 2; data["Player"]["ItemLimits"]["1"] = 7; });
-			Click(Home + "GiftButton");
+			BootToHome(data => { data["Player"]["MaxGearBoxNum"] = 2; data["Player"]["ItemLimits"]["1"] = 7; });
+			Click(HomeUI + "GiftButton");
 			Assert.True(RunUntil(() => Find(GiftRow(2)) != null));
 			Click(GiftRow(1) + "/ClaimButton");
 			Assert.Equal(Localizer.Instance.Get("GIFT_CLAIMED_FAIL_NOTE"), Box().messageLabel.text);
@@ -110,8 +78,8 @@ namespace Game.Tests
 		[Fact]
 		public void AFailedGiftListGoesBackHome()
 		{
-			StartServer(data => data["Errors"] = JObject.Parse("{\"api/Gift/Get\": {\"Code\": 503, \"Message\": \"down\"}}"));
-			Click(Home + "GiftButton");
+			BootToHome(data => data["Errors"] = JObject.Parse("{\"api/Gift/Get\": {\"Code\": 503, \"Message\": \"down\"}}"));
+			Click(HomeUI + "GiftButton");
 			Assert.True(RunUntil(() => Application.loadedLevelName == "giftbox"));
 			Assert.True(RunUntil(() => Application.loadedLevelName == "home" && Gui.GetVisible(HomeGUI.GUI_NAME) != null));
 		}
@@ -120,13 +88,13 @@ namespace Game.Tests
 		public void MissionsClaimOneThenAllAndMoveClaimedRowsLast()
 		{
 			BootToHome();
-			Click(Home + "MissionButton");
-			string table = Home + "MissionPanel/List/Table/RootTransform/";
+			Click(HomeUI + "MissionButton");
+			string table = HomeUI + "MissionPanel/List/Table/RootTransform/";
 			Assert.True(RunUntil(() => Find(table + "CellRoot3") != null));
 			Assert.Equal(new[] { "CellContentClear", "CellContentClear", "CellContentNew", "CellContentGot" },
 				Enumerable.Range(0, 4).Select(i => Find(table + "CellRoot" + i + "/CellContentRoot").transform.GetChild(0).name));
-			Assert.Equal("2", Text(Home + "MissionPanel/Badge"));
-			Assert.True(Find(Home + "MissionPanel/ClaimAllButton").GetComponent<UIButton>().isEnabled);
+			Assert.Equal("2", Text(HomeUI + "MissionPanel/Badge"));
+			Assert.True(Find(HomeUI + "MissionPanel/ClaimAllButton").GetComponent<UIButton>().isEnabled);
 
 			Click(table + "CellRoot0/CellContentRoot/CellContentClear/ClaimButton");
 			Assert.True(RunUntil(() => Box() != null));
@@ -135,12 +103,12 @@ namespace Game.Tests
 			Assert.True(missions.Last().MissionId == 1 && missions.Last().IsGetReward);
 			Click(Box().okButton);
 
-			Click(Home + "MissionPanel/ClaimAllButton");
+			Click(HomeUI + "MissionPanel/ClaimAllButton");
 			Assert.True(RunUntil(() => Box() != null));
 			Assert.Contains("POST /api/Mission/BulkReward", Server.Requests.Last());
 			Assert.Equal(5, UserData.Instance.GetItemNum(1));
 			Engine.Step(1f / 30f);
-			Assert.False(Find(Home + "MissionPanel/ClaimAllButton").GetComponent<UIButton>().isEnabled);
+			Assert.False(Find(HomeUI + "MissionPanel/ClaimAllButton").GetComponent<UIButton>().isEnabled);
 		}
 
 		[Fact]
@@ -153,7 +121,7 @@ namespace Game.Tests
 			File.WriteAllBytes(Path.Combine(images, "rookie_banner.png"), png);
 			BootToHome();
 			HomeInfo.RookieLoginBonusInfo info = UserData.Instance.Model.HomeInfo.RookieLoginBonus;
-			Click(Home + "LoginBonusButton");
+			Click(HomeUI + "LoginBonusButton");
 			Assert.Equal(14, info.Rewards.Count);
 			Assert.Equal(new[] { 3, 16 }, new[] { info.Rewards.First().DayId, info.Rewards.Last().DayId });
 			Assert.True(Find(Rookie + "Grid/Day(Clone)[0]/Seal").activeSelf);
@@ -244,7 +212,7 @@ namespace Game.Tests
 			Assert.False(go.transform.Find("CellPool").gameObject.activeSelf);
 			first.SendMessage("OnPress", false);
 			Assert.Equal(1, finished);
-			for (int i = 0; i < 60; i++) Engine.Step(1f / 30f);
+			Frames(60);
 			Assert.Equal(0f, table.contentOffset.y % 100f);
 			Assert.True(table.contentOffset.y > 250f);
 			Assert.Equal((int)(table.contentOffset.y / 100f), snapped.cellIndex);

@@ -16,7 +16,7 @@ namespace Game.Tests
 		static GamePadSettingController OpenGamePad()
 		{
 			HomeRoot.Find("GamePadButton").gameObject.SendMessage("OnClick");
-			for (int i = 0; i < 3; i++) Engine.Step(1f / 30f);
+			Frames(3);
 			return (GamePadSettingController)GUIManager.Instance.GetVisible(GamePadSettingController.GUI_NAME);
 		}
 

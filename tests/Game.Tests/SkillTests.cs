@@ -11,8 +11,6 @@ namespace Game.Tests
 {
 	public class SkillTests : PlayerLoop
 	{
-		const float Step = 1f / 30f;
-
 		Player m_player;
 		Monster m_target;
 
@@ -51,17 +49,6 @@ namespace Game.Tests
 			Run(seconds);
 			Assert.Equal(0, (hp - m_target.GetHP()) % m_perHit);
 			return (hp - m_target.GetHP()) / m_perHit;
-		}
-
-		static void Run(float seconds)
-		{
-			for (float t = 0; t < seconds; t += Step) Engine.Step(Step);
-		}
-
-		static GameObject Effect(string name)
-		{
-			Transform t = PlaySceneNode.BattleManager.sceneRoot.Find(name);
-			return t != null && t.gameObject.activeSelf ? t.gameObject : null;
 		}
 
 		/// <summary>The damage of a normal hit of the deck on the target, its HP put back.</summary>

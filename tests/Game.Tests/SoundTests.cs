@@ -12,17 +12,6 @@ namespace Game.Tests
 	{
 		static CriSoundManager Sound { get { return MonoSingleton<CriSoundManager>.Instance; } }
 
-		/// <summary>The log lines written while the action runs.</summary>
-		static string[] Log(Action action)
-		{
-			TextWriter console = Console.Out;
-			var log = new StringWriter();
-			Console.SetOut(log);
-			try { action(); }
-			finally { Console.SetOut(console); }
-			return log.ToString().Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).ToArray();
-		}
-
 		[Fact]
 		public void HomePlaysItsMusicAndTheFullCueListIsLoaded()
 		{

@@ -11,8 +11,6 @@ namespace Game.Tests
 {
 	public class SpeciesTests : PlayerLoop
 	{
-		const float Step = 1f / 30f;
-
 		Player m_player;
 
 		/// <summary>The species level (data-species.json) from home; its monsters put away, the one named given.</summary>
@@ -27,17 +25,6 @@ namespace Game.Tests
 			m_player = PlaySceneNode.BattleManager.player;
 			foreach (Monster m in PlaySceneNode.BattleManager.monsters) m.gameObject.SetActive(false);
 			return PlaySceneNode.BattleManager.monsters.FirstOrDefault(m => m.name == name);
-		}
-
-		static void Run(float seconds)
-		{
-			for (float t = 0; t < seconds; t += Step) Engine.Step(Step);
-		}
-
-		static GameObject Effect(string name)
-		{
-			Transform t = PlaySceneNode.BattleManager.sceneRoot.Find(name);
-			return t != null ? t.gameObject : null;
 		}
 
 		static void Place(Monster monster, float x, int facing)
@@ -277,6 +264,5 @@ namespace Game.Tests
 			Assert.Equal(1, harpy.m_animator.speed);
 		}
 
-		static string State(Character c) { return c.m_animator.stateName; }
 	}
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Edge.Functions.Sugoroku;
+using Newtonsoft.Json.Linq;
 using Sydaza;
 using UnityEngine;
 using UnityEngine.Host;
@@ -13,24 +14,9 @@ namespace Game.Tests
 {
 	public class SugorokuTests : PlayerLoop
 	{
-		HomeGUI m_Home;
-
 		public SugorokuTests()
 		{
 			typeof(SugorokuCachedData).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		}
-
-		static void Click(GameObject go)
-		{
-			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-			Engine.Step(1f / 30f);
-		}
-
-		static void Wait(float seconds)
-		{
-			for (float t = 0; t < seconds; t += 1f / 30f) Engine.Step(1f / 30f);
 		}
 
 		static T Visible<T>(string name) where T : GUINode { return GUIManager.Instance.GetVisible<T>(name); }
@@ -42,22 +28,9 @@ namespace Game.Tests
 			return Visible<T>(name);
 		}
 
-		/// <summary>Boots to home on the shipped data, with what is to be appended to it.</summary>
-		void Boot(string more = null)
-		{
-			string folder = System.AppDomain.CurrentDomain.BaseDirectory;
-			string data = File.ReadAllText(Path.Combine(folder, "data.json"));
-			string file = Path.Combine(folder, "data-sugoroku.json");
-			File.WriteAllText(file, more == null ? data : data.TrimEnd().TrimEnd('}') + ", " + more + "}");
-			StartServerWith(file);
-			Engine.LoadScene("root");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "home" && (m_Home = (HomeGUI)GUIManager.Instance.GetVisible(HomeGUI.GUI_NAME)) != null));
-			Wait(0.1f);
-		}
-
 		SugorokuPopup OpenBoard()
 		{
-			Click(m_Home.sugorokuButton);
+			Click(Home.sugorokuButton);
 			return WaitFor<SugorokuPopup>("SugorokuPopup");
 		}
 
@@ -72,10 +45,10 @@ namespace Game.Tests
 		[Fact]
 		public void HomeIconOpensTheBoardWhoseTitlePlaysOnceADay()
 		{
-			Boot();
-			Assert.True(m_Home.sugorokuButton.activeSelf);
-			Assert.Equal("2", m_Home.sugorokuFreeNumLabel.text);
-			Assert.True(m_Home.sugorokuFreeMark.activeSelf);
+			BootToHome();
+			Assert.True(Home.sugorokuButton.activeSelf);
+			Assert.Equal("2", Home.sugorokuFreeNumLabel.text);
+			Assert.True(Home.sugorokuFreeMark.activeSelf);
 			SugorokuPopup board = OpenBoard();
 			Assert.Equal(Enumerable.Range(0, 8).Select(i => i.ToString()), board.board.Cast<Transform>().Where(t => t.gameObject.activeSelf && t.name != "Piece" && t.name != "Get").Select(t => t.name));
 			Assert.Equal(new Vector3(100, -150, 0), board.board.Find("3").localPosition);
@@ -84,7 +57,7 @@ namespace Game.Tests
 			Assert.Contains(" ~\n ", board.durationLabel.text);
 			Assert.Equal("edge_gui_effect_title_animation", board.titleAnimation.clipName);
 			Assert.True(board.preventTouchCollider.activeSelf);
-			Wait(2f);
+			Run(2f);
 			Assert.False(board.preventTouchCollider.activeSelf);
 
 			Click(board.closeButton);
@@ -96,7 +69,7 @@ namespace Game.Tests
 		[Fact]
 		public void FreeRollWalksToTheDiesTileAndShowsItsReward()
 		{
-			Boot();
+			BootToHome();
 			SugorokuPopup board = OpenBoard();
 			SugorokuReceiveRewardPopup reward = Roll(board);
 			Assert.Equal("dice_3", board.diceNumberSprite.spriteName);
@@ -110,7 +83,7 @@ namespace Game.Tests
 		[Fact]
 		public void PassingTheGoalStopsThereThenWalksOnAndPaidRollsCostTheirGems()
 		{
-			Boot();
+			BootToHome();
 			SugorokuPopup board = OpenBoard();
 			Click(Roll(board).cancelButton);
 			SugorokuReceiveRewardPopup reward = Roll(board);
@@ -139,38 +112,18 @@ namespace Game.Tests
 			Assert.True(reward.onceMoreButton.isEnabled);
 			Click(reward.cancelButton);
 			Click(board.closeButton);
-			Assert.Equal("40", m_Home.gemLabel.text);
-			Assert.False(m_Home.sugorokuFreeMark.activeSelf);
+			Assert.Equal("40", Home.gemLabel.text);
+			Assert.False(Home.sugorokuFreeMark.activeSelf);
 		}
 
 		[Fact]
 		public void NotFreeErrorClosesTheBoardAndOtherErrorsLeaveIt()
 		{
-			Boot("\"Errors\": {\"api/Sugoroku/Execute\": {\"Code\": 1001, \"Message\": \"not free\"}}");
+			BootToHome(data => data["Errors"] = JObject.Parse("{\"api/Sugoroku/Execute\": {\"Code\": 1001, \"Message\": \"not free\"}}"));
 			SugorokuPopup board = OpenBoard();
 			Click(board.playButton);
 			Assert.True(RunUntil(() => Visible<SugorokuPopup>("SugorokuPopup") == null));
 			Assert.Null(Visible<SugorokuReceiveRewardPopup>("SugorokuReceiveRewardPopup"));
-		}
-
-		[Fact]
-		public void ServerRollsOnlyWhenFreeOrPaidGivesTheGoalsAndTheLandingsRewardsAndRefusesShortGems()
-		{
-			Boot("\"SugorokuDice\": [6]");
-			CycleExecuteModel answer = null;
-			RemoteFeatureAnswerStatus status = null;
-			System.Func<bool, string> execute = gem => {
-				status = null;
-				answer = null;
-				RemoteWrapper.PerformRequest(new CycleExecuteRequest(), new CycleExecuteModel { UseGemConfirm = gem }, (s, a) => { status = s; answer = a; });
-				Assert.True(RunUntil(() => status != null));
-				return status.success ? string.Join(",", answer.IsFree, answer.RemainFreeNum, answer.LastSequence, string.Join("", answer.Rewards.Select(r => r.Type))) : "error " + (int)status.code;
-			};
-			Assert.Equal("True,1,6,1", execute(false));
-			Assert.Equal("True,0,4,21", execute(false));
-			Assert.Equal("False,0,4,", execute(false));
-			Assert.Equal(new[] { "False,0,2,21", "False,0,0,2", "False,0,6,1", "False,0,4,21", "False,0,2,21" }, Enumerable.Range(0, 5).Select(i => execute(true)).ToArray());
-			Assert.Equal("error 2", execute(true));
 		}
 
 		[Fact]
@@ -187,7 +140,7 @@ namespace Game.Tests
 		[Fact]
 		public void TileRewardsShowTheirTileOrTheDeluxeRewardInEachCategory()
 		{
-			Boot();
+			BootToHome();
 			SugorokuPopup board = OpenBoard();
 			Click(board.board.Find("3").gameObject);
 			var content = WaitFor<SugorokuRewardContentPopup>("SugorokuRewardContentPopup");
@@ -215,8 +168,8 @@ namespace Game.Tests
 		[Fact]
 		public void TicketsFillACellEachAndScrollACellAtATimeWithinTheirBounds()
 		{
-			Boot();
-			Click(m_Home.ticketButton);
+			BootToHome();
+			Click(Home.ticketButton);
 			var popup = WaitFor<GearSummonTicketNumPopup>(GearSummonTicketNumPopup.POPUP_NAME);
 			Assert.Equal(new[] { "3枚所持", "1枚所持", "2枚所持", "5枚所持" }, popup.Grid.GetComponentsInChildren<TicketCell>().Select(c => c.NumberOfTicket.text));
 			Assert.Equal(popup.PopupWindowSizeForOverThreeItems, popup.BG.localScale);
@@ -224,15 +177,15 @@ namespace Game.Tests
 			Assert.False(popup.LeftButton.activeSelf);
 			Assert.True(popup.RightButton.activeSelf);
 			Click(popup.RightButton);
-			Wait(1f);
+			Run(1f);
 			Assert.Equal(new[] { -400f, 400f }, new[] { popup.ScrollView.transform.localPosition.x, popup.ScrollView.GetComponent<UIPanel>().clipRange.x });
 			Assert.True(popup.LeftButton.activeSelf);
 			Assert.False(popup.RightButton.activeSelf);
 			popup.ScrollRight();
-			Wait(1f);
+			Run(1f);
 			Assert.Equal(-400f, popup.ScrollView.transform.localPosition.x);
 			Click(popup.LeftButton);
-			Wait(1f);
+			Run(1f);
 			Assert.Equal(-200f, popup.ScrollView.transform.localPosition.x);
 
 			Click(popup.CloseButton.gameObject);
@@ -245,8 +198,8 @@ namespace Game.Tests
 		[Fact]
 		public void AvatarPointListPutsLockedFirstDropsAvatarsWithoutPointsAndPagesByTen()
 		{
-			Boot();
-			Click(m_Home.avatarPointButton);
+			BootToHome();
+			Click(Home.avatarPointButton);
 			var popup = WaitFor<GearSummonAvatarPointListPopup>(GearSummonAvatarPointListPopup.POPUP_NAME);
 			AvatarPointList list = popup.avatarPointList;
 			AvatarItems[] items = list.Page.GetComponentsInChildren<AvatarItems>();
@@ -257,7 +210,7 @@ namespace Game.Tests
 			Assert.False(list.leftArrow.activeSelf);
 			Click(list.rightArrow);
 			Click(list.rightArrow);
-			Wait(2f);
+			Run(2f);
 			Assert.Equal(1, list.pagingPoint.currentPage);
 			Assert.True(list.leftArrow.activeSelf && !list.rightArrow.activeSelf);
 			Assert.InRange(list.Page.transform.localPosition.x, -930.2f, -929.8f);

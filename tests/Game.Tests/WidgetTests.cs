@@ -12,28 +12,19 @@ namespace Game.Tests
 	/// <summary>The staff list, the paged grid and the carousel, each opened by its home button.</summary>
 	public class WidgetTests : PlayerLoop
 	{
-		static HomeGUI Home { get { return (HomeGUI)GUIManager.Instance.GetVisible(HomeGUI.GUI_NAME); } }
-
-		static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Step(1f / 30f); }
-
 		/// <summary>Boots to home with the shipped data's gears copied up to count.</summary>
 		void BootWithGears(int count)
 		{
-			string folder = AppDomain.CurrentDomain.BaseDirectory;
-			JObject data = JObject.Parse(File.ReadAllText(Path.Combine(folder, "data.json")));
-			JArray gears = (JArray)data["Player"]["Gears"];
-			for (int i = gears.Count, shipped = gears.Count; i < count; i++)
+			BootToHome(data =>
 			{
-				JObject gear = (JObject)gears[i % shipped].DeepClone();
-				gear["UserGearId"] = 1000 + i;
-				gears.Add(gear);
-			}
-			// Beside the shipped data: the server serves media from the data file's folder.
-			File.WriteAllText(Path.Combine(folder, "data-widgets.json"), data.ToString());
-			StartServerWith(Path.Combine(folder, "data-widgets.json"));
-			Engine.LoadScene("root");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "home" && Home != null));
-			Frames(3);
+				JArray gears = (JArray)data["Player"]["Gears"];
+				for (int i = gears.Count, shipped = gears.Count; i < count; i++)
+				{
+					JObject gear = (JObject)gears[i % shipped].DeepClone();
+					gear["UserGearId"] = 1000 + i;
+					gears.Add(gear);
+				}
+			});
 		}
 
 		static void Drag(GameObject go, float dx)
@@ -78,22 +69,14 @@ namespace Game.Tests
 			Assert.Equal(0f, ViewX(t.Find("2")), 2);
 			Drag(t.Find("2").gameObject, -30f);
 			Assert.Equal(0f, ViewX(t.Find("2")), 2);
+			foreach (string name in new[] { "1", "2", "3", "4" })
+				Assert.Equal(1f - Math.Abs(ViewX(t.Find(name))) / 1400f, t.Find(name).localScale.x, 2);
 			Drag(t.Find("2").gameObject, -100f);
 			Assert.Equal(0f, ViewX(t.Find("3")), 2);
 			Assert.Equal(1f, t.Find("3").localScale.x, 2);
 			Assert.Equal(t.Find("2").localScale.x, t.Find("4").localScale.x, 2);
 			Assert.True(t.Find("4").localScale.x < 1f);
 			Assert.Equal(UserData.Instance.Gears[3].Data.Name, centred.text);
-		}
-
-		[Fact]
-		public void CarouselScalesItemsByTheirDistanceFromTheCentre()
-		{
-			UILabel centred;
-			Transform t = OpenCarousel(out centred).transform;
-			Drag(t.Find("2").gameObject, -30f);
-			foreach (string name in new[] { "1", "2", "3", "4" })
-				Assert.Equal(1f - Math.Abs(ViewX(t.Find(name))) / 1400f, t.Find(name).localScale.x, 2);
 		}
 
 		[Fact]
@@ -123,11 +106,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PageTableLaysTwentyGearsInTwoPagesAndTheArrowsAndSwipesTurnThem()
+		public void PageTableLaysTwentyGearsInRowsOfSixOnTwoPagesAndTheArrowsAndSwipesTurnThem()
 		{
 			UIPageTable table = OpenPageTable(20);
 			Frames(2);
 			Assert.Equal(2, table.NumberOfPages);
+			Transform pages = table.itemContainer.transform;
+			Assert.Equal(760f, pages.GetChild(1).localPosition.x);
+			Transform first = pages.GetChild(0).GetChild(0), second = pages.GetChild(1).GetChild(0);
+			Assert.Equal(18, first.childCount);
+			Assert.Equal(2, second.childCount);
+			Assert.Equal(new Vector3(-300f, 165f, 0f).ToString(), first.GetChild(0).localPosition.ToString());
+			Assert.Equal(new Vector3(300f, -75f, 0f).ToString(), first.GetChild(17).localPosition.ToString());
+			Assert.Equal(new Vector3(60f, 45f, 0f).ToString(), second.GetChild(1).localPosition.ToString());
 			Assert.False(table.arrowLeft.activeSelf);
 			Assert.True(table.arrowRight.activeSelf);
 			table.arrowRight.SendMessage("OnClick");
@@ -144,21 +135,6 @@ namespace Game.Tests
 			Drag(area, 150f);
 			Assert.Equal(0, table.PageIndex);
 			Assert.Equal(0f, table.dragPanel.transform.localPosition.x, 1);
-		}
-
-		[Fact]
-		public void PageTableCellsFillRowsOfSixAboutTheCentreOfEachPage()
-		{
-			UIPageTable table = OpenPageTable(20);
-			Frames(2);
-			Transform pages = table.itemContainer.transform;
-			Assert.Equal(760f, pages.GetChild(1).localPosition.x);
-			Transform first = pages.GetChild(0).GetChild(0), second = pages.GetChild(1).GetChild(0);
-			Assert.Equal(18, first.childCount);
-			Assert.Equal(2, second.childCount);
-			Assert.Equal(new Vector3(-300f, 165f, 0f).ToString(), first.GetChild(0).localPosition.ToString());
-			Assert.Equal(new Vector3(300f, -75f, 0f).ToString(), first.GetChild(17).localPosition.ToString());
-			Assert.Equal(new Vector3(60f, 45f, 0f).ToString(), second.GetChild(1).localPosition.ToString());
 		}
 
 		[Fact]
