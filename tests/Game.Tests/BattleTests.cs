@@ -22,8 +22,7 @@ namespace Game.Tests
 		void StartBattle()
 		{
 			BootToHome();
-			PlayerStart.Program.Find("GameManagers/Sydaza.GUIManager/GUIRoots/HomeGUI/DepthTransform/RootTransform/BattleButton").SendMessage("OnClick");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "play" && PlaySceneNode.BattleManager != null));
+			EnterBattle();
 			m_player = PlaySceneNode.BattleManager.player;
 			m_rat = PlaySceneNode.BattleManager.monsters[0];
 			m_golem = PlaySceneNode.BattleManager.monsters[1];

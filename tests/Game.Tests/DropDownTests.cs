@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Sydaza;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;

@@ -13,9 +13,7 @@ namespace Game.Tests
 		void StartBattle()
 		{
 			BootToHome();
-			PlayerStart.Program.Find("GameManagers/Sydaza.GUIManager/GUIRoots/HomeGUI/DepthTransform/RootTransform/BattleButton").SendMessage("OnClick");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "play" && PlaySceneNode.BattleManager != null));
-			m_battle = PlaySceneNode.BattleManager;
+			m_battle = EnterBattle();
 			Engine.Step(Step);
 		}
 

@@ -1,9 +1,7 @@
 using System;
-using System.IO;
 using System.Linq;
 using Sydaza;
 using UnityEngine;
-using UnityEngine.Host;
 using Xunit;
 using Condition = QuestEventArea.QuestEventAreaCondition;
 

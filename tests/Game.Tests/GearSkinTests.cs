@@ -11,8 +11,7 @@ namespace Game.Tests
 		Player StartBattle()
 		{
 			BootToHome();
-			PlayerStart.Program.Find("GameManagers/Sydaza.GUIManager/GUIRoots/HomeGUI/DepthTransform/RootTransform/BattleButton").SendMessage("OnClick");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "play" && PlaySceneNode.BattleManager != null));
+			EnterBattle();
 			Engine.Step(Step);
 			return PlaySceneNode.BattleManager.player;
 		}

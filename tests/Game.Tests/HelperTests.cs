@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Host;
 using Xunit;
 
 namespace Game.Tests

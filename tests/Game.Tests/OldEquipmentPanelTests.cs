@@ -1,11 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json.Linq;
 using Sydaza;
 using UnityEngine;
-using UnityEngine.Host;
 using Xunit;
 
 namespace Game.Tests

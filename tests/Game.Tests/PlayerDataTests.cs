@@ -1,7 +1,7 @@
-using System.IO;
 using System.Linq;
 using Edge.Core.Item;
 using Edge.Functions.Item;
+using Newtonsoft.Json.Linq;
 using Sydaza;
 using UnityEngine;
 using UnityEngine.Host;
@@ -32,18 +32,13 @@ namespace Game.Tests
 			Assert.Equal(6, user.CountExchangeItem(DropCategory.ExchangeMaterial, 1));
 			Assert.Equal(3, user.CountExchangeItem(DropCategory.Item, 1));
 
-			HomeGUI home = (HomeGUI)GUIManager.Instance.GetVisible(HomeGUI.GUI_NAME);
-			Assert.Equal(new[] { "剣士", "1200", "50" }, new[] { home.avatarLabel.text, home.goldLabel.text, home.gemLabel.text });
+			Assert.Equal(new[] { "剣士", "1200", "50" }, new[] { Home.avatarLabel.text, Home.goldLabel.text, Home.gemLabel.text });
 		}
 
 		[Fact]
 		public void PlayerRequestErrorIsShownAndTheBootDoesNotGoHome()
 		{
-			string folder = System.AppDomain.CurrentDomain.BaseDirectory;
-			string data = File.ReadAllText(Path.Combine(folder, "data.json"));
-			string file = Path.Combine(folder, "data-user-error.json");
-			File.WriteAllText(file, data.TrimEnd().TrimEnd('}') + ", \"Errors\": {\"api/User/Get\": {\"Code\": 1, \"Message\": \"maintenance\"}}}");
-			StartServerWith(file);
+			StartServer(data => data["Errors"] = JObject.Parse("{\"api/User/Get\": {\"Code\": 1, \"Message\": \"maintenance\"}}"));
 			Engine.LoadScene("root");
 
 			Assert.True(RunUntil(() => Object.FindObjectOfType<MessageBoxUI>() != null));

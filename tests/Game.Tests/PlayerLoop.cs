@@ -55,22 +55,33 @@ namespace Game.Tests
 			System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:" + port);
 		}
 
+		/// <summary>The server stand-in on the data it ships, changed.</summary>
+		protected void StartServer(Action<JObject> change)
+		{
+			string dir = AppDomain.CurrentDomain.BaseDirectory;
+			JObject data = JObject.Parse(File.ReadAllText(Path.Combine(dir, "data.json")));
+			change(data);
+			// Beside the shipped data: the server serves media from the data file's folder.
+			File.WriteAllText(Path.Combine(dir, "data-changed.json"), data.ToString());
+			StartServerWith(Path.Combine(dir, "data-changed.json"));
+		}
+
 		/// <summary>Starts the game, with the shipped server data (changed, if asked), and runs it to the home screen.</summary>
 		protected void BootToHome(Action<JObject> change = null)
 		{
 			if (change == null) StartServer();
-			else
-			{
-				string dir = AppDomain.CurrentDomain.BaseDirectory;
-				JObject data = JObject.Parse(File.ReadAllText(Path.Combine(dir, "data.json")));
-				change(data);
-				// Beside the shipped data: the server serves media from the data file's folder.
-				File.WriteAllText(Path.Combine(dir, "data-changed.json"), data.ToString());
-				StartServerWith(Path.Combine(dir, "data-changed.json"));
-			}
+			else StartServer(change);
 			Engine.LoadScene("root");
 			Xunit.Assert.True(RunUntil(() => Application.loadedLevelName == "home" && Home != null));
 			Frames(3);
+		}
+
+		/// <summary>Taps the home screen's battle button and runs until the play scene has its BattleManager.</summary>
+		protected static BattleManager EnterBattle()
+		{
+			Find(Roots + "HomeGUI/DepthTransform/RootTransform/BattleButton").SendMessage("OnClick");
+			Xunit.Assert.True(RunUntil(() => Application.loadedLevelName == "play" && PlaySceneNode.BattleManager != null));
+			return PlaySceneNode.BattleManager;
 		}
 
 		protected static HomeGUI Home { get { return (HomeGUI)GUIManager.Instance.GetVisible(HomeGUI.GUI_NAME); } }

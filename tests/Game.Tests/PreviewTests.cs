@@ -118,9 +118,7 @@ namespace Game.Tests
 		public void PlayerStatesGoThroughItsAvatarsSpecificInfo()
 		{
 			BootToHome();
-			Find("GameManagers/Sydaza.GUIManager/GUIRoots/HomeGUI/DepthTransform/RootTransform/BattleButton").SendMessage("OnClick");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "play" && PlaySceneNode.BattleManager != null));
-			Player player = PlaySceneNode.BattleManager.player;
+			Player player = EnterBattle().player;
 			PlayerSpecificInfo info = new PlayerSpecificInfo { overwriteAnimList = new List<SerializablePairStringString> {
 				new SerializablePairStringString { key = "attack", value = "attack_spear" },
 				new SerializablePairStringString { key = "attack", value = "attack_axe" },

@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using Sydaza;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -17,17 +15,8 @@ namespace Game.Tests
 		/// <summary>Home, then the battle, with deck 0's main gear the given one; the Golem held still at x, the Rat put away.</summary>
 		void Battle(int gearId, float x)
 		{
-			string dir = AppDomain.CurrentDomain.BaseDirectory;
-			JObject data = JObject.Parse(File.ReadAllText(Path.Combine(dir, "data.json")));
-			data["Player"]["Gears"].First()["GearId"] = gearId;
-			File.WriteAllText(Path.Combine(dir, "data-skills.json"), data.ToString());
-			StartServerWith(Path.Combine(dir, "data-skills.json"));
-			Engine.LoadScene("root");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "home" && GUIManager.Instance.GetVisible(HomeGUI.GUI_NAME) != null));
-			Run(0.1f);
-			PlayerStart.Program.Find("GameManagers/Sydaza.GUIManager/GUIRoots/HomeGUI/DepthTransform/RootTransform/BattleButton").SendMessage("OnClick");
-			Assert.True(RunUntil(() => PlaySceneNode.BattleManager != null));
-			m_player = PlaySceneNode.BattleManager.player;
+			BootToHome(data => data["Player"]["Gears"].First()["GearId"] = gearId);
+			m_player = EnterBattle().player;
 			PlaySceneNode.BattleManager.monsters[0].gameObject.SetActive(false);
 			m_target = PlaySceneNode.BattleManager.monsters[1];
 			// A Golem that outlives three skill hits.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Sydaza;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -18,11 +17,9 @@ namespace Game.Tests
 		{
 			StartServerWith(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data-species.json"));
 			Engine.LoadScene("root");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "home" && GUIManager.Instance.GetVisible(HomeGUI.GUI_NAME) != null));
+			Assert.True(RunUntil(() => Application.loadedLevelName == "home" && Home != null));
 			Run(0.1f);
-			PlayerStart.Program.Find("GameManagers/Sydaza.GUIManager/GUIRoots/HomeGUI/DepthTransform/RootTransform/BattleButton").SendMessage("OnClick");
-			Assert.True(RunUntil(() => PlaySceneNode.BattleManager != null));
-			m_player = PlaySceneNode.BattleManager.player;
+			m_player = EnterBattle().player;
 			foreach (Monster m in PlaySceneNode.BattleManager.monsters) m.gameObject.SetActive(false);
 			return PlaySceneNode.BattleManager.monsters.FirstOrDefault(m => m.name == name);
 		}

@@ -1,10 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Sydaza;
 using UnityEngine;
-using UnityEngine.Host;
 using Xunit;
 
 namespace Game.Tests
