@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Sydaza;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -9,10 +8,6 @@ namespace Game.Tests
 {
 	public class DropDownTests : PlayerLoop
 	{
-		static HomeGUI Home { get { return (HomeGUI)GUIManager.Instance.GetVisible(HomeGUI.GUI_NAME); } }
-
-		static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Step(1f / 30f); }
-
 		static string[] Labels(UIDropDownPanel panel)
 		{
 			return panel.DataHolder.GetComponentsInChildren<UILabel>().Select(l => l.text).ToArray();

@@ -8,22 +8,13 @@ namespace Game.Tests
 {
 	public class DropTests : PlayerLoop
 	{
-		const float Step = 1f / 30f;
-
 		BattleManager m_battle;
 
 		void StartBattle()
 		{
 			BootToHome();
-			PlayerStart.Program.Find("GameManagers/Sydaza.GUIManager/GUIRoots/HomeGUI/DepthTransform/RootTransform/BattleButton").SendMessage("OnClick");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "play" && PlaySceneNode.BattleManager != null));
-			m_battle = PlaySceneNode.BattleManager;
+			m_battle = EnterBattle();
 			Engine.Step(Step);
-		}
-
-		static void Run(float seconds)
-		{
-			for (float t = 0; t < seconds; t += Step) Engine.Step(Step);
 		}
 
 		TreasureTriggerObject Chest() { return m_battle.sceneRoot.gameObject.GetComponentInChildren<TreasureTriggerObject>(true); }

@@ -8,13 +8,10 @@ namespace Game.Tests
 {
 	public class GearSkinTests : PlayerLoop
 	{
-		const float Step = 1f / 30f;
-
 		Player StartBattle()
 		{
 			BootToHome();
-			PlayerStart.Program.Find("GameManagers/Sydaza.GUIManager/GUIRoots/HomeGUI/DepthTransform/RootTransform/BattleButton").SendMessage("OnClick");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "play" && PlaySceneNode.BattleManager != null));
+			EnterBattle();
 			Engine.Step(Step);
 			return PlaySceneNode.BattleManager.player;
 		}

@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using Sydaza;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -11,25 +9,14 @@ namespace Game.Tests
 {
 	public class SkillTests : PlayerLoop
 	{
-		const float Step = 1f / 30f;
-
 		Player m_player;
 		Monster m_target;
 
 		/// <summary>Home, then the battle, with deck 0's main gear the given one; the Golem held still at x, the Rat put away.</summary>
 		void Battle(int gearId, float x)
 		{
-			string dir = AppDomain.CurrentDomain.BaseDirectory;
-			JObject data = JObject.Parse(File.ReadAllText(Path.Combine(dir, "data.json")));
-			data["Player"]["Gears"].First()["GearId"] = gearId;
-			File.WriteAllText(Path.Combine(dir, "data-skills.json"), data.ToString());
-			StartServerWith(Path.Combine(dir, "data-skills.json"));
-			Engine.LoadScene("root");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "home" && GUIManager.Instance.GetVisible(HomeGUI.GUI_NAME) != null));
-			Run(0.1f);
-			PlayerStart.Program.Find("GameManagers/Sydaza.GUIManager/GUIRoots/HomeGUI/DepthTransform/RootTransform/BattleButton").SendMessage("OnClick");
-			Assert.True(RunUntil(() => PlaySceneNode.BattleManager != null));
-			m_player = PlaySceneNode.BattleManager.player;
+			BootToHome(data => data["Player"]["Gears"].First()["GearId"] = gearId);
+			m_player = EnterBattle().player;
 			PlaySceneNode.BattleManager.monsters[0].gameObject.SetActive(false);
 			m_target = PlaySceneNode.BattleManager.monsters[1];
 			// A Golem that outlives three skill hits.
@@ -51,17 +38,6 @@ namespace Game.Tests
 			Run(seconds);
 			Assert.Equal(0, (hp - m_target.GetHP()) % m_perHit);
 			return (hp - m_target.GetHP()) / m_perHit;
-		}
-
-		static void Run(float seconds)
-		{
-			for (float t = 0; t < seconds; t += Step) Engine.Step(Step);
-		}
-
-		static GameObject Effect(string name)
-		{
-			Transform t = PlaySceneNode.BattleManager.sceneRoot.Find(name);
-			return t != null && t.gameObject.activeSelf ? t.gameObject : null;
 		}
 
 		/// <summary>The damage of a normal hit of the deck on the target, its HP put back.</summary>

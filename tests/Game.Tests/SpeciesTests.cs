@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Sydaza;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -11,8 +10,6 @@ namespace Game.Tests
 {
 	public class SpeciesTests : PlayerLoop
 	{
-		const float Step = 1f / 30f;
-
 		Player m_player;
 
 		/// <summary>The species level (data-species.json) from home; its monsters put away, the one named given.</summary>
@@ -20,24 +17,11 @@ namespace Game.Tests
 		{
 			StartServerWith(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data-species.json"));
 			Engine.LoadScene("root");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "home" && GUIManager.Instance.GetVisible(HomeGUI.GUI_NAME) != null));
+			Assert.True(RunUntil(() => Application.loadedLevelName == "home" && Home != null));
 			Run(0.1f);
-			PlayerStart.Program.Find("GameManagers/Sydaza.GUIManager/GUIRoots/HomeGUI/DepthTransform/RootTransform/BattleButton").SendMessage("OnClick");
-			Assert.True(RunUntil(() => PlaySceneNode.BattleManager != null));
-			m_player = PlaySceneNode.BattleManager.player;
+			m_player = EnterBattle().player;
 			foreach (Monster m in PlaySceneNode.BattleManager.monsters) m.gameObject.SetActive(false);
 			return PlaySceneNode.BattleManager.monsters.FirstOrDefault(m => m.name == name);
-		}
-
-		static void Run(float seconds)
-		{
-			for (float t = 0; t < seconds; t += Step) Engine.Step(Step);
-		}
-
-		static GameObject Effect(string name)
-		{
-			Transform t = PlaySceneNode.BattleManager.sceneRoot.Find(name);
-			return t != null ? t.gameObject : null;
 		}
 
 		static void Place(Monster monster, float x, int facing)
@@ -277,6 +261,5 @@ namespace Game.Tests
 			Assert.Equal(1, harpy.m_animator.speed);
 		}
 
-		static string State(Character c) { return c.m_animator.stateName; }
 	}
 }
