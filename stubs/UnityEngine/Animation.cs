@@ -17,7 +17,6 @@ namespace UnityEngine
 
 		/// <summary>The playing clip's name (null when none plays).</summary>
 		public string clipName { get { return m_State != null ? m_State.name : null; } }
-		public bool isPlaying { get { return m_State != null && (m_State.loop || m_Time < m_State.length); } }
 
 		public bool Play() { return states.Count > 0 && Play(states[0].name); }
 

@@ -129,7 +129,6 @@ namespace UnityEngine
 		public void SetInteger(string name, int value) { Set(name, value); }
 		public int GetInteger(string name) { return (int)GetFloat(name); }
 		public void SetBool(string name, bool value) { Set(name, value ? 1f : 0f); }
-		public bool GetBool(string name) { return GetFloat(name) != 0f; }
 		public void SetTrigger(string name) { Set(name, 1f); }
 
 		void Set(string name, float value)

@@ -107,7 +107,7 @@ namespace UnityEngine
 		public static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values, Formatting.Indented)); }
 	}
 
-	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, P = 112, S = 115, Z = 122, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, RightShift = 303, LeftShift = 304, Menu = 319 }
+	public enum KeyCode { Escape = 27, Space = 32, P = 112, S = 115, Z = 122, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, RightShift = 303, LeftShift = 304 }
 
 	/// <summary>Keys come from the Player's "key NAME" command: held for one frame, up the next.</summary>
 	public static class Input

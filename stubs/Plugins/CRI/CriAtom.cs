@@ -24,7 +24,7 @@ public static class CriAtom
 
 public static class CriAtomEx
 {
-	public enum ResumeMode { AllPlayback, PausedPlayback, PreparedPlayback }
+	public enum ResumeMode { PausedPlayback }
 }
 
 public struct CriAtomExPlayback
@@ -59,7 +59,7 @@ public struct CriAtomExPlayback
 
 public class CriAtomSource : MonoBehaviour
 {
-	public enum Status { Stop, Prep, Playing, PlayEnd, Error }
+	public enum Status { Stop, Playing, Error }
 
 	public string cueSheet;
 	public string cueName;

@@ -7,8 +7,5 @@ namespace GooglePlayGames.BasicApi
 
 	public interface AppStateClient
 	{
-		void LoadState(int slot, OnStateLoadedListener listener);
-
-		void UpdateState(int slot, byte[] data, OnStateLoadedListener listener);
 	}
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 public class UIDraggablePanel : MonoBehaviour
 {
 	public delegate void OnDragFinished();
-	public enum DragEffect { None, Momentum, MomentumAndSpring }
+	public enum DragEffect { MomentumAndSpring }
 
 	public Vector3 scale = Vector3.one;
 	public OnDragFinished onDragFinished;

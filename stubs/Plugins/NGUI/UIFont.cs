@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class UIFont : MonoBehaviour
 {
-	public enum SymbolStyle { None, Uncolored, Colored }
+	public enum SymbolStyle { Uncolored }
 
 	public Vector2 CalculatePrintedSize(string text, bool encoding, SymbolStyle symbolStyle)
 	{

@@ -8,13 +8,11 @@ namespace TouchScript.Events
 {
 	public class GestureStateChangeEventArgs : EventArgs
 	{
-		public TouchScript.Gestures.Gesture.GestureState PreviousState { get; private set; }
 		public TouchScript.Gestures.Gesture.GestureState State { get; private set; }
 
-		public GestureStateChangeEventArgs(TouchScript.Gestures.Gesture.GestureState state, TouchScript.Gestures.Gesture.GestureState previousState)
+		public GestureStateChangeEventArgs(TouchScript.Gestures.Gesture.GestureState state)
 		{
 			State = state;
-			PreviousState = previousState;
 		}
 	}
 }
@@ -23,7 +21,7 @@ namespace TouchScript.Gestures
 {
 	public class Gesture : MonoBehaviour
 	{
-		public enum GestureState { Possible, Began, Changed, Ended, Cancelled, Failed, Recognized = Ended }
+		public enum GestureState { Possible, Ended, Failed }
 
 		public event EventHandler<TouchScript.Events.GestureStateChangeEventArgs> StateChanged;
 
@@ -31,9 +29,8 @@ namespace TouchScript.Gestures
 
 		protected void SetState(GestureState state)
 		{
-			GestureState previous = State;
 			State = state;
-			if (StateChanged != null) StateChanged(this, new TouchScript.Events.GestureStateChangeEventArgs(state, previous));
+			if (StateChanged != null) StateChanged(this, new TouchScript.Events.GestureStateChangeEventArgs(state));
 		}
 	}
 
