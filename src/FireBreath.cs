@@ -86,11 +86,14 @@ public class FireBreathBallProjectile : MagicProjectile
 		if (hasHit && !isDone) {
 			isDone = true;
 			movement.SetMove(0, 0);
+			bool reused = EffectPool.GetInstance().HasFree(fireEffectName);
 			GameObject fire = EffectPool.GetInstance().CreateEffect(fireEffectName, transform.position, Quaternion.identity);
 			FireBreathFire fireBreathFire = fire.GetComponent<FireBreathFire>();
 			fireBreathFire.player = player;
 			fireBreathFire.weaponData = weaponData;
 			fireBreathFire.activeSkill = activeSkill;
+			// A pooled fire sets itself up again.
+			if (reused) { fire.SendMessage("Start", null, SendMessageOptions.DontRequireReceiver); }
 			GetComponentInChildren<Animator>().SetTrigger("End");
 		}
 	}

@@ -113,14 +113,14 @@ public class Frog : MonoBehaviour, IAABBTreeQueryCallback, ICellMapUpdatable {
 		Vector3 position = node.position;
 		position += map.GetCamDir() * 1;
 
-		EffectPool.GetInstance().CreateEffect(appearEffectName, position, Quaternion.identity);
+		EffectPool.GetInstance().CreateEffect(appearEffectName, position, Quaternion.identity, Vector3.one, true);
 	}
 
 	public void ShowEndSmoke () {
 		Vector3 position = transform.position;
 		position += map.GetCamDir() * 1;
 
-		EffectPool.GetInstance().CreateEffect(disappearEffectName, position, Quaternion.identity);
+		EffectPool.GetInstance().CreateEffect(disappearEffectName, position, Quaternion.identity, Vector3.one, true);
 	}
 
 	public void Kill () {
@@ -403,7 +403,7 @@ public class Frog : MonoBehaviour, IAABBTreeQueryCallback, ICellMapUpdatable {
 				targetMonster.SetPosition(slamPosition);
 				Vector3 targetPosition = targetMonster.transform.position;
 				targetPosition -= map.GetCamDir() * (movement.displayDepthDiff - 0.5f);
-				EffectPool.GetInstance().CreateEffect(slamEffectName, targetPosition, Quaternion.identity);
+				EffectPool.GetInstance().CreateEffect(slamEffectName, targetPosition, Quaternion.identity, Vector3.one, true);
 
 				isSlammingMonster = false;
 				EnableMonster();

@@ -9,6 +9,6 @@ public class SimpleEffectAttacher : MonoBehaviour {
 	public void AttachThisEffect(string effect_prefab_name){
 		EffectPool.GetInstance().CreateEffect(effect_prefab_name
 			, transform.position + offsetPosition
-			, transform.rotation);
+			, transform.rotation, Vector3.one, true);
 	}
 }

@@ -91,12 +91,16 @@ namespace Game.Tests
 			Assert.True(m_player.gameObject.activeSelf);
 		}
 
-		[Fact]
-		public void APooledSkillSetsItselfUpAgainOnTheNextCast()
+		[Theory]
+		[InlineData(1105, 5f, 1)]
+		[InlineData(1113, 4.5f, 2)]
+		public void APooledSkillSetsItselfUpAgainOnTheNextCast(int gearId, float x, int hits)
 		{
-			Battle(1105, 5);
-			Assert.Equal(1, Cast(3f));
-			Assert.Equal(1, Cast(3f));
+			Battle(gearId, x);
+			int hp = m_target.GetHP();
+			Assert.Equal(hits, Cast(3f));
+			m_target.SetHP(hp);
+			Assert.Equal(hits, Cast(3f));
 		}
 
 		[Fact]
