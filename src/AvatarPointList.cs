@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Sydaza;
 
 /// <summary>
-/// Lists the characters a gear series grants, locked ones first, laid out in slid pages of ten.
+/// Lists the characters a gear series grants, locked ones first, laid out in slid pages of fifteen.
 /// </summary>
 public class AvatarPointList : EncyclopediaList
 {
@@ -36,7 +36,7 @@ public class AvatarPointList : EncyclopediaList
 		// Sorting runs before the page count so that dropped entries are not counted.
 		SortEntries();
 		
-		// Rounds up, e.g. 23 entries at ten per page give 2 + 1 = 3 pages; zero entries give zero
+		// Rounds up, e.g. 23 entries at fifteen per page give 1 + 1 = 2 pages; zero entries give zero
 		// pages.
 		pageCount = entries.Count / PANELS_PER_PAGE;
 		pageCount += entries.Count % PANELS_PER_PAGE > 0 ? 1 : 0;

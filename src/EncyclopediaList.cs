@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public abstract class EncyclopediaList : MonoBehaviour
 {
-	public const int PANELS_PER_PAGE = 10;
+	public const int PANELS_PER_PAGE = 15;
 
 	public List<DataEntry> entries = new List<DataEntry>();
 	public int pageCount;

@@ -117,6 +117,13 @@ public class ItemExchangeGUI : StackControllerGenerics
 				case DropCategory.FriendPoint: user.FriendPoint += answer.Reward.ItemNum; break;
 				}
 			}
+			foreach (ItemExchangeMaterialRequireModel need in m_detail.ExchangeItems) {
+				switch (need.NeedItemEquipCategory) {
+				case DropCategory.Gold: user.Gold -= need.NeedItemNum; break;
+				case DropCategory.Gem: user.Gems -= need.NeedItemNum; break;
+				case DropCategory.FriendPoint: user.FriendPoint -= need.NeedItemNum; break;
+				}
+			}
 			ItemExchangeEventModel ev = m_events[m_eventId];
 			foreach (ItemExchangeDetailModel remain in answer.ItemExchangeRemain) { ev.UpdateExchange(remain); }
 			foreach (ExchangeEventCell cell in m_eventCells) { cell.Refresh(); }

@@ -106,7 +106,7 @@ namespace StubServer
 		}
 
 		/// <summary>Runs an exchange ExchangeNum times if the stock (none counted when the exchange's ExchangeNum
-		/// is 0 or less) and the player's materials allow it; a gear reward adds gears.</summary>
+		/// is 0 or less) and the player's materials allow it; the reward is given as a gift's.</summary>
 		JToken Exchange(JObject request)
 		{
 			int times = (int)request["ExchangeNum"];
@@ -123,17 +123,7 @@ namespace StubServer
 				held.Value = (long)held - (int)need["NeedItemNum"] * times;
 			}
 			JToken reward = exchange["Reward"];
-			if ((int)reward["EquipCategory"] == 5)
-			{
-				var gears = (JArray)Player["Gears"];
-				for (int i = (int)reward["Amount"] * times; i > 0; i--)
-					gears.Add(new JObject { { "GearId", reward["EquipId"] }, { "UserGearId", gears.Select(g => (int)g["UserGearId"]).DefaultIfEmpty(0).Max() + 1 }, { "Level", 1 }, { "Exp", 0 } });
-			}
-			else
-			{
-				JValue owned = Holding((int)reward["EquipCategory"], (int)reward["EquipId"]);
-				owned.Value = (long)owned + (int)reward["Amount"] * times;
-			}
+			new Rewards(this).Give((int)reward["EquipCategory"], (int)reward["EquipId"], (int)reward["Amount"] * times);
 			if (limited) exchange["RemainCount"] = remain - times;
 			return new JObject {
 				{ "UserExchangeMaterials", Player["ExchangeMaterials"] },
@@ -142,7 +132,6 @@ namespace StubServer
 			};
 		}
 
-		/// <summary>Moves the unclaimed gifts asked for to the claimed list and gives their contents.</summary>
 		JToken UpdateMainAvatar(JObject request)
 		{
 			int id = (int)request["AvatarId"];
@@ -166,6 +155,7 @@ namespace StubServer
 			return null;
 		}
 
+		/// <summary>Moves the unclaimed gifts asked for to the claimed list and gives their contents.</summary>
 		JToken ClaimGifts(JObject request)
 		{
 			var rewards = new Rewards(this);

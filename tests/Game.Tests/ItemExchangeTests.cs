@@ -112,6 +112,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ExchangingForGoldTakesTheGoldFromThePlayer()
+		{
+			OpenShop();
+			Click(At("Event2/Grid").GetComponentInChildren<ExchangeItemCell>().GOItem);
+			Click(m_Shop.exchangeButton);
+			Assert.True(RunUntil(() => !m_Shop.confirmPanel.activeSelf));
+			Assert.Equal(1100, UserData.Instance.Gold);
+			Assert.Equal("1100", Label(At("Materials2/Grid/Gold_0"), "Num"));
+		}
+
+		[Fact]
 		public void SectionHeightsFollowTheRowsOfRewardsAndMaterials()
 		{
 			BootToHome();

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.IO;
 using System.Reflection;
 using Edge.Functions.Sugoroku;
 using Newtonsoft.Json.Linq;
@@ -195,7 +196,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AvatarPointListPutsLockedFirstDropsAvatarsWithoutPointsAndPagesByTen()
+		public void AvatarPointListPutsLockedFirstDropsAvatarsWithoutPointsAndShowsElevenOnOnePage()
 		{
 			BootToHome();
 			Click(Home.avatarPointButton);
@@ -205,15 +206,8 @@ namespace Game.Tests
 			Assert.Equal(Enumerable.Range(2, 10).Concat(new[] { 1 }), items.Select(i => i.entry.getNumber("AvatarId")));
 			Assert.Equal(Enumerable.Repeat(true, 10).Concat(new[] { false }), items.Select(i => i.isLock));
 			Assert.Equal(new Vector3(220f, 250f, -10f), items[10].transform.localPosition);
-			Assert.Equal(2, list.pageCount);
-			Assert.False(list.leftArrow.activeSelf);
+			Assert.Equal(1, list.pageCount);
 			Click(list.rightArrow);
-			Click(list.rightArrow);
-			Run(2f);
-			Assert.Equal(1, list.pagingPoint.currentPage);
-			Assert.True(list.leftArrow.activeSelf && !list.rightArrow.activeSelf);
-			Assert.InRange(list.Page.transform.localPosition.x, -930.2f, -929.8f);
-			Click(list.leftArrow);
 			Assert.Equal(0, list.pagingPoint.currentPage);
 
 			Click(items[0].gameObject);
@@ -223,6 +217,37 @@ namespace Game.Tests
 			Click(details.closeButton);
 			popup.OnClose();
 			Assert.Null(Visible<GearSummonAvatarPointListPopup>(GearSummonAvatarPointListPopup.POPUP_NAME));
+		}
+
+		[Fact]
+		public void AvatarPointListPagesByFifteen()
+		{
+			BootToHome(data => {
+				string dir = System.AppDomain.CurrentDomain.BaseDirectory;
+				JObject master = JObject.Parse(File.ReadAllText(Path.Combine(dir, "master.json")));
+				for (int id = 12; id <= 17; id++)
+				{
+					master["tbl_avatar"][id.ToString()] = master["tbl_avatar"][id.ToString()] ?? master["tbl_avatar"]["1"].DeepClone();
+					master["tbl_avatar"][id.ToString()]["AvatarId"] = id;
+					master["tbl_gear_series"][id.ToString()] = new JObject { { "GearSeriesId", id }, { "AvatarId", id }, { "AvatarPoint", 10 } };
+				}
+				File.WriteAllText(Path.Combine(dir, "master-changed.json"), master.ToString());
+				data["MasterData"] = "master-changed.json";
+			});
+			Click(Home.avatarPointButton);
+			AvatarPointList list = WaitFor<GearSummonAvatarPointListPopup>(GearSummonAvatarPointListPopup.POPUP_NAME).avatarPointList;
+			AvatarItems[] items = list.Page.GetComponentsInChildren<AvatarItems>();
+			Assert.Equal(17, items.Length);
+			Assert.Equal(2, list.pageCount);
+			Click(list.rightArrow);
+			Click(list.rightArrow);
+			Run(2f);
+			Assert.Equal(1, list.pagingPoint.currentPage);
+			Assert.True(list.leftArrow.activeSelf && !list.rightArrow.activeSelf);
+			Assert.InRange(list.Page.transform.localPosition.x, -930.2f, -929.8f);
+			Assert.Equal(new[] { 530f, 530f }, items.Skip(15).Select(i => i.transform.localPosition.x));
+			Click(list.leftArrow);
+			Assert.Equal(0, list.pagingPoint.currentPage);
 		}
 	}
 }
