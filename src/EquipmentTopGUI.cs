@@ -108,6 +108,10 @@ public class EquipmentTopGUI : StackControllerGenerics
 		}
 		m_selectedCell = cell;
 		UserAvatar avatar = cell.Avatar;
+		if (avatar.m_arrayDeck.TrueForAll(deck => deck == null))
+		{
+			ChangeAvatarPanel.CloneDeckFromDefaultAvatar(avatar.GetId());
+		}
 		UserData.Instance.BackPack.m_equippedItems = avatar.m_arrayDeck.ToArray();
 		UserData.Instance.BackPack.SetActiveWeaponIndex(0);
 		UserData.Instance.SetAvatar(avatar);
@@ -156,6 +160,10 @@ public class EquipmentTopGUI : StackControllerGenerics
 		foreach (GameObject button in SlotButtons)
 		{
 			UpdateGearSlot((BackpackItem.EquipSlotType)slotOf(button));
+		}
+		foreach (AvatarBarCell barCell in AvatarBar.UIGridAvatars.GetComponentsInChildren<AvatarBarCell>())
+		{
+			barCell.setSelected(barCell.Avatar == UserData.Instance.GetAvatar());
 		}
 	}
 

@@ -189,7 +189,7 @@ namespace Deprecated
 		/// <summary>
 		/// The default of -1 clones every other character that has no deck.
 		/// </summary>
-		private void CloneDeckFromDefaultAvatar(int iClonedAvatarId = -1)
+		public void CloneDeckFromDefaultAvatar(int iClonedAvatarId = -1)
 		{
 			UserAvatar defaultAvatar = UserData.Instance.CurrentAvatar;
 			List<UserAvatar> 	listAvatars = UserData.Instance.GetAvatars();

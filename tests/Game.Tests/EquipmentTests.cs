@@ -74,6 +74,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ABarPickOfAnAvatarWithoutDecksSendsCopiesOfTheCurrentAvatarsDecks()
+		{
+			Open();
+			Click(Shown(Top + "AvatarPanel/Bar/Grid").GetComponentsInChildren<AvatarBarCell>()[2].gameObject);
+			Assert.Equal(14, UserData.Instance.CurrentAvatar.GetId());
+			Assert.Equal("Silver Ring", Text(Top + "Slots/Slot4/Label"));
+			Assert.True(RunUntil(() => ServerPlayer()["Decks"].Any(d => (int)d["AvatarId"] == 14)));
+			Assert.Equal(new[] { "0:1:3", "1:5:4", "3:2:", "4:7:" }, ServerPlayer()["Decks"].Where(d => (int)d["AvatarId"] == 14)
+				.Select(d => d["Slot"] + ":" + d["MainUserGearId"] + ":" + string.Join(",", d["SubUserGearIds"].Where(x => (int)x != 0))).ToArray());
+		}
+
+		[Fact]
 		public void SortAvatarsFiltersTheBarAndKeepsTheLastBoxOfAGroup()
 		{
 			Open();
