@@ -53,6 +53,7 @@ public class HomeGUI : StackControllerGenerics
 		bool show = !missionList.gameObject.activeSelf;
 		missionList.gameObject.SetActive(show);
 		if (show) { missionList.SetData(UserData.Instance.Model.Missions ?? new List<MissionRemote.Mission>()); }
+		else { RefreshUI(); }
 	}
 
 	void OnLoginBonus()
@@ -135,11 +136,15 @@ public class HomeGUI : StackControllerGenerics
 	public GameObject ticketButton;
 	public GameObject avatarPointButton;
 
-	/// <summary>Opens the board of the event's current cycle; the icon is shown again when it closes.</summary>
+	/// <summary>Opens the board of the event's current cycle; when it closes, the player is asked again and home shown anew.</summary>
 	void OnSugoroku()
 	{
 		UserInfoRemote.Sugoroku.CycleModel cycle = UserData.Instance.Model.SugorokuCycle;
-		GUIManager.Instance.LoadPopup<SugorokuPopup, SugorokuPopupLoader>("SugorokuPopup").Show(cycle, played => RefreshUI());
+		GUIManager.Instance.LoadPopup<SugorokuPopup, SugorokuPopupLoader>("SugorokuPopup").Show(cycle, played =>
+			RemoteWrapper.PerformRequest(new UserInfoRemote.GetUserInfoRequest(), null, (status, info) => {
+				if (status.success) { UserData.Instance.Load(info); }
+				RefreshUI();
+			}));
 	}
 
 	/// <summary>Asks the server for the summon tickets held and lists them.</summary>

@@ -251,10 +251,10 @@ public class SugorokuPopup : PopupGUINode
                         m_targetSlot = m_targetSlot + distance;
                         m_targetSlot = m_targetSlot%m_slots.Count;
 
-                        if (req.UseGemConfirm)
+                        if (!answer.IsFree)
                         {
-                            // The gem cost is subtracted from the local balance here and is not
-                            // read back from the server.
+                            // A paid roll's gem cost is subtracted from the local balance here; a
+                            // free roll costs none, even when sent with UseGemConfirm.
                             UserData.Instance.Gems -= answer.GemNum;
                         }
 

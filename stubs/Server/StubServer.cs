@@ -216,11 +216,11 @@ namespace StubServer
 		{
 			JToken cycle = Player["SugorokuCycle"];
 			if (cycle == null) throw new ApiError(1, "no board event");
-			bool useGem = (bool)request["UseGemConfirm"], free = !useGem && (int)cycle["RemainFreeNum"] > 0;
+			bool useGem = (bool)request["UseGemConfirm"], free = (int)cycle["RemainFreeNum"] > 0, paid = useGem && !free;
 			int gemNum = (int)cycle["GemNum"];
 			var rewards = new JArray();
-			if (useGem && (int)Player["Gems"] < gemNum) throw new ApiError(2, "not enough gems");
-			if (useGem) Player["Gems"] = (int)Player["Gems"] - gemNum;
+			if (paid && (int)Player["Gems"] < gemNum) throw new ApiError(2, "not enough gems");
+			if (paid) Player["Gems"] = (int)Player["Gems"] - gemNum;
 			if (free) cycle["RemainFreeNum"] = (int)cycle["RemainFreeNum"] - 1;
 			if (free || useGem)
 			{

@@ -111,8 +111,25 @@ namespace Game.Tests
 			Assert.True(reward.onceMoreButton.isEnabled);
 			Click(reward.cancelButton);
 			Click(board.closeButton);
-			Assert.Equal("40", Home.gemLabel.text);
+			Assert.True(RunUntil(() => Home.gemLabel.text == "40"));
 			Assert.False(Home.sugorokuFreeMark.activeSelf);
+		}
+
+		[Fact]
+		public void OnceMoreWhileFreeRollsRemainCostsNoGems()
+		{
+			BootToHome();
+			SugorokuPopup board = OpenBoard();
+			Click(Roll(board).onceMoreButton.gameObject);
+			var confirm = WaitFor<GearSummonPaidConfirmPopup>("GearSummonPaidConfirmPopup");
+			Assert.Equal("0", confirm.gemLabel.text);
+			Click(confirm.yesButton);
+			Click(WaitFor<SugorokuReceiveRewardPopup>("SugorokuReceiveRewardPopup").cancelButton);
+			Assert.Equal(Tile(board, 7), board.characterObj.transform.position);
+			Assert.Equal(50, UserData.Instance.Gems);
+			Click(board.closeButton);
+			Assert.True(RunUntil(() => Home.sugorokuFreeNumLabel.text == "0"));
+			Assert.Equal("50", Home.gemLabel.text);
 		}
 
 		[Fact]
