@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Edge.Functions.Sugoroku;
 using Newtonsoft.Json.Linq;
