@@ -56,12 +56,12 @@ public class CriAtomManager : MonoBehaviour
         this.bgm.Pause(false);
     }
     /// <summary>
-    /// bgmBuff is cleared only while the source is playing. After that, the same bgm can start
-    /// again.
+    /// Stops the bgm and clears bgmBuff unless the source is already stopped. After that, the
+    /// same bgm can start again.
     /// </summary>
     public void Stop()
     {
-        if (bgm.status == CriAtomSource.Status.Playing)
+        if (bgm.status != CriAtomSource.Status.Stop)
         {
             this.bgm.Stop();
             this.bgmBuff = string.Empty;

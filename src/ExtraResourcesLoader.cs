@@ -72,6 +72,7 @@ public class ExtraResourcesLoader
         private List<Entry>     m_pendingEntries = new List<Entry>();
         private List<string>	m_downloadingArchives = new List<string>();
         private List<string>    m_downloadingEntryNames = new List<string>();
+        private List<WebClient> m_webClients = new List<WebClient>();
         private int             m_state;
 
         private string[]                     m_requiredAssetPaths;
@@ -89,11 +90,13 @@ public class ExtraResourcesLoader
         {
             m_state = STATE_IDLE;
             StopAllCoroutines();
+            StopWebClients();
         }
 
         public void Retry()
         {
             StopAllCoroutines();
+            StopWebClients();
 
             m_requiredDownloadSize = 0;
             m_totalResourcesSize = 0;
@@ -124,6 +127,16 @@ public class ExtraResourcesLoader
 			    m_state = STATE_INIT;
 			    m_isWorking = true;
 			}
+        }
+
+        private void StopWebClients()
+        {
+            foreach(WebClient client in m_webClients)
+            {
+                client.CancelAsync();
+                client.Dispose();
+            }
+            m_webClients.Clear();
         }
 
         private void Update()
@@ -165,7 +178,7 @@ public class ExtraResourcesLoader
             if(m_downloadFinished != null)
                 m_downloadFinished(m_errorCode);
             if(m_downloadProgress != null)
-                m_downloadProgress(0, 1.0f);
+                m_downloadProgress(m_errorCode == ERROR_NONE? STATUS_DONE: STATUS_ERROR, 1.0f);
         }
 
         private void Download()
@@ -470,6 +483,7 @@ public class ExtraResourcesLoader
                 noProgressTimeOut = 360f;
 
                 WebClient client = new WebClient();      // Create from HTTP protocol
+                m_webClients.Add(client);
                 try
                 {
                     // Use the system's default proxy when one is configured
@@ -485,6 +499,8 @@ public class ExtraResourcesLoader
                     client.DownloadFileCompleted += new AsyncCompletedEventHandler(
                     (System.Object obj, AsyncCompletedEventArgs e) =>
                     {
+                        if (obj != client)
+                            return;     // an earlier, abandoned attempt
                         noProgressTimeOut = 360f;  // reset to maximum
                         if ((e.Error != null) || e.Cancelled)
                         {
@@ -497,6 +513,8 @@ public class ExtraResourcesLoader
                     client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(
                     (System.Object obj, DownloadProgressChangedEventArgs e) =>
                     {
+                        if (obj != client)
+                            return;
                         myTempDownloadedSize = e.ProgressPercentage * (int)entry.FileSize / 100;
                         noProgressTimeOut = 60f;  // reduce timeout now we are progressing
                     });
@@ -550,6 +568,7 @@ public class ExtraResourcesLoader
 
                 if(client != null)
                 {
+                    m_webClients.Remove(client);
                     client.Dispose();
                     client = null;
                     GC.Collect();
@@ -560,7 +579,8 @@ public class ExtraResourcesLoader
                     UnityEngine.Debug.Log("[BundleManager] Error while downloading entry " + entry.Name + " with reason: " + errorReason);
                 LogEntryDetails(entry);
                 retries--;
-                hasError = false;   // re-initialize for downloading again
+                if (retries > 0)
+                    hasError = false;   // re-initialize for downloading again
                 myTempDownloadedSize = 0;
             } while (retries > 0);
 
@@ -1490,6 +1510,7 @@ public class ExtraResourcesLoader
                         loadedBundles.Add(bundle);
                     }
 
+                    mainAsset = null;
                     if (bundle != null)
                     {
                         mainAsset = bundle.mainAsset;
@@ -1541,7 +1562,11 @@ public class ExtraResourcesLoader
 
                 // Load bundle
                 AssetBundle bundle = LoadBundle(path);
-                if (sytemTypeInstance == null)
+                if (bundle == null)
+                {
+                    mainAsset = null;
+                }
+                else if (sytemTypeInstance == null)
                 {
                     mainAsset = bundle.mainAsset;
                 }

@@ -258,7 +258,11 @@ public class GearData
 	{
 		GetGearItem(gearItem =>
 		{
-			if (gearType==2) //シールドだったら
+			if (gearItem == null)
+			{
+			cb(null);
+			}
+			else if (gearType==2) //シールドだったら
 			{
 			cb(gearItem.GetSprite(1).texture);
 			}

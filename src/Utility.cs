@@ -576,10 +576,15 @@ public partial class Utility
         zipStream.SetLevel(0);
 
         // The archive holds this one file, named without its folders.
-        CompressFile(filename, zipStream);
-
-        zipStream.IsStreamOwner = true; // Makes the Close also Close the underlying stream
-        zipStream.Close();
+        try
+        {
+            CompressFile(filename, zipStream);
+        }
+        finally
+        {
+            zipStream.IsStreamOwner = true; // Makes the Close also Close the underlying stream
+            zipStream.Close();
+        }
     }
     /// <summary>
     /// Compresses the file.

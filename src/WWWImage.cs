@@ -5,6 +5,8 @@ using System.IO;
 
 public class WWWImage : MonoBehaviour
 {
+    private Material m_material;
+
     public void LoadImageFromCacheOrDownload(string url)
     {
       StartCoroutine(Load(url));
@@ -69,10 +71,17 @@ public class WWWImage : MonoBehaviour
       }
 
       string shaderName = uiTexture.shader.name;
-      // A new material is made on each call, using the UITexture's current shader.
+      // A new material is made on each call, using the UITexture's current shader; the one made by
+      // the call before goes, with its texture.
       Material mat = new Material(Shader.Find(shaderName));
       mat.SetTexture("_MainTex", tex);
 
+      if (m_material != null)
+      {
+        Destroy(m_material.mainTexture);
+        Destroy(m_material);
+      }
+      m_material = mat;
       uiTexture.material = mat;
     }
 

@@ -128,5 +128,46 @@ namespace Game.Tests
 			tips.Show();
 			Assert.False(tips.gameObject.activeSelf);
 		}
+
+		[Fact]
+		public void FailedDownloadsAreReportedAsErrors()
+		{
+			BootToHome();
+			ExtraResourcesLoader.StopDownloadResources();
+			Server.Stop();
+			int status = -1;
+			ExtraResourcesLoader.WaitForAvailability(new[] { "Texts/Terms" }, (s, p) => status = s, true);
+			Assert.True(RunUntil(() => !ExtraResourcesLoader.IsDownloading()));
+			Assert.Equal(ExtraResourcesLoader.STATUS_ERROR, status);
+
+			// Every answer breaks off in the middle of the archive.
+			var cut = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			cut.Start();
+			new System.Threading.Thread(() => {
+				try { while (true) using (var c = cut.AcceptTcpClient()) {
+					var stream = c.GetStream();
+					for (var reader = new StreamReader(stream); reader.ReadLine() != "";) { }
+					byte[] answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nTransfer-Encoding: chunked\r\n\r\n64\r\nPK");
+					stream.Write(answer, 0, answer.Length);
+				} } catch (System.Exception) { }
+			}) { IsBackground = true }.Start();
+			StartServer();
+			System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:" + ((System.Net.IPEndPoint)cut.LocalEndpoint).Port);
+			File.Delete(Path.Combine(Application.persistentDataPath, "pack1.zip"));
+			Assert.Equal(ExtraResourcesLoader.ERROR_DOWNLOADING_BUNDLE, RunDownload());
+			cut.Stop();
+		}
+
+		[Fact]
+		public void AMissingBundleLoadsAsNothing()
+		{
+			BootToHome();
+			File.Delete(Path.Combine(Application.persistentDataPath, "pack1.zip"));
+			Assert.Null(ExtraResourcesLoader.Load("Texts/Notice"));
+			var loaded = new System.Collections.Generic.Dictionary<string, Object>();
+			ExtraResourcesLoader.Load(new[] { "UI/Home/HomeBanner", "Texts/Notice" }, (path, asset, last) => loaded[path] = asset);
+			Assert.NotNull(loaded["UI/Home/HomeBanner"]);
+			Assert.Null(loaded["Texts/Notice"]);
+		}
 	}
 }
