@@ -178,9 +178,8 @@ public class MonsterData
 	{
 		get
 		{
-			// Reads one slot lower than RankNameForMonsterIcon; a rank of 0 throws
-			// IndexOutOfRangeException.
-			return Rank2String[(int)rank-1];
+			// Indexed by rank value like RankNameForMonsterIcon, e.g. E (1) gives "E".
+			return Rank2String[(int)rank];
 		}
 	}
 

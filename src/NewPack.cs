@@ -202,10 +202,11 @@ public class TableBlob : Dictionary<uint, VariantValue> {
 	
 	/// <summary>
 	/// The element count takes one byte and the loop writes exactly that count, so the writer and
-	/// ReadArray agree on the number of elements.
+	/// ReadArray agree on the number of elements. An array of 256 or more elements throws
+	/// OverflowException instead of losing its tail.
 	/// </summary>
 	private static void WriteArray<T>(BinaryWriter writer, T[] arr, Action<BinaryWriter, T> callWrite) {
-		int cnt = (byte)arr.Length;
+		int cnt = checked((byte)arr.Length);
 		writer.Write((byte)cnt);
 		for (int i=0; i<cnt; ++i) {
 			callWrite(writer, arr[i]);
@@ -498,9 +499,9 @@ public class VariantValue {
 	public static implicit operator float(VariantValue b) { return Convert.ToSingle(b.m_gut); }
 	public static implicit operator double(VariantValue b) { return Convert.ToDouble(b.m_gut); }
 	/// <summary>
-	/// A null VariantValue becomes the empty string.
+	/// A null VariantValue, or one holding null, becomes the empty string.
 	/// </summary>
-	public static implicit operator string(VariantValue b) { return b != null ? b.m_gut.ToString() : string.Empty; }
+	public static implicit operator string(VariantValue b) { return b != null && b.m_gut != null ? b.m_gut.ToString() : string.Empty; }
 	public static implicit operator bool(VariantValue b) { return Convert.ToBoolean(b.m_gut); }
 
 	/// <summary>

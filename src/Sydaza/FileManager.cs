@@ -54,8 +54,8 @@ namespace Sydaza
             public void CreateFile()
             {
                 // FileMode.Create truncates an existing file. The buffer is sized to the whole
-                // payload, and the stream is opened for asynchronous I/O.
-                fStream = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.None, data.Length, true);
+                // payload (at least one byte), and the stream is opened for asynchronous I/O.
+                fStream = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.None, Math.Max(data.Length, 1), true);
             }
 
             public void DoCallBack()
@@ -265,9 +265,9 @@ namespace Sydaza
         }
 
         /// <summary>
-        /// cb runs later on the main thread through a coroutine, with false if the write threw an
-        /// IOException. Writes over the cap are queued, so completion order may differ from call
-        /// order.
+        /// cb runs later on the main thread through a coroutine, with false if the file could not be
+        /// created or the write threw an IOException. Writes over the cap are queued, so completion
+        /// order may differ from call order.
         /// </summary>
         public static void SaveToFile(string filePath, byte[] data, Action<string, bool> cb)
         {
@@ -280,8 +280,20 @@ namespace Sydaza
             if (CurrentSavingFile < MaxConcurrentSavingFile)
             {
                 CurrentSavingFile++;
-                asyncWriteInfo.CreateFile();
-                IAsyncResult ar = asyncWriteInfo.fStream.BeginWrite(asyncWriteInfo.data, 0, asyncWriteInfo.data.Length, new AsyncCallback(EndWriteFileCallback), asyncWriteInfo);
+                try
+                {
+                    asyncWriteInfo.CreateFile();
+                    IAsyncResult ar = asyncWriteInfo.fStream.BeginWrite(asyncWriteInfo.data, 0, asyncWriteInfo.data.Length, new AsyncCallback(EndWriteFileCallback), asyncWriteInfo);
+                }
+                catch (Exception)
+                {
+                    // Reported like a failed write, so the delivery coroutine frees the slot and calls back.
+                    if (asyncWriteInfo.fStream != null) asyncWriteInfo.fStream.Close();
+                    lock (listFinishedInfoWriteFiles)
+                    {
+                        listFinishedInfoWriteFiles.Add(asyncWriteInfo);
+                    }
+                }
 
                 // Started once, this coroutine keeps running for the rest of the session.
                 if (!isCallbackStarted)

@@ -56,6 +56,14 @@ namespace Game.Tests
 			Assert.True(RunUntil(() => done.Count == 8));
 			Assert.Equal(new[] { mainThread }, threads.ToArray());
 			Assert.Equal("data 7", File.ReadAllText(Path.Combine(folder, "save7")));
+
+			// Saves into a missing folder call back false and give their slots back; an empty one is written.
+			var failed = new List<string>();
+			for (int i = 0; i < 5; i++)
+				FileManager.SaveToFile(Path.Combine(folder, "missing/lost" + i), Bytes("x"), (path, ok) => { if (!ok) failed.Add(path); });
+			bool empty = false;
+			FileManager.SaveToFile(Path.Combine(folder, "empty"), new byte[0], (path, ok) => empty = ok);
+			Assert.True(RunUntil(() => empty && failed.Count == 5));
 		}
 
 		[Fact]

@@ -128,5 +128,16 @@ namespace Game.Tests
 			tips.Show();
 			Assert.False(tips.gameObject.activeSelf);
 		}
+
+		[Fact]
+		public void MonsterRankAndPackageMetaLineReadBack()
+		{
+			BootToHome();
+			Assert.Equal("E", Database.Instance.getMonsterData(1).RankName);
+			var meta = new Sydaza.ResourcesManagement.DataEntities.ContentPackageMeta("maps", "2.0") { IsStartingPack = true };
+			var back = new Sydaza.ResourcesManagement.DataEntities.ContentPackageMeta();
+			back.DeserializeCSV(meta.SerializeCSV());
+			Assert.Equal(new object[] { "maps", "2.0", true }, new object[] { back.ResourceId, back.Version, back.IsStartingPack });
+		}
 	}
 }

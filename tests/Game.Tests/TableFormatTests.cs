@@ -60,5 +60,15 @@ namespace Game.Tests
 			Assert.Empty(new TableBlob(packed, "another-key"));
 			Assert.NotEqual(Sample().RawPack(), packed);
 		}
+
+		[Fact]
+		public void LongArrayRefusesToPackAndHeldNullReadsEmpty()
+		{
+			TableBlob table = new TableBlob();
+			table.Add("Name", (VariantValue)(string)null);
+			Assert.Equal("", (string)table["Name"]);
+			table.Add("Ids", (VariantValue)new int[256]);
+			Assert.Throws<System.OverflowException>(() => table.RawPack());
+		}
 	}
 }

@@ -189,8 +189,8 @@ namespace Sydaza.ResourcesManagement.DataEntities
             if ( splittedLine.Length > 1 )
             {
                 // Only the first two fields are read. Anything after a second separator is
-                // ignored.
-                ContentPackageMeta jsonDeserialized = JsonFx.Json.JsonReader.Deserialize<ContentPackageMeta> (splittedLine [1]);
+                // ignored. The DONT_INTERPRET_DELIMITER that SerializeCSV puts before the JSON is dropped.
+                ContentPackageMeta jsonDeserialized = JsonFx.Json.JsonReader.Deserialize<ContentPackageMeta> (splittedLine [1].TrimStart (DONT_INTERPRET_DELIMITER));
                 this.CopyInstance ( jsonDeserialized  );
                 // The id always comes from the first CSV field, because CopyInstance never sets
                 // ResourceId.
