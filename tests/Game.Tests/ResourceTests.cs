@@ -169,5 +169,16 @@ namespace Game.Tests
 			Assert.NotNull(loaded["UI/Home/HomeBanner"]);
 			Assert.Null(loaded["Texts/Notice"]);
 		}
+
+		[Fact]
+		public void MonsterRankAndPackageMetaLineReadBack()
+		{
+			BootToHome();
+			Assert.Equal("E", Database.Instance.getMonsterData(1).RankName);
+			var meta = new Sydaza.ResourcesManagement.DataEntities.ContentPackageMeta("maps", "2.0") { IsStartingPack = true };
+			var back = new Sydaza.ResourcesManagement.DataEntities.ContentPackageMeta();
+			back.DeserializeCSV(meta.SerializeCSV());
+			Assert.Equal(new object[] { "maps", "2.0", true }, new object[] { back.ResourceId, back.Version, back.IsStartingPack });
+		}
 	}
 }
