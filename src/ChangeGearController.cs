@@ -153,7 +153,7 @@ public abstract class ChangeGearController : MonoBehaviour {
             do {
                 // Nulls come first, so the unequip entry stays at the top.
                 if (g1 == null) {
-                    return -1;
+                    return g2 == null ? 0 : -1;
                 }
                 if (g2 == null) {
                     return 1;

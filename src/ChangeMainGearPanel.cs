@@ -36,6 +36,8 @@ public class ChangeMainGearPanel : ChangeGearController {
     private EquipmentState.stDeckProperties m_stDeckProperties;
 
     private UserGear m_originalGear;
+    private List<UserGear> m_originalGears;
+    private List<UserGear> m_alternateOriginalGears;
     private UserGear m_selectedGear;
     private EquipmentIconGearCell m_selectedCell;
     private System.Action<bool> delOnPanelHide;
@@ -63,6 +65,9 @@ public class ChangeMainGearPanel : ChangeGearController {
         m_selectedDeckType = selectedDeck.SlotType;
 
         generateGearList();
+        // Cancel puts back the sub gears a swap takes from either weapon deck.
+        m_originalGears = new List<UserGear>(selectedDeck.AllGears);
+        m_alternateOriginalGears = m_alternateDeck != null ? new List<UserGear>(m_alternateDeck.AllGears) : null;
 
         // Sorting is offered only when the list has entries; with nothing to sort the button does
         // nothing.
@@ -97,7 +102,7 @@ public class ChangeMainGearPanel : ChangeGearController {
         foreach (int userGearId in userGearIds) {
             // If the current choice is being removed, the original gear goes back on the deck
             // first without touching the list, then the original is dropped from it too.
-            if (userGearId == m_selectedGear.UserGearId) {
+            if (m_selectedGear != null && userGearId == m_selectedGear.UserGearId) {
                 doSwitchMainGear(m_originalGear, m_selectedDeck, m_selectedCell, false, true);
                 m_neededEquipList.Remove(m_originalGear);
             }
@@ -386,6 +391,11 @@ public class ChangeMainGearPanel : ChangeGearController {
         } else {
             doRemoveAccessory();
         }
+        m_selectedDeck.AllGears = new List<UserGear>(m_originalGears);
+        if (m_alternateOriginalGears != null) {
+            m_alternateDeck.AllGears = new List<UserGear>(m_alternateOriginalGears);
+        }
+        WeaponDetailGUI.RefreshUI();
         m_selectedGear = null;
         m_originalGear = null;
 

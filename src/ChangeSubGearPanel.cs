@@ -30,6 +30,7 @@ public class ChangeSubGearPanel : ChangeGearController
 	private UserDeckInfoUI m_userDeckInfo;
 	private List<UserGear> m_gearList = new List<UserGear>();
 	private List<UserGear> m_originalList = new List<UserGear>();
+	private List<UserGear> m_alternateOriginalList;
 	private EquipmentIconGearCell m_selectedCell;
 	private EquipmentSubGearGridCell m_selectedSlot;
 	private EquipmentSubGearGridCell m_previousSlot;
@@ -71,6 +72,7 @@ public class ChangeSubGearPanel : ChangeGearController
 
 		prepareDataList ();
 		generateGearList ();
+		m_alternateOriginalList = m_alternateDeck != null ? new List<UserGear>(m_alternateDeck.AllGears) : null;
 		
 		UserGearDeck.DictGearPool = DictGearPool;
 		UserGearDeck.DelegateCellOnClick = delCellOnClick;
@@ -107,12 +109,16 @@ public class ChangeSubGearPanel : ChangeGearController
 		foreach (var userGearId in userGearIds)
 		{
 			// Removing the gear that sits in the selected slot first puts back the slot's original
-			// gear.
+			// gear, or empties the slot when it had none or that is the gear removed.
 			if (m_selectedSlot.UserGear != null && userGearId == m_selectedSlot.UserGear.UserGearId)
 			{
-				doSwitchSubGear (m_originalList[m_selectedSlotIdx], m_selectedDeck, null);
-				if (m_originalList[m_selectedSlotIdx] != null)
+				if (m_originalList[m_selectedSlotIdx] == null || m_originalList[m_selectedSlotIdx].UserGearId == userGearId)
 				{
+					doRemoveSubGear ();
+				}
+				else
+				{
+					doSwitchSubGear (m_originalList[m_selectedSlotIdx], m_selectedDeck, null);
 					m_gearList.Remove (m_originalList[m_selectedSlotIdx]);
 				}
 			}
@@ -476,6 +482,11 @@ public class ChangeSubGearPanel : ChangeGearController
 			tmpGear = m_originalList[i];
 			tmpCell.SetUserGear (tmpGear);
 			m_selectedDeck.AllGears[i+1] = tmpGear;
+		}
+		// A sub gear taken from the other weapon deck goes back to it too.
+		if (m_alternateOriginalList != null)
+		{
+			m_alternateDeck.AllGears = new List<UserGear>(m_alternateOriginalList);
 		}
 
 		m_selectedDeck.UpdateProperties ();

@@ -290,5 +290,47 @@ namespace Game.Tests
 			Assert.Equal(new Vector3(200f, 25f, 0f), go.transform.localPosition);
 			Assert.False(bar.RestrictWithinBounds(true));
 		}
+
+		[Fact]
+		public void CancelPutsBackTheSubGearsTakenFromEitherWeaponDeck()
+		{
+			Open();
+			OpenSlot(0);
+			string panel = OpenPanel("SubGears/Sub1");
+			Click(Cell(panel, 4));
+			Answer(true);
+			Click(panel + "CancelButton");
+			Assert.True(RunUntil(() => Shown(W + "ChangeSubGear") == null));
+			Assert.Equal(new[] { 5, 4, 0, 0, 0 }, Ids(Deck(1).AllGears));
+			panel = OpenPanel("MainGear");
+			Click(Cell(panel, 1));
+			Answer(true);
+			Click(Cell(panel, 2));
+			Answer(true);
+			Assert.Equal(new[] { 5, 0, 0, 0, 0 }, Ids(Deck(1).AllGears));
+			Click(panel + "CancelButton");
+			Assert.True(RunUntil(() => Shown(W + "ChangeMainGear") == null));
+			Assert.Equal(new[] { 1, 3, 0, 0, 0 }, Ids(DeckOf(Detail)));
+			Assert.Equal(3, Detail.SubGearInfoUIs[0].UserGear.UserGearId);
+			Assert.Equal(new[] { 5, 4, 0, 0, 0 }, Ids(Deck(1).AllGears));
+		}
+
+		[Fact]
+		public void GearsThatLeaveThePlayerLeaveTheOpenPanelsListAndSlot()
+		{
+			Open();
+			OpenSlot(4);
+			string panel = OpenPanel("MainGear");
+			Click(Cell(panel, 0));
+			Detail.GOChangeMainGear.RemoveGears(new System.Collections.Generic.List<int> { 7 });
+			Assert.Equal("0/50", Text(panel + "GearNum"));
+			Click(panel + "CancelButton");
+			Assert.True(RunUntil(() => Shown(W + "ChangeMainGear") == null));
+			Click(W + "Right");
+			panel = OpenPanel("SubGears/Sub0");
+			Detail.GOChangeSubGear.RemoveGears(new System.Collections.Generic.List<int> { 3 });
+			Assert.Equal(new[] { 1, 0, 0, 0, 0 }, Ids(DeckOf(Detail)));
+			Assert.Null(Detail.SubGearInfoUIs[0].UserGear);
+		}
 	}
 }
