@@ -331,10 +331,13 @@ public class DropItemManager : MonoBehaviour {
 
 	public ChestDropData LotteryChestItem(int chestId) {
 
-		if(chestDropRanges.ContainsKey(chestId)) {
-			// Zero entries are never picked. Chest is written onto the stored entry object itself.
+		if(chestDropRanges != null && chestDropRanges.ContainsKey(chestId)) {
+			// Zero entries are never picked; a table of zero weight picks nothing. Chest is written onto
+			// the stored entry object itself.
 			var data = (ChestDropData)chestDropRanges[chestId].Rand().data;
-			data.Chest = Database.Instance.GetChestItem(chestId);
+			if (data != null) {
+				data.Chest = Database.Instance.GetChestItem(chestId);
+			}
 			return data;
 		}
 
@@ -397,7 +400,7 @@ public class DropItemManager : MonoBehaviour {
 					var dropRange = monsterTableDropRanges[defeatTime].Rand();
 					MonsterTableDropData dropData = (MonsterTableDropData)dropRange.data;
 					
-					if(monsterDropRanges.ContainsKey(dropData.MonsterTableDropId)) {
+					if(dropData != null && monsterDropRanges.ContainsKey(dropData.MonsterTableDropId)) {
 						var monsterDropRange = monsterDropRanges[dropData.MonsterTableDropId];
 
 						UserData user = UserData.Instance;

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Golem's close attack range comes from IDLE_ACTION_TIMEOUT; other attackName values get a null
-/// move.
+/// Golem's close attack reaches 1.5 units; other attackName values get a null move.
 /// </summary>
 public class Golem : Monster
 {
@@ -12,7 +11,7 @@ public class Golem : Monster
         if (attackName == "Attack")
         {
             atk = new SimpleMonsterAttackMove(this, "attack");
-            atk.MaxAttackRange = IDLE_ACTION_TIMEOUT;
+            atk.MaxAttackRange = 1.5f;
         }
         else if (attackName == "Attack2")
         {

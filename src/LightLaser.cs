@@ -11,6 +11,8 @@ public class LightLaser : MonoBehaviour, IAABBTreeQueryCallback, ICellMapUpdatab
 	public float meshBashScale;
 
 	private float meshScaleMultiplier;
+	private float meshBasePosX;
+	private float meshBaseScaleX;
 	
 	public Transform[] moveToFrontTransforms;
 	
@@ -147,6 +149,8 @@ public class LightLaser : MonoBehaviour, IAABBTreeQueryCallback, ICellMapUpdatab
 		target = null;
 		targetDist = 0.0f;
 		
+		meshBasePosX = meshTransform.localPosition.x;
+		meshBaseScaleX = meshTransform.localScale.x;
 		scale = 0.0f;
 		SetScale(maxLength);
 		
@@ -377,13 +381,13 @@ public class LightLaser : MonoBehaviour, IAABBTreeQueryCallback, ICellMapUpdatab
 	private void LateUpdate()
 	{
 		Vector3 pos = meshTransform.localPosition;
-		// Only scale is applied to x of the mesh; meshBashScale is the length the mesh is authored
-		// at.
-		pos.x = pos.x * scale / meshBashScale;
+		// Only scale is applied to x of the mesh, from its authored x; meshBashScale is the length the
+		// mesh is authored at.
+		pos.x = meshBasePosX * scale / meshBashScale;
 		meshTransform.localPosition = pos;
 		
 		Vector3 scaleVec = meshTransform.localScale;
-		scaleVec.x = scaleVec.x * meshScaleMultiplier;
+		scaleVec.x = meshBaseScaleX * meshScaleMultiplier;
 		meshTransform.localScale = scaleVec;
 	}
 }

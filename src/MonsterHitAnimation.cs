@@ -229,11 +229,13 @@ public class MonsterHitAnimation :
 		boxI = map.GetDirection2D(worldExtentsX / extentsX);
 		boxJ = map.GetDirection2D(worldExtentsY / extentsY);
 		
-		Vector2 boxMin = boxCenter - boxI * extentsX - boxJ * extentsY;
-		Vector2 boxMax = boxCenter + boxI * extentsX + boxJ * extentsY;
+		// The bound's half size takes each axis' reach on x and y, so a turned box keeps all four
+		// corners inside it.
+		Vector2 boxHalf = new Vector2(Mathf.Abs(boxI.x) * extentsX + Mathf.Abs(boxJ.x) * extentsY, Mathf.Abs(boxI.y) * extentsX + Mathf.Abs(boxJ.y) * extentsY);
+		Vector2 boxMin = boxCenter - boxHalf;
+		Vector2 boxMax = boxCenter + boxHalf;
 		
-		// A mirrored or rotated node can flip the axes, so the corners are reordered to keep min
-		// below max.
+		// Min stays below max; the swaps only keep that order.
 		if (boxMin.x > boxMax.x)
 		{
 			float tempX = boxMin.x;

@@ -35,9 +35,8 @@ public class SampleHoming_HomingGhost_old01 : MonoBehaviour
 
 		dest = Mathf.Atan2(this.target_pos.y-this.transform.position.y, this.target_pos.x-this.transform.position.x);
 
-		// The turn rate accumulates every frame and nothing resets it, so the rotation keeps
-		// speeding up.
-		rotate_velocity += this.GetRotateTowardsSide(current ,dest) * this.speed_rotate_deg * Mathf.Deg2Rad;
+		// Turns speed_rotate_deg degrees a frame toward the target, the shorter way.
+		rotate_velocity = this.GetRotateTowardsSide(current ,dest) * this.speed_rotate_deg * Mathf.Deg2Rad;
 	    current += rotate_velocity;//各種計算を行った後、最終的な角度を反映して方向ベクトルに反映する。
 
 		this.speed_vec.x = Mathf.Cos(current);

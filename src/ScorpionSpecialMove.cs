@@ -45,6 +45,7 @@ public class ScorpionSpecialMove : SimpleMonsterAttackMove {
 			Vector2 playerPos = player.GetPosition();
 			targetX = monster.ClampInMoveXRange(playerPos.x);
 			digTime = Mathf.Abs(targetX - startX)/digSpeed;
+			digCurTime = 0;
 		}
 	}
 

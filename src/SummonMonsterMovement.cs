@@ -163,7 +163,7 @@ public class SummonMonsterMovement : ObjectMovement {
     if (isActive) {
       cutDepth = minCut;
       map.UpdateDepth(charId, cutDepth);
-      minStandDepth = newCutDepth;
+      minStandDepth = newMinStandDepth;
     }
  
     nextPosition = map.GetPosition3D(body.position, this.depth);

@@ -13,8 +13,8 @@ public class Treant : Monster {
     MonsterAttackMove attackMove = null;
     if (attackName == "Attack") {
       attackMove = new SimpleMonsterAttackMove(this, "attack");
-      // The attack range reuses the IDLE_ACTION_TIMEOUT value.
-      attackMove.MaxAttackRange = IDLE_ACTION_TIMEOUT;
+      // The close attack reaches 1.5 units.
+      attackMove.MaxAttackRange = 1.5f;
     } else if (attackName == "Attack2") {
       attackMove = new SimpleMonsterAttackMove(this, "attack2");
       attackMove.MaxAttackRange = 2.5f;

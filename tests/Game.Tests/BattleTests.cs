@@ -261,5 +261,22 @@ namespace Game.Tests
 			Run(0.5f);
 			Assert.False(cover.background.activeSelf);
 		}
+
+		[Fact]
+		public void TheScorpionTurnedWhileDiggingSlidesOnFromWhereItIs()
+		{
+			StartBattle();
+			m_golem.gameObject.SetActive(false);
+			StillMonster monster = AddStill(9);
+			var dig = new ScorpionSpecialMove(monster, "dive", "up");
+			dig.Start();
+			Run(0.5f);
+			for (int i = 0; i < 10; i++) { dig.Update(); Engine.Step(Step); }
+			float x = monster.GetPosition().x;
+			dig.EndRotate();
+			dig.Update();
+			Assert.Equal("dive", State(monster));
+			Assert.InRange(x - monster.GetPosition().x, 0f, 0.36f);
+		}
 	}
 }

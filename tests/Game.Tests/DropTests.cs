@@ -135,6 +135,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void NoChestTableOrTablesOfZeroWeightDropNothing()
+		{
+			DropItemManager drops = new GameObject("Drops").AddComponent<DropItemManager>();
+			var battle = new BattleData(new FieldData(1, new List<BattleData.MapMonster> { new BattleData.MapMonster() }));
+			battle.field.MapDatas[0] = new MapData();
+			drops.Init(null, battle, null);
+			Assert.Null(drops.LotteryChestItem(1));
+			battle.field.MapDatas[0] = new MapData {
+				chestDropData = new[] { new ChestDropData { ItemId = 1 } },
+				monsterTableDropData = new[] { new MonsterTableDropData { MonsterTableDropId = 7, DefeatedTimeType = 1 } },
+				monsterDropData = new[] { Drop(1, 7, 1) },
+			};
+			drops.Init(null, battle, null);
+			Assert.Null(drops.LotteryChestItem(1));
+			Assert.Null(drops.LotteryMonsterChest(0, 1));
+		}
+
+		[Fact]
 		public void EditorRulesAndPickupSpin()
 		{
 			DropItemManager drops = new GameObject("Drops").AddComponent<DropItemManager>();

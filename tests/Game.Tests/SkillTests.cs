@@ -110,9 +110,13 @@ namespace Game.Tests
 			int hp = m_target.GetHP();
 			Input.Press(KeyCode.S);
 			Assert.True(RunUntil(() => Effect("LightLaser") != null));
+			// A mesh authored at x 0.5, scale 1 and length 1 keeps its place and size to the beam's length.
+			Transform mesh = Effect("LightLaser").transform.Find("root/mesh");
+			mesh.localPosition = new Vector3(0.5f, 0, 0);
 			Run(0.3f);
 			float length = Effect("LightLaser").transform.Find("root/beam").GetComponent<ParticleSystemRenderer>().lengthScale;
 			Assert.Equal(m_target.movement.GetAABB().min.x - 3f, length, 3);
+			Assert.Equal(new[] { length / 2, length }, new[] { mesh.localPosition.x, mesh.localScale.x });
 			Run(2f);
 			Assert.Equal(hp - 3 * m_perHit, m_target.GetHP());
 		}
@@ -208,6 +212,22 @@ namespace Game.Tests
 			ActiveSkillDamageDealer dealer = new ActiveSkillPercentWithPercentAttributeBenefitDamageDealder(150, 100);
 			Assert.Equal(67.5f, dealer.GetDamage(null, 45));
 			Assert.Equal(45f, new ActiveSkillDamageDealer().GetDamage(null, 45));
+		}
+
+		[Fact]
+		public void AHitAnimationWhoseNodeIsTurnedHitsAMonsterInsideItsTurnedBox()
+		{
+			Battle(1107, 4.5f);
+			Input.Press(KeyCode.S);
+			Assert.True(RunUntil(() => Effect("MonsterHitAnimation") != null));
+			MonsterHitAnimation hit = Effect("MonsterHitAnimation").GetComponent<MonsterHitAnimation>();
+			// A 4 × 4 square about the node, turned 45°: it reaches 2.83 to each side.
+			hit.center = Vector2.zero;
+			hit.size = new Vector2(4, 4);
+			hit.collideNode.localRotation = Quaternion.Euler(0, 0, 45);
+			int hp = m_target.GetHP();
+			Run(3f);
+			Assert.Equal(hp - m_perHit, m_target.GetHP());
 		}
 	}
 }
