@@ -221,10 +221,10 @@ namespace Game.Tests
 			Input.Press(KeyCode.S);
 			Assert.True(RunUntil(() => Effect("MonsterHitAnimation") != null));
 			MonsterHitAnimation hit = Effect("MonsterHitAnimation").GetComponent<MonsterHitAnimation>();
-			// A 4 × 4 square about the node, turned 45°: it reaches 2.83 to each side.
+			// A 4 × 4 square about the node, turned -45°: it reaches 2.83 to each side.
 			hit.center = Vector2.zero;
 			hit.size = new Vector2(4, 4);
-			hit.collideNode.localRotation = Quaternion.Euler(0, 0, 45);
+			hit.collideNode.localRotation = Quaternion.Euler(0, 0, -45);
 			int hp = m_target.GetHP();
 			Run(3f);
 			Assert.Equal(hp - m_perHit, m_target.GetHP());
