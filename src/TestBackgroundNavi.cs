@@ -23,6 +23,8 @@ public class TestBackgroundNavi : MonoBehaviour {
 
     public StageMode stageMode = StageMode.None;
     private int current_index;
+    private Material top_block_m;
+    private Material side_block_m;
 
     // Use this for initialization
     void Start () {
@@ -80,9 +82,11 @@ public class TestBackgroundNavi : MonoBehaviour {
         }
 
         // New materials are built on every call, one shared per group so all blocks in a group
-        // tile alike.
-        Material top_block_m = new Material("top_block");
-        Material side_block_m = new Material("side_block");
+        // tile alike. The previous pair is destroyed.
+        Destroy(top_block_m);
+        Destroy(side_block_m);
+        top_block_m = new Material("top_block");
+        side_block_m = new Material("side_block");
 
         top_block_m.shader = Shader.Find("Unlit/Transparent");
         top_block_m.SetTexture("_MainTex", texes_block[current_index]);

@@ -185,6 +185,7 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
         if (Prefab_Aura_Clone != null)
         {
             Destroy(Prefab_Aura_Clone);
+            Prefab_Aura_Clone = null;
         }
 
         Set_Aura = true;
@@ -195,6 +196,7 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
             if (E_Prefab_Clone[i] != null)
             {
                 Destroy(E_Prefab_Clone[i]);
+                E_Prefab_Clone[i] = null;
             }
             E_Set_Effect[i] = true;
             // E_Time is set to 0 again at spawn, so this value only matters before the effect
@@ -207,6 +209,7 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
             if (P_Prefab_Clone[i] != null)
             {
                 Destroy(P_Prefab_Clone[i]);
+                P_Prefab_Clone[i] = null;
             }
             P_Move_X[i] = MyProjectile[i].Start_Velocity.x;
             P_Move_Y[i] = MyProjectile[i].Start_Velocity.y;
@@ -230,10 +233,9 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
             Player_AnimTime = 0;
         }
 
-        // The target comes from the current size before the reset below, so a restart during a
-        // zoom adds the offset to a part-zoomed size. The camera then eases from the default size
-        // toward it.
-        Target_CameraSize = Test_Camera.orthographicSize + _OrthographicSize_float;
+        // The target comes from the default size, so a restart during a zoom aims at the same size.
+        // The camera then eases from the default size toward it.
+        Target_CameraSize = Default_CameraSize + _OrthographicSize_float;
         Test_Camera.orthographicSize = Default_CameraSize;
     }
 
@@ -374,7 +376,8 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
                             temp_scale = new Vector3(1.0f, 1.0f, 1.0f);
                         }
                         Prefab_Aura_Clone = Make_Effect(Effect_Aura_Prefab, Aura_Transform, Aura_Rotate, temp_scale);
-                        Aura_State = 1;
+                        if (Prefab_Aura_Clone != null)
+                            Aura_State = 1;
                     }
                     break;
 
@@ -388,8 +391,7 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
                     }
                     break;
                 case 2:
-                    // This reads an Animator on the aura clone with no null check in the else path
-                    // below.
+                    // An aura without an Animator takes the else path and is removed at once.
                     Animator tempAnim = Prefab_Aura_Clone.GetComponent<Animator>();
                     if (tempAnim != null && End_Aura_Effect_Frame != 0)
                     {
@@ -407,7 +409,7 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
                     }
                     else
                     {
-                        float length = tempAnim.GetCurrentAnimatorStateInfo(0).length;
+                        float length = tempAnim != null ? tempAnim.GetCurrentAnimatorStateInfo(0).length : 0.0f;
                         Destroy(Prefab_Aura_Clone, length);
                         Set_Aura = false;
                         Aura_State = 3;
@@ -453,15 +455,15 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
                         Vector3 temp_scale = new Vector3(1.0f, 1.0f, 1.0f);
                         if (TurnFlagment == true)
                         {
-                            temp_scale = new Vector3(-1.0f, 1.0f, 1.0f) + Effect[i].offset_scale;
+                            temp_scale = Vector3.Scale(new Vector3(-1.0f, 1.0f, 1.0f), new Vector3(1.0f, 1.0f, 1.0f) + Effect[i].offset_scale);
                         }
                         else
                         {
                             temp_scale = new Vector3(1.0f, 1.0f, 1.0f) + Effect[i].offset_scale;
                         }
 
-                        // Flipped scale is (-1,1,1) plus offset_scale, so an offset_scale of zero
-                        // keeps the clone at unit size.
+                        // Scale is (1,1,1) plus offset_scale, mirrored on x when flipped, so an
+                        // offset_scale of zero keeps the clone at unit size.
                         E_Prefab_Clone[i] = Make_Effect(Effect[i].Prefab, E_Transform[i] + Effect[i].offset_pos, temp_rotate, temp_scale);
 
                         if (Effect[i].End_Frame != 0)
@@ -550,7 +552,7 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
                         Vector3 temp_scale = new Vector3(1.0f, 1.0f, 1.0f);
                         if (TurnFlagment == true)
                         {
-                            temp_scale = new Vector3(-1.0f, 1.0f, 1.0f) + MyProjectile[i].offset_scale;
+                            temp_scale = Vector3.Scale(new Vector3(-1.0f, 1.0f, 1.0f), new Vector3(1.0f, 1.0f, 1.0f) + MyProjectile[i].offset_scale);
                         }
                         else
                         {

@@ -73,21 +73,19 @@ public class TestHitAttacher : MonoBehaviour
             // so it persists.
             HitEffect_Random_pos = new Vector3(1.0f * Random.Range(-1.0f, 1.0f), 1.0f * Random.Range(-1.0f, 1.0f), 0.0f);
         }
-        // The spawn position gets HitEffect_offset_pos added here and again in the caller's
-        // argument, so it counts twice.
-        Make = Instantiate(InitPrefab, InitTransForm + HitEffect_offset_pos + HitEffect_Random_pos, Quaternion.identity) as GameObject;
+        // HitEffect_offset_pos is already in the caller's argument.
+        Make = Instantiate(InitPrefab, InitTransForm + HitEffect_Random_pos, Quaternion.identity) as GameObject;
 
         Make.transform.eulerAngles = offset_angle;
         Make.transform.localScale = offset_scale;
         if (TurnFlagment == true)
         {
-            // Rotation replaces the eulerAngles set above, so offset_angle has no effect on the
-            // result.
-            Make.transform.rotation = Quaternion.Euler(0, 180, 0);
+            // Turned about y on top of offset_angle, to face the other way.
+            Make.transform.rotation = Quaternion.Euler(0, 180, 0) * Quaternion.Euler(offset_angle);
         }
         else
         {
-            Make.transform.rotation = Quaternion.Euler(0, 0, 0);
+            Make.transform.rotation = Quaternion.Euler(offset_angle);
         }
         return Make;
     }
@@ -163,9 +161,6 @@ public class TestHitAttacher : MonoBehaviour
                 //적 동작 변화 후 애니메이션 끝나는 시간
                 if (Start_HitEffect_Frame == ActionTime)
                 {
-                    // Captured before the crossfade, so AnimationLength uses the length of the
-                    // state that was playing.
-                    AnimatorStateInfo tempInfo = test_animator.GetCurrentAnimatorStateInfo(0);
                     switch (DamageActionType)
                     {
                         case 0:
@@ -178,6 +173,8 @@ public class TestHitAttacher : MonoBehaviour
                             test_animator.CrossFade("receiving damage1", 0.01f);
                             break;
                     }
+                    // Read after the crossfade, so AnimationLength uses the damage reaction.
+                    AnimatorStateInfo tempInfo = test_animator.GetCurrentAnimatorStateInfo(0);
                     // For example, a 1 s state with Return_Time 0.5 gives 45 frames. Case 2 resets
                     // ActionTime, so these frames count after the last hit.
                     AnimationLength = tempInfo.length * 30.0f + Return_Time * 30.0f;
@@ -223,16 +220,16 @@ public class TestHitAttacher : MonoBehaviour
             case 2:
                 for (int i = 0; i < Combo_Max; i++)
                 {
-                    // Every slot up to Combo_Max must hold a clone here. A missing prefab leaves
-                    // null and this line throws.
+                    // A missing prefab leaves the slot null: nothing to remove.
+                    if (Prefab_HitEffect_Clone[i] == null)
+                        continue;
                     Animator renderer = Prefab_HitEffect_Clone[i].GetComponent<Animator>();
                     if (renderer != null)
                     {
                         float length = renderer.GetCurrentAnimatorStateInfo(0).length;
                         if (i > 0)
                         {
-                            // The two Destroy calls on one object both count; the one with the
-                            // shorter delay, the one without clip length, removes it first.
+                            // With an Animator the delay includes its clip length.
                             Destroy(Prefab_HitEffect_Clone[i], Combo[i - 1] / 30.0f + length + HitEffect_remove_delay_Sec);
                         }
                         else
@@ -240,7 +237,7 @@ public class TestHitAttacher : MonoBehaviour
                             Destroy(Prefab_HitEffect_Clone[i], Start_HitEffect_Frame / 30.0f + length + HitEffect_remove_delay_Sec);
                         }
                     }
-                    if (i > 0)
+                    else if (i > 0)
                     {
                         Destroy(Prefab_HitEffect_Clone[i], Combo[i - 1] / 30.0f + HitEffect_remove_delay_Sec);
                     }

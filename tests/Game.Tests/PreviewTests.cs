@@ -134,5 +134,35 @@ namespace Game.Tests
 			Frames(2);
 			Assert.Equal("idle", player.m_animator.stateName);
 		}
+
+		[Fact]
+		public void RestartOnFrameZeroSpawnsAgainMirroredAtSizeAndAuraWithoutAnimatorGoes()
+		{
+			Open();
+			TestEffectAttacher_TypeE typeE = Part("Attacker").GetComponent<TestEffectAttacher_TypeE>();
+			typeE.Effect_Aura_Prefab = new GameObject("Plain");
+			typeE.Effect[0].Start_Frame = 0;
+			typeE.Effect[0].offset_scale = new Vector3(1, 0, 0);
+			Key(KeyCode.LeftArrow);
+			Key(KeyCode.P);
+			Key(KeyCode.P);
+			Assert.Equal(1, Count("Slash(Clone)"));
+			Assert.Equal(-2f, Engine.Roots().First(o => o.name == "Slash(Clone)" && o.activeInHierarchy).transform.localScale.x);
+			Frames(3);
+			Assert.Equal(0, Count("Plain(Clone)"));
+		}
+
+		[Fact]
+		public void HitEffectAtItsOffsetAndDummyReturnsWithoutHitPrefab()
+		{
+			Open();
+			Key(KeyCode.P);
+			Frames(10);
+			Assert.Equal(new Vector3(3, 0.5f, 0), Engine.Roots().First(o => o.name == "Hit(Clone)").transform.position);
+			Part("Dummy").GetComponent<TestHitAttacher>().HitEffect_Prefab = null;
+			Key(KeyCode.P);
+			Frames(60);
+			Assert.Equal("idle", State("Dummy/body"));
+		}
 	}
 }
