@@ -97,9 +97,8 @@ public class AvatarPointList : EncyclopediaList
 				userAvatarPoint = avatarData["AvatarPoint"];
 			}
 
-			// Only an exact match counts as unlocked here, so a user above the requirement sorts
-			// with the locked entries.
-			if(userAvatarPoint == avatarPoint) {
+			// Unlocked once the user's points reach the requirement, as the display counts it.
+			if(userAvatarPoint >= avatarPoint) {
 				unLockEntries.Add(entry);
 			} else {
 				lockEntries.Add(entry);

@@ -37,14 +37,12 @@ public class ExchangeMaterialItemIcon : MonoBehaviour {
 		// Same red as the "dc0000" used for a zero remaining count.
 		Color redColor = new Color(220.0f/255.0f, 0f, 0f);
 
-		// The colour and overlay are only ever switched on here, never back, so reusing an icon
-		// for a lower need keeps them.
-		NeedLabel.color = (need > have? redColor: NeedLabel.color);
+		// The colour and overlay are set on every update, so a reused icon shows no shortage it no
+		// longer has.
+		NeedLabel.color = (need > have? redColor: Color.white);
 
-		if (need > have) {
-			if (GOOverlayNotEnough != null) {
-				GOOverlayNotEnough.SetActive(true);
-			}
+		if (GOOverlayNotEnough != null) {
+			GOOverlayNotEnough.SetActive(need > have);
 		}
 	}
 

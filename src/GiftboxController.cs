@@ -169,12 +169,17 @@ public class GiftboxController : StackControllerGenerics
     /// <summary>
     /// Only the screen on top of the stack may claim. A single claim is checked against storage
     /// limits first; a bulk claim skips that check. The bulk button's collider, disabled by
-    /// OnClaimBulk, is re-enabled on a successful reply or a failed local check.
+    /// OnClaimBulk, is re-enabled on any reply, a failed local check or when this screen is not on
+    /// top; a failed reply shows the claim error.
     /// </summary>
     void ClaimGift(List<GiftboxRemote.GiftItem> items, bool isBulkClaim)
     {
         BoxCollider bc = claimBulk.gameObject.GetComponent<BoxCollider>();
-        if (PeekTop() != this) return;
+        if (PeekTop() != this)
+        {
+            bc.enabled = true;
+            return;
+        }
 
         if (isBulkClaim || VerifyClaimingGift(items))
         {
@@ -194,10 +199,14 @@ public class GiftboxController : StackControllerGenerics
             {
                 LoadingViewController.Hide(true);
                 isDirtyClaimedTab = isDirtyUnclaimedTab = true;
+                bc.enabled = true;
                 if (status.success)
                 {
-                    bc.enabled = true;
                     ClaimResultHandler(items, answer, isBulkClaim);
+                }
+                else
+                {
+                    ClaimErrorHandler();
                 }
             });
         }
@@ -272,7 +281,6 @@ public class GiftboxController : StackControllerGenerics
     {
         UserData.Instance.Model.HomeInfo.NewGiftNum -= response.ClaimedGiftIds.Count;
         UserData.Instance.SyncUserItem(response.UserItems);
-        UserData.Instance.SyncAvatars(response.UserAvatars, UserData.SyncDataType.KeepInstance);
         UserData.Instance.SyncMonsters(response.UserMonsters);
         UserData.Instance.SyncEvolutionItems(response.UserEvolutionItems);
         UserData.Instance.SyncExchangeMaterials(response.CollectExchangeItem);
@@ -330,7 +338,7 @@ public class GiftboxController : StackControllerGenerics
                 foreach (GearSummonRemote.ResultAvatar item in response.AvatarPoints)
                 {
                     // Only avatars whose points reached the requirement count. The ownership
-                    // lookup must run before the SyncAvatars call below adds them, or no avatar
+                    // lookup must run before the SyncAvatars calls below add them, or no avatar
                     // would ever be reported as new. Duplicates are dropped.
                     if (item.AvatarPoint >= item.NeedAvatarPoint)
                     {
@@ -365,6 +373,7 @@ public class GiftboxController : StackControllerGenerics
                 });
             }
         }
+        UserData.Instance.SyncAvatars(response.UserAvatars, UserData.SyncDataType.KeepInstance);
 
         isDirty = true;
     }

@@ -43,7 +43,7 @@ public class MissionListUI : MonoBehaviour
 
 	public void SetData(List<MissionRemote.Mission> missionList)
 	{
-		m_missionList = missionList;
+		m_missionList = missionList ?? new List<MissionRemote.Mission>();
 		m_isDirty = true;
 		UI_UpdateNotificationIcons();
 	}
@@ -176,7 +176,6 @@ public class MissionListUI : MonoBehaviour
 		MissionRemote.MissionRewards rewards = response.MissionReward;
 		
 		UserData.Instance.SyncUserItem(rewards.UserItems);
-		UserData.Instance.SyncAvatars(rewards.UserAvatars, UserData.SyncDataType.Overwrite);
 		UserData.Instance.SyncGears(rewards.UserGears);
 		UserData.Instance.SyncMonsters(rewards.UserMonsters);
 		UserData.Instance.SyncExchangeMaterials(rewards.CollectExchangeItem);
@@ -217,6 +216,8 @@ public class MissionListUI : MonoBehaviour
 			}
 			UserData.Instance.SyncAvatars(resultAvatarList, UserData.SyncDataType.KeepInstance);
 		}
+		// Synced after the ownership lookup above, so an avatar that arrives here is still reported as new.
+		UserData.Instance.SyncAvatars(rewards.UserAvatars, UserData.SyncDataType.Overwrite);
 
 		// Walks backwards and moves each claimed mission to the end of the list, so claimed rows
 		// sort below the others. Only IDs the server confirmed are marked.

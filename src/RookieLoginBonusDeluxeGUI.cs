@@ -61,7 +61,7 @@ public class RookieLoginBonusDeluxeGUI : PopupGUINode
 		
 		yield return www;
 		
-		if(www.bytesDownloaded > 0)
+		if(www.error == null && www.bytesDownloaded > 0)
 		{
 			// Only network downloads are written; a load from the cached file finds the file
 			// already there.

@@ -97,8 +97,8 @@ public class RookieLoginBonusGUI : PopupGUINode
 			}
 		}
 
-		// If no entry matches CurrentDayId, m_currentRewardUI keeps its previous value and
-		// PlayReceiveAnim may act on a null.
+		// If no entry matches CurrentDayId, m_currentRewardUI keeps its previous value, null or
+		// destroyed with the old rows, and PlayReceiveAnim plays nothing.
 		StartCoroutine(StartAnim());
 	}
 	
@@ -123,7 +123,10 @@ public class RookieLoginBonusGUI : PopupGUINode
 
 	void PlayReceiveAnim()
 	{
-		m_currentRewardUI.PlayReceiveAnim();
+		if(m_currentRewardUI != null)
+		{
+			m_currentRewardUI.PlayReceiveAnim();
+		}
 	}
 
 	void PlayNextRewardAnim()

@@ -34,9 +34,8 @@ public class SugorokuCachedData : PersistantModel
         if (String.IsNullOrEmpty(TitleAnimTime))
             return false;
 
-        // Only the day of the year is compared, so the same calendar day in a different year also
-        // counts as already played.
-        return DateTime.Parse(TitleAnimTime).DayOfYear == currentDate.DayOfYear;
+        // The whole date is compared, so the same calendar day in a different year does not count.
+        return DateTime.Parse(TitleAnimTime).Date == currentDate.Date;
     }
 
     public void SetTitleAnimTime(DateTime currentDate)

@@ -91,6 +91,7 @@ public class SugorokuRewardContentPopup : PopupGUINode
 		this.gachaTicketSprite.gameObject.SetActive(false);
 		this.chestSprite.gameObject.SetActive(false);
 		this.avatarInfoObj.gameObject.SetActive(false);
+		this.avatarNoExistInfoObj.SetActive(false);
 		// Turned back on here because UpdateAvatarPoint hides it for gear rewards and nothing else
 		// re-enables it.
 		this.descLabel.gameObject.SetActive(true);

@@ -170,6 +170,46 @@ namespace Game.Tests
 			}
 			Assert.Equal(Database.Instance.GetTicketData(1).Name, info.GetItemUnit());
 		}
+
+		[Fact]
+		public void AFailedClaimSaysSoAndLeavesClaimAllWorking()
+		{
+			BootToHome(data => data["Errors"] = JObject.Parse("{\"api/Gift/Claim\": {\"Code\": 503, \"Message\": \"down\"}}"));
+			Click(HomeUI + "GiftButton");
+			Assert.True(RunUntil(() => Find(GiftRow(0)) != null));
+			Click(Gifts + "Unclaimed/Present/ClaimAllButton");
+			Assert.True(RunUntil(() => Box() != null));
+			Assert.Equal(Localizer.Instance.Get("GIFT_CLAIMED_FAIL_NOTE"), Box().messageLabel.text);
+			Assert.True(Find(Gifts + "Unclaimed/Present/ClaimAllButton").GetComponent<BoxCollider>().enabled);
+		}
+
+		[Fact]
+		public void AnAvatarGivenTwiceInOneClaimIsStillShownAsNew()
+		{
+			BootToHome(data => ((JArray)data["Gifts"]["UnclaimedGifts"]).Add(JObject.Parse("{\"GiftId\": 7, \"EquipCategory\": 6, \"EquipId\": 2, \"EquipNum\": 1, \"ArrivedDate\": 0}")));
+			Click(HomeUI + "GiftButton");
+			Assert.True(RunUntil(() => Find(GiftRow(0)) != null));
+			Click(Gifts + "Unclaimed/Present/ClaimAllButton");
+			Assert.True(RunUntil(() => Box() != null));
+			Click(Box().okButton);
+			Assert.NotNull(Find(Roots + "GearSummonGotAvatarPopup"));
+			Assert.Equal(2, UserData.Instance.Model.Avatar.Find(a => a.AvatarId == 2).AvatarPoint);
+		}
+
+		[Fact]
+		public void MissionListTakesANullListAsEmptyAndABannerErrorIsNotCached()
+		{
+			BootToHome();
+			Click(HomeUI + "MissionButton");
+			Home.missionList.SetData(null);
+			Frames(1);
+			Assert.True(Home.missionList.noItemRootObj.activeSelf);
+
+			string url = "http://cdn.example/images/missing.png", cached = Path.Combine(Application.temporaryCachePath, CryptoTools.SuperFastHash64(url) + ".png");
+			Gui.LoadPopup<RookieLoginBonusDeluxeGUI, RookieLoginBonusDeluxeGUI.RookieLoginBonusDeluxeGUILoader>(RookieLoginBonusDeluxeGUI.GUI_NAME).SetImageUrl(url);
+			Assert.True(RunUntil(() => File.Exists(cached) || Server.Requests.Count(r => r.Contains("missing.png")) > 1));
+			Assert.False(File.Exists(cached));
+		}
 	}
 }
 
