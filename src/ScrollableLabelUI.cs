@@ -67,6 +67,7 @@ public class ScrollableLabelUI : MonoBehaviour
 		m_scrollTime = 4f * (m_clipSize / 520f);
 		
 		iTween.Stop(m_textLabelTrans.gameObject);
+		StopAllCoroutines();
 
 		m_curPos = 0;
 		strBuilder.Length = 0;
@@ -94,8 +95,8 @@ public class ScrollableLabelUI : MonoBehaviour
 		// Target x puts the text's right end at the clip's right edge.
 		float desPos = -m_textSizeDiff - m_clipSize/2;
 		Vector3 v = m_textLabelTrans.localPosition;
-		// Reached the end, or no scrolling needed: snap back, then wait for typing before calling
-		// onFinishMove.
+		// Reached the end, or no scrolling needed: snap back, stop scrolling until the next SetText,
+		// then wait for typing before calling onFinishMove.
 		if(v.x == desPos || m_textSize.x <= m_clipSize)
 		{
 			if(m_alignCenter)
@@ -115,6 +116,7 @@ public class ScrollableLabelUI : MonoBehaviour
 			}
 			m_textLabelTrans.localPosition = v;
 			m_cooldownTime = COOL_DOWN_DURATION;
+			m_scrollTime = 0f;
 			
 			StartCoroutine(YieldFinish());
 		}

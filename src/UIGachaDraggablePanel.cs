@@ -35,6 +35,7 @@ public class UIGachaDraggablePanel : UIDraggablePanel
         // Dragging cancels any running snap spring so the finger takes control at once.
         SpringPanel sp = GetComponent<SpringPanel>();
         if (sp != null) sp.enabled = false;
+        mSnapping = false;
     }
 
     void LateUpdate()
@@ -303,7 +304,7 @@ public class UIGachaDraggablePanel : UIDraggablePanel
         {
             Vector3 mDesiredCenterOffset = new Vector3(-mCurCenterOffset, 0);
             // The immediate path resets motion and updates layout at once; otherwise a spring
-            // animates the panel and clears mSnapping when it finishes.
+            // animates the panel, and when it finishes clears mSnapping and reports the centre item.
             if (immediatly)
             {
                 MoveRelative(mDesiredCenterOffset);
@@ -319,8 +320,6 @@ public class UIGachaDraggablePanel : UIDraggablePanel
                 var sp = SpringPanel.Begin(mPanel.gameObject, mTrans.localPosition + mDesiredCenterOffset, 6);
                 sp.onUpdated = OnUpdateSnap;
                 sp.onFinished = OnFinishedSpring;
-                if (onFinishedSnaping != null)
-                    onFinishedSnaping.Invoke(mCenterTrans.gameObject);
             }
         }
     }
@@ -328,6 +327,8 @@ public class UIGachaDraggablePanel : UIDraggablePanel
     void OnFinishedSpring()
     {
         mSnapping = false;
+        if (onFinishedSnaping != null)
+            onFinishedSnaping.Invoke(mCenterTrans.gameObject);
     }
 
     public void SnapToCenter(Transform t)

@@ -126,6 +126,12 @@ public class UIPageTable : MonoBehaviour
             return;
         }
 
+        // Old pages leave the container first, so a rescan of its children never takes them for items.
+        foreach (GameObject oldPage in listPages)
+        {
+            oldPage.transform.parent = null;
+            Destroy(oldPage);
+        }
         listPages.Clear();
 
         int pageCol = pageColumns;
@@ -152,8 +158,8 @@ public class UIPageTable : MonoBehaviour
         float reposStart = Time.time;
         for (int i = 0, index = 0; i < numPages; ++i)
         {
-            // New pages are added on each call and the old page objects are not removed here,
-            // although listPages itself is reset.
+            // New pages are built on each call; the items move into them from the old pages, which
+            // are destroyed above.
             GameObject page = NGUITools.AddChild(itemContainer);
             page.name = "Table " + i;
 

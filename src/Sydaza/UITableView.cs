@@ -134,7 +134,7 @@ namespace Sydaza
                     updatedCell.currentOffset = firstCell.currentOffset;
                     while (index != updatedCell.cellIndex)
                     {
-                        updatedCell.currentOffset += direction * this.tableViewGetCellHeightAtIndex(this, index);
+                        updatedCell.currentOffset += direction * this.tableViewGetCellHeightAtIndex(this, (direction > 0f) ? index : (index - 1));
                         index += ((int) direction) * 1;
                     }
                 }
@@ -580,7 +580,7 @@ namespace Sydaza
                 float offset = firstOffset;
                 while (baseIndex != toSnapToCellIndex)
                 {
-                    offset += direction * this.tableViewGetCellHeightAtIndex(this, baseIndex);
+                    offset += direction * this.tableViewGetCellHeightAtIndex(this, (direction > 0f) ? baseIndex : (baseIndex - 1));
                     baseIndex += ((int) direction) * 1;
                 }
                 Vector3 delta = new Vector3(0f, offset, 0f) - this.contentOffset;
@@ -689,7 +689,7 @@ namespace Sydaza
                 if ((lastOffset < bottomLimit) && !removedAtBottom)
                 {
                     offset = lastOffset + lastHeight;
-                    while ((offset < bottomLimit) && (index >= 0))
+                    while ((offset < bottomLimit) && (index < (numberOfCells - 1)))
                     {
                         offset += this.tableViewGetCellHeightAtIndex(this, ++index);
                         // The index check stops creation at the end of the list.
@@ -703,7 +703,7 @@ namespace Sydaza
                 if ((firstOffset > topLimit) && !removedAtTop)
                 {
                     offset = firstOffset;
-                    while ((offset > (topLimit - firstHeight)) && (index >= 0))
+                    while ((offset > (topLimit - firstHeight)) && (index > 0))
                     {
                         offset -= this.tableViewGetCellHeightAtIndex(this, --index);
                         if ((index >= 0) && (offset < bottomLimit) && (index < numberOfCells))
@@ -726,7 +726,7 @@ namespace Sydaza
                 int lastIndex = this.cells[this.cells.Count - 1].cellIndex;
                 int firstIndex = this.cells[0].cellIndex;
                 int visibleRange = lastIndex - firstIndex;
-                float sliderValue = ((float) firstIndex) / ((float) ((this.numberOfCells - visibleRange) - 1));
+                float sliderValue = ((float) firstIndex) / ((float) Mathf.Max(1, (this.numberOfCells - visibleRange) - 1));
                 this.slider.sliderValue = sliderValue;
             }
         }

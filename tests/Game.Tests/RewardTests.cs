@@ -170,6 +170,20 @@ namespace Game.Tests
 			}
 			Assert.Equal(Database.Instance.GetTicketData(1).Name, info.GetItemUnit());
 		}
+
+		[Fact]
+		public void RookieDescriptionReportsTheEndOfItsMoveOncePerText()
+		{
+			BootToHome();
+			Click(HomeUI + "LoginBonusButton");
+			Assert.True(RunUntil(() => Text(Rookie + "DescriptionClip/Description") == UserData.Instance.Model.HomeInfo.RookieLoginBonus.Desc));
+			ScrollableLabelUI label = Find(Rookie + "DescriptionClip/Description").GetComponent<ScrollableLabelUI>();
+			int finished = 0;
+			label.onFinishMove = () => finished++;
+			label.SetText("Hi");
+			Frames(150);
+			Assert.Equal(1, finished);
+		}
 	}
 }
 
@@ -221,6 +235,49 @@ namespace Game.Tests
 			table.Flush();
 			Assert.Null(table.GetCellWithIndex(snapped.cellIndex));
 			Assert.NotNull(table.dequeReusableTableViewCell("Row"));
+		}
+
+		/// <summary>A table of rows of the given heights (a row outside them throws) in a clip 400 high.</summary>
+		static Sydaza.UITableView HeightsTable(params float[] heights)
+		{
+			var go = new GameObject("Table");
+			go.AddComponent<UIPanel>().clipRange = new Vector4(0, 0, 900, 400);
+			var table = go.AddComponent<Sydaza.UITableView>();
+			table.tableViewNumberOfCells = t => heights.Length;
+			table.tableViewGetCellHeightAtIndex = (t, i) => heights[i];
+			table.tableViewCellAtIndex = (t, i) => t.dequeReusableTableViewCell() ?? new GameObject("Row");
+			table.tableViewUpdateCellAtIndex = (t, i, row) => row;
+			table.Reload();
+			return table;
+		}
+
+		[Fact]
+		public void ShortTableAsksNoRowPastEitherEndAndItsSliderRestsAtTheTop()
+		{
+			Sydaza.UITableView table = HeightsTable(100f, 100f);
+			Assert.NotNull(table.GetCellWithIndex(1));
+			table.slider = table.gameObject.AddComponent<UISlider>();
+			table.UpdateSlider();
+			Assert.Equal(0f, table.slider.sliderValue);
+			table.Press(true);
+			table.Drag(new Vector2(0, -50));
+			Assert.Equal(-50f, table.contentOffset.y);
+		}
+
+		[Fact]
+		public void RowsAboveTheFirstInViewTakeTheHeightsOfTheRowsBetween()
+		{
+			Sydaza.UITableView table = HeightsTable(100f, 200f, 50f, 150f, 300f, 100f, 100f, 100f);
+			table.Press(true);
+			table.Drag(new Vector2(0, 450));
+			Assert.Null(table.GetCellWithIndex(2));
+			Assert.Equal(350f, table.GetCellWithIndex(3).currentOffset);
+			table.CellAtIndex(1);
+			Assert.Equal(100f, table.GetCellWithIndex(1).currentOffset);
+			table.RemoveCellAtIndex(1);
+			table.SnapToCell(1);
+			Frames(60);
+			Assert.Equal(100f, table.contentOffset.y, 1);
 		}
 	}
 }

@@ -146,5 +146,41 @@ namespace Game.Tests
 			Assert.Equal(-760f, table.dragPanel.transform.localPosition.x, 1);
 			Assert.False(table.arrowRight.activeSelf);
 		}
+
+		[Fact]
+		public void PageTableRepositionedAgainKeepsOnlyItsNewPages()
+		{
+			UIPageTable table = OpenPageTable(20);
+			Frames(2);
+			table.repositionNow = true;
+			Frames(2);
+			Transform pages = table.itemContainer.transform;
+			Assert.Equal(2, pages.childCount);
+			Assert.Equal(18, pages.GetChild(0).GetChild(0).childCount);
+		}
+
+		[Fact]
+		public void CarouselNamesTheGearWhenTheSnapEndsAndPressesStillStopSpringsAfterADrag()
+		{
+			UILabel centred;
+			UIGachaDraggablePanel carousel = OpenCarousel(out centred);
+			Transform t = carousel.transform;
+			carousel.SnapToCenter(t.Find("3"));
+			Frames(2);
+			Assert.Equal(UserData.Instance.Gears[2].Data.Name, centred.text);
+			Frames(60);
+			Assert.Equal(0f, ViewX(t.Find("3")), 2);
+			Assert.Equal(UserData.Instance.Gears[3].Data.Name, centred.text);
+
+			carousel.SnapToCenter(t.Find("5"));
+			Frames(2);
+			GameObject item = t.Find("5").gameObject;
+			item.SendMessage("OnPress", true);
+			item.SendMessage("OnDrag", new Vector2(1f, 0f));
+			item.SendMessage("OnPress", false);
+			SpringPanel spring = SpringPanel.Begin(t.gameObject, t.localPosition + new Vector3(100f, 0f, 0f), 6f);
+			item.SendMessage("OnPress", true);
+			Assert.False(spring.enabled);
+		}
 	}
 }
