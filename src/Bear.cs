@@ -8,8 +8,7 @@ public class Bear : Monster {
 		MonsterAttackMove attackMove = null;
 		if (attackName == "Attack") {
 			attackMove = new SimpleMonsterAttackMove(this, "attack");
-			// Reach is taken from the idle timeout constant, not a distance literal.
-			attackMove.MaxAttackRange = IDLE_ACTION_TIMEOUT;
+			attackMove.MaxAttackRange = 1.5f;
 		}
 		else if (attackName == "Attack2") {
 			attackMove = new SimpleMonsterAttackMove(this, "attack2");

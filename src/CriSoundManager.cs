@@ -130,8 +130,7 @@ public class CriSoundManager : MonoSingleton<CriSoundManager>
         {
             return;
         }
-        // Resumes before stopping, because soundManager.Stop acts only while the bgm status reads
-        // Playing.
+        // Resumes before stopping, so no pause is left on the bgm source.
         this.controller.soundManager.Resume();
         this.controller.soundManager.Stop();
     }
