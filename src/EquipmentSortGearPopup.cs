@@ -34,7 +34,7 @@ public class EquipmentSortGearPopup : PopupGUINode
 	public List<UIButton> ListOrderButton;
 	/// <summary>
 	/// Stays false until Start has wired the handlers, so checkbox changes made before then never
-	/// trigger the at-least-one warning.
+	/// trigger the at-least-one warning; ReloadData also clears it while it sets the boxes.
 	/// </summary>
 	private bool started;
 	[SerializeField]
@@ -108,6 +108,10 @@ public class EquipmentSortGearPopup : PopupGUINode
 	/// </summary>
 	public void ReloadData(bool fire, bool water, bool tree, bool dark, bool light, bool slash, bool bash, bool stab, bool shield, bool accessory, SortGearType sortType, BackpackItem.EquipSlotType slotType)
 	{
+		// The boxes pass through states the caller did not ask for while they are set one by one,
+		// so the at-least-one warning stays off until all are set.
+		bool wasStarted = this.started;
+		this.started = false;
 		this.selectOrder(sortType);
 		this.m_slotType = slotType;
 		bool isEnabled;
@@ -118,6 +122,9 @@ public class EquipmentSortGearPopup : PopupGUINode
 		this.UICheckboxBash.isEnabled = isEnabled;
 		this.UICheckboxShield.isEnabled = isEnabled;
 		this.UICheckboxAccessory.isEnabled = isEnabled;
+		// Shield and Accessory are cleared too, so a box checked for an earlier slot is not kept.
+		this.UICheckboxShield.startsChecked = (this.UICheckboxShield.isChecked = false);
+		this.UICheckboxAccessory.startsChecked = (this.UICheckboxAccessory.isChecked = false);
 		switch (slotType)
 		{
 		case BackpackItem.EquipSlotType.WEAPON_START:
@@ -138,13 +145,13 @@ public class EquipmentSortGearPopup : PopupGUINode
 			this.UICheckboxAccessory.startsChecked = (this.UICheckboxAccessory.isChecked = true);
 			break;
 		}
-		// Element boxes are set after the slot switch; if they run after Start, clearing all five
-		// here triggers the warning and re-checks the last one changed.
+		// Element boxes are set after the slot switch.
 		this.UICheckboxFire.isChecked = fire;
 		this.UICheckboxWater.isChecked = water;
 		this.UICheckboxTree.isChecked = tree;
 		this.UICheckboxDark.isChecked = dark;
 		this.UICheckboxLight.isChecked = light;
+		this.started = wasStarted;
 	}
 
 	private void onUICheckboxElementStateChanged(UICheckbox checkbox)

@@ -141,6 +141,7 @@ public class EquipmentWeaponDetailGUI : StackControllerGenerics
 
     private void OnDestroy()
     {
+        Destroy();
         UserData.Instance.GearsRemoved -= OnGearsRemoved;
     }
 
@@ -215,7 +216,7 @@ public class EquipmentWeaponDetailGUI : StackControllerGenerics
             {
                 gear.Data.GetGearCard(delegate(Texture text)
                 {
-                    m_dictGearPool.Add(gear.GetId(), text);
+                    m_dictGearPool[gear.GetId()] = text;
                 });
             }
         }
@@ -587,10 +588,12 @@ public class EquipmentWeaponDetailGUI : StackControllerGenerics
 				List<UserGear> newGears = m_selectedDeck.SubGears;
 				// This marks the state unsaved before the comparison. If the new sub gear list is
 				// null or differs in length, the state stays unsaved.
+				bool wasSaved = isSaved;
 				isSaved = false;
 				// Auto formation counts as unsaved unless it produced the same sub gears in the
 				// same order. For example, with old ids [3, 7] and new ids [3, 7], sameCount is 2,
-				// so isSaved becomes true again. Lists of different length always stay unsaved.
+				// so isSaved becomes true again, unless an earlier edit was still unsaved. Lists of
+				// different length always stay unsaved.
 				if (newGears != null && oldGears.Count == newGears.Count)
 				{
 				int sameCount = 0;
@@ -608,7 +611,7 @@ public class EquipmentWeaponDetailGUI : StackControllerGenerics
 					}
 				}
 
-                isSaved = sameCount == oldGears.Count;
+                isSaved = wasSaved && sameCount == oldGears.Count;
         }
                 enableButton(isSaved);
                 setHUDButtons(isSaved, isSaved);

@@ -35,10 +35,11 @@ public class UserGearDeckUI : MonoBehaviour
 	void Start()
 	{
 		if (startList.Count == 0) {
-			// Builds three rows up front so the first rows shown need no cloning.
+			// Builds three rows up front so the first rows shown need no cloning. They wait
+			// inactive under this object, which takes the unused ones with it when destroyed.
 			for (int i = 0; i <= 2; i++) {
 				var preTableviewRow = createTableViewRow();
-				preTableviewRow.SetActive(true);
+				preTableviewRow.transform.parent = transform;
 				startList.Add (preTableviewRow);			
 			}
 		}
@@ -177,6 +178,7 @@ public class UserGearDeckUI : MonoBehaviour
 			if (startList.Count > 0) {
 				cell = startList [0];
 				startList.RemoveAt (0);
+				cell.SetActive (true);
 			} else {
 				cell = Instantiate (m_prefabTableRow) as GameObject;
 				cell.SetActive (true);

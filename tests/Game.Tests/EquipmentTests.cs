@@ -290,5 +290,32 @@ namespace Game.Tests
 			Assert.Equal(new Vector3(200f, 25f, 0f), go.transform.localPosition);
 			Assert.False(bar.RestrictWithinBounds(true));
 		}
+
+		[Fact]
+		public void AutoSetGivingTheSavedSubsAfterAnUnsavedMainGearChangeStaysUnsaved()
+		{
+			Open(data => { data["Player"]["Decks"][0]["MainUserGearId"] = 9; data["Player"]["Decks"][0]["SubUserGearIds"] = new JArray(8, 3); });
+			OpenSlot(0);
+			string panel = OpenPanel("MainGear");
+			Click(Cell(panel, 4));
+			Click(panel + "SaveButton");
+			Assert.True(RunUntil(() => Shown(W + "ChangeMainGear") == null));
+			Click(W + "AutoButton");
+			Answer(true);
+			Assert.True(Shown(W + "SaveAll").activeSelf);
+		}
+
+		[Fact]
+		public void ASortPopupReloadedAfterItsStartShowsTheAskedFiltersWithoutAWarning()
+		{
+			Open();
+			OpenSlot(0);
+			Click(OpenPanel("MainGear") + "SortButton");
+			var popup = GUIManager.Instance.GetVisible<EquipmentSortGearPopup>(EquipmentSortGearPopup.POPUP_NAME);
+			popup.ReloadData(true, false, false, false, false, true, false, false, true, true, SortGearType.SORT_RARITY, BackpackItem.EquipSlotType.WEAPON_START);
+			popup.ReloadData(false, true, false, false, false, false, true, false, true, true, SortGearType.SORT_RARITY, BackpackItem.EquipSlotType.WEAPON_START);
+			Assert.Null(Box());
+			Assert.Equal(new[] { false, true, false, true }, new[] { popup.UICheckboxFire, popup.UICheckboxWater, popup.UICheckboxSlash, popup.UICheckboxBash }.Select(b => b.isChecked).ToArray());
+		}
 	}
 }
