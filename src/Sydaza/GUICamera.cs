@@ -31,10 +31,10 @@ namespace Sydaza
 			var ngui = camera.AddComponent<UICamera> ();
 			ngui.eventReceiverMask = (1 << layer);
 
-			GUICamera ss = camera.AddComponent<GUICamera> ();
-			ss.renderLayer = layer;
-			ss.renderListener = renderListener;
-			return ss;
+			GUICamera guiCamera = camera.AddComponent<GUICamera> ();
+			guiCamera.renderLayer = layer;
+			guiCamera.renderListener = renderListener;
+			return guiCamera;
 		}
 
 		

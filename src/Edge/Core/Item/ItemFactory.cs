@@ -67,8 +67,8 @@ namespace Edge.Core.Item
                 case DropCategory.FriendPoint:
                     // These categories share one item table: a consumable by its own id, a
                     // currency by an id derived from its category.
-                    var improveItemId = equipCategory == DropCategory.Item ? equipId : ItemData.GetEquipId(equipCategory);
-                    return Database.Instance.database.FindEntry("tbl_item", improveItemId);
+                    var itemId = equipCategory == DropCategory.Item ? equipId : ItemData.GetEquipId(equipCategory);
+                    return Database.Instance.database.FindEntry("tbl_item", itemId);
 
                 case DropCategory.Gear:
                     return Database.Instance.database.FindEntry("tbl_gear", equipId);
