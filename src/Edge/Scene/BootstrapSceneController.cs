@@ -7,7 +7,7 @@ namespace Edge.Scene{
 			// Tips are disabled before the loading view is shown.
 			LoadingViewController.Instance.tipController.isEnabled = false;
 			LoadingViewController.Instance.tipController.Show ();
-			LoadingViewController.Show((string)null);			
+			LoadingViewController.Show(null);			
 		}
 
 	}

@@ -31,7 +31,7 @@ namespace Edge.Functions.Item
 		/// The texture info is always built from a null path, so this item only has its image as a
 		/// sprite.
 		/// </summary>
-		public override AssetInfoModel<UnityEngine.Texture> ImageTextureInfo { get { return _ImageTextureInfo ?? (_ImageTextureInfo = new AssetInfoModel<UnityEngine.Texture>((string)null)); } }
+		public override AssetInfoModel<UnityEngine.Texture> ImageTextureInfo { get { return _ImageTextureInfo ?? (_ImageTextureInfo = new AssetInfoModel<UnityEngine.Texture>(null)); } }
 	}
 
 	/// <summary>
@@ -52,6 +52,6 @@ namespace Edge.Functions.Item
 		private AssetInfoModel<UnityEngine.Sprite> _ImageSpriteInfo = null;
 		private AssetInfoModel<UnityEngine.Texture> _ImageTextureInfo = null;
 		public override AssetInfoModel<UnityEngine.Sprite> ImageSpriteInfo { get { return _ImageSpriteInfo ?? (_ImageSpriteInfo = new AssetInfoModel<UnityEngine.Sprite>(ImageResourcePath)); } }
-		public override AssetInfoModel<UnityEngine.Texture> ImageTextureInfo { get { return _ImageTextureInfo ?? (_ImageTextureInfo = new AssetInfoModel<UnityEngine.Texture>((string)null)); } }
+		public override AssetInfoModel<UnityEngine.Texture> ImageTextureInfo { get { return _ImageTextureInfo ?? (_ImageTextureInfo = new AssetInfoModel<UnityEngine.Texture>(null)); } }
     }
 }
