@@ -283,7 +283,7 @@ namespace Sydaza
                 try
                 {
                     asyncWriteInfo.CreateFile();
-                    IAsyncResult ar = asyncWriteInfo.fStream.BeginWrite(asyncWriteInfo.data, 0, asyncWriteInfo.data.Length, new AsyncCallback(EndWriteFileCallback), asyncWriteInfo);
+                    asyncWriteInfo.fStream.BeginWrite(asyncWriteInfo.data, 0, asyncWriteInfo.data.Length, new AsyncCallback(EndWriteFileCallback), asyncWriteInfo);
                 }
                 catch (Exception)
                 {

@@ -354,22 +354,20 @@ namespace Sydaza {
 		
 		public T GetVisible<T>(string guiName) where T : GUINode
 		{
-			GUINode gui = m_visibleNodes.Find(
+			return m_visibleNodes.Find(
 				delegate(GUINode obj) {
 					return obj is T && obj.name.Equals(guiName);
 				}
-			);
-			return gui as T;
+			) as T;
 		}
 		
 		public GUINode GetVisible(string guiName)
 		{
-			GUINode gui = m_visibleNodes.Find(
+			return m_visibleNodes.Find(
 				delegate(GUINode obj) {
 					return obj.name.Equals(guiName);
 				}
 			);
-			return gui;
 		}
 		
 		public GUINode GetCached(string guiName)
@@ -387,12 +385,11 @@ namespace Sydaza {
 		{
 			if(gui.useSelfCamera) { return -1; }
 			
-			int result = m_visibleNodes.FindIndex(
+			return m_visibleNodes.FindIndex(
 				delegate(GUINode obj) {
 					return obj == gui;
 				}
 			);
-			return result;
 		}
 		
 		//gui must be on here

@@ -205,9 +205,7 @@ namespace Sydaza.ResourcesManagement.DataEntities
 		{
 			// Produces the id, the separator, the DONT_INTERPRET_DELIMITER character, then the
 			// JSON of the whole instance.
-			string jsonData = ResourceId + separator + DONT_INTERPRET_DELIMITER + JsonFx.Json.JsonWriter.Serialize (this);
-
-			return jsonData;
+			return ResourceId + separator + DONT_INTERPRET_DELIMITER + JsonFx.Json.JsonWriter.Serialize (this);
 		}
 
 		/// <summary>

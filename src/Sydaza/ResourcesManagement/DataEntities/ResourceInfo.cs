@@ -123,8 +123,7 @@ namespace Sydaza.ResourcesManagement.DataEntities
 
             if (files.Count == 0)
             {
-                ResourceFileInfo newFile = new ResourceFileInfo();
-                files.Add(newFile);
+                files.Add(new ResourceFileInfo());
             }
             isProcessing = false;
             state = ResourceInfoStates.Normal;
