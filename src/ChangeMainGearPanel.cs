@@ -190,11 +190,11 @@ public class ChangeMainGearPanel : ChangeGearController {
         m_alternateDeck = null;
         m_neededEquipList.Clear();
         // Gear type 2 is sub gear; weapon slots use 1 and the accessory uses 3.
-        int gearType = 2;
+        int gearType = (int)GearData.Type.SHIELD;
         // Main and secondary weapon share one pool, so gears held by the other weapon deck are put
         // in the list and later excluded from the choices.
         if (m_selectedDeckType >= BackpackItem.EquipSlotType.MAINSLOT && m_selectedDeckType < BackpackItem.EquipSlotType.SUBSLOT1) {
-            gearType = 1;
+            gearType = (int)GearData.Type.WEAPON;
             if (m_selectedDeckType == BackpackItem.EquipSlotType.MAINSLOT) {
                 m_alternateDeck = UserData.Instance.CurrentAvatar.m_arrayDeck[1];
                 m_neededEquipList.Add(m_alternateDeck.MainGear);
@@ -208,7 +208,7 @@ public class ChangeMainGearPanel : ChangeGearController {
                 m_neededEquipList.AddRange(m_selectedDeck.SubGears);
             }
         } else if (m_selectedDeckType == BackpackItem.EquipSlotType.ACCESSORY) {
-            gearType = 3;
+            gearType = (int)GearData.Type.ACCESSORY;
         } else {
             m_neededEquipList.AddRange(m_selectedDeck.SubGears);
         }
@@ -293,8 +293,8 @@ public class ChangeMainGearPanel : ChangeGearController {
         m_selectedGear = newSelectedGear;
 
         // pad the gear array of the deck to five slots
-        if (m_selectedDeck.AllGears.Count < 5) {
-            int countEmptyAllGears = 5 - m_selectedDeck.AllGears.Count;
+        if (m_selectedDeck.AllGears.Count < UserDeck.GEAR_NUM) {
+            int countEmptyAllGears = UserDeck.GEAR_NUM - m_selectedDeck.AllGears.Count;
             for (int i = 0; i < countEmptyAllGears; i++) {
                 m_selectedDeck.AllGears.Add(null);
             }

@@ -293,7 +293,7 @@ public class ChangeSubGearPanel : ChangeGearController
 	protected override List<UserGear> generateGearList()
 	{
 		m_alternateDeck = null;
-		int gearType = 2;
+		int gearType = (int)GearData.Type.SHIELD;
 		m_gearList.Clear ();
 
 		if (m_selectedDeck.MainGear == null)
@@ -303,11 +303,11 @@ public class ChangeSubGearPanel : ChangeGearController
 
 		// Slot types 0 to 2 share gear TYPE 1 and the two weapon decks (index 0 and 1) are each
 		// other's alternate; accessory uses TYPE 3, anything else TYPE 2.
-		if ((int)m_selectedDeckType >= 0 && (int)m_selectedDeckType < 3)
+		if (m_selectedDeckType >= BackpackItem.EquipSlotType.WEAPON_START && m_selectedDeckType < BackpackItem.EquipSlotType.WEAPON_END)
 		{
 			// find alternative deck
-			gearType = 1;
-			if ((int)m_selectedDeckType == 0)
+			gearType = (int)GearData.Type.WEAPON;
+			if (m_selectedDeckType == BackpackItem.EquipSlotType.MAINSLOT)
 			{
 				m_alternateDeck = UserData.Instance.CurrentAvatar.m_arrayDeck[1];				
 				m_gearList.Add(m_selectedDeck.MainGear);
@@ -342,7 +342,7 @@ public class ChangeSubGearPanel : ChangeGearController
 		}
 		else if (m_selectedDeckType == BackpackItem.EquipSlotType.ACCESSORY)
 		{
-			gearType = 3;
+			gearType = (int)GearData.Type.ACCESSORY;
 		}
 		else
 		{
@@ -409,9 +409,9 @@ public class ChangeSubGearPanel : ChangeGearController
 		{
 			// Pads AllGears to five entries (main plus four subs) so the indexed write at
 			// m_selectedSlotIdx+1 never goes out of range.
-			if (m_selectedDeck.AllGears.Count < 5)
+			if (m_selectedDeck.AllGears.Count < UserDeck.GEAR_NUM)
 			{
-				int fillCount = 5 - m_selectedDeck.AllGears.Count;
+				int fillCount = UserDeck.GEAR_NUM - m_selectedDeck.AllGears.Count;
 				for (int i = 0 ; i < fillCount ; i++)
 				{
 					m_selectedDeck.AllGears.Add(null);
@@ -588,13 +588,13 @@ public class ChangeSubGearPanel : ChangeGearController
 		else if (m_selectedDeck.SubGears.Contains(newGear))
 		{
 			// switch to sub
-			confirmWhenChangeSubGear(m_selectedSlotIdx+1, m_selectedDeck.AllGears.IndexOf(newGear), (int)m_selectedDeckType == 0 ? 1 : 2 , 
+			confirmWhenChangeSubGear(m_selectedSlotIdx+1, m_selectedDeck.AllGears.IndexOf(newGear), m_selectedDeckType == BackpackItem.EquipSlotType.MAINSLOT ? 1 : 2 , 
                                         ()=>{doSwitchSubGear(newGear, m_selectedDeck, selectedCell, true);});
 		}
 		else if (m_alternateDeck != null && m_alternateDeck.SubGears.Contains(newGear))
 		{
 			// switch to sub of alternative deck
-            confirmWhenChangeSubGear(m_selectedSlotIdx+1, m_alternateDeck.AllGears.IndexOf(newGear), (int)m_selectedDeckType == 0 ? 2 : 1, 
+            confirmWhenChangeSubGear(m_selectedSlotIdx+1, m_alternateDeck.AllGears.IndexOf(newGear), m_selectedDeckType == BackpackItem.EquipSlotType.MAINSLOT ? 2 : 1, 
                             ()=>{doSwitchSubGear(newGear, m_alternateDeck, selectedCell, true);});
 		}
 		else

@@ -73,7 +73,7 @@ public class EquipmentIconGearCell : MonoBehaviour
                         {
                             UILabelMainGearLabel.text = String.Format( Localization.instance.Get("GEAR_SHIELD_MAIN_TXT"));
                         }
-                        if ((int)slotType == 0 || slotType == BackpackItem.EquipSlotType.SECONDARY_WEAPON)
+                        if (slotType == BackpackItem.EquipSlotType.MAINSLOT || slotType == BackpackItem.EquipSlotType.SECONDARY_WEAPON)
                         {
                             UILabelMainGearLabel.text = String.Format( Localization.instance.Get("GEAR_MAIN_SET_TXT"), deckOrder);
                         }
