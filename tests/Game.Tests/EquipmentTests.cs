@@ -26,7 +26,7 @@ namespace Game.Tests
 			BootToHome(change);
 			Click(Roots + "HomeGUI/DepthTransform/RootTransform/EquipmentButton");
 			Assert.True(RunUntil(() => Shown(Top + "Slots/Slot0") != null));
-			Engine.Step(1f / 30f);
+			Engine.Step(Step);
 		}
 
 		void OpenSlot(int slot)
