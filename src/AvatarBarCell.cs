@@ -35,7 +35,7 @@ public class AvatarBarCell : MonoBehaviour {
         dragContent.draggablePanel = dragPanel;
         setSelected(isSelected);
 
-        (avatar as UserAvatar).GetIconTexture((texture) => {
+        avatar.GetIconTexture((texture) => {
             UITextureAvatarIcon.mainTexture = texture;
         });
         UILabelAvatarLevel.text = string.Format("{0}/{1}", avatar.Level, avatar.MaxLevel);

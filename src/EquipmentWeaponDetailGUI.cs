@@ -331,8 +331,8 @@ public class EquipmentWeaponDetailGUI : StackControllerGenerics
 
     public void exportDeckProperties(UserDeck deck)
     {
-        m_stDeckProperties.Attack = (float)deck.GetProperty(GearData.PropertyType.ATTACK);
-        m_stDeckProperties.Defense = (float)deck.GetProperty(GearData.PropertyType.DEFENSE);
+        m_stDeckProperties.Attack = deck.GetProperty(GearData.PropertyType.ATTACK);
+        m_stDeckProperties.Defense = deck.GetProperty(GearData.PropertyType.DEFENSE);
         m_stDeckProperties.AttributeEffect = deck.GetAttributeAddRate();
         m_stDeckProperties.ScoreBonus = deck.GetScoreAddRate();
     }

@@ -133,7 +133,7 @@ public class UserGearDeckUI : MonoBehaviour
             itemPrefab.transform.parent = rowGameObject.transform;
             itemPrefab.transform.localScale = new Vector3(scale, scale, 1);
 
-            UIDragPanelContentsExtended uidpc = itemPrefab.AddComponent<UIDragPanelContentsExtended>() as UIDragPanelContentsExtended;
+            UIDragPanelContentsExtended uidpc = itemPrefab.AddComponent<UIDragPanelContentsExtended>();
             // Each icon forwards drags to the table so the list scrolls when the drag starts on an
             // icon.
             uidpc.draggablePanel = TableGear;
@@ -142,7 +142,7 @@ public class UserGearDeckUI : MonoBehaviour
         // The template stays inactive so it is never drawn; rows cloned from it are switched on
         // where they are made.
         rowGameObject.SetActive(false);
-        var tvCell = rowGameObject.AddComponent<UITableViewCell>() as UITableViewCell;
+        var tvCell = rowGameObject.AddComponent<UITableViewCell>();
         tvCell.cellType = GEAR_LIST_TABLE_CELL;
 
         return rowGameObject;

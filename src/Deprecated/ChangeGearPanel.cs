@@ -130,7 +130,7 @@ namespace Deprecated
 					newIndex = deckCount - 1;
 				}
 
-				newUserDeck = UserData.Instance.CurrentAvatar.m_arrayDeck[newIndex] as UserDeck;
+				newUserDeck = UserData.Instance.CurrentAvatar.m_arrayDeck[newIndex];
 
 				// Reaching index 4 stops the search even if that deck is null, so the loop cannot
 				// spin forever when all decks are null.
