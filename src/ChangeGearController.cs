@@ -77,7 +77,7 @@ public abstract class ChangeGearController : MonoBehaviour {
     }
 
     protected virtual List<UserGear> filterGearList(List<UserGear> neededFilterList) {
-        List<UserGear> filterGearList = neededFilterList.FindAll(
+        return neededFilterList.FindAll(
             gear => {
 
                 // Null is the unequip entry and is always kept.
@@ -141,7 +141,6 @@ public abstract class ChangeGearController : MonoBehaviour {
                 return result;
             }
         );
-        return filterGearList;
     }
 
     protected virtual List<UserGear> sortGearList(List<UserGear> neededSortList, SortGearType sortType) {

@@ -527,7 +527,6 @@ public class ChangeSubGearPanel : ChangeGearController
 
 	private void reloadDeckStatus (bool isOnStart = false)
 	{
-		bool isDeck = m_selectedDeckType != BackpackItem.EquipSlotType.ACCESSORY && m_selectedDeckType != BackpackItem.EquipSlotType.WEAPON_END;
 		int costCurrent = m_selectedDeck.Cost;
 		bool isCostWarning = costCurrent > m_selectedDeck.CostLimit;
 		// Over the cost limit the change counts as unsaved, which keeps Save disabled while the
@@ -552,7 +551,7 @@ public class ChangeSubGearPanel : ChangeGearController
 
      private void confirmWhenChangeMainGear()
     {
-        var messageBox = MessageBoxUI.ShowMessage(
+        MessageBoxUI.ShowMessage(
              Localization.instance.Get(CHANGE_MAIN_GEAR_WARNING),
              MessageBoxUI.Style.OkOnly);
     }

@@ -174,7 +174,7 @@ public class EquipmentSortAvatarPopup : PopupGUINode
 
 	private void warningWhenAllUnChecked()
 	{
-		var messageBox = MessageBoxUI.ShowMessage(
+		MessageBoxUI.ShowMessage(
 			Localization.instance.Get(warningMessage),
 			MessageBoxUI.Style.OkOnly);
 	}

@@ -114,14 +114,13 @@ public class EquipmentSortGearPopup : PopupGUINode
 		this.started = false;
 		this.selectOrder(sortType);
 		this.m_slotType = slotType;
-		bool isEnabled;
 		// Disables all gear-type boxes first so a slot not handled below leaves none of them
 		// usable.
-		this.UICheckboxSlash.isEnabled = (isEnabled = false);
-		this.UICheckboxStab.isEnabled = isEnabled;
-		this.UICheckboxBash.isEnabled = isEnabled;
-		this.UICheckboxShield.isEnabled = isEnabled;
-		this.UICheckboxAccessory.isEnabled = isEnabled;
+		this.UICheckboxSlash.isEnabled = false;
+		this.UICheckboxStab.isEnabled = false;
+		this.UICheckboxBash.isEnabled = false;
+		this.UICheckboxShield.isEnabled = false;
+		this.UICheckboxAccessory.isEnabled = false;
 		// Shield and Accessory are cleared too, so a box checked for an earlier slot is not kept.
 		this.UICheckboxShield.startsChecked = (this.UICheckboxShield.isChecked = false);
 		this.UICheckboxAccessory.startsChecked = (this.UICheckboxAccessory.isChecked = false);
@@ -129,9 +128,9 @@ public class EquipmentSortGearPopup : PopupGUINode
 		{
 		case BackpackItem.EquipSlotType.WEAPON_START:
 		case BackpackItem.EquipSlotType.SECONDARY_WEAPON:
-			this.UICheckboxSlash.isEnabled = (isEnabled = true);
-			this.UICheckboxStab.isEnabled = isEnabled;
-			this.UICheckboxBash.isEnabled = isEnabled;
+			this.UICheckboxSlash.isEnabled = true;
+			this.UICheckboxStab.isEnabled = true;
+			this.UICheckboxBash.isEnabled = true;
 			// Setting startsChecked too keeps the given state as the checkbox's start value as
 			// well as its current one.
 			this.UICheckboxSlash.startsChecked = (this.UICheckboxSlash.isChecked = slash);

@@ -169,8 +169,7 @@ public class UserGearDeckUI : MonoBehaviour
 
 	private GameObject onTableViewCellAtIndex(Sydaza.UITableView tableView, int index)
 	{
-		var reuseCellIdentifer = GEAR_LIST_TABLE_CELL;
-		var cell = tableView.dequeReusableTableViewCell(reuseCellIdentifer);
+		var cell = tableView.dequeReusableTableViewCell(GEAR_LIST_TABLE_CELL);
 		if (cell == null)
 		{
 			// Rows built ahead of time in Start are handed out first, and new rows are cloned from
@@ -211,12 +210,11 @@ public class UserGearDeckUI : MonoBehaviour
 
 	private GameObject onTableViewUpdateCellAtIndex(Sydaza.UITableView tableView, int index, GameObject toUpdateCell)
 	{
-		var toSetIndex = index;
 		var iconGearCellGrid = toUpdateCell.GetComponentInChildren<UIGrid>();
 		for (int i = 0; i < m_gridGearTotalColumns; i++)
 		{
 			// Flat list index for this slot: row 3, column 2 with 5 columns gives 3 * 5 + 2 = 17.
-			int num2 = toSetIndex * m_gridGearTotalColumns + i;
+			int num2 = index * m_gridGearTotalColumns + i;
 			if(i >= iconGearCellGrid.transform.childCount) {
                 continue;
 			}
