@@ -25,7 +25,7 @@ public class AvatarBarContainer : MonoBehaviour {
      * Setup list of Avatar to display for each page of avatar bar
     */
     public AvatarBarCell Setup(List<UserAvatar> avatarList, UserAvatar selectedAvatar, UIDraggablePanel dragPanel, System.Action<UnityEngine.GameObject> delegateOnAvatarClick) {
-        AvatarBarCell returnVal = null;
+        AvatarBarCell selectedCell = null;
         dragContent.draggablePanel = dragPanel;
         foreach (UserAvatar avatar in avatarList) {
             // Cells are added, never removed, so calling Setup twice on one container doubles the
@@ -37,13 +37,13 @@ public class AvatarBarContainer : MonoBehaviour {
                 // Matched by reference, so an equal but distinct avatar object is not marked
                 // selected.
                 if (avatar == selectedAvatar) {
-                    returnVal = avatarCell;
+                    selectedCell = avatarCell;
                 }
             }
         }
         // Forces the grid to lay out the new children now instead of waiting for its next update.
         UIGridAvatars.repositionNow = true;
         UIGridAvatars.Reposition();
-        return returnVal;
+        return selectedCell;
     }
 }

@@ -354,7 +354,7 @@ public class ChangeSubGearPanel : ChangeGearController
 		{
 			m_gearList.Remove(m_selectedSlot.UserGear);	
 		}
-		var tmp = UserData.Instance.Gears.FindAll(g => 
+		var gearList = UserData.Instance.Gears.FindAll(g => 
 		{
 			var result = true;
 			result = g.GetProperty(GearData.PropertyType.TYPE) == gearType;
@@ -364,9 +364,9 @@ public class ChangeSubGearPanel : ChangeGearController
 			return result;
 		});
 
-		tmp = sortGearList(tmp , m_sortType);
-		tmp = filterGearList(tmp);
-		m_gearList.AddRange(tmp);
+		gearList = sortGearList(gearList , m_sortType);
+		gearList = filterGearList(gearList);
+		m_gearList.AddRange(gearList);
 		
 		if (m_gearList.Count > 0)
 		{
@@ -452,10 +452,10 @@ public class ChangeSubGearPanel : ChangeGearController
 			}
 			// If the chosen gear is still listed, the displaced gear takes its place in the same
 			// cell; otherwise the whole table is rebuilt.
-			int index2 = m_gearList.IndexOf(newSelectedGear);
-			if( index2 != -1)
+			int listIndex = m_gearList.IndexOf(newSelectedGear);
+			if( listIndex != -1)
 			{
-				m_gearList[index2] = currentGear;
+				m_gearList[listIndex] = currentGear;
 				if (currentCell != null)
 				{
 					currentCell.Setup( currentGear, m_selectedDeckType, DictGearPool[currentGear.GetId()], false, false, -1, -1, false);

@@ -179,10 +179,10 @@ public class EquipmentSortGearPopup : PopupGUINode
 
 	private void onUIButtonOrderClick(GameObject go)
 	{
-		UIButton component = go.GetComponent<UIButton>();
+		UIButton button = go.GetComponent<UIButton>();
 		// IndexOf returns -1 for a button not in the list; selectOrder then highlights none and
 		// stores -1 as the sort type.
-		int order = this.ListOrderButton.IndexOf(component);
+		int order = this.ListOrderButton.IndexOf(button);
 		this.selectOrder(order);
 	}
 
@@ -203,14 +203,14 @@ public class EquipmentSortGearPopup : PopupGUINode
 		{
 			if (this.ListOrderButton[i] != null)
 			{
-				UISprite componentInChildren = this.ListOrderButton[i].GetComponentInChildren<UISprite>();
+				UISprite sprite = this.ListOrderButton[i].GetComponentInChildren<UISprite>();
 				if (i == order)
 				{
-					componentInChildren.spriteName = "Btn_Orange_200x60";
+					sprite.spriteName = "Btn_Orange_200x60";
 				}
 				else
 				{
-					componentInChildren.spriteName = "btn_disable_200x60";
+					sprite.spriteName = "btn_disable_200x60";
 				}
 			}
 		}
@@ -229,5 +229,5 @@ public class EquipmentSortGearPopup : PopupGUINode
 		base.Hide();
 	}
 
-	public delegate void SortConfirm(bool fire, bool water, bool tree, bool dark, bool light, bool slash, bool bash, bool stab, bool shield, bool accessory, SortGearType m_sortOrder);
+	public delegate void SortConfirm(bool fire, bool water, bool tree, bool dark, bool light, bool slash, bool bash, bool stab, bool shield, bool accessory, SortGearType sortType);
 }

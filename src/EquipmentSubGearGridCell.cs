@@ -21,9 +21,9 @@ public class EquipmentSubGearGridCell : MonoBehaviour
 	public void SetUserGear(UserGear userGear)
 	{
 		this.UserGear = userGear;
-		bool flag = userGear == null;
-		this.GOBackgroundEmpty.SetActive(flag);
-		this.GearInfoUI.gameObject.SetActive(!flag);
+		bool isEmpty = userGear == null;
+		this.GOBackgroundEmpty.SetActive(isEmpty);
+		this.GearInfoUI.gameObject.SetActive(!isEmpty);
 		this.GearInfoUI.SetUserGear(userGear);
 	}
 }

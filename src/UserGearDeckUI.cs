@@ -214,21 +214,21 @@ public class UserGearDeckUI : MonoBehaviour
 		for (int i = 0; i < m_gridGearTotalColumns; i++)
 		{
 			// Flat list index for this slot: row 3, column 2 with 5 columns gives 3 * 5 + 2 = 17.
-			int num2 = index * m_gridGearTotalColumns + i;
+			int listIndex = index * m_gridGearTotalColumns + i;
 			if(i >= iconGearCellGrid.transform.childCount) {
                 continue;
 			}
 			var iconGearCell = iconGearCellGrid.transform.GetChild(i);
 
 			// If we're beyond the max gear
-			if (num2 >= m_gearList.Count)
+			if (listIndex >= m_gearList.Count)
 			{
 				iconGearCell.gameObject.SetActive(false);
 				continue;
 			}
 
 			iconGearCell.gameObject.SetActive(true);
-			var userGearData = m_gearList[num2];
+			var userGearData = m_gearList[listIndex];
 		
 			// If gear is null set empty cell
 			if(userGearData == null)
