@@ -133,7 +133,7 @@ public class UserGearDeckUI : MonoBehaviour
             itemPrefab.transform.parent = rowGameObject.transform;
             itemPrefab.transform.localScale = new Vector3(scale, scale, 1);
 
-            UIDragPanelContentsExtended uidpc = itemPrefab.AddComponent<UIDragPanelContentsExtended>() as UIDragPanelContentsExtended;
+            UIDragPanelContentsExtended uidpc = itemPrefab.AddComponent<UIDragPanelContentsExtended>();
             // Each icon forwards drags to the table so the list scrolls when the drag starts on an
             // icon.
             uidpc.draggablePanel = TableGear;
@@ -142,7 +142,7 @@ public class UserGearDeckUI : MonoBehaviour
         // The template stays inactive so it is never drawn; rows cloned from it are switched on
         // where they are made.
         rowGameObject.SetActive(false);
-        var tvCell = rowGameObject.AddComponent<UITableViewCell>() as UITableViewCell;
+        var tvCell = rowGameObject.AddComponent<UITableViewCell>();
         tvCell.cellType = GEAR_LIST_TABLE_CELL;
 
         return rowGameObject;
@@ -169,8 +169,7 @@ public class UserGearDeckUI : MonoBehaviour
 
 	private GameObject onTableViewCellAtIndex(Sydaza.UITableView tableView, int index)
 	{
-		var reuseCellIdentifer = GEAR_LIST_TABLE_CELL;
-		var cell = tableView.dequeReusableTableViewCell(reuseCellIdentifer);
+		var cell = tableView.dequeReusableTableViewCell(GEAR_LIST_TABLE_CELL);
 		if (cell == null)
 		{
 			// Rows built ahead of time in Start are handed out first, and new rows are cloned from
@@ -211,26 +210,25 @@ public class UserGearDeckUI : MonoBehaviour
 
 	private GameObject onTableViewUpdateCellAtIndex(Sydaza.UITableView tableView, int index, GameObject toUpdateCell)
 	{
-		var toSetIndex = index;
 		var iconGearCellGrid = toUpdateCell.GetComponentInChildren<UIGrid>();
 		for (int i = 0; i < m_gridGearTotalColumns; i++)
 		{
 			// Flat list index for this slot: row 3, column 2 with 5 columns gives 3 * 5 + 2 = 17.
-			int num2 = toSetIndex * m_gridGearTotalColumns + i;
+			int listIndex = index * m_gridGearTotalColumns + i;
 			if(i >= iconGearCellGrid.transform.childCount) {
                 continue;
 			}
 			var iconGearCell = iconGearCellGrid.transform.GetChild(i);
 
 			// If we're beyond the max gear
-			if (num2 >= m_gearList.Count)
+			if (listIndex >= m_gearList.Count)
 			{
 				iconGearCell.gameObject.SetActive(false);
 				continue;
 			}
 
 			iconGearCell.gameObject.SetActive(true);
-			var userGearData = m_gearList[num2];
+			var userGearData = m_gearList[listIndex];
 		
 			// If gear is null set empty cell
 			if(userGearData == null)
