@@ -655,7 +655,6 @@ public class ExtraResourcesLoader
             m_downloadJobs -= value;
             m_downloadingEntryNames.Remove(entry.Name);
 
-            int errorCode = ERROR_NONE;
             if(!hasError)
             {
                 SetLocalEntryNoBackUp(entry);
@@ -674,8 +673,7 @@ public class ExtraResourcesLoader
             }
             else
             {
-                errorCode = ERROR_DOWNLOADING_BUNDLE;
-                m_errorCode = errorCode;
+                m_errorCode = ERROR_DOWNLOADING_BUNDLE;
             }
         }
 
@@ -1296,8 +1294,7 @@ public class ExtraResourcesLoader
 			List<string> files = SearchForFiles(g_excludedResourcesFolder + "/" + path);
 			if(files.Count > 0)
 			{
-				Stream stream = new FileStream(Application.dataPath + "/../" + files[0], FileMode.Open, FileAccess.Read);
-				return stream;
+				return new FileStream(Application.dataPath + "/../" + files[0], FileMode.Open, FileAccess.Read);
 			}
 		}
 
@@ -1883,8 +1880,7 @@ public class ExtraResourcesLoader
 
     public static string GetResourcesURL()
     {
-        string baseURL = GetResourcesBaseURL();
-        return baseURL + "/Android";
+        return GetResourcesBaseURL() + "/Android";
     }
 
     public static bool DoesLocalizationFileExist()
@@ -2042,8 +2038,6 @@ public class ExtraResourcesLoader
 
     private static bool CheckConnectionAvailable()
     {
-		bool isAvailable = false;
-		isAvailable = (Application.internetReachability != NetworkReachability.NotReachable);
-		return isAvailable;
+		return (Application.internetReachability != NetworkReachability.NotReachable);
     }
 };

@@ -128,9 +128,7 @@ public class PassiveSkillData
 		// A null definition yields a null skill instead of throwing.
 		if (data == null) return null;
 		
-		PassiveSkill skill = new PassiveSkill(data);
-
-		return skill;
+		return new PassiveSkill(data);
 	}
 
 	/// <summary>

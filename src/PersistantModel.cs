@@ -51,8 +51,7 @@ public class PersistantModel
 
 	public override string ToString()
 	{
-		string jsonString = JsonFx.Json.JsonWriter.Serialize( this );
-		return jsonString;
+		return JsonFx.Json.JsonWriter.Serialize( this );
 	}
 	
 	public static T CreateObject<T>( string json )

@@ -253,8 +253,7 @@ public partial class Utility
         // camera. For an orthographic camera, x and y do not depend on it.
         pos.z = 0;
 
-        Vector3 worldPos = camGUI.ScreenToWorldPoint(pos);
-        return worldPos;
+        return camGUI.ScreenToWorldPoint(pos);
     }
 
     /// <summary>
