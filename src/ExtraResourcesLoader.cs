@@ -1221,7 +1221,7 @@ public class ExtraResourcesLoader
         {
             return g_downloader.ErrorCode;
         }
-        return 0;
+        return ERROR_NONE;
     }
 
 	public static bool HasResource(string path)

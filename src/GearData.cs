@@ -262,7 +262,7 @@ public class GearData
 			{
 			cb(null);
 			}
-			else if (gearType==2) //シールドだったら
+			else if (gearType==(int)Type.SHIELD) //シールドだったら
 			{
 			cb(gearItem.GetSprite(1).texture);
 			}

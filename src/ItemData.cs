@@ -85,13 +85,13 @@ public class ItemData
 		switch (equipCategory)
 		{
 			case DropCategory.Gold:
-				return 12;
+				return (int)ItemTypes.Gold;
 			case DropCategory.Gem:
-				return 13;
+				return (int)ItemTypes.Gem;
 			case DropCategory.FriendPoint:
-				return 14;
+				return (int)ItemTypes.FriendPoint;
 			default:
-				return 0;
+				return (int)ItemTypes.None;
 		}
 	}
 }
