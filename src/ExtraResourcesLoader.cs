@@ -215,11 +215,11 @@ public class ExtraResourcesLoader
                 return;
             }
 
-            int value = 0;
+            int queriedCount = 0;
             while(m_errorCode == ERROR_NONE && (m_downloadCount < m_downloadingEntries.Count
                && m_pendingEntries.Count <= 0
                && m_downloadJobs < MAX_DOWNLOAD_JOBS
-               && value < 100)) // Prevent over-query of downloading files
+               && queriedCount < 100)) // Prevent over-query of downloading files
             {
                 Entry entry = m_downloadingEntries[m_downloadCount];
                 bool startDownloading = true;
@@ -239,7 +239,7 @@ public class ExtraResourcesLoader
                             UpdateLocalEntry(entry);
                             m_downloadingEntries[m_downloadCount] = null;
                             m_downloadCount++;
-                            value++;
+                            queriedCount++;
                             startDownloading = false;
                         }
                         else
@@ -257,7 +257,7 @@ public class ExtraResourcesLoader
                 {
                     m_downloadingEntries[m_downloadCount] = null;
                     m_downloadCount++;
-                    value++;
+                    queriedCount++;
                         
                     if(g_mode == MODE_RELEASE)
                     {
@@ -440,11 +440,11 @@ public class ExtraResourcesLoader
             www = null;
         }
 
-        private IEnumerator DownloadResource(Entry entry, int value)
+        private IEnumerator DownloadResource(Entry entry, int jobTook)
         {
             m_downloadingEntryNames.Add(entry.Name);
 
-            m_downloadJobs += value;
+            m_downloadJobs += jobTook;
             if(g_isDebug)
                 UnityEngine.Debug.Log("[BundleManager] Downloading..." + entry.Name);
 
@@ -652,7 +652,7 @@ public class ExtraResourcesLoader
                 }
             }
 
-            m_downloadJobs -= value;
+            m_downloadJobs -= jobTook;
             m_downloadingEntryNames.Remove(entry.Name);
 
             if(!hasError)
