@@ -145,7 +145,7 @@ public class CriAtomController : MonoBehaviour
 
         this.SetCue(cueName);
 
-        return soundManager.Play(cueInfos[cueName].cueName, (soundName));
+        return soundManager.Play(cueInfos[cueName].cueName, soundName);
     }
 
     private Dictionary<string, CueInfo> InitCueList(string json)
@@ -185,7 +185,7 @@ public class CriAtomController : MonoBehaviour
                 var path = ExtraResourcesLoader.GetResourceDirectPath(acbStr);
                 if (path != null)
                 {
-                    info.acb = path.ToString();
+                    info.acb = path;
                 }
                 else
                 {
@@ -200,7 +200,7 @@ public class CriAtomController : MonoBehaviour
                 var path = ExtraResourcesLoader.GetResourceDirectPath(awbStr);
                 if (path != null)
                 {
-                    info.awb = string.IsNullOrEmpty(path.ToString()) ? string.Empty : path.ToString();
+                    info.awb = string.IsNullOrEmpty(path) ? string.Empty : path;
                 }
                 else
                 {
