@@ -215,11 +215,11 @@ public class ExtraResourcesLoader
                 return;
             }
 
-            int value = 0;
+            int queriedCount = 0;
             while(m_errorCode == ERROR_NONE && (m_downloadCount < m_downloadingEntries.Count
                && m_pendingEntries.Count <= 0
                && m_downloadJobs < MAX_DOWNLOAD_JOBS
-               && value < 100)) // Prevent over-query of downloading files
+               && queriedCount < 100)) // Prevent over-query of downloading files
             {
                 Entry entry = m_downloadingEntries[m_downloadCount];
                 bool startDownloading = true;
@@ -239,7 +239,7 @@ public class ExtraResourcesLoader
                             UpdateLocalEntry(entry);
                             m_downloadingEntries[m_downloadCount] = null;
                             m_downloadCount++;
-                            value++;
+                            queriedCount++;
                             startDownloading = false;
                         }
                         else
@@ -257,7 +257,7 @@ public class ExtraResourcesLoader
                 {
                     m_downloadingEntries[m_downloadCount] = null;
                     m_downloadCount++;
-                    value++;
+                    queriedCount++;
                         
                     if(g_mode == MODE_RELEASE)
                     {
@@ -440,11 +440,11 @@ public class ExtraResourcesLoader
             www = null;
         }
 
-        private IEnumerator DownloadResource(Entry entry, int value)
+        private IEnumerator DownloadResource(Entry entry, int jobTook)
         {
             m_downloadingEntryNames.Add(entry.Name);
 
-            m_downloadJobs += value;
+            m_downloadJobs += jobTook;
             if(g_isDebug)
                 UnityEngine.Debug.Log("[BundleManager] Downloading..." + entry.Name);
 
@@ -652,10 +652,9 @@ public class ExtraResourcesLoader
                 }
             }
 
-            m_downloadJobs -= value;
+            m_downloadJobs -= jobTook;
             m_downloadingEntryNames.Remove(entry.Name);
 
-            int errorCode = ERROR_NONE;
             if(!hasError)
             {
                 SetLocalEntryNoBackUp(entry);
@@ -674,8 +673,7 @@ public class ExtraResourcesLoader
             }
             else
             {
-                errorCode = ERROR_DOWNLOADING_BUNDLE;
-                m_errorCode = errorCode;
+                m_errorCode = ERROR_DOWNLOADING_BUNDLE;
             }
         }
 
@@ -1223,7 +1221,7 @@ public class ExtraResourcesLoader
         {
             return g_downloader.ErrorCode;
         }
-        return 0;
+        return ERROR_NONE;
     }
 
 	public static bool HasResource(string path)
@@ -1296,8 +1294,7 @@ public class ExtraResourcesLoader
 			List<string> files = SearchForFiles(g_excludedResourcesFolder + "/" + path);
 			if(files.Count > 0)
 			{
-				Stream stream = new FileStream(Application.dataPath + "/../" + files[0], FileMode.Open, FileAccess.Read);
-				return stream;
+				return new FileStream(Application.dataPath + "/../" + files[0], FileMode.Open, FileAccess.Read);
 			}
 		}
 
@@ -1883,8 +1880,7 @@ public class ExtraResourcesLoader
 
     public static string GetResourcesURL()
     {
-        string baseURL = GetResourcesBaseURL();
-        return baseURL + "/Android";
+        return GetResourcesBaseURL() + "/Android";
     }
 
     public static bool DoesLocalizationFileExist()
@@ -2042,8 +2038,6 @@ public class ExtraResourcesLoader
 
     private static bool CheckConnectionAvailable()
     {
-		bool isAvailable = false;
-		isAvailable = (Application.internetReachability != NetworkReachability.NotReachable);
-		return isAvailable;
+		return (Application.internetReachability != NetworkReachability.NotReachable);
     }
 };
