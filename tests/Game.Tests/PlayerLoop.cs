@@ -18,14 +18,14 @@ namespace Game.Tests
 		protected const string Roots = "GameManagers/Sydaza.GUIManager/GUIRoots/";
 		protected StubServer.Server Server;
 		// One folder for the whole run, emptied for each test: the game keeps paths it read once.
-		static readonly string m_Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		static readonly string s_Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
 		protected PlayerLoop()
 		{
-			if (Directory.Exists(m_Folder)) Directory.Delete(m_Folder, true);
-			Directory.CreateDirectory(m_Folder);
-			Environment.SetEnvironmentVariable("STUB_PERSISTENT_DATA_PATH", Path.Combine(m_Folder, "persistent"));
-			Environment.SetEnvironmentVariable("STUB_TEMPORARY_CACHE_PATH", Path.Combine(m_Folder, "cache"));
+			if (Directory.Exists(s_Folder)) Directory.Delete(s_Folder, true);
+			Directory.CreateDirectory(s_Folder);
+			Environment.SetEnvironmentVariable("STUB_PERSISTENT_DATA_PATH", Path.Combine(s_Folder, "persistent"));
+			Environment.SetEnvironmentVariable("STUB_TEMPORARY_CACHE_PATH", Path.Combine(s_Folder, "cache"));
 			Engine.Reset();
 			GameSetting.SubmissionInfo = null;
 			// A request the last test left waiting would keep its class "running" in a fresh player.
@@ -36,7 +36,7 @@ namespace Game.Tests
 		/// <summary>Starts the server stand-in on the given data and points the game's hosts at it.</summary>
 		protected void StartServer(string data)
 		{
-			string file = Path.Combine(m_Folder, "data.json");
+			string file = Path.Combine(s_Folder, "data.json");
 			File.WriteAllText(file, data);
 			StartServerWith(file);
 		}
@@ -143,7 +143,7 @@ namespace Game.Tests
 			while (!condition())
 			{
 				if (clock.Elapsed.TotalSeconds > 30) return false;
-				Engine.Step(1f / 30f);
+				Engine.Step(Step);
 			}
 			return true;
 		}
