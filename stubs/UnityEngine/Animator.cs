@@ -174,7 +174,7 @@ namespace UnityEngine
 			{
 				foreach (AnimatorActiveKey key in state.active)
 				{
-					float t = (float)(cycle * length + key.time);
+					float t = cycle * length + key.time;
 					if (t < from || t >= to) continue;
 					Transform child = transform.Find(key.path);
 					if (child != null) child.gameObject.SetActive(key.active);
@@ -189,7 +189,7 @@ namespace UnityEngine
 				}
 				foreach (AnimatorEvent e in state.events.ToList())
 				{
-					float t = (float)(cycle * length + e.time);
+					float t = cycle * length + e.time;
 					if (t < from || t >= to || state != m_State) continue;
 					Messages.Send(gameObject, e.function, e.parameter);
 				}
