@@ -64,7 +64,7 @@ public class CLZF2 {
 		int ip = 0;
 		while (ip < length) {
 			int ctrl = inputBytes[ip++];
-			if (ctrl < 32) {
+			if (ctrl < MAX_LITERAL) {
 				int count = ctrl + 1;
 				if (ip + count > length) return null;
 				output = Reserve(output, op, count);
