@@ -15,6 +15,6 @@ namespace UnityEngine
 	public class BoxCollider2D : Collider
 	{
 		public Vector2 center;
-		public Vector2 size = new Vector2(1, 1);
+		public Vector2 size = Vector2.one;
 	}
 }

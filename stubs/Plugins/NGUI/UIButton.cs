@@ -22,6 +22,6 @@ public class UIButton : MonoBehaviour
 	public void UpdateColor(bool shouldBeEnabled, bool immediate)
 	{
 		UIWidget widget = gameObject.GetComponentInChildren<UIWidget>(true);
-		if (widget != null) widget.color = shouldBeEnabled ? new Color(1f, 1f, 1f, 1f) : disabledColor;
+		if (widget != null) widget.color = shouldBeEnabled ? Color.white : disabledColor;
 	}
 }

@@ -9,7 +9,7 @@ public class UIFont : MonoBehaviour
 
 	public Vector2 CalculatePrintedSize(string text, bool encoding, SymbolStyle symbolStyle)
 	{
-		if (string.IsNullOrEmpty(text)) return new Vector2(0f, 0f);
+		if (string.IsNullOrEmpty(text)) return Vector2.zero;
 		string[] lines = text.Split('\n');
 		return new Vector2(lines.Max(l => l.Length), lines.Length);
 	}

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class UIWidget : MonoBehaviour
 {
-	[SerializeField] Color mColor = new Color(1f, 1f, 1f, 1f);
+	[SerializeField] Color mColor = Color.white;
 	Transform mTrans;
 
 	public Color color { get { return mColor; } set { mColor = value; } }
