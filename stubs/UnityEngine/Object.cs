@@ -304,7 +304,6 @@ namespace UnityEngine
 		}
 		/// <summary>Moves the object in its own space (its rotation, not its scale).</summary>
 		public void Translate(Vector3 translation) { position = position + rotation * translation; }
-		/// <summary>Turns the object about its own axes (degrees).</summary>
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 		/// <summary>The world rotation as angles in degrees (turned about z, then x, then y).</summary>
 		public Vector3 eulerAngles
@@ -319,6 +318,7 @@ namespace UnityEngine
 			}
 			set { rotation = Quaternion.Euler(value); }
 		}
+		/// <summary>Turns the object about its own axes (degrees).</summary>
 		public void Rotate(float x, float y, float z) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(x, y, z); }
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
 		public Vector3 InverseTransformPoint(Vector3 p)
