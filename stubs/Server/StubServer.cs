@@ -92,14 +92,14 @@ namespace StubServer
 		/// <summary>How many of an item the player holds, as a token to change: currencies, items, materials.</summary>
 		JValue Holding(int category, int id)
 		{
-			string currency = category == 1 ? "Gold" : category == 2 ? "Gems" : category == 3 ? "FriendPoints" : null;
+			string currency = category == (int)DropCategory.Gold ? "Gold" : category == (int)DropCategory.Gem ? "Gems" : category == (int)DropCategory.FriendPoint ? "FriendPoints" : null;
 			if (currency != null) return (JValue)Player[currency];
-			string list = category == 4 ? "Items" : "ExchangeMaterials";
-			string idKey = "ItemId", numKey = category == 4 ? "Num" : "ItemNum";
-			JObject held = ((JArray)Player[list]).Cast<JObject>().FirstOrDefault(o => (int)o[idKey] == id && (category == 4 || (int)o["ItemCategory"] == category));
+			string list = category == (int)DropCategory.Item ? "Items" : "ExchangeMaterials";
+			string idKey = "ItemId", numKey = category == (int)DropCategory.Item ? "Num" : "ItemNum";
+			JObject held = ((JArray)Player[list]).Cast<JObject>().FirstOrDefault(o => (int)o[idKey] == id && (category == (int)DropCategory.Item || (int)o["ItemCategory"] == category));
 			if (held == null)
 			{
-				held = category == 4 ? new JObject { { idKey, id }, { numKey, 0 } } : new JObject { { "ItemCategory", category }, { idKey, id }, { numKey, 0 } };
+				held = category == (int)DropCategory.Item ? new JObject { { idKey, id }, { numKey, 0 } } : new JObject { { "ItemCategory", category }, { idKey, id }, { numKey, 0 } };
 				((JArray)Player[list]).Add(held);
 			}
 			return (JValue)held[numKey];
@@ -265,7 +265,7 @@ namespace StubServer
 
 			public void Give(int category, int id, int num)
 			{
-				if (category == 5)
+				if (category == (int)DropCategory.Gear)
 					for (int i = 0; i < num; i++)
 					{
 						int userGearId = List("Gears").Select(g => (int)g["UserGearId"]).DefaultIfEmpty(0).Max() + 1;
@@ -273,14 +273,14 @@ namespace StubServer
 						List("Gears").Add(gear);
 						m_Gears.Add(gear.DeepClone());
 					}
-				else if (category == 6)
+				else if (category == (int)DropCategory.Avatar)
 				{
 					JToken avatar = List("Avatar").FirstOrDefault(a => (int)a["AvatarId"] == id);
 					if (avatar != null) { avatar["AvatarPoint"] = (int)avatar["AvatarPoint"] + num; m_Avatars.Add(id); return; }
 					List("Avatar").Add(new JObject { { "AvatarId", id }, { "Exp", 0 }, { "Level", 1 }, { "AvatarPoint", num }, { "MaxAvatarPoint", num } });
 					m_AvatarPoints.Add(new JObject { { "AvatarId", id }, { "Exp", 0 }, { "Level", 1 }, { "AvatarPoint", num }, { "NeedAvatarPoint", num } });
 				}
-				else if (category == 8)
+				else if (category == (int)DropCategory.Evolution)
 				{
 					JToken held = List("EvolutionItems").FirstOrDefault(e => (int)e["EvolutionItemId"] == id);
 					if (held == null) List("EvolutionItems").Add(held = new JObject { { "EvolutionItemId", id }, { "Num", 0 } });
@@ -291,8 +291,8 @@ namespace StubServer
 				{
 					JValue held = m_Server.Holding(category, id);
 					held.Value = (long)held + num;
-					if (category == 4) m_Items.Add(id);
-					else if (category > 4) m_Materials.Add(Tuple.Create(category, id));
+					if (category == (int)DropCategory.Item) m_Items.Add(id);
+					else if (category > (int)DropCategory.Item) m_Materials.Add(Tuple.Create(category, id));
 				}
 			}
 
