@@ -106,7 +106,7 @@ public class ChestAnimator : MonoBehaviour {
 	}
 
 	private void OnFinishAutoCollectAnim() {
-		PlayerEffect playerEffect = (PlayerEffect)CellMap.GetInstance().playerLogic.GetActorEffect();
+		PlayerEffect playerEffect = CellMap.GetInstance().playerLogic.GetActorEffect();
 		playerEffect.PlayBrightenEffect();
 		if (callback != null) {
 			callback();

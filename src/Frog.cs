@@ -140,7 +140,7 @@ public class Frog : MonoBehaviour, IAABBTreeQueryCallback, ICellMapUpdatable {
 	public void Hit () {
 		if (targetMonster != null) {
 			targetMonster.SetDamageTextNode(damageTextNode);
-			player.HitMonsterWithDir(activeSkill, weaponData, (Monster)targetMonster, new Vector2(facing, 0));
+			player.HitMonsterWithDir(activeSkill, weaponData, targetMonster, new Vector2(facing, 0));
 			targetMonster.SetDamageTextNode(null);
 		}
 	}
@@ -407,7 +407,7 @@ public class Frog : MonoBehaviour, IAABBTreeQueryCallback, ICellMapUpdatable {
 
 				isSlammingMonster = false;
 				EnableMonster();
-				player.HitMonsterWithDir(activeSkill, weaponData, (Monster)targetMonster, new Vector2(facing, 0));
+				player.HitMonsterWithDir(activeSkill, weaponData, targetMonster, new Vector2(facing, 0));
 				if (!targetMonster.IsDead()) {
 					targetMonster.SetBehavior(Monster.MonsterBehavior.DOWN);
 				}
