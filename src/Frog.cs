@@ -267,7 +267,7 @@ public class Frog : MonoBehaviour, IAABBTreeQueryCallback, ICellMapUpdatable {
 			} else {
 				// Maps the unplayed part of the extend clip onto the retract clip, so the tongue
 				// retracts from its current length; e.g. stopping at 0.25 with 8 extend and 16
-				// retract frames starts at (1-0.75)... gives 0.75*8/16 = 0.375.
+				// retract frames starts at (1-0.25)*8/16 = 0.375.
 				normalizeTime = (1 - normalizeTime) * numExtendFrame / numRetractFrame;
 			}
 
