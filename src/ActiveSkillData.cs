@@ -35,7 +35,6 @@ public class ActiveSkillData
 		{
 			return null;
 		}
-		ActiveSkill ret = new ActiveSkill (data);
-		return ret;
+		return new ActiveSkill (data);
 	}
 }

@@ -142,9 +142,8 @@ public class FallingRock : MonoBehaviour, IAABBTreeQueryCallback, ICellMapUpdata
 
   public void AABBTreeCollide(AABBNode node) {
     MonsterMovement movement = (MonsterMovement) node.data;
-    bool test = movement.logicObject.IsDead() || !movement.gameObject.activeSelf
-        || movement.minCut != this.cutDepth;
-    if (test) return;
+    if (movement.logicObject.IsDead() || !movement.gameObject.activeSelf
+        || movement.minCut != this.cutDepth) return;
 
     int mask;
     // Bit i marks that rock i already hit this monster, so each rock hits a monster once; only

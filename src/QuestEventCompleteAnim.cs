@@ -49,8 +49,7 @@ public class QuestEventCompleteAnim : GUINode {
 		});
 		// The burst sprite loads synchronously, unlike the other images, which arrive later
 		// through callbacks.
-		var burstSpriteObj = ExtraResourcesLoader.Load<Sprite> ("Textures/EventAnimation/" + package + "/edge_gui_burst");
-		Burst.sprite = burstSpriteObj;
+		Burst.sprite = ExtraResourcesLoader.Load<Sprite> ("Textures/EventAnimation/" + package + "/edge_gui_burst");
 
 		area.GetAreaBackground(texture => {
 			MapBG.mainTexture = texture;

@@ -57,9 +57,7 @@ public class TestHitAttacher : MonoBehaviour
 
     Vector3 Set_Effect_TransForm()
     {
-        Vector3 temp_Transform = new Vector3();
-        temp_Transform = this.GetComponent<Transform>().localPosition;
-        return temp_Transform;
+        return this.GetComponent<Transform>().localPosition;
     }
 
     GameObject Make_Instans(GameObject InitPrefab, Vector3 InitTransForm, Vector3 offset_angle, Vector3 offset_scale)
