@@ -310,7 +310,6 @@ public class DropItemManager : MonoBehaviour {
 						dict.Add(category, manager);
 					}
 
-					data.Rate = data.Rate;
 					manager.Add(data.Rate, data);
 				}
 			}
@@ -401,8 +400,6 @@ public class DropItemManager : MonoBehaviour {
 					MonsterTableDropData dropData = (MonsterTableDropData)dropRange.data;
 					
 					if(dropData != null && monsterDropRanges.ContainsKey(dropData.MonsterTableDropId)) {
-						var monsterDropRange = monsterDropRanges[dropData.MonsterTableDropId];
-
 						UserData user = UserData.Instance;
 						dropdata = (MonsterDropData)monsterDropRanges[dropData.MonsterTableDropId].RandNonZeroBias(user.ChestProbabilityPctBonus + dropRateIncreasePct, user.ChestProbabilityPctPctBonus).data;
 					}
