@@ -94,8 +94,6 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
     /// </summary>
     Vector3 Set_Effect_TransForm()
     {
-        Vector3 temp_Transform = new Vector3();
-
         Effect_Transform = this.transform.localPosition;
 
         return Effect_Transform;
@@ -314,7 +312,6 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
                 for (int i = 0; i < MyProjectile.Length; i++)
                 {
                     float tempPos = MyProjectile[i].offset_pos.x * -1.0f;
-                    float temp_offset_angle = MyProjectile[i].offset_angle.y - 180.0f;
                     MyProjectile[i].offset_pos.x = tempPos;
                     MyProjectile[i].Start_Velocity.x *= -1.0f;
                     MyProjectile[i].Acceleration.x *= -1.0f;
