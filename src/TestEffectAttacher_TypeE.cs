@@ -656,9 +656,8 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
 
             }
 
-            // 0.0174532924 is the degrees-to-radians factor, the same value as Mathf.Deg2Rad.
-            P_CurrentVel_X[x] = Mathf.Cos(0.0174532924f * P_CurrentAngle[x]) * P_Speed[x];
-            P_CurrentVel_Y[x] = Mathf.Sin(0.0174532924f * P_CurrentAngle[x]) * P_Speed[x];
+            P_CurrentVel_X[x] = Mathf.Cos(Mathf.Deg2Rad * P_CurrentAngle[x]) * P_Speed[x];
+            P_CurrentVel_Y[x] = Mathf.Sin(Mathf.Deg2Rad * P_CurrentAngle[x]) * P_Speed[x];
 
             float move_x = P_Prefab_Clone[x].transform.position.x + P_CurrentVel_X[x];
             float move_y = P_Prefab_Clone[x].transform.position.y + P_CurrentVel_Y[x];
