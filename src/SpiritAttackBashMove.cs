@@ -9,10 +9,10 @@ public class SpiritAttackBashMove : SimpleMonsterAttackMove {
 
     public override void Start() {
         base.Start();
-        float normalizedTime = monster.m_distToPlayer;
+        float distToPlayer = monster.m_distToPlayer;
         // Scales root-motion X by distance over maxDist, e.g. 3 units away with maxDist 6 gives
         // half the animated travel.
-        monster.SetRootMotionXScale(normalizedTime / maxDist);
+        monster.SetRootMotionXScale(distToPlayer / maxDist);
     }
 
     public override Monster.MonsterBehavior Update() {
