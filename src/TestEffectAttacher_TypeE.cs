@@ -469,8 +469,8 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
                         }
                         else
                         {
-                            Animator renderer = E_Prefab_Clone[i].GetComponent<Animator>();
-                            AnimatorStateInfo stateinfo = renderer.GetCurrentAnimatorStateInfo(0);
+                            Animator animator = E_Prefab_Clone[i].GetComponent<Animator>();
+                            AnimatorStateInfo stateinfo = animator.GetCurrentAnimatorStateInfo(0);
 
                             // Clip seconds become frames at 30 per second, the unit E_Time counts
                             // in.
@@ -484,9 +484,9 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
                 case 2:
                     if (ActionTime >= Effect[i].End_Frame)
                     {
-                        Animator renderer = E_Prefab_Clone[i].GetComponent<Animator>();
-                        AnimatorStateInfo stateinfo = renderer.GetCurrentAnimatorStateInfo(0);
-                        renderer.CrossFade("End", 0.01f);
+                        Animator animator = E_Prefab_Clone[i].GetComponent<Animator>();
+                        AnimatorStateInfo stateinfo = animator.GetCurrentAnimatorStateInfo(0);
+                        animator.CrossFade("End", 0.01f);
                         // The length is read before the crossfade applies, so the count uses the
                         // state that was playing.
                         E_Length[i] = stateinfo.length * 30;
@@ -573,8 +573,8 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
                         }
                         else
                         {
-                            Animator renderer = P_Prefab_Clone[i].GetComponent<Animator>();
-                            AnimatorStateInfo stateinfo = renderer.GetCurrentAnimatorStateInfo(0);
+                            Animator animator = P_Prefab_Clone[i].GetComponent<Animator>();
+                            AnimatorStateInfo stateinfo = animator.GetCurrentAnimatorStateInfo(0);
 
                             P_Length[i] = stateinfo.length * 30;
                             P_State[i] = 4;

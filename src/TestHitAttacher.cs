@@ -221,10 +221,10 @@ public class TestHitAttacher : MonoBehaviour
                     // A missing prefab leaves the slot null: nothing to remove.
                     if (Prefab_HitEffect_Clone[i] == null)
                         continue;
-                    Animator renderer = Prefab_HitEffect_Clone[i].GetComponent<Animator>();
-                    if (renderer != null)
+                    Animator animator = Prefab_HitEffect_Clone[i].GetComponent<Animator>();
+                    if (animator != null)
                     {
-                        float length = renderer.GetCurrentAnimatorStateInfo(0).length;
+                        float length = animator.GetCurrentAnimatorStateInfo(0).length;
                         if (i > 0)
                         {
                             // With an Animator the delay includes its clip length.
