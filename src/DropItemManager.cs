@@ -162,15 +162,15 @@ public class DropItemManager : MonoBehaviour {
 	/// Only direct children of sceneRoot named "Key" count.
 	/// </summary>
 	private bool CheckKeyExist() {
-		bool s = false;
+		bool exists = false;
 		for(int i = sceneRoot.childCount - 1; i >= 0; i--) {
 			if(sceneRoot.GetChild(i).name == "Key") {
-				s = true;
+				exists = true;
 				break;
 			}
 		}
 		
-		return s;
+		return exists;
 	}
 
 	/// <summary>
