@@ -44,9 +44,9 @@ public class FallingRock : MonoBehaviour, IAABBTreeQueryCallback, ICellMapUpdata
 
   void Start() {
     this.map = CellMap.GetInstance();
-    var camera = gameObject.GetComponent<CameraBillboard>();
-    if (camera != null) {
-      camera.camera = map.GameCamera.gameObject;
+    var billboard = gameObject.GetComponent<CameraBillboard>();
+    if (billboard != null) {
+      billboard.camera = map.GameCamera.gameObject;
     }
 
     this.map.AddUpdatable(this);
