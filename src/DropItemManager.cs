@@ -162,15 +162,15 @@ public class DropItemManager : MonoBehaviour {
 	/// Only direct children of sceneRoot named "Key" count.
 	/// </summary>
 	private bool CheckKeyExist() {
-		bool s = false;
+		bool exists = false;
 		for(int i = sceneRoot.childCount - 1; i >= 0; i--) {
 			if(sceneRoot.GetChild(i).name == "Key") {
-				s = true;
+				exists = true;
 				break;
 			}
 		}
 		
-		return s;
+		return exists;
 	}
 
 	/// <summary>
@@ -310,7 +310,6 @@ public class DropItemManager : MonoBehaviour {
 						dict.Add(category, manager);
 					}
 
-					data.Rate = data.Rate;
 					manager.Add(data.Rate, data);
 				}
 			}
@@ -401,8 +400,6 @@ public class DropItemManager : MonoBehaviour {
 					MonsterTableDropData dropData = (MonsterTableDropData)dropRange.data;
 					
 					if(dropData != null && monsterDropRanges.ContainsKey(dropData.MonsterTableDropId)) {
-						var monsterDropRange = monsterDropRanges[dropData.MonsterTableDropId];
-
 						UserData user = UserData.Instance;
 						dropdata = (MonsterDropData)monsterDropRanges[dropData.MonsterTableDropId].RandNonZeroBias(user.ChestProbabilityPctBonus + dropRateIncreasePct, user.ChestProbabilityPctPctBonus).data;
 					}

@@ -44,9 +44,9 @@ public class FallingRock : MonoBehaviour, IAABBTreeQueryCallback, ICellMapUpdata
 
   void Start() {
     this.map = CellMap.GetInstance();
-    var camera = gameObject.GetComponent<CameraBillboard>();
-    if (camera != null) {
-      camera.camera = map.GameCamera.gameObject;
+    var billboard = gameObject.GetComponent<CameraBillboard>();
+    if (billboard != null) {
+      billboard.camera = map.GameCamera.gameObject;
     }
 
     this.map.AddUpdatable(this);
@@ -142,9 +142,8 @@ public class FallingRock : MonoBehaviour, IAABBTreeQueryCallback, ICellMapUpdata
 
   public void AABBTreeCollide(AABBNode node) {
     MonsterMovement movement = (MonsterMovement) node.data;
-    bool test = movement.logicObject.IsDead() || !movement.gameObject.activeSelf
-        || movement.minCut != this.cutDepth;
-    if (test) return;
+    if (movement.logicObject.IsDead() || !movement.gameObject.activeSelf
+        || movement.minCut != this.cutDepth) return;
 
     int mask;
     // Bit i marks that rock i already hit this monster, so each rock hits a monster once; only

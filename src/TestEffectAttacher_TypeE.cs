@@ -94,8 +94,6 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
     /// </summary>
     Vector3 Set_Effect_TransForm()
     {
-        Vector3 temp_Transform = new Vector3();
-
         Effect_Transform = this.transform.localPosition;
 
         return Effect_Transform;
@@ -314,7 +312,6 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
                 for (int i = 0; i < MyProjectile.Length; i++)
                 {
                     float tempPos = MyProjectile[i].offset_pos.x * -1.0f;
-                    float temp_offset_angle = MyProjectile[i].offset_angle.y - 180.0f;
                     MyProjectile[i].offset_pos.x = tempPos;
                     MyProjectile[i].Start_Velocity.x *= -1.0f;
                     MyProjectile[i].Acceleration.x *= -1.0f;
@@ -472,8 +469,8 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
                         }
                         else
                         {
-                            Animator renderer = E_Prefab_Clone[i].GetComponent<Animator>();
-                            AnimatorStateInfo stateinfo = renderer.GetCurrentAnimatorStateInfo(0);
+                            Animator animator = E_Prefab_Clone[i].GetComponent<Animator>();
+                            AnimatorStateInfo stateinfo = animator.GetCurrentAnimatorStateInfo(0);
 
                             // Clip seconds become frames at 30 per second, the unit E_Time counts
                             // in.
@@ -487,9 +484,9 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
                 case 2:
                     if (ActionTime >= Effect[i].End_Frame)
                     {
-                        Animator renderer = E_Prefab_Clone[i].GetComponent<Animator>();
-                        AnimatorStateInfo stateinfo = renderer.GetCurrentAnimatorStateInfo(0);
-                        renderer.CrossFade("End", 0.01f);
+                        Animator animator = E_Prefab_Clone[i].GetComponent<Animator>();
+                        AnimatorStateInfo stateinfo = animator.GetCurrentAnimatorStateInfo(0);
+                        animator.CrossFade("End", 0.01f);
                         // The length is read before the crossfade applies, so the count uses the
                         // state that was playing.
                         E_Length[i] = stateinfo.length * 30;
@@ -576,8 +573,8 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
                         }
                         else
                         {
-                            Animator renderer = P_Prefab_Clone[i].GetComponent<Animator>();
-                            AnimatorStateInfo stateinfo = renderer.GetCurrentAnimatorStateInfo(0);
+                            Animator animator = P_Prefab_Clone[i].GetComponent<Animator>();
+                            AnimatorStateInfo stateinfo = animator.GetCurrentAnimatorStateInfo(0);
 
                             P_Length[i] = stateinfo.length * 30;
                             P_State[i] = 4;
@@ -659,9 +656,8 @@ public class TestEffectAttacher_TypeE : MonoBehaviour
 
             }
 
-            // 0.0174532924 is the degrees-to-radians factor, the same value as Mathf.Deg2Rad.
-            P_CurrentVel_X[x] = Mathf.Cos(0.0174532924f * P_CurrentAngle[x]) * P_Speed[x];
-            P_CurrentVel_Y[x] = Mathf.Sin(0.0174532924f * P_CurrentAngle[x]) * P_Speed[x];
+            P_CurrentVel_X[x] = Mathf.Cos(Mathf.Deg2Rad * P_CurrentAngle[x]) * P_Speed[x];
+            P_CurrentVel_Y[x] = Mathf.Sin(Mathf.Deg2Rad * P_CurrentAngle[x]) * P_Speed[x];
 
             float move_x = P_Prefab_Clone[x].transform.position.x + P_CurrentVel_X[x];
             float move_y = P_Prefab_Clone[x].transform.position.y + P_CurrentVel_Y[x];

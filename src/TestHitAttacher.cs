@@ -57,9 +57,7 @@ public class TestHitAttacher : MonoBehaviour
 
     Vector3 Set_Effect_TransForm()
     {
-        Vector3 temp_Transform = new Vector3();
-        temp_Transform = this.GetComponent<Transform>().localPosition;
-        return temp_Transform;
+        return this.GetComponent<Transform>().localPosition;
     }
 
     GameObject Make_Instans(GameObject InitPrefab, Vector3 InitTransForm, Vector3 offset_angle, Vector3 offset_scale)
@@ -223,10 +221,10 @@ public class TestHitAttacher : MonoBehaviour
                     // A missing prefab leaves the slot null: nothing to remove.
                     if (Prefab_HitEffect_Clone[i] == null)
                         continue;
-                    Animator renderer = Prefab_HitEffect_Clone[i].GetComponent<Animator>();
-                    if (renderer != null)
+                    Animator animator = Prefab_HitEffect_Clone[i].GetComponent<Animator>();
+                    if (animator != null)
                     {
-                        float length = renderer.GetCurrentAnimatorStateInfo(0).length;
+                        float length = animator.GetCurrentAnimatorStateInfo(0).length;
                         if (i > 0)
                         {
                             // With an Animator the delay includes its clip length.
