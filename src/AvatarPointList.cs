@@ -50,8 +50,8 @@ public class AvatarPointList : EncyclopediaList
 			obj.transform.parent = Page.transform;
 			Vector3 localPosition = new Vector3(-400f, 250f, -10f);
 			// Five rows per column, columns 310 apart, so entry 7 sits in column 1, row 2.
-			localPosition.x += (float)((int)(i / 5) * 310);
-			localPosition.y -= (float)((int)(i % 5) * 110);
+			localPosition.x += i / 5 * 310;
+			localPosition.y -= i % 5 * 110;
 			obj.transform.localPosition = localPosition;
 			AvatarItems items = obj.GetComponent("AvatarItems") as AvatarItems;
 			bool isLock = true;
@@ -173,7 +173,7 @@ public class AvatarPointList : EncyclopediaList
 		if (distance < 0.2f) return;
 		
 		// Moves a fifth of the remaining distance each frame, easing out until within 0.2.
-		float speed = (float)(distance / 5);
+		float speed = distance / 5;
 		start = Vector3.MoveTowards(start, end, speed);
 		Page.transform.localPosition = start;
 	}

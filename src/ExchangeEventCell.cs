@@ -57,7 +57,7 @@ public class ExchangeEventCell : MonoBehaviour {
 
 		// Height assumes 6 cells per row at 180 px each; 7 rewards give 40 + 2 * 180 = 400, and
 		// none gives just 40.
-		return TitleHeight + Mathf.CeilToInt(((float)eventData.EventExchange.Count)/6f) * 180;
+		return TitleHeight + Mathf.CeilToInt(eventData.EventExchange.Count/6f) * 180;
 	}
 
 	public void Refresh()

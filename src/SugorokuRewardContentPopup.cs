@@ -66,7 +66,7 @@ public class SugorokuRewardContentPopup : PopupGUINode
 			this.avatarNoExistInfoObj.SetActive(false);
 			this.avatarInfoObj.SetActive(true);
 			AvatarData avatarData = Database.Instance.getAvatarData(gearSeriesAvatarId);
-			this.avatarIconTexture.mainTexture = (UnityEngine.Texture)ExtraResourcesLoader.Load<UnityEngine.Texture>("Textures/Avatars/" + gearSeriesAvatarId);
+			this.avatarIconTexture.mainTexture = ExtraResourcesLoader.Load<UnityEngine.Texture>("Textures/Avatars/" + gearSeriesAvatarId);
 			this.avatarNameLabel.text = avatarData.Name;
 		}
 		else

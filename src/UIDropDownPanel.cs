@@ -55,7 +55,7 @@ public class UIDropDownPanel : MonoBehaviour {
 		// values.
 		for (int i = 1; i <= itemCount; i++)
 		{
-			GameObject item = NGUITools.AddChild(DataHolder, PrefabItem) as GameObject;
+			GameObject item = NGUITools.AddChild(DataHolder, PrefabItem);
 			UIDropDownPanelItem itemData = item.AddComponent<UIDropDownPanelItem>();
 			item.SetActive(true);
 			itemData.Key = i.ToString();
@@ -82,7 +82,7 @@ public class UIDropDownPanel : MonoBehaviour {
 
 		for (int i = 0; i < dataList.Count; i++)
 		{
-			GameObject item = NGUITools.AddChild(DataHolder, PrefabItem) as GameObject;
+			GameObject item = NGUITools.AddChild(DataHolder, PrefabItem);
 			// Only Key and Value are copied; each source item's Format is replaced by
 			// formatString.
 			UIDropDownPanelItem oriItemData = dataList[i];

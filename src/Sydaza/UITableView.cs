@@ -112,7 +112,7 @@ namespace Sydaza
         public virtual void CalculateCellPosition(ref UITableViewCell updatedCell)
         {
             int cellIndex = updatedCell.cellIndex;
-            UITableViewCell firstCell = (this.cells.Count <= 0) ? ((UITableViewCell) null) : this.cells[0];
+            UITableViewCell firstCell = (this.cells.Count <= 0) ? null : this.cells[0];
             UITableViewCell previousCell = this.GetCellWithIndex(cellIndex - 1);
             UITableViewCell nextCell = this.GetCellWithIndex(cellIndex + 1);
             if (!(firstCell == null) && (cellIndex != firstCell.cellIndex))
@@ -726,7 +726,7 @@ namespace Sydaza
                 int lastIndex = this.cells[this.cells.Count - 1].cellIndex;
                 int firstIndex = this.cells[0].cellIndex;
                 int visibleRange = lastIndex - firstIndex;
-                float sliderValue = ((float) firstIndex) / ((float) Mathf.Max(1, (this.numberOfCells - visibleRange) - 1));
+                float sliderValue = ((float) firstIndex) / Mathf.Max(1, (this.numberOfCells - visibleRange) - 1);
                 this.slider.sliderValue = sliderValue;
             }
         }
