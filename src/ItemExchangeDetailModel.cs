@@ -71,8 +71,7 @@ public class ItemExchangeDetailModel {
             DateTime to = Utility.UnixTimeToUTCNoOffset(this.To / 1000);
 
             if (now > from && now < to) {
-                TimeSpan timeDiff = now - from;
-                return timeDiff;
+                return now - from;
             }
             else {
                 return TimeSpan.MinValue;

@@ -86,7 +86,6 @@ public class MissionListUI : MonoBehaviour
 		// While the object is inactive the button colour is pushed straight away, because it
 		// cannot follow the isEnabled change by itself.
 		if (gameObject.activeInHierarchy == false) claimAllMission.UpdateColor(claimAllMission.isEnabled, true);
-		int completeMissionNum = completeMissionList.Count;
 
 		tableView.Reload();
 

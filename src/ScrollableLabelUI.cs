@@ -122,13 +122,12 @@ public class ScrollableLabelUI : MonoBehaviour
 		}
 		else
 		{
-			float x = desPos;
-			float sub = Mathf.Abs(x - v.x);
+			float sub = Mathf.Abs(desPos - v.x);
 			float factor = sub / m_clipSize;
 			// Move time is proportional to the distance left, plus a one-second pause before the
 			// next check.
 			m_cooldownTime = m_scrollTime * factor + COOL_DOWN_DURATION;
-			iTween.MoveTo(m_textLabelTrans.gameObject, iTween.Hash("x", x, "time", m_scrollTime * factor, "islocal", true, "easetype", "linear"));
+			iTween.MoveTo(m_textLabelTrans.gameObject, iTween.Hash("x", desPos, "time", m_scrollTime * factor, "islocal", true, "easetype", "linear"));
 		}
 	}
 	

@@ -37,8 +37,7 @@ public class SugorokuConsumeGemPopup : PopupGUINode {
 			timeString = "--";
 		}
 
-		string timeText = string.Format (Localizer.Instance.Get ("SUGOROKU_UNTIL_FREE_PLAY_TXT", null), timeString);
-		timeLabel.text = timeText;
+		timeLabel.text = string.Format (Localizer.Instance.Get ("SUGOROKU_UNTIL_FREE_PLAY_TXT", null), timeString);
 	}
 		
 	public void Show(long time, string content, System.Action onceMoreAction)

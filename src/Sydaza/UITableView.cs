@@ -173,8 +173,7 @@ namespace Sydaza
                 // Containers are centred on their row and rows grow downward: offset 100 and
                 // height 50 give local y -125.
                 GameObject cellContainer = this.GetCellContainer(-cell.currentOffset - (cell.currentHeight / 2f), cell.cellIndex);
-                Transform transform = cellContainer.transform;
-                Transform contentRoot = transform.FindChild("CellContentRoot");
+                Transform contentRoot = cellContainer.transform.FindChild("CellContentRoot");
                 cellObject.transform.parent = contentRoot.transform;
                 cellObject.transform.localPosition = Vector3.zero;
                 cellObject.transform.localScale = Vector3.one;
