@@ -159,7 +159,7 @@ namespace Sydaza
                 // panel clip width.
                 if (!cell.isInited)
                 {
-                    cellObject.name = "CellContent";
+                    cellObject.name = TAG_CELL_CONTENT;
                     BoxCollider collider = NGUITools.AddWidgetCollider(cellObject);
                     collider.isTrigger = false;
                     collider.size = new Vector3(base.panel.clipRange.z, height, 0f);
@@ -173,11 +173,11 @@ namespace Sydaza
                 // Containers are centred on their row and rows grow downward: offset 100 and
                 // height 50 give local y -125.
                 GameObject cellContainer = this.GetCellContainer(-cell.currentOffset - (cell.currentHeight / 2f), cell.cellIndex);
-                Transform contentRoot = cellContainer.transform.FindChild("CellContentRoot");
+                Transform contentRoot = cellContainer.transform.FindChild(TAG_CELL_CONTENT_ROOT);
                 cellObject.transform.parent = contentRoot.transform;
                 cellObject.transform.localPosition = Vector3.zero;
                 cellObject.transform.localScale = Vector3.one;
-                cellObject.name = "CellContent" + cell.cellType;
+                cellObject.name = TAG_CELL_CONTENT + cell.cellType;
                 // The update delegate may hand back a different object; that object's cell
                 // component is the one tracked.
                 cellObject = this.tableViewUpdateCellAtIndex(this, index, cellObject);
@@ -245,14 +245,14 @@ namespace Sydaza
             GameObject container = null;
             if (this.cellContainersPool.Count <= 0)
             {
-                container = new GameObject("CellRoot" + this.generatedCellContainers++);
+                container = new GameObject(TAG_CELL_ROOT + this.generatedCellContainers++);
                 container.transform.parent = this.mRootTransform;
                 container.transform.localScale = Vector3.one;
-                GameObject contentRoot = new GameObject("CellContentRoot");
+                GameObject contentRoot = new GameObject(TAG_CELL_CONTENT_ROOT);
                 contentRoot.transform.parent = container.transform;
                 contentRoot.transform.localPosition = Vector3.zero;
                 contentRoot.transform.localScale = Vector3.one;
-                GameObject accessoryRoot = new GameObject("CellAccessoryRoot");
+                GameObject accessoryRoot = new GameObject(TAG_CELL_ACCESSORY_ROOT);
                 accessoryRoot.transform.parent = container.transform;
                 accessoryRoot.transform.localPosition = Vector3.zero;
                 accessoryRoot.transform.localScale = Vector3.one;
@@ -265,7 +265,7 @@ namespace Sydaza
             container.transform.localPosition = new Vector3(0f, initialOffset, 0f);
             if (containedCellIndex != -1)
             {
-                container.name = "CellRoot" + containedCellIndex;
+                container.name = TAG_CELL_ROOT + containedCellIndex;
             }
             return container;
         }
@@ -277,7 +277,7 @@ namespace Sydaza
         public GameObject GetCellContainer(UITableViewCell cell)
         {
             Transform parent = cell.transform.parent;
-            while (parent && !parent.name.Contains("CellRoot"))
+            while (parent && !parent.name.Contains(TAG_CELL_ROOT))
             {
                 parent = parent.parent;
             }
@@ -498,8 +498,8 @@ namespace Sydaza
             this.mRootTransform.localPosition = new Vector3(0f, rootOffset, -5f);
             if (this.cellPoolContainerGO == null)
             {
-                Transform poolTransform = base.transform.Find("CellPool");
-                this.cellPoolContainerGO = (poolTransform == null) ? new GameObject("CellPool") : poolTransform.gameObject;
+                Transform poolTransform = base.transform.Find(TAG_CELL_ROOT_POOL_CONTAINER);
+                this.cellPoolContainerGO = (poolTransform == null) ? new GameObject(TAG_CELL_ROOT_POOL_CONTAINER) : poolTransform.gameObject;
             }
             this.cellPoolContainerGO.transform.parent = base.transform;
             this.cellPoolContainerGO.SetActive(false);
