@@ -126,15 +126,15 @@ public class AvatarPointList : EncyclopediaList
 		float multiple = (float)uiRoot.activeHeight / (float)Screen.height;
 		float width = Mathf.Ceil(Screen.width * multiple);
 		
-		Vector3 trapsp = new Vector3(0f, 0f, -10f);
+		Vector3 arrowPos = new Vector3(0f, 0f, -10f);
 		
 		// 画面左半分の座標を求める
-		trapsp.x = -width / 2 + 50f;
-		leftArrow.transform.localPosition = trapsp;
+		arrowPos.x = -width / 2 + 50f;
+		leftArrow.transform.localPosition = arrowPos;
 		
 		// 画面右半分の座標を求める
-		trapsp.x = width / 2 - 50f;
-		rightArrow.transform.localPosition = trapsp;
+		arrowPos.x = width / 2 - 50f;
+		rightArrow.transform.localPosition = arrowPos;
 	}
 	
 	public override void PreviousPage()

@@ -76,11 +76,11 @@ public class ExchangeMaterialItemCell : MonoBehaviour {
 	public GameObject AddItem (ItemMaterial material) 
 	{
 		// GOPossession is a template; each copy is named category_id and activated.
-		GameObject world = NGUITools.AddChild(UIGridItem.gameObject, GOPossession);
-		world.name = material.EquipCategory + "_" + material.EquipId;
-		world.SetActive(true);
+		GameObject tile = NGUITools.AddChild(UIGridItem.gameObject, GOPossession);
+		tile.name = material.EquipCategory + "_" + material.EquipId;
+		tile.SetActive(true);
 
-		ExchangeMaterialItemPossession itemPossession = world.GetComponent<ExchangeMaterialItemPossession>();
+		ExchangeMaterialItemPossession itemPossession = tile.GetComponent<ExchangeMaterialItemPossession>();
 
 		// All icon kinds start hidden so only the one matching the category is shown.
 		itemPossession.UISpriteIcon.gameObject.SetActive(false);
@@ -135,7 +135,7 @@ public class ExchangeMaterialItemCell : MonoBehaviour {
 			break;
 		}
 
-		return world;
+		return tile;
 	}
 
 	void OnClickMaterial(GameObject imageItemFrame) {

@@ -229,22 +229,22 @@ public class GiftboxController : StackControllerGenerics
         UserData user = UserData.Instance;
 
         int gears = user.GetGearNum();
-        Dictionary<int, int> items2 = new Dictionary<int, int>();
+        Dictionary<int, int> itemTotals = new Dictionary<int, int>();
 
         foreach (GiftboxRemote.GiftItem item in items)
         {
             DropCategory cat = (DropCategory)item.EquipCategory;
             if (cat == DropCategory.Item)
             {
-                if (items2.ContainsKey(item.EquipId))
+                if (itemTotals.ContainsKey(item.EquipId))
                 {
-                    items2[item.EquipId] += item.EquipNum;
+                    itemTotals[item.EquipId] += item.EquipNum;
                 }
                 else
                 {
                     // The owned count is added only the first time an id appears, so it is not
                     // counted twice.
-                    items2.Add(item.EquipId, (item.EquipNum + user.GetItemNum(item.EquipId)));
+                    itemTotals.Add(item.EquipId, (item.EquipNum + user.GetItemNum(item.EquipId)));
                 }
             }
             else if (cat == DropCategory.Gear)
@@ -260,7 +260,7 @@ public class GiftboxController : StackControllerGenerics
         }
         else
         {
-            foreach (KeyValuePair<int, int> pair in items2)
+            foreach (KeyValuePair<int, int> pair in itemTotals)
             {
                 if (pair.Value > user.GetStorageLimitation(pair.Key))
                 {

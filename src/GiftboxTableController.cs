@@ -7,7 +7,7 @@ using Sydaza;
 /// </summary>
 public class GiftboxTableController : MonoBehaviour
 {
-    private const string RIVAL_TABLE_CELL_IDENTIFIER = "GiftItemTableCellIdentifier";
+    private const string GIFT_TABLE_CELL_IDENTIFIER = "GiftItemTableCellIdentifier";
 
     public UITableView giftboxTableView;
     public GameObject tableCellPrefab;
@@ -54,7 +54,7 @@ public class GiftboxTableController : MonoBehaviour
     {
         // Cells are reused by identifier. New ones take the table's layer so the same camera draws
         // them.
-        GameObject cell = tableView.dequeReusableTableViewCell(RIVAL_TABLE_CELL_IDENTIFIER);
+        GameObject cell = tableView.dequeReusableTableViewCell(GIFT_TABLE_CELL_IDENTIFIER);
         if (cell == null)
         {
             cell = GameObject.Instantiate(tableCellPrefab) as GameObject;
@@ -74,7 +74,7 @@ public class GiftboxTableController : MonoBehaviour
     {
         GiftboxTableCell cellController = toUpdateCell.GetComponent<GiftboxTableCell>();
         // Tags the cell with the identifier the dequeue above looks for, so it can be reused.
-        cellController.cellType = RIVAL_TABLE_CELL_IDENTIFIER;
+        cellController.cellType = GIFT_TABLE_CELL_IDENTIFIER;
         cellController.DisplayGiftItem(giftList[index]);
         // Handlers are reassigned on every update because a reused cell may come from elsewhere.
         cellController.onClaim = OnClaim;

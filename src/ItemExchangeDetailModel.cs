@@ -96,12 +96,12 @@ public class ItemExchangeDetailModel {
 
         int timeLeftDayBlock = this.RestockedDaysLeft.Days % this.ResetCycle;
         if (timeLeftDayBlock == 0 && this.RestockedDaysLeft.Hours > 0) {
-            int timeLeftmaterialsC = 23 - this.RestockedDaysLeft.Hours;
-            if (timeLeftmaterialsC == 0 && this.RestockedDaysLeft.Minutes > 0) {
+            int hoursLeft = 23 - this.RestockedDaysLeft.Hours;
+            if (hoursLeft == 0 && this.RestockedDaysLeft.Minutes > 0) {
                 return (60 - this.RestockedDaysLeft.Minutes) + minuteText;
             }
             else {
-                return timeLeftmaterialsC + hourText;
+                return hoursLeft + hourText;
             }
         }
         else {

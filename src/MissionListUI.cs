@@ -253,10 +253,10 @@ public class MissionListUI : MonoBehaviour
 		}
 
 		// 메시지 생성
-		var ok = MessageBoxUI.ShowDialog<MessageBoxUI.MessageBoxUI2Loader>(message, MessageBoxUI.Style.OkOnly,null, EdgeGUINode.ScreenId.UNKNOWN, true);
+		var messageBox = MessageBoxUI.ShowDialog<MessageBoxUI.MessageBoxUI2Loader>(message, MessageBoxUI.Style.OkOnly,null, EdgeGUINode.ScreenId.UNKNOWN, true);
 		// The new-avatar popup opens only after the reward dialog is closed, so the two never
 		// overlap.
-		ok.onClose = () =>
+		messageBox.onClose = () =>
 		{
 			CheckShowAvatarList(avatarList);
 		};

@@ -102,16 +102,16 @@ public class SugorokuRewardContentPopup : PopupGUINode
 			// The deluxe layout expects the item block at its parent's origin; the normal layout
 			// keeps whatever position it already has.
 			this.itemContentObj.transform.localPosition = UnityEngine.Vector3.zero;
-			UILabel componentInChildren = this.deluxeContentObj.GetComponentInChildren<UILabel>();
-			if (componentInChildren != null)
+			UILabel deluxeLabel = this.deluxeContentObj.GetComponentInChildren<UILabel>();
+			if (deluxeLabel != null)
 			{
-				componentInChildren.text = reward.Description;
+				deluxeLabel.text = reward.Description;
 			}
 		}
 		this.titleLabel.text = Sydaza.Localizer.Instance.Get((!isDeluxe) ? "SUGOROKU_REWARD_AT_TXT" : "SUGOROKU_DELUXE_REWARD_TXT", null);
 		// Heading for the description area; only the gear case swaps it for the target-character
 		// heading.
-		string str = "ITEM_ITEM_DETAIL_TXT";
+		string descTitle = "ITEM_ITEM_DETAIL_TXT";
 		int equipId = reward.EquipId;
 		int equipNum = reward.EquipNum;
 		DropCategory equipCategory = (DropCategory)reward.EquipCategory;
@@ -151,7 +151,7 @@ public class SugorokuRewardContentPopup : PopupGUINode
 			// character panels those resets also touch.
 			this.UpdateAvatarPoint(equipId);
 			text = $"{gearData.Name} x {equipNum}";
-			str = "AVATAR_TARGET_AVATAR_TXT";
+			descTitle = "AVATAR_TARGET_AVATAR_TXT";
 			break;
 		}
 		case DropCategory.Evolution:
@@ -194,7 +194,7 @@ public class SugorokuRewardContentPopup : PopupGUINode
 			text = Sydaza.Localizer.Instance.Get("SUGOROKU_UNKNOWN_CHEST_TXT", null);
 			break;
 		}
-		this.descTitleLabel.text = Sydaza.Localizer.Instance.Get(str, null);
+		this.descTitleLabel.text = Sydaza.Localizer.Instance.Get(descTitle, null);
 		this.contentLabel.text = text;
 		// Set for every category, even when descLabel is hidden, so its text is ready if a later
 		// call shows it again.
