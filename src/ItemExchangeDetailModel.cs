@@ -59,7 +59,7 @@ public class ItemExchangeDetailModel {
     /// Returns time elapsed since From, not time left; TimeSpan.MinValue marks no limit or being
     /// outside the window.
     /// </summary>
-    public TimeSpan RestockedDaysLeft {
+    public TimeSpan ElapsedSinceFrom {
         get {
             if (!this.IsLimit) {
                 return TimeSpan.MinValue;
@@ -90,15 +90,15 @@ public class ItemExchangeDetailModel {
         string hourText = Localization.instance.Get("HOUR");
         string minuteText = Localization.instance.Get("MINUTE");
 
-        if (this.RestockedDaysLeft == TimeSpan.MinValue) {
+        if (this.ElapsedSinceFrom == TimeSpan.MinValue) {
             return 0 + dayText;
         }
 
-        int timeLeftDayBlock = this.RestockedDaysLeft.Days % this.ResetCycle;
-        if (timeLeftDayBlock == 0 && this.RestockedDaysLeft.Hours > 0) {
-            int hoursLeft = 23 - this.RestockedDaysLeft.Hours;
-            if (hoursLeft == 0 && this.RestockedDaysLeft.Minutes > 0) {
-                return (60 - this.RestockedDaysLeft.Minutes) + minuteText;
+        int timeLeftDayBlock = this.ElapsedSinceFrom.Days % this.ResetCycle;
+        if (timeLeftDayBlock == 0 && this.ElapsedSinceFrom.Hours > 0) {
+            int hoursLeft = 23 - this.ElapsedSinceFrom.Hours;
+            if (hoursLeft == 0 && this.ElapsedSinceFrom.Minutes > 0) {
+                return (60 - this.ElapsedSinceFrom.Minutes) + minuteText;
             }
             else {
                 return hoursLeft + hourText;
