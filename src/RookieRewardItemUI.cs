@@ -70,7 +70,7 @@ public class RookieRewardItemUI : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Invoked by name, presumably from an animation event at the end of the receive clip.
+	/// Invoked by name from the animation event at the end of the receive clip.
 	/// </summary>
 	void OnFinishReceiveAnim()
 	{
