@@ -28,7 +28,7 @@ public class LoadingViewController : EdgeGUINode
 
 	public static void Show()
 	{
-		Show((string)null);
+		Show(null);
 	}
 
 	/// <summary>Shows the view; a message replaces the prefab's text.</summary>
