@@ -86,7 +86,6 @@ public class MissionListUI : MonoBehaviour
 		// While the object is inactive the button colour is pushed straight away, because it
 		// cannot follow the isEnabled change by itself.
 		if (gameObject.activeInHierarchy == false) claimAllMission.UpdateColor(claimAllMission.isEnabled, true);
-		int completeMissionNum = completeMissionList.Count;
 
 		tableView.Reload();
 
@@ -254,10 +253,10 @@ public class MissionListUI : MonoBehaviour
 		}
 
 		// 메시지 생성
-		var ok = MessageBoxUI.ShowDialog<MessageBoxUI.MessageBoxUI2Loader>(message, MessageBoxUI.Style.OkOnly,null, EdgeGUINode.ScreenId.UNKNOWN, true);
+		var messageBox = MessageBoxUI.ShowDialog<MessageBoxUI.MessageBoxUI2Loader>(message, MessageBoxUI.Style.OkOnly,null, EdgeGUINode.ScreenId.UNKNOWN, true);
 		// The new-avatar popup opens only after the reward dialog is closed, so the two never
 		// overlap.
-		ok.onClose = () =>
+		messageBox.onClose = () =>
 		{
 			CheckShowAvatarList(avatarList);
 		};
