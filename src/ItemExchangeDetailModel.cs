@@ -56,8 +56,7 @@ public class ItemExchangeDetailModel {
     }
 
     /// <summary>
-    /// Returns time elapsed since From, not time left; TimeSpan.MinValue marks no limit or being
-    /// outside the window.
+    /// Time elapsed since From; TimeSpan.MinValue marks no limit or being outside the window.
     /// </summary>
     public TimeSpan ElapsedSinceFrom {
         get {
